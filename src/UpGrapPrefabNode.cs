@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UpGrapPrefabNode :MonoBehaviour
+{
+    public Toggle toggle;
+    public Image image;
+    public Text PropText;
+    public Text CoinText;
+}
