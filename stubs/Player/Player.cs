@@ -1,0 +1,160 @@
+// Stand-in for the Unity player (the host): boots the program's start, Launch.Launcher, runs
+// frames and carries out typed commands, one a line (shared/DESIGN.md, "The start and the player").
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace PlayerHost
+{
+    public class Player
+    {
+        public bool Quit { get; private set; }
+
+        /// <summary>Boots scene 0: one object holding Launcher, then frames until the start settles.</summary>
+        public static Player Boot()
+        {
+            Engine.Reset();
+            new GameObject("Launcher").AddComponent<Launch.Launcher>();
+            var player = new Player();
+            player.Settle();
+            return player;
+        }
+
+        /// <summary>Runs frames until no request is pending (and a few more for the replies' callbacks).</summary>
+        public void Settle()
+        {
+            for (int idle = 0, n = 0; idle < 3 && n < 3000; n++)
+            {
+                Engine.Step();
+                idle = Engine.PendingRequests > 0 ? 0 : idle + 1;
+            }
+        }
+
+        /// <summary>Carries out one command; returns what it prints.</summary>
+        public string Run(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, 2);
+            string cmd = words[0], rest = words.Length > 1 ? words[1].Trim() : "";
+            string output = "";
+            switch (cmd)
+            {
+                case "": case "#": return "";
+                case "quit": Quit = true; return "";
+                case "tree": return Tree(rest);
+                case "wait":
+                    for (float t = 0; t < Float(rest); t += Engine.FrameTime) Engine.Step();
+                    break;
+                case "wheel":
+                    Engine.SetAxis("Mouse ScrollWheel", Float(rest));
+                    break;
+                default:
+                    var (path, arg) = Split(rest);
+                    var go = Find(path);
+                    if (go == null) return "no active object at " + path;
+                    output = Act(cmd, go, arg);
+                    break;
+            }
+            Settle();
+            return output;
+        }
+
+        static (string, string) Split(string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2);
+            return (parts[0], parts.Length > 1 ? parts[1] : "");
+        }
+
+        static float Float(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        string Act(string cmd, GameObject go, string arg)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            switch (cmd)
+            {
+                case "click":
+                    foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                    return "";
+                case "type":
+                    var input = go.GetComponent<InputField>();
+                    if (input == null) return "no InputField at " + go.name;
+                    input.text = arg;
+                    input.onEndEdit.Invoke(input.text);
+                    return "";
+                case "toggle":
+                    var toggle = go.GetComponent<Toggle>();
+                    if (toggle == null) return "no Toggle at " + go.name;
+                    toggle.isOn = !toggle.isOn;
+                    return "";
+                case "select":
+                    var dropdown = go.GetComponent<Dropdown>();
+                    if (dropdown == null) return "no Dropdown at " + go.name;
+                    dropdown.value = int.Parse(arg);
+                    return "";
+                case "slide":
+                    var slider = go.GetComponent<Slider>();
+                    if (slider == null) return "no Slider at " + go.name;
+                    slider.value = Float(arg);
+                    return "";
+                case "drag":
+                    var d = arg.Split(' ');
+                    data.delta = new Vector2(Float(d[0]), Float(d[1]));
+                    foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+                    foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
+                    foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                    return "";
+                default:
+                    return "unknown command " + cmd;
+            }
+        }
+
+        /// <summary>The active object at a scene path such as MobileCanvas/HomePanel/Bttom/LoginBtn; nothing is created.</summary>
+        public GameObject Find(string path)
+        {
+            var parts = path.Split('/');
+            var at = Engine.Roots.FirstOrDefault(r => r.name == parts[0] && r.activeInHierarchy)?.transform;
+            foreach (var p in parts.Skip(1))
+                at = at?.Cast<Transform>().FirstOrDefault(c => c.name == p && c.gameObject.activeInHierarchy);
+            return at?.gameObject;
+        }
+
+        /// <summary>The active objects under PATH (all roots without one), one a line, with their components' state.</summary>
+        public string Tree(string path = "")
+        {
+            var sb = new StringBuilder();
+            if (string.IsNullOrEmpty(path))
+                foreach (var r in Engine.Roots.Where(r => r.activeInHierarchy)) Print(sb, r, 0);
+            else if (Find(path) is GameObject go) Print(sb, go, 0);
+            else sb.AppendLine("no active object at " + path);
+            return sb.ToString();
+        }
+
+        static void Print(StringBuilder sb, GameObject go, int depth)
+        {
+            var parts = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(Engine.Describe);
+            sb.Append(' ', depth * 2).Append(go.name);
+            foreach (var p in parts) sb.Append("  ").Append(p);
+            sb.AppendLine();
+            foreach (Transform child in go.transform)
+                if (child.gameObject.activeSelf) Print(sb, child.gameObject, depth + 1);
+        }
+
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = new UTF8Encoding(false);
+            var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            var player = Boot();
+            string line;
+            while (!player.Quit && (line = input.ReadLine()) != null)
+            {
+                Console.WriteLine("> " + line);
+                Console.Write(player.Run(line));
+            }
+            return 0;
+        }
+    }
+}

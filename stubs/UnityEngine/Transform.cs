@@ -1,0 +1,80 @@
+// Stand-in for Unity's Transform and RectTransform: the hierarchy, and Find that creates the
+// objects the unwritten scene would have held (rule 1). Positions are kept, not rendered.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+
+        public Vector3 localPosition { get; set; }
+        public Vector3 localEulerAngles { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent
+        {
+            get => parentTransform;
+            set => SetParent(value);
+        }
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+
+        public void SetParent(Transform newParent) => SetParent(newParent, true);
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            if (newParent == parentTransform) return;
+            bool was = gameObject.activeInHierarchy;
+            if (parentTransform != null) parentTransform.children.Remove(this);
+            else Engine.roots.Remove(gameObject);
+            parentTransform = newParent;
+            if (newParent != null) newParent.children.Add(this);
+            else Engine.roots.Add(gameObject);
+            Engine.ActiveChanged(gameObject, was);
+        }
+
+        /// <summary>The descendant at PATH; missing objects on the path are created as placeholders (rule 1).</summary>
+        public Transform Find(string path)
+        {
+            Transform at = this;
+            foreach (var part in path.Split('/'))
+            {
+                Transform next = null;
+                foreach (var c in at.children)
+                    if (c.gameObject.name == part && !c.destroyed) { next = c; break; }
+                if (next == null)
+                {
+                    var go = new GameObject(part) { placeholder = true };
+                    go.transform.SetParent(at, false);
+                    next = go.transform;
+                }
+                at = next;
+            }
+            return at;
+        }
+
+        public void SetAsLastSibling() => Move(parentTransform?.children.Count - 1 ?? 0);
+        public void SetAsFirstSibling() => Move(0);
+        public int GetSiblingIndex() => parentTransform?.children.IndexOf(this) ?? 0;
+        public void SetSiblingIndex(int index) => Move(index);
+        void Move(int index)
+        {
+            if (parentTransform == null) return;
+            var list = parentTransform.children;
+            list.Remove(this);
+            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+        }
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public enum Edge { Left, Right, Top, Bottom }
+        public Vector2 anchorMin { get; set; }
+        public Vector2 anchorMax { get; set; }
+        public Vector2 sizeDelta { get; set; }
+        public Vector2 anchoredPosition { get; set; }
+    }
+}
