@@ -17,13 +17,13 @@ public class HomePanel : UIView
             // This panel is closed before the next one opens, so only one of them is shown at a
             // time.
             Close();
-            UIManger.Instance.OpenPanel<RegisterPanel>().Open();
+            UIManger.Instance.OpenPanel<LoginPanel>().Open();
         });
         LoginBtn = transform.Find("Bttom/LoginBtn").GetComponent<Button>();
         LoginBtn.onClick.AddListener(() =>
         {
             Close();
-            UIManger.Instance.OpenPanel<SignInPanel>().Open();
+            UIManger.Instance.OpenPanel<LoginPanel>().Open();
         });       
     }
 }

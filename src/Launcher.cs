@@ -5,7 +5,8 @@ using UnityEngine.UI;
 namespace Launch
 {
     /// <summary>
-    /// The start of the program: creates what scene 0 holds.
+    /// The start of the program: creates what scene 0 holds, then opens the first panel of the
+    /// edition named in settings ("App": "YZAapp" designer, "ZXB" factory).
     /// </summary>
     public class Launcher : MonoBehaviour
     {
@@ -16,7 +17,24 @@ namespace Launch
             CanvasScaler scaler = root.AddComponent<CanvasScaler>();
             scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
             scaler.referenceResolution = new Vector2(1920, 1080);
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GameObject eventSystem = new GameObject("EventSystem");
+            eventSystem.AddComponent<EventSystem>();
+            DontDestroyOnLoad(eventSystem);
+
+            GameObject managers = new GameObject("Managers");
+            DontDestroyOnLoad(managers);
+            managers.AddComponent<UnityToService>();
+            managers.AddComponent<PCController>();
+            managers.AddComponent<PCDatabase>();
+            managers.AddComponent<CUserInterface>();
+            managers.AddComponent<UIManger>();
+            PCExampleClass.current = new PCExampleClass();
+
+            UIManger.Instance.OpenPanel<LoadingPanel>();
+            if (ZFTools.GetSetting("App") == "ZXB")
+                UIManger.Instance.OpenPanel<UltimateLoginPanel>().Open();
+            else
+                UIManger.Instance.OpenPanel<HomePanel>().Open();
         }
     }
 }

@@ -67,7 +67,7 @@ public class NoPermissionPanel : MonoBehaviour
         SureBtn.onClick.AddListener(() =>
         {
             Close();
-            VipRequestPanel.Instance.Open();
+            PayOrderPanel.Instance.Open(null);
         });
         CloseFormBtn.onClick.AddListener(() =>
         {

@@ -48,7 +48,7 @@ public class UltimateLoginPanel : UIView
         Close();
         if (!loginResult.IdentityType.HasValue)
         {
-            UIManger.Instance.OpenPanel<UltimateIdentityPanel>().Open();
+            UIManger.Instance.OpenPanel<CustomerIdentityPanel>().Open();
         }
         UIManger.Instance.OpenPanel<PersonHomePanel>().ReceivePersonInfo(loginResult);
         UIManger.Instance.OpenPanel<PersonHomePanel>().Open();

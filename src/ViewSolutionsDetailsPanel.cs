@@ -1,11 +1,9 @@
-using DesignSchemeServiceNameSpace;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Ookii.Dialogs;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
@@ -340,7 +338,7 @@ public class ViewSolutionsDetailsPanel : UIView
                 //查看无限试用方式
                 if (CSencesController.curLanguageStr.ToLower() != "zh-hans")
                 {
-                    VipRequestPanel.Instance.Open();
+                    PayOrderPanel.Instance.Open(null);
                 }
                 else
                 {
@@ -452,7 +450,7 @@ public class ViewSolutionsDetailsPanel : UIView
 
         TimeRemaingTip.onClick.AddListener(() =>
         {
-            VipRequestPanel.Instance.Open();
+            PayOrderPanel.Instance.Open(null);
         });
 
         editorState = false;

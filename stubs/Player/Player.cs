@@ -15,14 +15,25 @@ namespace PlayerHost
     {
         public bool Quit { get; private set; }
 
-        /// <summary>Boots scene 0: one object holding Launcher, then frames until the start settles.</summary>
-        public static Player Boot()
+        /// <summary>Boots scene 0: one object holding Launcher, then frames until the start settles.
+        /// dataPath is the program's folder (src, found beside the player by default).</summary>
+        public static Player Boot(string dataPath = null, string persistentDataPath = null)
         {
             Engine.Reset();
+            Application.dataPath = dataPath ?? FindSrc();
+            if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
+            PlayerPrefs.Reload();
             new GameObject("Launcher").AddComponent<Launch.Launcher>();
             var player = new Player();
             player.Settle();
             return player;
+        }
+
+        static string FindSrc()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+                if (File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj"))) return Path.Combine(dir.FullName, "src");
+            return Path.GetFullPath("src");
         }
 
         /// <summary>Runs frames until no request is pending (and a few more for the replies' callbacks).</summary>

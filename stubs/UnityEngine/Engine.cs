@@ -43,6 +43,7 @@ namespace UnityEngine
             foreach (var go in roots.ToArray()) DestroyNow(go);
             roots.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear(); kept.Clear(); axes.Clear();
             time = 0; frame = 0; activeScene = 0;
+            SceneManagement.SceneManager.Clear();
         }
 
         /// <summary>Runs one frame of 1/30 s: Start, Update, Invoke, coroutines, FixedUpdate, LateUpdate, destruction.</summary>
@@ -266,6 +267,14 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
+        internal static void LoadScene(int index, Action loaded)
+        {
+            foreach (var root in roots.ToArray())
+                if (!kept.Contains(root)) DestroyNow(root);
+            activeScene = index;
+            loaded();
+        }
+
         internal static void KeepOnLoad(Object obj)
         {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -294,6 +303,7 @@ namespace UnityEngine
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
             var go = new GameObject(source.name) { placeholder = source.placeholder, tag = source.tag, layer = source.layer };
+            go.sceneHandle = activeScene;
             go.activeSelfFlag = source.activeSelfFlag;
             map[source] = go;
             map[source.transform] = go.transform;
@@ -396,6 +406,7 @@ namespace UnityEngine
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
                 case CustomYieldInstruction cy: return !cy.keepWaiting;
+                case WWW www: return www.isDone;
                 default: return true;
             }
         }
@@ -409,6 +420,11 @@ namespace UnityEngine
         internal static void StopRoutine(Coroutine c)
         {
             if (c != null) Finish(c);
+        }
+
+        internal static void StopRoutine(IEnumerator routine)
+        {
+            foreach (var c in routines.Where(r => r.stack.Contains(routine)).ToArray()) Finish(c);
         }
 
         internal static void StopRoutines(MonoBehaviour mb)
@@ -438,6 +454,8 @@ namespace UnityEngine
         internal int steppedFrame;
         internal bool done;
     }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {

@@ -36,7 +36,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class HideInInspector : Attribute { }
 
     public sealed class GameObject : Object
@@ -46,6 +46,8 @@ namespace UnityEngine
         /// <summary>True for objects the unwritten scene holds (rule 1, 3, 4): missing components are added on request.</summary>
         internal bool placeholder;
         internal int sceneHandle;
+        /// <summary>A prefab loaded from Resources: an asset, not in the scene.</summary>
+        internal bool asset;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -61,7 +63,7 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => activeSelfFlag && (transform.parent == null ? !asset : transform.parent.gameObject.activeInHierarchy);
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool CompareTag(string t) => tag == t;
@@ -139,6 +141,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopRoutine(routine);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopRoutine(routine);
         public void StopAllCoroutines() => Engine.StopRoutines(this);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
         public void CancelInvoke() => Engine.CancelInvoke(this);

@@ -17,6 +17,18 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
     }
 
+    public static class SystemInfo
+    {
+        public static string deviceName => Environment.MachineName;
+        public static string deviceUniqueIdentifier => Environment.MachineName + "-" + Environment.UserName;
+        public static int graphicsMemorySize => 0;
+    }
+
+    public static class QualitySettings
+    {
+        public static int globalTextureMipmapLimit { get; set; }
+    }
+
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
@@ -29,17 +41,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    }
-
-    public class Texture : Object
-    {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
-    }
-
-    public sealed class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public sealed class Sprite : Object

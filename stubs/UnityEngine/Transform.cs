@@ -11,6 +11,12 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
+        /// <summary>World position: the parents' positions added up (rotation and scale are not applied).</summary>
+        public Vector3 position
+        {
+            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
+        }
         public Vector3 localEulerAngles { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
 
@@ -76,5 +82,10 @@ namespace UnityEngine
         public Vector2 anchorMax { get; set; }
         public Vector2 sizeDelta { get; set; }
         public Vector2 anchoredPosition { get; set; }
+        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            sizeDelta = edge == Edge.Left || edge == Edge.Right ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+        }
     }
 }

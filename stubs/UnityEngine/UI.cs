@@ -14,6 +14,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase { }
 
@@ -50,6 +51,24 @@ namespace UnityEngine.EventSystems
         void OnDisable() { if (current == this) current = null; }
     }
 
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
+
+    /// <summary>Raises its entries' callbacks for the pointer events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers { get; set; } = new List<Entry>();
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            foreach (var e in triggers.ToArray()) if (e.eventID == EventTriggerType.PointerClick) e.callback.Invoke(eventData);
+        }
+    }
+
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
@@ -71,6 +90,12 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
+    public static class LayoutRebuilder
+    {
+        /// <summary>Layout is not computed here (nothing is drawn).</summary>
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+    }
+
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
@@ -83,6 +108,7 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class Image : Graphic

@@ -1,0 +1,307 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public partial class PCController : MonoBehaviour
+{
+    public static PCController pcController;
+
+    public delegate void personGetIntroductionCallback(bool isSuccess, GetIntroductionReponseData resultData);
+    public delegate void personReadReminderCallback(bool isSuccess, defaultData resultData);
+    public delegate void checkVersionCallback(bool isSuccess, CheckVersionReposneData resultData);
+    public delegate void personOMCustomerEnquiryCallback(bool isSuccess, defaultData resultData);
+    public delegate void personGetAllBindDeviceListCallback(bool isSuccess, GetAllBindDeviceListReponseData resultData);
+    public delegate void personUnbindingDeviceCallback(bool isSuccess, defaultData resultData);
+    public delegate void persontCategoryMetaCallback(bool isSuccess, CategoryMetaReponseData resultData);
+    public delegate void personUpdateRangeTypeCallback(bool isSuccess, defaultData resultData);
+    public delegate void personUpdateCustomerPreferenceCallback(bool isSuccess, defaultData resultData);
+    public delegate void personGetCustomerPreferenceCallback(bool isSuccess, GetCustomerPreferenceResponseData resultData);
+    public delegate void personGetAIRoomTypesCallback(bool isSuccess, AIRoomTypeReponseResultData resultData);
+    public delegate void PersonScanHouseLayoutDiagramCallBack(bool isSuccess, ScanCoreHouseLayoutDiagramReponseData resultData);
+    public delegate void PersonUploadFilesCallBack(bool isSuccess, UploadFilesReponseData resultData);
+    public delegate void PersonIdentityType(bool isSuccess, defaultAddData resultData);
+    public delegate void PersonIdentityTypeAddress(bool isSuccess, defaultAddData resultData);
+    public delegate void PersonIdentityTypeName(bool isSuccess, defaultAddData resultData);
+    public delegate void PersonRenderHousePanoramaCallBack(bool isSuccess, RenderHousePanoramaReponseData resultData);
+    public delegate void PersonGenerateKrPanoNavUrlCallback(bool isSuccess, GenerateKrPanoNavUrlResultData resultData, string userInfoStr);
+    public delegate void callAPIGetIsLogEnabledCallback();
+    public delegate void getProductSalePriceDetailsCallback(bool isSuccess, GetProductSalePriceDetailsResponseData resultData);
+    public delegate void uploadAppDiagnosisCallback(bool isSuccess, defaultData resultData);
+    public delegate void personGetCustomerClientsBack(bool isSuccess, GetCustomerClientsData resultData);
+    public delegate void personGetHouseLayoutSolutionsCallback(bool isSuccess, GetHouseLayoutSolutionResponseResultData resultData);
+    public delegate void personGetCoinHistoryCallback(bool isSuccess, defaultData resultData);
+    public delegate void PersonGetProdcutSummaCallBack(bool isSuccess, ProductSummariesReponseData resultData);
+    public delegate void personDeviceSendVerifyCodeCallback(bool isSuccess, DeviceSendPhoneVerifyCodeReposneData resultData);
+    public delegate void personMultiDeviceAutoLoginCallback(bool isSuccess, MutilDeviceLoginReponseData resultData);
+    public delegate void personProductCategoryABCsCallback(bool isSuccess, ProductCategoryABCsReposneData resultData);
+    public delegate void personGetCategoryCallback(bool isSuccess, CategoryConfigResponseData resultData);
+    public delegate void PersonNewDeviceLogoffCallback(bool isSuccess, defaultAddData resultData);
+    public delegate void personGetHouseLayoutSolutionDetailsCallback(bool isSuccess, GetHouseLayoutSolutionDetailReponseResultData resultData);
+    public delegate void personDeleteHouseLayoutSolutionCallback(bool isSuccess, DeleteHouseLayoutSolutionReponseResultData resultData);
+    public delegate void personSetSolutionFavouriteCallback(bool isSuccess, defaultData resultData);
+    public delegate void personGetFeeConfsCallback(bool isSuccess, GetUpgradeFeeConfsReponseResultData resultData);
+    public delegate void personMemberShipQCUrlCallback(bool isSuccess, MemberShipGetQCUrlReponseResultData resultData);
+
+    /// <summary>
+    /// 打开已有方案：进入设计场景时读取
+    /// </summary>
+    public static GetHouseLayoutSolutionDetailReponseData openExistingSolution;
+    public static int openExistingSolutionID;
+    public static int openExistingStateID;
+    public static bool openExistingDisplayFactoryHard;
+
+    personGetIntroductionCallback mypersonGetIntroductionCallback;
+    personReadReminderCallback mypersonReadReminderCallback;
+    checkVersionCallback myCheckVersionCallback;
+    personOMCustomerEnquiryCallback mypersonOMCustomerEnquiryCallback;
+    personGetAllBindDeviceListCallback myppersonGetAllBindDeviceListCallback;
+    personUnbindingDeviceCallback mypersonUnbindingDeviceCallback;
+    persontCategoryMetaCallback mypersontCategoryMetaCallback;
+    personUpdateRangeTypeCallback mypersonUpdateRangeTypeCallback;
+    personUpdateCustomerPreferenceCallback mypersonUpdateCustomerPreferenceCallback;
+    personGetCustomerPreferenceCallback mypersonGetCustomerPreferenceCallback;
+    personGetAIRoomTypesCallback mypersonGetAIRoomTypesCallback;
+    PersonScanHouseLayoutDiagramCallBack myPersonScanHouseLayoutDiagramCallBack;
+    PersonUploadFilesCallBack myPersonUploadFilesCallBack;
+    IdentifyLayoutDwgToDxfCallBack myIdentifyLayoutDwgToDxfCallBack;
+    PersonIdentityType myPersonIdentityType;
+    PersonIdentityTypeAddress myPersonIdentityTypeAddress;
+    PersonIdentityTypeName myPersonIdentityTypeName;
+    PersonRenderHousePanoramaCallBack myPersonRenderHousePanoramaCallBack;
+    PersonGenerateKrPanoNavUrlCallback myPersonGenerateKrPanoNavUrlCallback;
+    callAPIGetIsLogEnabledCallback mycallAPIGetIsLogEnabledCallback;
+    getProductSalePriceDetailsCallback mygetProductSalePriceDetailsCallback;
+    uploadAppDiagnosisCallback myUploadAppDiagnosisCallback;
+    personDeviceSendVerifyCodeCallback mypersonDeviceSendVerifyCodeCallback;
+    personMultiDeviceAutoLoginCallback mypersonMultiDeviceAutoLoginCallback;
+    personProductCategoryABCsCallback mypersonProductCategoryABCsCallback;
+    personGetCategoryCallback mypersonGetCategoryCallback;
+    PersonNewDeviceLogoffCallback myPersonNewDeviceLogoffCallback;
+
+    /// <summary>
+    /// 保存方案的接口日志
+    /// </summary>
+    SendLogToServerRequest saveHouseLogToServerRequest = new SendLogToServerRequest();
+
+    /// <summary>
+    /// 当前保存是否由渲染触发
+    /// </summary>
+    public bool IsRenderSave = false;
+    public bool isSlowComputer = false;
+    float _elpise = 0;
+    ulong avaliableMb = 0;
+
+    [StructLayout(LayoutKind.Sequential)]
+    struct MEMORY_INFO
+    {
+        public uint dwLength;
+        public uint dwMemoryLoad;
+        public ulong dwTotalPhys;
+        public ulong dwAvailPhys;
+        public ulong dwTotalPageFile;
+        public ulong dwAvailPageFile;
+        public ulong dwTotalVirtual;
+        public ulong dwAvailVirtual;
+    }
+
+    [DllImport("kernel32")]
+    static extern void GlobalMemoryStatus(ref MEMORY_INFO meminfo);
+
+    private void Awake()
+    {
+        pcController = this;
+    }
+
+    /// <summary>
+    /// 解析应答并回调：成功回调 true，失败回调 false
+    /// </summary>
+    private static UnityToService.ServiceCallback Reply<T>(System.Action<bool, T> callback, bool isSuccess)
+    {
+        return (str, userInfoStr) => callback?.Invoke(isSuccess, JsonConvert.DeserializeObject<T>(str));
+    }
+
+    /// <summary>
+    /// 登录后保存产品库选择范围
+    /// </summary>
+    public static void SetCurrentRangeType(MutilDeviceLoginReponseResultData data)
+    {
+        CurrentRangeType = data.RangeType;
+        CurrentRangeTypes = data.RangeTypes ?? new int[] { };
+    }
+
+    /// <summary>
+    /// 发送手机验证码
+    /// </summary>
+    public void personDeviceSendVerifyCode(string phone, SendCodeType codeType, AppIDType appID, personDeviceSendVerifyCodeCallback callback)
+    {
+        mypersonDeviceSendVerifyCodeCallback = callback;
+        UnityToService.unityToService.DeviceSendVerifyCodeService(phone, codeType, appID,
+            (str, userInfoStr) => mypersonDeviceSendVerifyCodeCallback?.Invoke(true, JsonConvert.DeserializeObject<DeviceSendPhoneVerifyCodeReposneData>(str)),
+            (str, userInfoStr) => mypersonDeviceSendVerifyCodeCallback?.Invoke(false, JsonConvert.DeserializeObject<DeviceSendPhoneVerifyCodeReposneData>(str)));
+    }
+
+    /// <summary>
+    /// 多设备自动登录（新手机号自动注册），本机作为电脑端设备绑定
+    /// </summary>
+    public void personMultiDeviceAutoLogin(int loginType, string phone, string code, AppIDType appID, string inviteCode, personMultiDeviceAutoLoginCallback callback)
+    {
+        mypersonMultiDeviceAutoLoginCallback = callback;
+        UnityToService.unityToService.MultiDeviceAutoLoginService(loginType, phone, code, appID, inviteCode, ZFTools.GetDeviceID(), SystemInfo.deviceName,
+            (str, userInfoStr) => mypersonMultiDeviceAutoLoginCallback?.Invoke(true, JsonConvert.DeserializeObject<MutilDeviceLoginReponseData>(str)),
+            (str, userInfoStr) => mypersonMultiDeviceAutoLoginCallback?.Invoke(false, JsonConvert.DeserializeObject<MutilDeviceLoginReponseData>(str)));
+    }
+
+    /// <summary>
+    /// 产品分类
+    /// </summary>
+    public void personProductCategoryABCs(int customerID, int parentID, string keyword, personProductCategoryABCsCallback callback)
+    {
+        mypersonProductCategoryABCsCallback = callback;
+        UnityToService.unityToService.ProductCategoryABCsService(customerID, parentID, keyword,
+            (str, userInfoStr) => mypersonProductCategoryABCsCallback?.Invoke(true, JsonConvert.DeserializeObject<ProductCategoryABCsReposneData>(str)),
+            (str, userInfoStr) => mypersonProductCategoryABCsCallback?.Invoke(false, JsonConvert.DeserializeObject<ProductCategoryABCsReposneData>(str)));
+    }
+
+    /// <summary>
+    /// 分类属性配置
+    /// </summary>
+    public void personGetCategory(personGetCategoryCallback callback)
+    {
+        mypersonGetCategoryCallback = callback;
+        UnityToService.unityToService.GetCategoryConfigService(
+            (str, userInfoStr) => mypersonGetCategoryCallback?.Invoke(true, JsonConvert.DeserializeObject<CategoryConfigResponseData>(str)),
+            (str, userInfoStr) => mypersonGetCategoryCallback?.Invoke(false, JsonConvert.DeserializeObject<CategoryConfigResponseData>(str)));
+    }
+
+    /// <summary>
+    /// 客户端菜单：保存到本地文件，路径记在 clientMenuPath
+    /// </summary>
+    public void GetClientMenuData()
+    {
+        UnityToService.unityToService.GetClientMenuService((str, userInfoStr) =>
+        {
+            string path = Path.Combine(Application.persistentDataPath, "ClientMenu.json");
+            File.WriteAllText(path, str);
+            clientMenuPath = path;
+        }, (str, userInfoStr) => addLogMessage("GetClientMenuData fail " + str));
+    }
+
+    /// <summary>
+    /// 本账号在本机下线（解除本机绑定）
+    /// </summary>
+    public void PersonNewDeviceLogoff(AppIDType appID, PersonNewDeviceLogoffCallback callback)
+    {
+        myPersonNewDeviceLogoffCallback = callback;
+        UnityToService.unityToService.NewDeviceLogoffService(appID,
+            (str, userInfoStr) => myPersonNewDeviceLogoffCallback?.Invoke(true, JsonConvert.DeserializeObject<defaultAddData>(str)),
+            (str, userInfoStr) => myPersonNewDeviceLogoffCallback?.Invoke(false, JsonConvert.DeserializeObject<defaultAddData>(str)));
+    }
+
+    /// <summary>
+    /// 方案列表（按调用方区分回调）
+    /// </summary>
+    public void personGetHouseLayoutSolutions(GetHouseLayoutSolutionsRequestData requestData, string callbackKey, personGetHouseLayoutSolutionsCallback callback)
+    {
+        myPersonGetHouseLayoutSolutionsCallbacks[callbackKey] = callback;
+        System.Action<bool, GetHouseLayoutSolutionResponseResultData> reply = (isSuccess, data) => myPersonGetHouseLayoutSolutionsCallbacks[callbackKey]?.Invoke(isSuccess, data);
+        UnityToService.unityToService.GetHouseLayoutSolutionsService(requestData, Reply(reply, true), Reply(reply, false));
+    }
+
+    public void personGetHouseLayoutSolutionDetails(int customerID, string solutionGUID, personGetHouseLayoutSolutionDetailsCallback callback)
+    {
+        UnityToService.unityToService.GetHouseLayoutSolutionDetailsService(customerID, solutionGUID,
+            Reply<GetHouseLayoutSolutionDetailReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<GetHouseLayoutSolutionDetailReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    public void personDeleteHouseLayoutSolution(int customerID, string solutionGUID, personDeleteHouseLayoutSolutionCallback callback)
+    {
+        UnityToService.unityToService.DeleteHouseLayoutSolutionService(customerID, solutionGUID,
+            Reply<DeleteHouseLayoutSolutionReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<DeleteHouseLayoutSolutionReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    public void personSetSolutionFavourite(string solutionGUID, bool isFavourite, personSetSolutionFavouriteCallback callback)
+    {
+        UnityToService.unityToService.SetSolutionFavouriteService(solutionGUID, isFavourite,
+            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 客户列表（按调用方区分回调）
+    /// </summary>
+    public void personalGetCustomerClients(int customerID, string callbackKey, string clientName, personGetCustomerClientsBack callback, int pageSize, int pageIndex, string clientGUID)
+    {
+        myPersonGetCustomerClientbacks[callbackKey] = callback;
+        System.Action<bool, GetCustomerClientsData> reply = (isSuccess, data) => myPersonGetCustomerClientbacks[callbackKey]?.Invoke(isSuccess, data);
+        UnityToService.unityToService.GetCustomerClientsService(customerID, clientName, pageSize, pageIndex, clientGUID, Reply(reply, true), Reply(reply, false));
+    }
+
+    /// <summary>
+    /// 打开已有方案：记下方案与状态（0 进入，1 另存为），进入设计场景
+    /// </summary>
+    public void OpenExistingDesign(GetHouseLayoutSolutionDetailReponseData solution, int solutionID, int stateID, bool displayFactoryHard)
+    {
+        openExistingSolution = solution;
+        openExistingSolutionID = solutionID;
+        openExistingStateID = stateID;
+        openExistingDisplayFactoryHard = displayFactoryHard;
+        SceneSwitchEventHandler.CallSwitchScenes(1, false);
+    }
+
+    /// <summary>
+    /// 保存方案：上传本地文件（按文件键）与保存请求，应答交给 SaveSolutionCallBack；
+    /// 在首页保存时再取方案详情，交给 GetCallBack 显示
+    /// </summary>
+    public void saveHouseLayoutSolution(HouseLayoutSolutionDto dto, ClientsResponseData clientData, List<string> localFiles)
+    {
+        saveHouseLogToServerRequest = new SendLogToServerRequest { Parameters = "saveHouseLayoutSolution " + dto.gUID };
+        if (ShareMethods.currentProgramData == null)
+            ShareMethods.currentProgramData = dto;
+        List<string> files = uploadSolutionFilesBySolution(dto);
+        files.AddRange(localFiles.Where(path => !files.Contains(path)));
+        Dictionary<string, string> filesByKey = new Dictionary<string, string>();
+        foreach (string path in files)
+        {
+            string localPath = path.Replace("file://", "");
+            if (!File.Exists(localPath))
+                continue;
+            SolutionTextureDto texture = dto.solutionTextures.FirstOrDefault(item => item.downLoadUrl == path || item.SmallImageUrl == path);
+            string key = texture == null ? Path.GetFileNameWithoutExtension(localPath) : texture.downLoadUrl == path ? texture.gUID : texture.gUID + "_s";
+            filesByKey[key] = localPath;
+        }
+        SaveHouseSolutionRequestData requestData = GetSaveRoomSolutionData(dto, clientData);
+        UnityToService.unityToService.SaveHouseLayoutSolutionService(requestData, filesByKey,
+            Reply<SaveRoomSolutionResponseData>((isSuccess, data) =>
+            {
+                SaveSolutionCallBack(isSuccess, data);
+                if (isSuccess && data.IsOperationSuccess && ZFTools.IsCurrentScene(0))
+                    personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), dto.gUID, GetCallBack);
+            }, true),
+            Reply<SaveRoomSolutionResponseData>((isSuccess, data) => SaveSolutionCallBack(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 会员价格配置
+    /// </summary>
+    public void personGetFeeConfs(int customerID, personGetFeeConfsCallback callback)
+    {
+        UnityToService.unityToService.GetFeeConfsService(customerID,
+            Reply<GetUpgradeFeeConfsReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<GetUpgradeFeeConfsReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 会员购买：下单，返回支付二维码与状态查询地址
+    /// </summary>
+    public void personMemberShipQCUrl(int customerID, string licenseCode, int periodType, personMemberShipQCUrlCallback callback)
+    {
+        UnityToService.unityToService.MemberShipQCUrlService(customerID, licenseCode, periodType,
+            Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 登录后的首页：显示当前登录的账号，入口按钮打开各个界面
+/// </summary>
+public class PersonHomePanel : UIView
+{
+    public Text UserText;
+    public GameObject CivilContent;
+    public GameObject OfficeContent;
+
+    /// <summary>
+    /// 新建设计
+    /// </summary>
+    public Toggle designBtn;
+
+    /// <summary>
+    /// 我的方案
+    /// </summary>
+    public GameObject personSolutionGameObject;
+
+    /// <summary>
+    /// 显示登录账号
+    /// </summary>
+    public void ReceivePersonInfo(MutilDeviceLoginReponseResultData data)
+    {
+        UserText.text = string.IsNullOrEmpty(data.Name) ? data.PhoneNumber : data.Name + " " + data.PhoneNumber;
+    }
+
+    /// <summary>
+    /// 回到首页基本内容（我的方案）
+    /// </summary>
+    public void ClickBaic()
+    {
+        designBtn.isOn = false;
+        personSolutionGameObject.SetActive(true);
+    }
+
+    /// <summary>
+    /// 民用(0)或办公(1)首页
+    /// </summary>
+    public void SetCivleOrOffice(int type)
+    {
+        CivilContent.SetActive(type == 0);
+        OfficeContent.SetActive(type == 1);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// 设计场景窗口
+/// </summary>
+public class SaveWithEditPanel : UIBase
+{
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// 服务器应答的公共部分
+/// </summary>
+public class defaultData
+{
+    public bool IsOperationSuccess;
+    public string ErrorMessage;
+}
+
+public class defaultAddData : defaultData
+{
+}
+
+public enum AppIDType
+{
+    YZAapp = 1,
+    ZXB = 2,
+}
+
+public enum SendCodeType
+{
+    YZAPP_DesignerLogin = 1,
+    ZXB_SendPhoneCode = 2,
+}
+
+/// <summary>
+/// 客户身份
+/// </summary>
+public enum CustomerIdentity
+{
+    YeZhu = 1,
+    Home = 2,
+    Office = 3,
+}
+
+public class DeviceSendPhoneVerifyCodeResultData
+{
+    public bool IsFake;
+    public string VerificationCode;
+}
+
+public class DeviceSendPhoneVerifyCodeReposneData : defaultData
+{
+    public DeviceSendPhoneVerifyCodeResultData Result;
+}
+
+public class MutilDeviceLoginReponseResultData
+{
+    public int ID;
+    public string GUID;
+    public string PhoneNumber;
+    public string Name;
+    public int? IdentityType;
+    public bool IsReadRegisterXiyunGiftPack;
+    public int RegisterfromSource;
+    public int RangeType;
+    public int[] RangeTypes;
+    public int CompanyID;
+    public string CompanyName;
+    public string LicenseCode;
+    public string MemberShipExpriedOn;
+    public bool IsYZAppMemberShipExpired;
+}
+
+public class MutilDeviceLoginReponseData : defaultData
+{
+    public MutilDeviceLoginReponseResultData Result;
+}
+
+public class ProductCategoryABCData
+{
+    public int ID;
+    public int ParentID;
+    public string Name;
+    public string Code;
+}
+
+public class ProductCategoryABCsReposneData : defaultData
+{
+    public List<ProductCategoryABCData> Result;
+}
+
+public class ActionResultData
+{
+    public string Result;
+    public string Message;
+}
+
+public class CategoryPropertyData
+{
+    public int CategoryID;
+    public string PropertyName;
+    public string PropertyValue;
+}
+
+public class CategoryConfigResponseData
+{
+    public ActionResultData ActionResult;
+    public List<CategoryPropertyData> CategoryConfig;
+}
+
+public class IsLogEnabledResultData
+{
+    public bool IsOperationSuccess;
+    public string ErrorMessage;
+    public bool Result;
+}
+
+public class SendLogToServerRequest
+{
+    public DateTime CallerStartTime = DateTime.Now;
+    public DateTime CallerEndTime;
+    public DateTime EndTime;
+    public string Parameters = "";
+}
+
+public class UploadAppDiagnosisRequest
+{
+    public int CustomerID;
+    public string DeviceID;
+    public string AppVersion;
+    public string Message;
+}
+
+public class GetIntroductionReponseData : defaultData { }
+public class CheckVersionReposneData : defaultData { }
+public class GetAllBindDeviceListReponseData : defaultData { }
+public class CategoryMetaReponseData : defaultData { }
+public class GetCustomerPreferenceResponseData : defaultData { }
+public class AIRoomTypeReponseResultData : defaultData { }
+public class ScanCoreHouseLayoutDiagramReponseData : defaultData { }
+public class UploadFilesReponseData : defaultData { }
+public class IdentifyLayoutDwgToDxfReponseData : defaultData { }
+public class RenderHousePanoramaRequestData
+{
+    public string SolutionGUID;
+    public string RoomGUID;
+    public string ImageGUID;
+    public string ImageURL;
+}
+public class RenderHousePanoramaReponseData : defaultData
+{
+    public string Result;
+}
+public class GenerateKrPanoNavUrlRequestData { }
+public class GenerateKrPanoNavUrlResultData : defaultData { }
+public class GetProductSalePriceDetailsRequestData
+{
+    public List<int> ProductPriceIDs;
+}
+public class GetProductSalePriceDetailsResponseData : defaultData { }
+public class GetGroupCategoriesReponseResultData : defaultData { }
+public class ProductSummariesReponseData : defaultData { }

@@ -1,0 +1,15 @@
+using System.Diagnostics;
+
+/// <summary>
+/// 外部程序调用
+/// </summary>
+public static class Shell32Data
+{
+    /// <summary>
+    /// 运行下载更新程序
+    /// </summary>
+    public static void RunDownLoadExe(string exePath, string args)
+    {
+        Process.Start(exePath, args);
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 设计场景：顶部操作栏
+/// </summary>
+public class TopOpratePanel : UIBase
+{
+    public Button SaveBtn;
+    public GameObject facHardTip;
+
+    public void setSaveBtnStatus(bool status)
+    {
+        SaveBtn.interactable = status;
+    }
+
+    public IEnumerator closeFacHardTip(int seconds)
+    {
+        yield return new WaitForSeconds(seconds);
+        facHardTip.SetActive(false);
+    }
+}

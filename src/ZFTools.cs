@@ -1,0 +1,198 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// 公共工具：本地保存的登录信息（PlayerPrefs）、提示、设置
+/// </summary>
+public static class ZFTools
+{
+    /// <summary>
+    /// 会员是否到期（保存方案时由服务器返回）
+    /// </summary>
+    public static bool IsMemberShipOn = false;
+
+    /// <summary>
+    /// 程序版本（settings.json 的 Version）
+    /// </summary>
+    public static string Verison => GetSetting("Version");
+
+    /// <summary>
+    /// StreamingAssets/settings.json 中的设置项
+    /// </summary>
+    public static string GetSetting(string key)
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, "settings.json");
+        JObject settings = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+        return (string)settings[key];
+    }
+
+    /// <summary>
+    /// 会员：到期时间在今天之后且未标记到期
+    /// </summary>
+    public static bool IsVip
+    {
+        get
+        {
+            System.DateTime expiredOn;
+            return PlayerPrefs.GetInt("YZAppMemberShipExpired", 1) == 0
+                && System.DateTime.TryParse(PlayerPrefs.GetString("YZAppMemberShipExpiredOn", ""), out expiredOn)
+                && expiredOn > System.DateTime.Now;
+        }
+    }
+
+    /// <summary>
+    /// 保存会员到期时间（登录或购买后由服务器返回）
+    /// </summary>
+    public static void SetYZAppMemberShipState(string memberShipExpiredOn, bool isExpired)
+    {
+        PlayerPrefs.SetString("YZAppMemberShipExpiredOn", memberShipExpiredOn ?? "");
+        PlayerPrefs.SetInt("YZAppMemberShipExpired", isExpired ? 1 : 0);
+    }
+
+    /// <summary>
+    /// 客户身份
+    /// </summary>
+    public static CustomerIdentity PersonIdentity => (CustomerIdentity)PlayerPrefs.GetInt("CustomerIdentity", 0);
+
+    /// <summary>
+    /// 我的方案数量
+    /// </summary>
+    public static void setSolutionNum(int count)
+    {
+        PlayerPrefs.SetInt("SolutionNum", count);
+    }
+
+    public static int getSolutionNum()
+    {
+        return PlayerPrefs.GetInt("SolutionNum", 0);
+    }
+
+    /// <summary>
+    /// 方案图片类型名称
+    /// </summary>
+    public static string ReturnImageType(int type)
+    {
+        switch (type)
+        {
+            case 3:
+                return MultilingualController.GetLocalizationStringByKey("全景图");
+            case 5:
+                return MultilingualController.GetLocalizationStringByKey("漫游");
+            case 7:
+            case 8:
+            case 9:
+                return MultilingualController.GetLocalizationStringByKey("视频");
+            default:
+                return MultilingualController.GetLocalizationStringByKey("效果图");
+        }
+    }
+
+    /// <summary>
+    /// 收藏或取消收藏方案
+    /// </summary>
+    public static void RoomSolutionState(bool isFavourite, string solutionGUID, System.Action<bool> callback)
+    {
+        PCController.pcController.personSetSolutionFavourite(solutionGUID, isFavourite, (isSuccess, data) =>
+        {
+            if (!isSuccess || !data.IsOperationSuccess)
+                AlertTips(data.ErrorMessage);
+            callback(isSuccess && data.IsOperationSuccess);
+        });
+    }
+
+    public static int GetCustomerID()
+    {
+        return PlayerPrefs.GetInt("CustomerID", 0);
+    }
+
+    public static void SetCusotmerID(int customerID)
+    {
+        PlayerPrefs.SetInt("CustomerID", customerID);
+    }
+
+    public static string GetDeviceID()
+    {
+        return SystemInfo.deviceUniqueIdentifier;
+    }
+
+    public static string GetLoginD3UserDataJsonStr()
+    {
+        return PlayerPrefs.GetString("LoginD3UserData", "");
+    }
+
+    public static void SetLoginD3UserDataJsonStr(string json)
+    {
+        PlayerPrefs.SetString("LoginD3UserData", json);
+    }
+
+    public static void SetLoginGUID(string guid)
+    {
+        PlayerPrefs.SetString("LoginGUID", guid);
+    }
+
+    public static void SetCutomerIdentity(int? identity)
+    {
+        PlayerPrefs.SetInt("CustomerIdentity", identity ?? 0);
+    }
+
+    /// <summary>
+    /// 当前选择的客户
+    /// </summary>
+    public static ClientsResponseData GetCurSelectClientDataJsonStr()
+    {
+        return JsonConvert.DeserializeObject<ClientsResponseData>(PlayerPrefs.GetString("CurSelectClientData", ""));
+    }
+
+    public static void SetCurSelectClientDataJsonStr(ClientsResponseData client)
+    {
+        PlayerPrefs.SetString("CurSelectClientData", client == null ? "" : JsonConvert.SerializeObject(client));
+    }
+
+    public static void DeleteCurSelectClientData()
+    {
+        PlayerPrefs.DeleteKey("CurSelectClientData");
+    }
+
+    /// <summary>
+    /// 手机号：1 开头的 11 位数字
+    /// </summary>
+    public static bool ValidateionPhone(string phone)
+    {
+        return Regex.IsMatch(phone, @"^1[3-9]\d{9}$");
+    }
+
+    public static void AlertTips(string message, float showTime = 2.5f)
+    {
+        AlertGlobalTipPanel.Instance.ShowTipsMessgae(message, showTime);
+    }
+
+    public static void OpenLoadingPanel(string message)
+    {
+        LoadingPanel.loadingPanel.openLoading(message);
+    }
+
+    public static void CloseLoadingPanel()
+    {
+        LoadingPanel.loadingPanel.closeLoading();
+    }
+
+    public static bool IsCurrentScene(int buildIndex)
+    {
+        return SceneManager.GetActiveScene().buildIndex == buildIndex;
+    }
+
+    /// <summary>
+    /// 复制一张带 mipmap 的贴图
+    /// </summary>
+    public static Texture2D SetTextureUseMipMap(Texture2D texture)
+    {
+        Texture2D mipTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, true);
+        mipTexture.SetPixels32(texture.GetPixels32());
+        mipTexture.Apply();
+        return mipTexture;
+    }
+}

@@ -1,0 +1,169 @@
+// Stand-in for UnityEngine.Networking and Application/PlayerPrefs: real HTTP on a worker thread
+// (rule 8); the frame loop waits while a request is pending (rule 7). PlayerPrefs persist to a
+// file under Application.persistentDataPath. Called members only.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        /// <summary>The program's folder (src); the host sets it.</summary>
+        public static string dataPath { get; set; }
+        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
+        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "HomeDesign");
+        /// <summary>The platform this runs on; the host may set another to take that platform's branch.</summary>
+        public static RuntimePlatform platform { get; set; } =
+            Environment.OSVersion.Platform == PlatformID.Win32NT ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
+        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> values;
+        static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                if (values == null)
+                    values = System.IO.File.Exists(File)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File))
+                        : new Dictionary<string, object>();
+                return values;
+            }
+        }
+
+        /// <summary>Forgets the values read, so that they are read again from the current persistentDataPath.</summary>
+        public static void Reload() => values = null;
+
+        static void Set(string key, object value)
+        {
+            Values[key] = value;
+            Directory.CreateDirectory(Application.persistentDataPath);
+            System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(Values));
+        }
+
+        public static void SetString(string key, string value) => Set(key, value);
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v as string ?? defaultValue : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : defaultValue;
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Set("", null); Values.Remove(""); }
+        public static void DeleteAll() { Values.Clear(); Set("", null); Values.Remove(""); }
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class UploadHandler { internal byte[] data; }
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { this.data = data; }
+    }
+
+    public class DownloadHandler
+    {
+        internal byte[] bytes = new byte[0];
+        public byte[] data => bytes;
+        public string text => Encoding.UTF8.GetString(bytes);
+    }
+    public sealed class DownloadHandlerBuffer : DownloadHandler { }
+
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        public Texture2D texture
+        {
+            get { var t = new Texture2D(2, 2); return t.LoadImage(bytes) ? t : null; }
+        }
+        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
+    }
+
+    public static class UnityWebRequestTexture
+    {
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerTexture() };
+    }
+
+    public sealed class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        internal volatile bool done;
+        public override bool isDone => done;
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
+
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        public string url { get; set; }
+        public string method { get; set; }
+        public int timeout { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public Result result { get; private set; }
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone => result != Result.InProgress;
+
+        public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET") { downloadHandler = new DownloadHandlerBuffer() };
+        public void SetRequestHeader(string name, string value) => headers[name] = value;
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            Engine.RequestStarted();
+            new Thread(() =>
+            {
+                try { Run(); }
+                catch (Exception ex) { result = Result.ConnectionError; error = ex.Message; }
+                finally { op.done = true; Engine.RequestEnded(); }
+            }) { IsBackground = true }.Start();
+            return op;
+        }
+
+        void Run()
+        {
+            if (url.StartsWith("file://") || Path.IsPathRooted(url))
+            {
+                var path = url.StartsWith("file://") ? new Uri(url).LocalPath : url;
+                if (!File.Exists(path)) { result = Result.ConnectionError; error = "Cannot connect to destination host"; return; }
+                if (downloadHandler != null) downloadHandler.bytes = File.ReadAllBytes(path);
+                result = Result.Success;
+                return;
+            }
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            request.Proxy = null;
+            request.Timeout = timeout > 0 ? timeout * 1000 : 30000;
+            foreach (var h in headers)
+                if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) request.ContentType = h.Value;
+                else request.Headers[h.Key] = Uri.EscapeDataString(h.Value ?? "");
+            if (uploadHandler?.data != null)
+                using (var s = request.GetRequestStream()) s.Write(uploadHandler.data, 0, uploadHandler.data.Length);
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)request.GetResponse(); }
+            catch (WebException ex) when (ex.Response is HttpWebResponse r) { response = r; }
+            using (response)
+            {
+                responseCode = (long)response.StatusCode;
+                var body = new MemoryStream();
+                response.GetResponseStream().CopyTo(body);
+                if (downloadHandler != null) downloadHandler.bytes = body.ToArray();
+                if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + response.StatusDescription; }
+                else result = Result.Success;
+            }
+        }
+
+        public void Dispose() { }
+    }
+}

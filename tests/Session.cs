@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using PlayerHost;
+using Server;
+using UnityEngine;
+
+/// <summary>
+/// The program booted by the player against an in-process server stand-in, with its own
+/// settings and PlayerPrefs folder.
+/// </summary>
+public sealed class Session : IDisposable
+{
+    public readonly BackEnd Server = new BackEnd();
+    public readonly Player Player;
+    readonly string folder = Path.Combine(Path.GetTempPath(), "HomeDesignTest", Guid.NewGuid().ToString("N"));
+    readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+
+    public Session(string app = "YZAapp", string version = "1.0.0", Action<Session> beforeBoot = null)
+    {
+        Directory.CreateDirectory(Path.Combine(folder, "src", "StreamingAssets"));
+        File.WriteAllText(Path.Combine(folder, "src", "StreamingAssets", "settings.json"), JsonConvert.SerializeObject(new
+        {
+            ServiceUrl = Server.Url,
+            OrderUrl = Server.Url.TrimEnd('/'),
+            App = app,
+            Version = version,
+        }));
+        Console.SetOut(output);
+        beforeBoot?.Invoke(this);
+        Player = Player.Boot(Path.Combine(folder, "src"), Path.Combine(folder, "persistent"));
+    }
+
+    /// <summary>What the program and the server printed so far.</summary>
+    public string Output => output.ToString();
+
+    public string Run(string command) => Player.Run(command);
+
+    public T Find<T>(string path) => Player.Find(path).GetComponent<T>();
+
+    public string Text(string path) => Find<UnityEngine.UI.Text>(path).text;
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Server.Dispose();
+        Engine.Reset();
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+}

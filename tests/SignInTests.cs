@@ -1,0 +1,150 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SignInTests
+{
+    const string Login = "MobileCanvas/LoginPanel/";
+
+    static void SignInWithCode(Session s, string phone)
+    {
+        s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
+        s.Run("type " + Login + "Center/PhoneInput " + phone);
+        s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+        if (s.Find<InputField>(Login + "Center/Check/CheckInput").text == "")
+            s.Run("type " + Login + "Center/Check/CheckInput " + Regex.Match(s.Output, "SMS to " + phone + ": (\\d+)").Groups[1].Value);
+        s.Run("click " + Login + "Center/LoginBtn");
+    }
+
+    [Fact]
+    public void RegisterAndSignInOpenTheSignInPanelAndCloseGoesHome()
+    {
+        using (var s = new Session())
+        {
+            foreach (var button in new[] { "RegisterBtn", "LoginBtn" })
+            {
+                s.Run("click MobileCanvas/HomePanel/Bttom/" + button);
+                Assert.Null(s.Player.Find("MobileCanvas/HomePanel"));
+                s.Run("click " + Login + "Top/CloseBtn");
+                Assert.Null(s.Player.Find("MobileCanvas/LoginPanel"));
+                Assert.NotNull(s.Player.Find("MobileCanvas/HomePanel"));
+            }
+        }
+    }
+
+    [Fact]
+    public void TestAccountSignsInAndOpensHome()
+    {
+        using (var s = new Session())
+        {
+            SignInWithCode(s, "13800000000");
+            Assert.Contains("测试账号,验证码自动输入", s.Output);
+            Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));
+            Assert.Equal(1001, PlayerPrefs.GetInt("CustomerID"));
+            Assert.Equal(5, PCDatabase.pcDatabase.productCategories.Count);
+            Assert.Equal(2, PCDatabase.pcDatabase.categoryProperties.Count);
+            Assert.Null(s.Player.Find(Login));
+        }
+    }
+
+    [Fact]
+    public void CodeButtonCountsDownAndBadPhoneSendsNothing()
+    {
+        using (var s = new Session())
+        {
+            s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
+            s.Run("type " + Login + "Center/PhoneInput 12345");
+            Assert.Contains("Tip: 请输入正确的手机号", s.Output);
+            s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+            Assert.DoesNotContain("SMS to", s.Output);
+
+            s.Run("type " + Login + "Center/PhoneInput 13700000007");
+            s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+            var button = s.Find<Button>(Login + "Center/Check/VeriCodeBtn");
+            Assert.False(button.interactable);
+            Assert.Equal("60S", button.GetComponentInChildren<Text>().text);
+            s.Run("wait 59.5");
+            Assert.False(button.interactable);
+            s.Run("wait 1");
+            Assert.True(button.interactable);
+            Assert.Equal("获取验证码", button.GetComponentInChildren<Text>().text);
+        }
+    }
+
+    [Fact]
+    public void WrongCodeShowsTheServerMessageAndKeepsTheInputs()
+    {
+        using (var s = new Session())
+        {
+            s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
+            s.Run("type " + Login + "Center/PhoneInput 13700000007");
+            s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+            s.Run("type " + Login + "Center/Check/CheckInput 000000");
+            s.Run("click " + Login + "Center/LoginBtn");
+            Assert.Contains("Tip: 验证码错误", s.Output);
+            Assert.Equal("13700000007", s.Find<InputField>(Login + "Center/PhoneInput").text);
+            Assert.Equal("000000", s.Find<InputField>(Login + "Center/Check/CheckInput").text);
+            Assert.Equal(0, PlayerPrefs.GetInt("CustomerID"));
+        }
+    }
+
+    /// <summary>The identity panel's tiles are scene data (named by identity ID, each with a Mask).</summary>
+    static void PlaceIdentityTiles(Session s)
+    {
+        var panel = new GameObject("CustomerIdentityPanel");
+        panel.transform.SetParent(GameObject.Find("MobileCanvas").transform, false);
+        var identity = panel.AddComponent<CustomerIdentityPanel>();
+        foreach (var id in new[] { "1", "3" })
+        {
+            var tile = new GameObject(id);
+            tile.transform.SetParent(identity.ContentFirst.transform, false);
+            tile.transform.Find("Mask");
+            identity.initGame.Add(tile);
+        }
+    }
+
+    [Fact]
+    public void NewPhoneRegistersAndCompletesItsIdentity()
+    {
+        using (var s = new Session())
+        {
+            PlaceIdentityTiles(s);
+            SignInWithCode(s, "13700000007");
+            var account = s.Server.Table("accounts").Last();
+            Assert.Equal("13700000007", (string)account["PhoneNumber"]);
+            Assert.NotNull(s.Player.Find("MobileCanvas/CustomerIdentityPanel"));
+
+            s.Run("click MobileCanvas/CustomerIdentityPanel/ContentFirst/3");
+            Assert.True(s.Player.Find("MobileCanvas/CustomerIdentityPanel/ContentFirst/3/Mask").activeSelf);
+            s.Run("click MobileCanvas/CustomerIdentityPanel/completeBtn");
+            Assert.Equal(3, (int)account["IdentityType"]);
+            Assert.Equal(CustomerIdentity.Office, ZFTools.PersonIdentity);
+            Assert.Null(s.Player.Find("MobileCanvas/CustomerIdentityPanel"));
+            Assert.True(s.Player.Find("MobileCanvas/PersonHomePanel/OfficeContent").activeSelf);
+        }
+    }
+
+    [Fact]
+    public void FactoryEditionChecksTheInviteCode()
+    {
+        using (var s = new Session(app: "ZXB"))
+        {
+            const string Panel = "MobileCanvas/UltimateLoginPanel/";
+            Assert.Null(s.Player.Find("MobileCanvas/HomePanel"));
+            s.Run("type " + Panel + "phoneInput 13800000000");
+            s.Run("click " + Panel + "veriCodeBtn");
+            s.Run("type " + Panel + "inviteInput WRONG");
+            s.Run("click " + Panel + "loginBtn");
+            Assert.Contains("Tip: 邀请码错误", s.Output);
+            Assert.Null(s.Player.Find("MobileCanvas/PersonHomePanel"));
+
+            s.Run("type " + Panel + "phoneInput 13800000000");
+            s.Run("click " + Panel + "veriCodeBtn");
+            s.Run("type " + Panel + "inviteInput ZXB2026");
+            s.Run("click " + Panel + "loginBtn");
+            Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));
+        }
+    }
+}
