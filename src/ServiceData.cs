@@ -125,15 +125,83 @@ public class UploadAppDiagnosisRequest
     public string Message;
 }
 
-public class GetIntroductionReponseData : defaultData { }
+/// <summary>
+/// 应用简介
+/// </summary>
+public class GetIntroductionReponseData : defaultData
+{
+    public IntroductionData Result;
+}
+
+public class IntroductionData
+{
+    public string Title;
+    public string Content;
+}
+
 public class CheckVersionReposneData : defaultData { }
 public class GetAllBindDeviceListReponseData : defaultData { }
-public class CategoryMetaReponseData : defaultData { }
-public class GetCustomerPreferenceResponseData : defaultData { }
-public class AIRoomTypeReponseResultData : defaultData { }
+
+/// <summary>
+/// 分类元数据（按用途、是否可用于3D、客户端菜单）
+/// </summary>
+public class CategoryMetaReponseData : defaultData
+{
+    public List<CategoryMetaData> Result;
+}
+
+public class CategoryMetaData
+{
+    public int ID;
+    public int ParentID;
+    public string Name;
+    public bool CanUseIn3D;
+}
+
+/// <summary>
+/// 设计中心偏好：1 是，0 否
+/// </summary>
+public class GetCustomerPreferenceResponseData : defaultData
+{
+    public CustomerPreferenceData Result;
+}
+
+public class CustomerPreferenceData
+{
+    public int DisplayLogoOnBrochure;
+    public int DisplayLogoOnDesign;
+    public int DisplayLogoOnQuotation;
+    public int dontDisplayProductPrice;
+}
+
+public class AIRoomTypeReponseResultData : defaultData
+{
+    public List<AIRoomTypeData> Result;
+}
+
+public class AIRoomTypeData
+{
+    public int ID;
+    public string Name;
+}
+
 public class ScanCoreHouseLayoutDiagramReponseData : defaultData { }
-public class UploadFilesReponseData : defaultData { }
-public class IdentifyLayoutDwgToDxfReponseData : defaultData { }
+
+public class UploadFilesReponseData : defaultData
+{
+    public List<UploadFileData> Result;
+}
+
+public class UploadFileData
+{
+    public string FileName;
+    public string FileUrl;
+}
+
+public class IdentifyLayoutDwgToDxfReponseData : defaultData
+{
+    public string Result;
+}
 public class RenderHousePanoramaRequestData
 {
     public string SolutionGUID;
@@ -145,12 +213,37 @@ public class RenderHousePanoramaReponseData : defaultData
 {
     public string Result;
 }
-public class GenerateKrPanoNavUrlRequestData { }
-public class GenerateKrPanoNavUrlResultData : defaultData { }
+/// <summary>
+/// 全景漫游导航：方案与各全景图
+/// </summary>
+public class GenerateKrPanoNavUrlRequestData
+{
+    public string SolutionGUID;
+    public List<string> PanoramaImageGUIDs = new List<string>();
+}
+
+public class GenerateKrPanoNavUrlResultData : defaultData
+{
+    public string Result;
+}
+
 public class GetProductSalePriceDetailsRequestData
 {
     public List<int> ProductPriceIDs;
 }
-public class GetProductSalePriceDetailsResponseData : defaultData { }
+
+public class GetProductSalePriceDetailsResponseData : defaultData
+{
+    public List<ProductSalePriceDetailData> Result;
+}
+
+public class ProductSalePriceDetailData
+{
+    public int ProductPriceID;
+    public int ProductID;
+    public string Description;
+    public double OriginalPrice;
+    public double SalePrice;
+}
 public class GetGroupCategoriesReponseResultData : defaultData { }
 public class ProductSummariesReponseData : defaultData { }

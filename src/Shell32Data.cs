@@ -10,6 +10,7 @@ public static class Shell32Data
     /// </summary>
     public static void RunDownLoadExe(string exePath, string args)
     {
+        UnityEngine.Debug.Log("RunDownLoadExe " + exePath + " " + args);
         Process.Start(exePath, args);
     }
 }

@@ -41,6 +41,21 @@ public sealed class Session : IDisposable
 
     public string Text(string path) => Find<UnityEngine.UI.Text>(path).text;
 
+    /// <summary>Signs in from the home panel with the phone's code (the test account's comes in the reply).</summary>
+    public void SignIn(string phone = "13800000000")
+    {
+        const string Login = "MobileCanvas/LoginPanel/Center/";
+        Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
+        Run("type " + Login + "PhoneInput " + phone);
+        Run("click " + Login + "Check/VeriCodeBtn");
+        if (Find<UnityEngine.UI.InputField>(Login + "Check/CheckInput").text == "")
+            Run("type " + Login + "Check/CheckInput " + System.Text.RegularExpressions.Regex.Match(Output, "SMS to " + phone + ": (\\d+)").Groups[1].Value);
+        Run("click " + Login + "LoginBtn");
+    }
+
+    /// <summary>Runs frames until the replies of the calls just made have come back.</summary>
+    public void Settle() => Player.Settle();
+
     public void Dispose()
     {
         Console.SetOut(console);

@@ -8,16 +8,6 @@ public class SignInTests
 {
     const string Login = "MobileCanvas/LoginPanel/";
 
-    static void SignInWithCode(Session s, string phone)
-    {
-        s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
-        s.Run("type " + Login + "Center/PhoneInput " + phone);
-        s.Run("click " + Login + "Center/Check/VeriCodeBtn");
-        if (s.Find<InputField>(Login + "Center/Check/CheckInput").text == "")
-            s.Run("type " + Login + "Center/Check/CheckInput " + Regex.Match(s.Output, "SMS to " + phone + ": (\\d+)").Groups[1].Value);
-        s.Run("click " + Login + "Center/LoginBtn");
-    }
-
     [Fact]
     public void RegisterAndSignInOpenTheSignInPanelAndCloseGoesHome()
     {
@@ -39,7 +29,7 @@ public class SignInTests
     {
         using (var s = new Session())
         {
-            SignInWithCode(s, "13800000000");
+            s.SignIn();
             Assert.Contains("测试账号,验证码自动输入", s.Output);
             Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));
             Assert.Equal(1001, PlayerPrefs.GetInt("CustomerID"));
@@ -111,7 +101,7 @@ public class SignInTests
         using (var s = new Session())
         {
             PlaceIdentityTiles(s);
-            SignInWithCode(s, "13700000007");
+            s.SignIn("13700000007");
             var account = s.Server.Table("accounts").Last();
             Assert.Equal("13700000007", (string)account["PhoneNumber"]);
             Assert.NotNull(s.Player.Find("MobileCanvas/CustomerIdentityPanel"));
