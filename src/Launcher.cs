@@ -5,8 +5,8 @@ using UnityEngine.UI;
 namespace Launch
 {
     /// <summary>
-    /// The start of the program: creates what scene 0 holds, then opens the first panel of the
-    /// edition named in settings ("App": "YZAapp" designer, "ZXB" factory).
+    /// The start of the program: creates what scene 0 holds, then checks the version; the first
+    /// panel of the edition named in settings ("App": "YZAapp" designer, "ZXB" factory) follows.
     /// </summary>
     public class Launcher : MonoBehaviour
     {
@@ -31,10 +31,7 @@ namespace Launch
             PCExampleClass.current = new PCExampleClass();
 
             UIManger.Instance.OpenPanel<LoadingPanel>();
-            if (ZFTools.GetSetting("App") == "ZXB")
-                UIManger.Instance.OpenPanel<UltimateLoginPanel>().Open();
-            else
-                UIManger.Instance.OpenPanel<HomePanel>().Open();
+            PCController.pcController.checkVersion(UIManger.Instance.myCheckVersionCallback);
         }
     }
 }

@@ -139,7 +139,21 @@ public class IntroductionData
     public string Content;
 }
 
-public class CheckVersionReposneData : defaultData { }
+/// <summary>
+/// 服务器上的当前版本
+/// </summary>
+public class CheckVersionReposneData : defaultData
+{
+    public CheckVersionResultData Result;
+}
+
+public class CheckVersionResultData
+{
+    public string Version;
+    public string UpdateNotes;
+    public string DownloadUrl;
+    public bool IsForceUpdate;
+}
 public class GetAllBindDeviceListReponseData : defaultData { }
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -32,6 +33,35 @@ public class UIManger : MonoBehaviour
             node.gameObject.SetActive(false);
         }
         return panel;
+    }
+
+    /// <summary>
+    /// 版本检查的回调：服务器版本更新时打开更新对话框，否则继续启动
+    /// </summary>
+    public void myCheckVersionCallback(bool isSuccess, CheckVersionReposneData data)
+    {
+        Version current;
+        Version latest;
+        if (isSuccess && data != null && data.IsOperationSuccess && data.Result != null
+            && Version.TryParse(data.Result.Version, out latest) && Version.TryParse(ZFTools.Verison, out current) && latest > current)
+        {
+            OpenPanel<UpdatePanel>().OpenCheckVersion(data.Result.UpdateNotes, data.Result.DownloadUrl, data.Result.IsForceUpdate);
+        }
+        else
+        {
+            checkTemporary();
+        }
+    }
+
+    /// <summary>
+    /// 继续启动：打开当前版本的第一个界面（设计师版首页，工厂版登录）
+    /// </summary>
+    public void checkTemporary()
+    {
+        if (ZFTools.GetSetting("App") == "ZXB")
+            OpenPanel<UltimateLoginPanel>().Open();
+        else
+            OpenPanel<HomePanel>().Open();
     }
 
     /// <summary>

@@ -126,7 +126,7 @@ namespace PlayerHost
         /// <summary>The active object at a scene path such as MobileCanvas/HomePanel/Bttom/LoginBtn; nothing is created.</summary>
         public GameObject Find(string path)
         {
-            var parts = path.Split('/');
+            var parts = path.TrimEnd('/').Split('/');
             var at = Engine.Roots.FirstOrDefault(r => r.name == parts[0] && r.activeInHierarchy)?.transform;
             foreach (var p in parts.Skip(1))
                 at = at?.Cast<Transform>().FirstOrDefault(c => c.name == p && c.gameObject.activeInHierarchy);

@@ -13,6 +13,18 @@ namespace Server
 
         JToken GetIntroducitonService(Call call) => Ok(Data["config"]["Introduction"]);
 
+        JToken checkVersionService(Call call)
+        {
+            var version = Data["config"]["Version"];
+            return Ok(new
+            {
+                Version = (string)version["Version"],
+                UpdateNotes = (string)version["UpdateNotes"],
+                DownloadUrl = Url + "files/" + (string)version["File"],
+                IsForceUpdate = (bool)version["IsForceUpdate"],
+            });
+        }
+
         JToken GetAIRoomTypeService(Call call) => Ok(Data["config"]["AIRoomTypes"]);
 
         JToken ReadReminderService(Call call)

@@ -75,6 +75,21 @@ namespace UnityEngine.Networking
         internal byte[] bytes = new byte[0];
         public byte[] data => bytes;
         public string text => Encoding.UTF8.GetString(bytes);
+        internal virtual Stream Open() => new MemoryStream();
+        internal virtual void Close(Stream stream) => bytes = ((MemoryStream)stream).ToArray();
+    }
+
+    /// <summary>Streams the body to a file.</summary>
+    public sealed class DownloadHandlerFile : DownloadHandler
+    {
+        readonly string path;
+        public DownloadHandlerFile(string path) { this.path = path; }
+        internal override Stream Open()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            return File.Create(path);
+        }
+        internal override void Close(Stream stream) => stream.Dispose();
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
@@ -114,6 +129,13 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone => result != Result.InProgress;
+        public ulong downloadedBytes { get; private set; }
+        long contentLength = -1;
+        volatile bool aborted;
+        public float downloadProgress => contentLength > 0 ? (float)downloadedBytes / contentLength : isDone ? 1f : 0f;
+        public string GetResponseHeader(string name) =>
+            name.Equals("Content-Length", StringComparison.OrdinalIgnoreCase) && contentLength >= 0 ? contentLength.ToString() : null;
+        public void Abort() => aborted = true;
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET") { downloadHandler = new DownloadHandlerBuffer() };
         public void SetRequestHeader(string name, string value) => headers[name] = value;
@@ -156,9 +178,19 @@ namespace UnityEngine.Networking
             using (response)
             {
                 responseCode = (long)response.StatusCode;
-                var body = new MemoryStream();
-                response.GetResponseStream().CopyTo(body);
-                if (downloadHandler != null) downloadHandler.bytes = body.ToArray();
+                contentLength = response.ContentLength;
+                var handler = responseCode >= 400 || downloadHandler == null ? new DownloadHandlerBuffer() : downloadHandler;
+                var body = handler.Open();
+                var input = response.GetResponseStream();
+                var buffer = new byte[81920];
+                for (int n; (n = input.Read(buffer, 0, buffer.Length)) > 0;)
+                {
+                    if (aborted) { handler.Close(body); result = Result.ConnectionError; error = "Request aborted"; return; }
+                    body.Write(buffer, 0, n);
+                    downloadedBytes += (ulong)n;
+                }
+                handler.Close(body);
+                if (handler != downloadHandler && downloadHandler != null) downloadHandler.bytes = handler.bytes;
                 if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + response.StatusDescription; }
                 else result = Result.Success;
             }
