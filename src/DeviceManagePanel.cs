@@ -286,7 +286,7 @@ public class DeviceManagePanel : UIView
 
             // OpenPanel is used here to get the home panel, which is then closed.
             UIManger.Instance.OpenPanel<PersonHomePanel>().Close();
-            UIManger.Instance.OpenPanel<SignInPanel>().Open();
+            UIManger.Instance.OpenPanel<LoginPanel>().Open();
         }
         else
         {

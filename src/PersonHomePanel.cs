@@ -21,6 +21,16 @@ public class PersonHomePanel : UIView
     public GameObject personSolutionGameObject;
 
     /// <summary>
+    /// 设备管理
+    /// </summary>
+    public Button DeviceManageBtn;
+
+    public override void Init()
+    {
+        DeviceManageBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<DeviceManagePanel>().Open());
+    }
+
+    /// <summary>
     /// 显示登录账号
     /// </summary>
     public void ReceivePersonInfo(MutilDeviceLoginReponseResultData data)

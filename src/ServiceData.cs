@@ -154,7 +154,39 @@ public class CheckVersionResultData
     public string DownloadUrl;
     public bool IsForceUpdate;
 }
-public class GetAllBindDeviceListReponseData : defaultData { }
+/// <summary>
+/// 账号的绑定设备：各端可绑定数量、每年可解绑次数、在绑设备与一年内解绑的设备
+/// </summary>
+public class GetAllBindDeviceListReponseData : defaultData
+{
+    public GetAllBindDeviceListResultData Result;
+}
+
+public class GetAllBindDeviceListResultData
+{
+    public int WebBindDeviceMaxNum;
+    public int PCBindDeviceMaxNum;
+    public int PadBindDeviceMaxNum;
+    public int PhoneBindDeviceMaxNum;
+    public int UnbindingMaxNum;
+    public int UnbindingRemainderNum;
+    public int BindingDeviceNum;
+    public List<GetAllBindDeviceListResultListData> BindingDeviceList;
+    public List<GetAllBindDeviceListResultListData> OneYearUnbindedDeviceList;
+}
+
+/// <summary>
+/// 设备：类型 0 Pad，1 手机，2 电脑，4 网页
+/// </summary>
+public class GetAllBindDeviceListResultListData
+{
+    public string DeviceID;
+    public int DeviceType;
+    public string DevicName;
+    public string LastLoginTime;
+    public string unbindedTime;
+    public string operateDeviceName;
+}
 
 /// <summary>
 /// 分类元数据（按用途、是否可用于3D、客户端菜单）

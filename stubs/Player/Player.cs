@@ -67,9 +67,16 @@ namespace PlayerHost
                     var (path, arg) = Split(rest);
                     var go = Find(path);
                     if (go == null) return "no active object at " + path;
-                    output = Act(cmd, go, arg);
-                    break;
+                    return Do(cmd, go, arg);
             }
+            Settle();
+            return output;
+        }
+
+        /// <summary>Carries out a command (click, type, toggle, select, slide, drag) on an object, then settles.</summary>
+        public string Do(string cmd, GameObject go, string arg = "")
+        {
+            var output = Act(cmd, go, arg);
             Settle();
             return output;
         }

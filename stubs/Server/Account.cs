@@ -12,7 +12,7 @@ namespace Server
         readonly System.Collections.Generic.Dictionary<string, string> codes = new System.Collections.Generic.Dictionary<string, string>();
         readonly Random random = new Random();
         const int FactoryApp = 2;
-        const int PCDevice = 3;
+        const int PCDevice = 2;
 
         public JObject Account(int id) => Table("accounts").OfType<JObject>().FirstOrDefault(a => (int)a["ID"] == id);
         JObject AccountByPhone(string phone) => Table("accounts").OfType<JObject>().FirstOrDefault(a => (string)a["PhoneNumber"] == phone);
@@ -58,8 +58,15 @@ namespace Server
             }
             var devices = (JArray)account["Devices"];
             string deviceID = call.Arg<string>("deviceID");
-            if (!devices.Any(d => (string)d["DeviceID"] == deviceID))
-                devices.Add(JObject.FromObject(new { DeviceID = deviceID, DeviceName = call.Arg<string>("deviceName"), DeviceType = PCDevice, BindTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }));
+            var device = devices.FirstOrDefault(d => (string)d["DeviceID"] == deviceID);
+            if (device == null)
+            {
+                if (devices.Count(d => (int)d["DeviceType"] == PCDevice) >= (int)Data["config"]["BindLimits"]["PC"])
+                    return Fail("电脑端绑定设备已达上限，请在已绑定的设备上解绑");
+                device = JObject.FromObject(new { DeviceID = deviceID, DeviceName = call.Arg<string>("deviceName"), DeviceType = PCDevice });
+                devices.Add(device);
+            }
+            device["LastLoginTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             return Ok(LoginData(account));
         }
 
@@ -75,7 +82,8 @@ namespace Server
         {
             var account = Account(call.CustomerID);
             if (account == null) return Fail("账号未登录");
-            ((JArray)account["Devices"]).Where(d => (string)d["DeviceID"] == call.DeviceID).ToList().ForEach(d => d.Remove());
+            var device = account["Devices"].FirstOrDefault(d => (string)d["DeviceID"] == call.DeviceID);
+            if (device != null) Unbind(account, (JObject)device, (string)device["DeviceName"]);
             return Ok();
         }
 

@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DeviceTests
+{
+    const string Panel = "MobileCanvas/DeviceManagePanel/";
+
+    static Session OpenDevices()
+    {
+        var s = new Session();
+        s.SignIn();
+        s.Run("click MobileCanvas/PersonHomePanel/DeviceManageBtn");
+        return s;
+    }
+
+    static DeviceManageNode Row(Session s, string name) =>
+        s.Player.Find(Panel + "DeviceContent").GetComponentsInChildren<DeviceManageNode>().Single(n => n.NameText.text == name);
+
+    static void Remove(Session s, string name)
+    {
+        s.Player.Do("click", Row(s, name).RemoveBtn.gameObject);
+        s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
+    }
+
+    [Fact]
+    public void ListShowsLimitsQuotaAndOneRowPerDevice()
+    {
+        using (var s = OpenDevices())
+        {
+            Assert.Contains("网页端软件可绑定1台;电脑端软件可绑定2台; iPad端软件可绑定1台;手机端软件可绑定1台", s.Text(Panel + "NumText"));
+            Assert.Equal("剩余次数 3/3", s.Text(Panel + "UsedText2"));
+            Assert.Equal("目前在绑设备 (3)", s.Text(Panel + "listTitleText"));
+            var rows = s.Player.Find(Panel + "DeviceContent").GetComponentsInChildren<DeviceManageNode>();
+            Assert.Equal(new[] { "Pad", "Mobile", "PC" }, rows.Select(r => r.TypeText.text).ToArray());
+            Assert.Equal("当前设备", Row(s, SystemInfo.deviceName).TimeText.text);
+            Assert.Equal("2026-12-01 08:30:00", Row(s, "手机").TimeText.text);
+
+            s.Run("click " + Panel + "ruleBtn");
+            var rules = s.Text("MobileCanvas/GlobalAlterPanel/ContentText");
+            Assert.Contains("2.手机可绑定1台设备; iPad可绑定1台设备;电脑端可绑定2台设备;web端可绑定1台设备", rules);
+            Assert.Contains("3.每年支持最多解绑3次", rules);
+        }
+    }
+
+    [Fact]
+    public void UnbindingAnotherDeviceUsesTheQuotaAndListsItAsUnbound()
+    {
+        using (var s = OpenDevices())
+        {
+            Remove(s, "手机");
+            Assert.Contains("Tip: 解绑成功", s.Output);
+            Assert.Equal(2, s.Player.Find(Panel + "DeviceContent").transform.childCount);
+            Assert.Equal("剩余次数 2/3", s.Text(Panel + "UsedText2"));
+            Assert.DoesNotContain(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == "PHONE-1001");
+
+            s.Run("click " + Panel + "unbindedListBtn");
+            var unbound = s.Player.Find("MobileCanvas/UnbindedListPanel/DeviceContent").GetComponentsInChildren<UnbindedListNode>().Single();
+            Assert.Equal("手机", unbound.NameText.text);
+            Assert.Equal("Mobile", unbound.TypeText.text);
+            Assert.Equal(SystemInfo.deviceName, unbound.OperateDeviceText.text);
+            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), unbound.UnbindedTimeText.text);
+        }
+    }
+
+    [Fact]
+    public void UsedUpQuotaIsRefused()
+    {
+        using (var s = OpenDevices())
+        {
+            var now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            s.Server.Account(1001)["UnbindedDevices"] = new JArray(Enumerable.Range(0, 3).Select(i => new JObject { ["DeviceID"] = "X" + i, ["unbindedTime"] = now, ["DeviceType"] = 2 }));
+            Remove(s, "手机");
+            Assert.Contains("Tip: 解绑失败: 本年度解绑次数已用完", s.Output);
+            Assert.Contains(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == "PHONE-1001");
+        }
+    }
+
+    [Fact]
+    public void RemovingThisMachineLogsOff()
+    {
+        using (var s = OpenDevices())
+        {
+            Remove(s, SystemInfo.deviceName);
+            Assert.Null(s.Player.Find("MobileCanvas/PersonHomePanel"));
+            Assert.Null(s.Player.Find(Panel));
+            Assert.NotNull(s.Player.Find("MobileCanvas/LoginPanel"));
+            Assert.DoesNotContain(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == ZFTools.GetDeviceID());
+        }
+    }
+}
