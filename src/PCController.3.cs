@@ -42,6 +42,10 @@ public partial class PCController : MonoBehaviour
     public delegate void personGetHouseLayoutSolutionDetailsCallback(bool isSuccess, GetHouseLayoutSolutionDetailReponseResultData resultData);
     public delegate void personDeleteHouseLayoutSolutionCallback(bool isSuccess, DeleteHouseLayoutSolutionReponseResultData resultData);
     public delegate void personSetSolutionFavouriteCallback(bool isSuccess, defaultData resultData);
+    public delegate void GetProductDetailCallback(bool isSuccess, GetProductDetailsResponseData resultData);
+    public delegate void personUploadFeedBackCallback(bool isSuccess, UploadFeedBackResponsetData resultData);
+    public delegate void personDeleteCustomerSeriesAndProductCallback(bool isSuccess, defaultData resultData);
+    public delegate void personGetLittleAppUrlCallback(bool isSuccess, LittleAppUrlReponseData resultData);
     public delegate void personGetFeeConfsCallback(bool isSuccess, GetUpgradeFeeConfsReponseResultData resultData);
     public delegate void personMemberShipQCUrlCallback(bool isSuccess, MemberShipGetQCUrlReponseResultData resultData);
 
@@ -303,5 +307,91 @@ public partial class PCController : MonoBehaviour
         UnityToService.unityToService.MemberShipQCUrlService(customerID, licenseCode, periodType,
             Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
             Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 产品详情：本地已有全部产品时直接回调，否则向服务器取
+    /// </summary>
+    public Coroutine GetProductDetailController(List<string> productIDs, bool isProductPortal, GetProductDetailCallback callback)
+    {
+        if (productIDs.All(id => PCDatabase.allProductsDataDic.ContainsKey(id)))
+        {
+            GetProductDetailsResponseData local = new GetProductDetailsResponseData { IsOperationSuccess = true, Result = new GetProductDetailsResultData() };
+            local.Result.Products.AddRange(productIDs.Select(id => PCDatabase.allProductsDataDic[id]));
+            callback(true, local);
+            return null;
+        }
+        return GetProductDetailOnlineController(productIDs, isProductPortal, callback);
+    }
+
+    /// <summary>
+    /// 产品详情：向服务器取
+    /// </summary>
+    public Coroutine GetProductDetailOnlineController(List<string> productIDs, bool isProductPortal, GetProductDetailCallback callback)
+    {
+        return UnityToService.unityToService.GetProductDetailsService(productIDs, ZFTools.GetCustomerID(), isProductPortal,
+            Reply<GetProductDetailsResponseData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<GetProductDetailsResponseData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 产品列表（按调用方区分回调）；开启接口日志时上传本次调用的日志
+    /// </summary>
+    public void personGetProductSummaries(GetProductsRequestData requestData, string callbackKey, PersonGetProdcutSummaCallBack callback, string sendLogStr)
+    {
+        myPersonGetProdcutSummaCallBacks[callbackKey] = callback;
+        System.Action<bool, ProductSummariesReponseData> reply = (isSuccess, data) =>
+        {
+            if (UnityToService.callAPISendLog && !string.IsNullOrEmpty(sendLogStr))
+            {
+                SendLogToServerRequest log = JsonConvert.DeserializeObject<SendLogToServerRequest>(sendLogStr);
+                log.CallerEndTime = System.DateTime.Now;
+                log.EndTime = System.DateTime.Now;
+                log.Parameters = callbackKey + " " + JsonConvert.SerializeObject(requestData);
+                UnityToService.unityToService.SendLogToServer(log, SendLogToServerSuccessCallback, SendLogToServerFailCallback);
+            }
+            myPersonGetProdcutSummaCallBacks[callbackKey]?.Invoke(isSuccess, data);
+        };
+        UnityToService.unityToService.GetProductSummariesService(requestData, Reply(reply, true), Reply(reply, false));
+    }
+
+    /// <summary>
+    /// 意见反馈
+    /// </summary>
+    public void personUploadFeedBack(string content, int type, personUploadFeedBackCallback callback)
+    {
+        UnityToService.unityToService.UploadFeedBackService(content, type,
+            Reply<UploadFeedBackResponsetData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<UploadFeedBackResponsetData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 客户自己的产品中，属于这些系列的产品
+    /// </summary>
+    public void personGetAllCustomerProduceBySeriesIDs(int customerID, List<int> seriesIDs, PersonGetProdcutSummaCallBack callback)
+    {
+        UnityToService.unityToService.GetAllCustomerProduceBySeriesIDsService(customerID, seriesIDs,
+            Reply<ProductSummariesReponseData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<ProductSummariesReponseData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 清空客户自己的系列（或整个品牌）及其产品
+    /// </summary>
+    public void personDeleteCustomerSeriesAndProduct(int customerID, List<int> seriesIDs, bool isDeleteBrand, personDeleteCustomerSeriesAndProductCallback callback)
+    {
+        UnityToService.unityToService.DeleteCustomerSeriesAndProductService(customerID, seriesIDs, isDeleteBrand,
+            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 小程序购买链接
+    /// </summary>
+    public void personGetLittleAppUrl(int productID, int buyNum, personGetLittleAppUrlCallback callback)
+    {
+        UnityToService.unityToService.GetLittleAppUrlService(productID, buyNum,
+            Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), false));
     }
 }

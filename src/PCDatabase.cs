@@ -21,19 +21,35 @@ public class PCDatabase : MonoBehaviour
     public Dictionary<string, List<BuildingImages>> solutionImages = new Dictionary<string, List<BuildingImages>>();
     public List<SolutionAreaData> locations = new List<SolutionAreaData>();
 
-    public Dictionary<int, ProductCategoryABCData> productCategories = new Dictionary<int, ProductCategoryABCData>();
+    /// <summary>
+    /// 产品分类（按 ID）与已取得详情的产品（按 ID）
+    /// </summary>
+    public static Dictionary<string, ProductCategoryABCData> allD3ProductCategoryDic = new Dictionary<string, ProductCategoryABCData>();
+    public static Dictionary<string, ServiceResponseProductData> allProductsDataDic = new Dictionary<string, ServiceResponseProductData>();
     public List<CategoryPropertyData> categoryProperties = new List<CategoryPropertyData>();
 
     private void Awake()
     {
         pcDatabase = this;
+        allD3ProductCategoryDic = new Dictionary<string, ProductCategoryABCData>();
+        allProductsDataDic = new Dictionary<string, ServiceResponseProductData>();
+    }
+
+    public bool insertProductByServiceResponseDatas(List<ServiceResponseProductData> products, bool isReplace = true)
+    {
+        foreach (ServiceResponseProductData product in products)
+        {
+            if (isReplace || !allProductsDataDic.ContainsKey(product.ID.ToString()))
+                allProductsDataDic[product.ID.ToString()] = product;
+        }
+        return products.Count > 0;
     }
 
     public void insertProductCategoryByResponseDatas(List<ProductCategoryABCData> categories)
     {
         foreach (ProductCategoryABCData category in categories)
         {
-            productCategories[category.ID] = category;
+            allD3ProductCategoryDic[category.ID.ToString()] = category;
         }
     }
 

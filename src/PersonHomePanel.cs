@@ -25,9 +25,15 @@ public class PersonHomePanel : UIView
     /// </summary>
     public Button DeviceManageBtn;
 
+    /// <summary>
+    /// 产品
+    /// </summary>
+    public Button ProductsBtn;
+
     public override void Init()
     {
         DeviceManageBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<DeviceManagePanel>().Open());
+        ProductsBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<ProductsPanel>().Open());
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using DG.Tweening;
 
 using UnityEngine.EventSystems;
@@ -14,11 +13,7 @@ using UnityEngine.Networking;
 
 
 
-using BestHTTP;
 
-using com.App;
-using Ookii.Dialogs;
-using Touch;
 
 public class ProductShow3DPanel : UIView
 {

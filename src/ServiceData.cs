@@ -70,11 +70,15 @@ public class MutilDeviceLoginReponseData : defaultData
     public MutilDeviceLoginReponseResultData Result;
 }
 
+/// <summary>
+/// 产品分类：Value 为名称，LanguageValue 为当前语言的名称（可为空）
+/// </summary>
 public class ProductCategoryABCData
 {
     public int ID;
     public int ParentID;
-    public string Name;
+    public string Value;
+    public string LanguageValue;
     public string Code;
 }
 
@@ -111,6 +115,11 @@ public class IsLogEnabledResultData
 
 public class SendLogToServerRequest
 {
+    public string MethodName;
+    public DateTime StartTime;
+    public DateTime CheckOne;
+    public DateTime CheckTwo;
+    public DateTime CheckThree;
     public DateTime CallerStartTime = DateTime.Now;
     public DateTime CallerEndTime;
     public DateTime EndTime;
@@ -292,4 +301,4 @@ public class ProductSalePriceDetailData
     public double SalePrice;
 }
 public class GetGroupCategoriesReponseResultData : defaultData { }
-public class ProductSummariesReponseData : defaultData { }
+

@@ -33,7 +33,7 @@ public class SignInTests
             Assert.Contains("测试账号,验证码自动输入", s.Output);
             Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));
             Assert.Equal(1001, PlayerPrefs.GetInt("CustomerID"));
-            Assert.Equal(5, PCDatabase.pcDatabase.productCategories.Count);
+            Assert.Equal(5, PCDatabase.allD3ProductCategoryDic.Count);
             Assert.Equal(2, PCDatabase.pcDatabase.categoryProperties.Count);
             Assert.Null(s.Player.Find(Login));
         }

@@ -24,6 +24,34 @@ namespace DG.Tweening
         public static T SetEase<T>(this T tween, Ease ease) where T : Tween { tween.ease = ease; return tween; }
     }
 
+    public static class ShortcutExtensions
+    {
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
+        {
+            float start = target.localPosition.x;
+            return DOTweenRunner.Start(duration, k =>
+            {
+                var p = target.localPosition;
+                target.localPosition = new Vector3(start + (endValue - start) * k, p.y, p.z);
+            });
+        }
+
+        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+        {
+            var start = target.localScale;
+            return DOTweenRunner.Start(duration, k => target.localScale = start + new Vector3((endValue.x - start.x) * k, (endValue.y - start.y) * k, (endValue.z - start.z) * k));
+        }
+    }
+
+    public static class DOTweenModuleUI
+    {
+        public static Tweener DOFade(CanvasGroup target, float endValue, float duration)
+        {
+            float start = target.alpha;
+            return DOTweenRunner.Start(duration, k => target.alpha = start + (endValue - start) * k);
+        }
+    }
+
     /// <summary>Runs the tweens each frame.</summary>
     public sealed class DOTweenRunner : MonoBehaviour
     {

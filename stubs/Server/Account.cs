@@ -109,7 +109,7 @@ namespace Server
         {
             int parentID = call.Arg<int>("parentID");
             string keyword = call.Arg<string>("keyword") ?? "";
-            return Ok(Table("categories").Where(c => (parentID == 0 || (int)c["ParentID"] == parentID) && ((string)c["Name"]).Contains(keyword)));
+            return Ok(Table("categories").Where(c => (parentID == 0 || (int)c["ParentID"] == parentID) && ((string)c["Value"]).Contains(keyword)));
         }
 
         JToken GetCategoryConfigService(Call call) =>

@@ -8,6 +8,30 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     public sealed class Canvas : Behaviour { }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        internal override string State() => alpha < 1f ? "alpha " + alpha.ToString("0.##") : null;
+    }
+
+    /// <summary>Holds its viewport; nothing is rendered.</summary>
+    public sealed class Camera : Behaviour
+    {
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+    }
+
+    public static class GUIUtility
+    {
+        /// <summary>The clipboard, kept in the process.</summary>
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class HeaderAttribute : Attribute
+    {
+        public HeaderAttribute(string header) { }
+    }
 }
 
 namespace UnityEngine.Events
@@ -99,10 +123,14 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public ScreenMatchMode screenMatchMode { get; set; }
         public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         internal override string State() => uiScaleMode == ScaleMode.ScaleWithScreenSize ? $"{referenceResolution.x}x{referenceResolution.y}" : null;
     }
+
+    public class GridLayoutGroup : UIBehaviour { }
 
     public abstract class Graphic : UIBehaviour
     {

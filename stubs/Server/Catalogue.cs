@@ -1,0 +1,89 @@
+// Stand-in for the back-end's product catalogue: summaries with paging, filtering and ordering,
+// details by ID with the model file, feedback, clearing a customer's own series, buy links.
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+    public partial class BackEnd
+    {
+        JObject Product(int id) => Table("products").OfType<JObject>().FirstOrDefault(p => (int)p["ID"] == id);
+
+        object Summary(JToken p) => new
+        {
+            ID = (int)p["ID"],
+            Name = (string)p["Name"],
+            BrandName = (string)p["BrandName"],
+            SeriesID = (int)p["SeriesID"],
+            SeriesName = (string)p["SeriesName"],
+            DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
+            MiddleImageURL = Url + (string)p["MiddleImageURL"],
+        };
+
+        /// <summary>Hot products, or the customer's own; ordered by price (1) or date (2); one page.</summary>
+        JToken GetProductSummariesService(Call call)
+        {
+            int pageSize = call.Arg<int>("PageSize"), pageIndex = call.Arg<int>("PageIndex");
+            if (pageSize <= 0 || pageIndex <= 0) return Fail("分页参数错误");
+            var found = Table("products").Where(p => call.Arg<bool>("IsHotSale") ? (bool)p["IsHotSale"] : (int)p["CustomerID"] == call.Arg<int>("CustomerID"));
+            found = call.Arg<int>("OrderByType") == 1 ? found.OrderBy(p => (double)p["DefaultFinallyPrice"]) : found.OrderBy(p => (string)p["CreatedOn"]);
+            if (call.Arg<bool>("IsDescending")) found = found.Reverse();
+            var all = found.ToList();
+            return Ok(new { RecordCount = all.Count, Products = all.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(Summary) });
+        }
+
+        JToken GetProductDetailsService(Call call)
+        {
+            var ids = call.Arg<string[]>("ProductIDs") ?? new string[0];
+            return Ok(new
+            {
+                Products = ids.Select(id => int.TryParse(id, out var n) ? Product(n) : null).Where(p => p != null).Select(p => new
+                {
+                    ID = (int)p["ID"],
+                    Name = (string)p["Name"],
+                    BrandName = (string)p["BrandName"],
+                    SeriesName = (string)p["SeriesName"],
+                    CategoryID = (int)p["CategoryID"],
+                    CompanyAccountManagePhone = (string)p["CompanyAccountManagePhone"],
+                    ImageURL = Url + (string)p["ImageURL"],
+                    DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
+                    Models = new[] { new { U3DFileUrl = Url + (string)p["Model"] } },
+                }),
+            });
+        }
+
+        JToken UploadFeedBackService(Call call)
+        {
+            if (string.IsNullOrWhiteSpace(call.Arg<string>("content")))
+                return new JObject { ["ActionResult"] = new JObject { ["Result"] = "Fail", ["Message"] = "反馈内容为空" } };
+            List("feedbacks").Add(new JObject { ["CustomerID"] = call.CustomerID, ["Content"] = call.Args["content"], ["Type"] = call.Args["type"] });
+            return new JObject { ["ActionResult"] = new JObject { ["Result"] = "Success" } };
+        }
+
+        JToken GetAllCustomerProduceBySeriesIDsService(Call call)
+        {
+            var series = call.Arg<int[]>("seriesIDs") ?? new int[0];
+            var found = Table("products").Where(p => (int)p["CustomerID"] == call.Arg<int>("customerID") && series.Contains((int)p["SeriesID"])).ToList();
+            return Ok(new { RecordCount = found.Count, Products = found.Select(Summary) });
+        }
+
+        JToken DeleteCustomerSeriesAndProductService(Call call)
+        {
+            if (call.Arg<int>("customerID") != call.CustomerID || call.CustomerID == 0) return Fail("只能清空自己的产品");
+            var series = call.Arg<int[]>("seriesIDs") ?? new int[0];
+            var found = Table("products").Where(p => (int)p["CustomerID"] == call.CustomerID && series.Contains((int)p["SeriesID"])).ToList();
+            if (found.Count == 0) return Fail("没有可删除的产品");
+            found.ForEach(p => p.Remove());
+            return Ok();
+        }
+
+        JToken GetLittleAppUrlService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            int count = call.Arg<int>("buyNum");
+            if (count < 1) return Fail("购买数量至少为 1");
+            return Ok(new { ProductName = (string)product["Name"], BuyNum = count, Url = Url + "files/littleapp/buy.html?productID=" + (int)product["ID"] + "&count=" + count });
+        }
+    }
+}

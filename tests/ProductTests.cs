@@ -1,0 +1,168 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProductTests
+{
+    const string Hot = "MobileCanvas/HotSellingPanel/";
+
+    /// <summary>The products panel's tab row is scene data: both toggles sit in one row.</summary>
+    static ProductsPanel PlaceProductsPanel()
+    {
+        var panel = new GameObject("ProductsPanel");
+        panel.transform.SetParent(GameObject.Find("MobileCanvas").transform, false);
+        var products = panel.AddComponent<ProductsPanel>();
+        var row = panel.transform.Find("Tabs");
+        products.SingleItemTog.transform.SetParent(row, false);
+        products.HotSellingTog.transform.SetParent(row, false);
+        return products;
+    }
+
+    static Session SignedIn(int identity)
+    {
+        var s = new Session(beforeBoot: b => b.Server.Account(1001)["IdentityType"] = identity);
+        s.SignIn();
+        return s;
+    }
+
+    static HotSellingItemNode[] Items(Session s) => s.Player.Find(Hot + "ItemTrans").GetComponentsInChildren<HotSellingItemNode>();
+
+    [Fact]
+    public void OfficeSeesBothTabsAndTheTabsSwapTheViews()
+    {
+        using (var s = SignedIn((int)CustomerIdentity.Office))
+        {
+            var products = PlaceProductsPanel();
+            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            Assert.True(s.Player.Find("MobileCanvas/ProductsPanel/Tabs").activeSelf);
+            Assert.True(products.HotSellingTog.isOn);
+            Assert.True(products.HotSellingPanel.activeSelf);
+
+            s.Run("toggle MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
+            s.Run("toggle MobileCanvas/ProductsPanel/Tabs/HotSellingTog");
+            s.Run("wait 0.5");
+            Assert.Equal(0f, products.SingleItemPanel.transform.localPosition.x);
+            Assert.Equal(2600f, products.HotSellingPanel.transform.localPosition.x);
+            Assert.Equal(0f, products.HotSellingPanel.GetComponent<CanvasGroup>().alpha);
+        }
+    }
+
+    [Fact]
+    public void OtherIdentitiesSeeOnlyTheirOwnProducts()
+    {
+        using (var s = SignedIn(4))
+        {
+            var products = PlaceProductsPanel();
+            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            Assert.Null(s.Player.Find("MobileCanvas/ProductsPanel/Tabs"));
+            Assert.False(products.HotSellingPanel.activeSelf);
+            Assert.True(products.SingleItemPanel.activeSelf);
+            var own = s.Player.Find("MobileCanvas/ShowSingleProduct/ItemTrans").GetComponentsInChildren<HotSellingItemNode>();
+            Assert.Equal(new[] { "定制床头柜", "定制衣柜", "定制书柜" }, own.Select(n => n.NameText.text).ToArray());
+        }
+    }
+
+    [Fact]
+    public void HotSellingPagesShowsDetailsAndBuys()
+    {
+        using (var s = SignedIn((int)CustomerIdentity.Office))
+        {
+            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            var page1 = Items(s);
+            Assert.Equal(4, page1.Length);
+            Assert.Equal("实木双人床", page1[0].NameText.text);
+            Assert.Equal("¥4299.50", page1[3].PriceText.text);
+            Assert.Equal(400, page1[1].image.texture.width);
+            Assert.Equal("1/2", s.Text(Hot + "pageController/PageText"));
+
+            s.Run("click " + Hot + "pageController/NextBtn");
+            Assert.Equal(new[] { "云朵沙发" }, Items(s).Select(n => n.NameText.text).ToArray());
+
+            s.Player.Do("click", Items(s)[0].DetailBtn.gameObject);
+            Assert.Equal("云栖家居", s.Text("MobileCanvas/SingleDetailItem/BrandText"));
+            Assert.Equal("¥3599.00", s.Text("MobileCanvas/SingleDetailItem/PriceText"));
+
+            s.Player.Do("click", Items(s)[0].BuyBtn.gameObject);
+            Assert.Equal("1", s.Text("MobileCanvas/ShowLittleAppPanel/BuyNumText"));
+            Assert.Equal("云朵沙发", s.Text("MobileCanvas/ShowLittleAppPanel/ProductNameText"));
+            Assert.EndsWith("buy.html?productID=1&count=1", s.Text("MobileCanvas/ShowLittleAppPanel/LinkText"));
+        }
+    }
+
+    [Fact]
+    public void PreviewFetchesStoresAndDownloadsTheModel()
+    {
+        using (var s = SignedIn(4))
+        {
+            var preview = UIManger.Instance.OpenPanel<ProductShow3DPanel>();
+            preview.OpenShow3D("北欧吊灯", "光年照明", 3);
+            s.Settle();
+            Assert.Equal("[光年照明]北欧吊灯", preview.TitleText.text);
+            Assert.True(PCDatabase.allProductsDataDic.ContainsKey("3"));
+            var model = ShareMethods.ReturnChoosePath(s.Server.Url + "files/models/lamp.u3d", "3");
+            Assert.Equal(20000, new FileInfo(model).Length);
+            s.Run("wait 0.5");
+            Assert.True(preview.CameraImage.activeSelf);
+
+            s.Run("click MobileCanvas/ProductShow3DPanel/CancelBtn");
+            Assert.Null(s.Player.Find("MobileCanvas/ProductShow3DPanel"));
+            Assert.False(preview.CamCtl.gameObject.activeSelf);
+            Assert.False(preview.LoadingImage.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ContactShowsTheAccountManagerOrSendsFeedback()
+    {
+        using (var s = SignedIn(4))
+        {
+            ProductContactPanel.Instance.OpenPanel("云栖家居", "云朵沙发", 1);
+            s.Settle();
+            var contact = ProductContactPanel.Instance;
+            Assert.Equal("云朵系列", contact.phoneViewSeriesNameText.text);
+            Assert.Equal("沙发", contact.phoneViewCategoryNameText.text);
+            Assert.Equal("13500000001", contact.phoneViewPhoneNameText.text);
+            s.Player.Do("click", contact.CopyBtn.gameObject);
+            Assert.Equal("13500000001", GUIUtility.systemCopyBuffer);
+
+            CSencesController.curLanguageStr = "en";
+            try
+            {
+                contact.OpenPanel("云栖家居", "云朵沙发", 1);
+                Assert.Equal("13800000000", contact.PhoneNumberField.text);
+                s.Player.Do("type", contact.PhoneNumberField.gameObject, "123");
+                Assert.Contains("Tip: 请输入正确的手机号", s.Output);
+                s.Player.Do("type", contact.PhoneNumberField.gameObject, "13600000006");
+                s.Player.Do("click", contact.ConfirmBtn.gameObject);
+                Assert.Equal("13600000006#1#云朵沙发#云栖家居", (string)s.Server.Data["feedbacks"].Single()["Content"]);
+                Assert.Equal(201, (int)s.Server.Data["feedbacks"].Single()["Type"]);
+                Assert.False(contact.gameObject.activeSelf);
+            }
+            finally { CSencesController.curLanguageStr = "zh-hans"; }
+        }
+    }
+
+    [Fact]
+    public void ClearingASeriesDeletesItsProducts()
+    {
+        using (var s = SignedIn(4))
+        {
+            bool cleared = false;
+            var panel = UIManger.Instance.OpenPanel<DeleteSeriesProductPanel>();
+            panel.ShowProducts("喜云定制", new Hashtable { { 402, "卧室系列" } }, () => cleared = true);
+            s.Settle();
+            Assert.Equal("卧室系列", panel.Content.GetChild(0).GetComponentInChildren<Text>().text);
+            Assert.Equal(2, panel.Content.GetChild(0).GetComponentInChildren<GridLayoutGroup>().transform.childCount);
+
+            s.Run("click MobileCanvas/DeleteSeriesProductPanel/ClearAllBtn");
+            Assert.Contains("该品牌下的所有系列和产品", s.Text("MobileCanvas/GlobalAlterPanel/ContentText"));
+            s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
+            Assert.True(cleared);
+            Assert.DoesNotContain(s.Server.Table("products"), p => (int)p["SeriesID"] == 402);
+            Assert.Null(s.Player.Find("MobileCanvas/DeleteSeriesProductPanel"));
+        }
+    }
+}
