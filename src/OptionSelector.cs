@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using i5.Toolkit.Core.ServiceCenter;
-using i5.Toolkit.Core.ExperienceCenter;
 
 public class OptionSelector : MonoBehaviour
 {

@@ -154,7 +154,14 @@ public partial class PCController : MonoBehaviour
     {
         mypersonMultiDeviceAutoLoginCallback = callback;
         UnityToService.unityToService.MultiDeviceAutoLoginService(loginType, phone, code, appID, inviteCode, ZFTools.GetDeviceID(), SystemInfo.deviceName,
-            (str, userInfoStr) => mypersonMultiDeviceAutoLoginCallback?.Invoke(true, JsonConvert.DeserializeObject<MutilDeviceLoginReponseData>(str)),
+            (str, userInfoStr) =>
+            {
+                MutilDeviceLoginReponseData data = JsonConvert.DeserializeObject<MutilDeviceLoginReponseData>(str);
+                // 会员状态以服务器为准
+                if (data.IsOperationSuccess)
+                    ZFTools.SetYZAppMemberShipState(data.Result.MemberShipExpriedOn, data.Result.IsYZAppMemberShipExpired);
+                mypersonMultiDeviceAutoLoginCallback?.Invoke(true, data);
+            },
             (str, userInfoStr) => mypersonMultiDeviceAutoLoginCallback?.Invoke(false, JsonConvert.DeserializeObject<MutilDeviceLoginReponseData>(str)));
     }
 

@@ -1,4 +1,7 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -22,6 +25,17 @@ public class RoomStyleAndType : MonoBehaviour
             }
             return instance;
         }
+    }
+
+    /// <summary>
+    /// 省、市、县（StreamingAssets/province.json）
+    /// </summary>
+    public Dictionary<string, Dictionary<string, List<string>>> proviceDic;
+
+    private void Awake()
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, "province.json");
+        proviceDic = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, List<string>>>>(File.ReadAllText(path));
     }
 
     /// <summary>

@@ -19,7 +19,12 @@ public sealed class Session : IDisposable
 
     public Session(string app = "YZAapp", string version = "1.0.0", Action<Session> beforeBoot = null)
     {
-        Directory.CreateDirectory(Path.Combine(folder, "src", "StreamingAssets"));
+        var assets = Path.Combine(folder, "src", "StreamingAssets");
+        Directory.CreateDirectory(assets);
+        var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "src", "Assembly-CSharp.csproj"))) dir = dir.Parent;
+        foreach (var file in Directory.GetFiles(Path.Combine(dir.FullName, "src", "StreamingAssets")))
+            File.Copy(file, Path.Combine(assets, Path.GetFileName(file)));
         File.WriteAllText(Path.Combine(folder, "src", "StreamingAssets", "settings.json"), JsonConvert.SerializeObject(new
         {
             ServiceUrl = Server.Url,

@@ -74,7 +74,8 @@ namespace Server
         static JObject LoginData(JObject account)
         {
             var data = (JObject)account.DeepClone();
-            foreach (var field in new[] { "Devices", "UnbindedDevices", "IsTest", "LogEnabled", "Preference", "Favourites" }) data.Remove(field);
+            data["IsYZAppMemberShipExpired"] = !(DateTime.TryParse((string)account["MemberShipExpriedOn"], out var expiredOn) && expiredOn > DateTime.Now);
+            foreach (var field in new[] { "Devices", "UnbindedDevices", "Reminders", "IsTest", "LogEnabled", "Preference", "Favourites" }) data.Remove(field);
             return data;
         }
 

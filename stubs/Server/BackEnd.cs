@@ -74,6 +74,14 @@ namespace Server
                     response.Close(bytes, false);
                     return;
                 }
+                if (path.StartsWith("/billing/"))
+                {
+                    JToken orderStatus;
+                    lock (sync) orderStatus = OrderStatus(path);
+                    response.ContentType = "application/json; charset=utf-8";
+                    response.Close(Encoding.UTF8.GetBytes(orderStatus.ToString(Formatting.None)), false);
+                    return;
+                }
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 var args = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
                 var call = new Call(this, path.StartsWith("/api/") ? path.Substring(5) : path, args,

@@ -224,13 +224,22 @@ namespace UnityEngine.UI
     public class Dropdown : Selectable
     {
         public class DropdownEvent : UnityEvent<int> { }
+        public class OptionData
+        {
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+        }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public void ClearOptions() { options.Clear(); current = 0; }
+        public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); }
         int current;
         public int value
         {
             get => current;
             set { if (value == current) return; current = value; onValueChanged.Invoke(value); }
         }
-        internal override string State() => "value " + value + (interactable ? "" : ", disabled");
+        internal override string State() =>
+            "value " + value + (value < options.Count ? " \"" + options[value].text + "\"" : "") + (interactable ? "" : ", disabled");
     }
 }
