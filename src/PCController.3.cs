@@ -197,6 +197,14 @@ public partial class PCController : MonoBehaviour
             string path = Path.Combine(Application.persistentDataPath, "ClientMenu.json");
             File.WriteAllText(path, str);
             clientMenuPath = path;
+            // 民用、办公与工厂硬装菜单下的分类
+            ClientMenuReponseData menu = JsonConvert.DeserializeObject<ClientMenuReponseData>(str);
+            if (menu.IsOperationSuccess && menu.Result != null)
+            {
+                PCDatabase.allHomeCategoryCIDList = menu.Result.Where(m => m.MenuType == "Home").SelectMany(m => m.CategoryIDs).ToList();
+                PCDatabase.allOfficeCategoryCIDList = menu.Result.Where(m => m.MenuType == "Office").SelectMany(m => m.CategoryIDs).ToList();
+                PCDatabase.facHardDisplayCategoryCIDs = menu.Result.Where(m => m.MenuType == "FactoryHard").SelectMany(m => m.CategoryIDs).ToList();
+            }
         }, (str, userInfoStr) => addLogMessage("GetClientMenuData fail " + str));
     }
 
@@ -400,5 +408,15 @@ public partial class PCController : MonoBehaviour
         UnityToService.unityToService.GetLittleAppUrlService(productID, buyNum,
             Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), true),
             Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), false));
+    }
+
+    /// <summary>
+    /// 待审核的方案
+    /// </summary>
+    public void personGetHouseAuditing(string keyword, int pageIndex, int pageSize, personGetHouseLayoutSolutionsCallback callback)
+    {
+        UnityToService.unityToService.GetHouseAuditingService(keyword, pageIndex, pageSize,
+            Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
+            Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
     }
 }

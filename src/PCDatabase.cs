@@ -33,6 +33,9 @@ public class PCDatabase : MonoBehaviour
         pcDatabase = this;
         allD3ProductCategoryDic = new Dictionary<string, ProductCategoryABCData>();
         allProductsDataDic = new Dictionary<string, ServiceResponseProductData>();
+        facHardDisplayCategoryCIDs = new List<int>();
+        allOfficeCategoryCIDList = new List<int>();
+        allHomeCategoryCIDList = new List<int>();
     }
 
     public bool insertProductByServiceResponseDatas(List<ServiceResponseProductData> products, bool isReplace = true)

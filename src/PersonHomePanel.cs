@@ -26,14 +26,29 @@ public class PersonHomePanel : UIView
     public Button DeviceManageBtn;
 
     /// <summary>
-    /// 产品
+    /// 产品（单品）
     /// </summary>
-    public Button ProductsBtn;
+    public Toggle singleItemBtn;
+
+    /// <summary>
+    /// 方案库与方案审核
+    /// </summary>
+    public Button SolutionStoreBtn;
+    public Button HouseAuditBtn;
 
     public override void Init()
     {
+        personSolutionGameObject.GetComponent<PersonSoluionPanel>();
+        SolutionStoreBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<SolutionStorePanel>().Open());
+        HouseAuditBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<HouseAuditPanel>().Open());
         DeviceManageBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<DeviceManagePanel>().Open());
-        ProductsBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<ProductsPanel>().Open());
+        singleItemBtn.onValueChanged.AddListener(isOn =>
+        {
+            if (isOn)
+                UIManger.Instance.OpenPanel<ProductsPanel>().Open();
+            else
+                UIManger.Instance.OpenPanel<ProductsPanel>().Close();
+        });
     }
 
     /// <summary>

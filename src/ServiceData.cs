@@ -27,6 +27,15 @@ public enum SendCodeType
 }
 
 /// <summary>
+/// 主场景：0 首页（户型），1 设计
+/// </summary>
+public enum MainScenceType
+{
+    HouseType = 0,
+    Design = 1,
+}
+
+/// <summary>
 /// 客户身份
 /// </summary>
 public enum CustomerIdentity
@@ -104,6 +113,22 @@ public class CategoryConfigResponseData
 {
     public ActionResultData ActionResult;
     public List<CategoryPropertyData> CategoryConfig;
+}
+
+/// <summary>
+/// 客户端菜单：MenuType 为 Home（民用）、Office（办公）或 FactoryHard（工厂硬装）
+/// </summary>
+public class ClientMenuData
+{
+    public int ID;
+    public string Name;
+    public string MenuType;
+    public List<int> CategoryIDs = new List<int>();
+}
+
+public class ClientMenuReponseData : defaultData
+{
+    public List<ClientMenuData> Result;
 }
 
 public class IsLogEnabledResultData

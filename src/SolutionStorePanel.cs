@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
-using LantaviaPublicFunc;
-using AbsDataController;
 using Newtonsoft.Json;
 using System;
-using LantaviaUnityShare;
 
 
 public class SolutionStoreItemNode : MonoBehaviour
@@ -143,7 +140,7 @@ public class SolutionStorePanel : UIView
             }
             else
             {
-                VipRequestPanel.Instance.Open();
+                PayOrderPanel.Instance.Open(null);
             }
 
         });

@@ -1,4 +1,5 @@
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 /// <summary>
 /// 视频预览
@@ -7,11 +8,24 @@ public class VideoPreviewPanel : UIView
 {
     public static VideoPreviewPanel Instance => UIManger.Instance.OpenPanel<VideoPreviewPanel>();
 
-    public Text UrlText;
+    public VideoPlayer videoPlayer;
+    public Button CloseBtn;
+
+    public override void Init()
+    {
+        CloseBtn.onClick.AddListener(Close);
+    }
 
     public void InitializeVideo(string url)
     {
-        UrlText.text = url;
         Open();
+        videoPlayer.url = url;
+        videoPlayer.Play();
+    }
+
+    public override void Close()
+    {
+        videoPlayer.Stop();
+        base.Close();
     }
 }

@@ -185,6 +185,16 @@ public static class ZFTools
         return SceneManager.GetActiveScene().buildIndex == buildIndex;
     }
 
+    public static bool IsCurrentScene(MainScenceType scene)
+    {
+        return IsCurrentScene((int)scene);
+    }
+
+    /// <summary>
+    /// 主题黑（选中标签的底色）
+    /// </summary>
+    public static Color ThemBlack = new Color(0x33 / 255f, 0x33 / 255f, 0x33 / 255f);
+
     /// <summary>
     /// 复制一张带 mipmap 的贴图
     /// </summary>

@@ -36,7 +36,7 @@ public class ProductTests
         using (var s = SignedIn((int)CustomerIdentity.Office))
         {
             var products = PlaceProductsPanel();
-            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
             Assert.True(s.Player.Find("MobileCanvas/ProductsPanel/Tabs").activeSelf);
             Assert.True(products.HotSellingTog.isOn);
             Assert.True(products.HotSellingPanel.activeSelf);
@@ -56,7 +56,7 @@ public class ProductTests
         using (var s = SignedIn(4))
         {
             var products = PlaceProductsPanel();
-            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
             Assert.Null(s.Player.Find("MobileCanvas/ProductsPanel/Tabs"));
             Assert.False(products.HotSellingPanel.activeSelf);
             Assert.True(products.SingleItemPanel.activeSelf);
@@ -70,7 +70,7 @@ public class ProductTests
     {
         using (var s = SignedIn((int)CustomerIdentity.Office))
         {
-            s.Run("click MobileCanvas/PersonHomePanel/ProductsBtn");
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
             var page1 = Items(s);
             Assert.Equal(4, page1.Length);
             Assert.Equal("实木双人床", page1[0].NameText.text);

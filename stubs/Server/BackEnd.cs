@@ -106,7 +106,10 @@ namespace Server
         byte[] ServedFile(string name)
         {
             lock (sync)
+            {
                 if (Uploads.TryGetValue(name, out var uploaded)) return uploaded;
+                if (name.StartsWith("solutions/") && name.EndsWith(".json")) return HouseFile(name.Substring("solutions/".Length));
+            }
             var path = Path.GetFullPath(Path.Combine(dataDir, "files", name));
             return path.StartsWith(Path.GetFullPath(dataDir)) && System.IO.File.Exists(path) ? System.IO.File.ReadAllBytes(path) : null;
         }

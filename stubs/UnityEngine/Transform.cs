@@ -26,7 +26,13 @@ namespace UnityEngine
             set => SetParent(value);
         }
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
+        /// <summary>The child at index; on a placeholder, missing children are created as the scene would have held them (rule 1).</summary>
+        public Transform GetChild(int index)
+        {
+            while (gameObject.placeholder && children.Count <= index)
+                new GameObject("Child" + children.Count) { placeholder = true }.transform.SetParent(this, false);
+            return children[index];
+        }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);

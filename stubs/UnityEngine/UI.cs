@@ -243,3 +243,16 @@ namespace UnityEngine.UI
             "value " + value + (value < options.Count ? " \"" + options[value].text + "\"" : "") + (interactable ? "" : ", disabled");
     }
 }
+
+namespace UnityEngine.Video
+{
+    /// <summary>Holds its URL and play state; nothing is decoded or shown.</summary>
+    public sealed class VideoPlayer : Behaviour
+    {
+        public string url { get; set; }
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        internal override string State() => (isPlaying ? "playing " : "") + url;
+    }
+}

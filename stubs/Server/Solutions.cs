@@ -1,0 +1,179 @@
+// Stand-in for the back-end's design solutions: the store, company and factory ones, each
+// customer's own, those awaiting audit; details, favourites, deletion, clients, panorama links,
+// and each solution's house JSON file (served under /files/solutions/).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+    public partial class BackEnd
+    {
+        /// <summary>House JSON files saved by the program, by solution GUID.</summary>
+        public readonly Dictionary<string, string> HouseFiles = new Dictionary<string, string>();
+
+        JObject Solution(string guid) => Table("solutions").OfType<JObject>().FirstOrDefault(s => (string)s["GUID"] == guid);
+
+        /// <summary>A field of the solution, or the default of data/config.json's SolutionDefaults.</summary>
+        JToken Field(JObject s, string name) => s[name] ?? Data["config"]["SolutionDefaults"][name];
+
+        /// <summary>The solution's gallery; the default one gets image GUIDs made from the solution's ID.</summary>
+        IEnumerable<JToken> Images(JObject s) => s["Images"] ?? Field(s, "Images").Select((image, k) =>
+        {
+            var copy = (JObject)image.DeepClone();
+            copy["GUID"] = string.Format("{0:D8}-0000-4000-8000-{1:D12}", (int)s["ID"], k + 1);
+            return (JToken)copy;
+        });
+
+        object Summary(JObject s) => new
+        {
+            SolutionID = (int)s["ID"],
+            SolutionGUID = (string)s["GUID"],
+            SolutionName = (string)s["Name"],
+            FactorySolutionName = (string)s["Name"] + "(硬装)",
+            SmallImageFullName = Url + (string)Field(s, "SmallImage"),
+            CreatedOn = (string)s["UpdatedOn"],
+            UpdatedOn = (string)s["UpdatedOn"],
+            TimeRemaining = (int)s["TimeRemaining"],
+            SolutionRangeType = (int)s["SolutionRangeType"],
+            ProviderVersion = (int)Field(s, "ProviderVersion"),
+            FurnitureAmount = (double?)s["FurnitureAmount"],
+            CorssedFurnitureAmount = (double?)s["CorssedFurnitureAmount"],
+        };
+
+        JToken Page(IEnumerable<JObject> found, string keyword, int pageIndex, int pageSize)
+        {
+            if (pageSize <= 0 || pageIndex <= 0) return Fail("分页参数错误");
+            var all = found.Where(s => string.IsNullOrEmpty(keyword) || ((string)s["Name"]).Contains(keyword))
+                .OrderByDescending(s => (string)s["UpdatedOn"]).ToList();
+            return Ok(new { RecordCount = all.Count, Solutions = all.Skip((pageIndex - 1) * pageSize).Take(pageSize).Select(Summary) });
+        }
+
+        /// <summary>The customer's own (IsListCustomerAllSolutions), or the published ones of the authority types asked.</summary>
+        JToken GetHouseLayoutSolutionsService(Call call)
+        {
+            int customer = call.Arg<int>("LoginCustomerID");
+            var authorities = call.Arg<int[]>("SolutionAuthorityTypes") ?? new int[0];
+            var statuses = call.Arg<int[]>("Status") ?? new int[0];
+            var found = Table("solutions").OfType<JObject>().Where(s => !(bool)s["AwaitingAudit"] && statuses.Contains((int)s["Status"])
+                && (call.Arg<bool>("IsListCustomerAllSolutions")
+                    ? (int)s["OwnerCustomerID"] == customer
+                    : (int)s["OwnerCustomerID"] == 0 && authorities.Contains((int)s["AuthorityType"]) && (!call.Arg<bool>("GetDisplayToFactory") || (bool)s["DisplayToFactory"]))
+                && (!call.Arg<bool>("IsOlnyCustomerFavorite") || s["FavouriteBy"].Values<int>().Contains(customer)));
+            return Page(found, call.Arg<string>("SolutionName"), call.Arg<int>("PageIndex"), call.Arg<int>("PageSize"));
+        }
+
+        JToken GetHouseAuditingService(Call call) =>
+            Page(Table("solutions").OfType<JObject>().Where(s => (bool)s["AwaitingAudit"]), call.Arg<string>("keyword"), call.Arg<int>("pageIndex"), call.Arg<int>("pageSize"));
+
+        JToken GetHouseLayoutSolutionDetailsService(Call call)
+        {
+            var s = Solution(call.Arg<string>("solutionGUID"));
+            if (s == null) return Fail("方案不存在");
+            var customer = Account(call.Arg<int>("customerID"));
+            return Ok(new
+            {
+                ID = (int)s["ID"],
+                GUID = (string)s["GUID"],
+                Name = (string)s["Name"],
+                FactorySolutionName = (string)s["Name"] + "(硬装)",
+                JsonUrl = Url + "files/solutions/" + (string)s["GUID"] + ".json",
+                SolutionUserGUID = (string)customer?["GUID"],
+                IsCustomerFavourite = s["FavouriteBy"].Values<int>().Contains(call.Arg<int>("customerID")),
+                TimeRemaining = (int)s["TimeRemaining"],
+                Authority = (int)Field(s, "Authority"),
+                Products = Field(s, "Products").Values<int>().Select(Product).Where(p => p != null).Select(p => new
+                {
+                    ProductID = (int)p["ID"],
+                    Product = new
+                    {
+                        ID = (int)p["ID"],
+                        Name = (string)p["Name"],
+                        BrandName = (string)p["BrandName"],
+                        CategoryID = (int)p["CategoryID"],
+                        ProductCompanyID = (int)p["BrandID"],
+                        SmallImageURL = Url + (string)p["MiddleImageURL"],
+                        DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
+                    },
+                }),
+                Images = Images(s).Select(i => new
+                {
+                    GUID = (string)i["GUID"],
+                    ImageURL = Url + (string)i["ImageURL"],
+                    SmallImageURL = Url + (string)i["SmallImageURL"],
+                    Type = (int)i["Type"],
+                    IsMainImage = (bool)i["IsMainImage"],
+                    RenderLightPackage = (int)i["RenderLightPackage"],
+                }),
+                SolutionArea = Field(s, "SolutionArea"),
+                SummaryItem = Field(s, "SummaryItem"),
+            });
+        }
+
+        JToken DeleteHouseLayoutSolutionService(Call call)
+        {
+            var s = Solution(call.Arg<string>("solutionGUID"));
+            if (s == null) return Fail("方案不存在");
+            if ((int)s["OwnerCustomerID"] != call.CustomerID || call.CustomerID == 0) return Fail("只能删除自己的方案");
+            s.Remove();
+            return Ok();
+        }
+
+        JToken SetSolutionFavouriteService(Call call)
+        {
+            var s = Solution(call.Arg<string>("solutionGUID"));
+            if (s == null) return Fail("方案不存在");
+            if (Account(call.CustomerID) == null) return Fail("账号未登录");
+            var favourites = (JArray)s["FavouriteBy"];
+            favourites.Where(id => (int)id == call.CustomerID).ToList().ForEach(id => id.Remove());
+            if (call.Arg<bool>("isFavourite")) favourites.Add(call.CustomerID);
+            return Ok();
+        }
+
+        JToken GetCustomerClientsService(Call call)
+        {
+            int pageSize = call.Arg<int>("pageSize"), pageIndex = call.Arg<int>("pageIndex");
+            if (pageSize <= 0 || pageIndex <= 0) return Fail("分页参数错误");
+            string name = call.Arg<string>("clientName"), guid = call.Arg<string>("clientGUID");
+            var found = Table("clients").Where(c => (int)c["CustomerID"] == call.Arg<int>("customerID")
+                && (string.IsNullOrEmpty(name) || ((string)c["Name"]).Contains(name))
+                && (string.IsNullOrEmpty(guid) || (string)c["GUID"] == guid)).ToList();
+            return Ok(new { RecordCount = found.Count, Items = found.Skip((pageIndex - 1) * pageSize).Take(pageSize) });
+        }
+
+        /// <summary>The panorama viewer is not rebuilt: the link is derived from the image.</summary>
+        JToken RenderHousePanoramaService(Call call)
+        {
+            if (string.IsNullOrEmpty(call.Arg<string>("ImageURL"))) return Fail("没有全景图");
+            return Ok(Url + "files/pano/" + call.Arg<string>("ImageGUID") + "/index.html");
+        }
+
+        /// <summary>A solution's house JSON: the one last saved, or one made from the solution's record.</summary>
+        byte[] HouseFile(string name)
+        {
+            string guid = name.Substring(0, name.Length - ".json".Length);
+            if (HouseFiles.TryGetValue(guid, out var saved)) return System.Text.Encoding.UTF8.GetBytes(saved);
+            var s = Solution(guid);
+            if (s == null) return null;
+            var house = new JObject
+            {
+                ["id"] = s["ID"],
+                ["gUID"] = guid,
+                ["name"] = s["Name"],
+                ["ProviderVersion"] = Field(s, "ProviderVersion"),
+                ["RoomList"] = new JArray(new JObject { ["gUID"] = guid + "-room", ["name"] = "客厅", ["DeleteStatus"] = 0 }),
+                ["solutionTextures"] = new JArray(Images(s).Select(i => new JObject
+                {
+                    ["gUID"] = i["GUID"],
+                    ["isMainPhoto"] = i["IsMainImage"],
+                    ["Type"] = i["Type"],
+                    ["downLoadUrl"] = Url + (string)i["ImageURL"],
+                    ["downLoadAllUrl"] = Url + (string)i["ImageURL"],
+                    ["SmallImageUrl"] = Url + (string)i["SmallImageURL"],
+                })),
+            };
+            return System.Text.Encoding.UTF8.GetBytes(house.ToString());
+        }
+    }
+}
