@@ -291,7 +291,8 @@ public partial class PCController : MonoBehaviour
                 continue;
             SolutionTextureDto texture = dto.solutionTextures.FirstOrDefault(item => item.downLoadUrl == path || item.SmallImageUrl == path);
             string key = texture == null ? Path.GetFileNameWithoutExtension(localPath) : texture.downLoadUrl == path ? texture.gUID : texture.gUID + "_s";
-            filesByKey[key] = localPath;
+            if (!filesByKey.ContainsKey(key))
+                filesByKey[key] = localPath;
         }
         SaveHouseSolutionRequestData requestData = GetSaveRoomSolutionData(dto, clientData);
         UnityToService.unityToService.SaveHouseLayoutSolutionService(requestData, filesByKey,

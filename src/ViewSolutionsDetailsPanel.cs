@@ -586,6 +586,7 @@ public class ViewSolutionsDetailsPanel : UIView
             
 
 
+            imagesList.Clear();
             foreach (var item in Result.Images)
             {
                 if (!string.IsNullOrEmpty(item.ImageURL) && !string.IsNullOrEmpty(item.ImageURL))

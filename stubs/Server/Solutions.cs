@@ -82,7 +82,7 @@ namespace Server
                 SolutionUserGUID = (string)customer?["GUID"],
                 IsCustomerFavourite = s["FavouriteBy"].Values<int>().Contains(call.Arg<int>("customerID")),
                 TimeRemaining = (int)s["TimeRemaining"],
-                Authority = (int)Field(s, "Authority"),
+                Authority = (int)s["OwnerCustomerID"] == 0 ? 1 : 0,
                 Products = Field(s, "Products").Values<int>().Select(Product).Where(p => p != null).Select(p => new
                 {
                     ProductID = (int)p["ID"],
@@ -97,7 +97,7 @@ namespace Server
                         DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
                     },
                 }),
-                Images = Images(s).Select(i => new
+                Images = Images(s).OrderByDescending(i => (bool)i["IsMainImage"]).Select(i => new
                 {
                     GUID = (string)i["GUID"],
                     ImageURL = Url + (string)i["ImageURL"],
@@ -174,6 +174,60 @@ namespace Server
                 })),
             };
             return System.Text.Encoding.UTF8.GetBytes(house.ToString());
+        }
+    
+        /// <summary>
+        /// Saves the customer's own solution: name, main image, the uploaded files by key (the house
+        /// JSON under JsonFileKey); answers their URLs, the solution's user, whether this device is
+        /// still bound, and the membership state.
+        /// </summary>
+        JToken SaveHouseLayoutSolutionService(Call call)
+        {
+            var account = Account(call.CustomerID);
+            if (account == null) return Fail("账号未登录");
+            var data = (JObject)call.Args["data"];
+            var files = (JObject)call.Args["files"] ?? new JObject();
+            var s = Solution((string)data["GUID"]);
+            if (s != null && (int)s["OwnerCustomerID"] != call.CustomerID) return Fail("只能保存自己的方案");
+            if (s == null)
+            {
+                s = new JObject
+                {
+                    ["ID"] = Table("solutions").Max(x => (int)x["ID"]) + 1, ["GUID"] = data["GUID"], ["OwnerCustomerID"] = call.CustomerID,
+                    ["AuthorityType"] = 0, ["Status"] = 3, ["AwaitingAudit"] = false, ["DisplayToFactory"] = false,
+                    ["TimeRemaining"] = 30, ["SolutionRangeType"] = data["SolutionRangeType"], ["FavouriteBy"] = new JArray(),
+                };
+                Table("solutions").Add(s);
+            }
+            s["Name"] = data["Name"];
+            s["UpdatedOn"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            var uploaded = files.Properties().Select(f => new { Key = f.Name, Url = Upload(f.Name, Convert.FromBase64String((string)f.Value)) }).ToList();
+            var images = Images(s).Select(i => (JObject)i.DeepClone()).ToList();
+            var sent = data["Images"].Concat(data["Rooms"].SelectMany(r => r["Images"])).ToList();
+            foreach (var image in images)
+            {
+                var saved = sent.FirstOrDefault(i => (string)i["GUID"] == (string)image["GUID"]);
+                if (saved != null) image["IsMainImage"] = saved["IsMainImage"];
+            }
+            s["Images"] = new JArray(images);
+            string jsonKey = (string)data["JsonFileKey"];
+            if (!string.IsNullOrEmpty(jsonKey) && files[jsonKey] != null)
+                HouseFiles[(string)s["GUID"]] = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)files[jsonKey]));
+            JObject solutionUser = null;
+            if (data["SolutionUser"] is JObject client && client.HasValues)
+            {
+                client["ID"] = Table("clients").Max(c => (int)c["ID"]) + 1;
+                client["CustomerID"] = call.CustomerID;
+                Table("clients").Add(client);
+                solutionUser = new JObject { ["GUID"] = client["GUID"], ["SolutionUserID"] = client["ID"] };
+            }
+            return Ok(new
+            {
+                IsYZAppMemberShipExpired = (bool)LoginData(account)["IsYZAppMemberShipExpired"],
+                isBindCurDevice = account["Devices"].Any(d => (string)d["DeviceID"] == call.DeviceID),
+                SolutionUser = solutionUser,
+                UploadedFileUrls = uploaded,
+            });
         }
     }
 }
