@@ -420,4 +420,22 @@ public partial class PCController : MonoBehaviour
             Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
             Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
     }
+
+    /// <summary>
+    /// 上传修改后的图片（大图、小图），替换方案中的这张图片
+    /// </summary>
+    public void personUpdateImageWithFilter(string houseGUID, string imageID, string bigImageName, string smallImageName, List<string> localPaths,
+        System.Action<bool, UpdateImageWithFilterResponseData> callback)
+    {
+        UnityToService.unityToService.UpdateImageWithFilterService(houseGUID, imageID, bigImageName, smallImageName, localPaths,
+            Reply(callback, true), Reply(callback, false));
+    }
+
+    /// <summary>
+    /// 云渲染任务的状态与导出的原图
+    /// </summary>
+    public void personRenderStatus(int customerID, List<int> cloudRenderIDs, System.Action<bool, GetRenderProejctStatusReponseResultData> callback)
+    {
+        UnityToService.unityToService.RenderStatusService(customerID, cloudRenderIDs, Reply(callback, true), Reply(callback, false));
+    }
 }

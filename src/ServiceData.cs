@@ -327,3 +327,32 @@ public class ProductSalePriceDetailData
 }
 public class GetGroupCategoriesReponseResultData : defaultData { }
 
+
+/// <summary>
+/// 修改图片（调色）后上传的新图片地址
+/// </summary>
+public class UpdateImageWithFilterResponseData : defaultData
+{
+    public UpdateImageWithFilterResultData Result;
+}
+
+public class UpdateImageWithFilterResultData
+{
+    public string ImageURL;
+    public string SmallImageURL;
+}
+
+/// <summary>
+/// 云渲染任务：导出的原图
+/// </summary>
+public class GetRenderProejctStatusReponseResultData : defaultData
+{
+    public List<RenderProejctStatusData> Result;
+}
+
+public class RenderProejctStatusData
+{
+    public int CloudRenderID;
+    public string ExportImageUrl;
+    public string ExportSmallImageUrl;
+}

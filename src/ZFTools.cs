@@ -196,6 +196,46 @@ public static class ZFTools
     public static Color ThemBlack = new Color(0x33 / 255f, 0x33 / 255f, 0x33 / 255f);
 
     /// <summary>
+    /// 临时文件目录（以分隔符结尾）
+    /// </summary>
+    public static string GetWindowsSaveFilePath()
+    {
+        return Path.Combine(Application.persistentDataPath, "Temp") + Path.DirectorySeparatorChar;
+    }
+
+    public static void FileWrite(string path, byte[] bytes)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, bytes);
+    }
+
+    public static void DeleteAssetsFile(string path)
+    {
+        if (File.Exists(path))
+            File.Delete(path);
+    }
+
+    /// <summary>
+    /// 缩放贴图（取最近的像素）
+    /// </summary>
+    public static Texture2D ScaleTexture(Texture2D source, int width, int height, bool mipChain)
+    {
+        Color32[] from = source.GetPixels32();
+        Color32[] to = new Color32[width * height];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                to[y * width + x] = from[(y * source.height / height) * source.width + x * source.width / width];
+            }
+        }
+        Texture2D scaled = new Texture2D(width, height, TextureFormat.RGBA32, mipChain);
+        scaled.SetPixels32(to);
+        scaled.Apply();
+        return scaled;
+    }
+
+    /// <summary>
     /// 复制一张带 mipmap 的贴图
     /// </summary>
     public static Texture2D SetTextureUseMipMap(Texture2D texture)

@@ -229,5 +229,37 @@ namespace Server
                 UploadedFileUrls = uploaded,
             });
         }
+    
+        /// <summary>Stores the adjusted big and small JPGs as the image's new files.</summary>
+        JToken UpdateImageWithFilterService(Call call)
+        {
+            var s = Solution(call.Arg<string>("houseGUID"));
+            if (s == null) return Fail("方案不存在");
+            var images = Images(s).Select(i => (JObject)i.DeepClone()).ToList();
+            var image = images.FirstOrDefault(i => (string)i["GUID"] == call.Arg<string>("imageID"));
+            var files = call.Arg<string[]>("files") ?? new string[0];
+            if (image == null) return Fail("图片不存在");
+            if (files.Length < 2) return Fail("缺少图片文件");
+            string big = Upload(call.Arg<string>("bigImageName"), Convert.FromBase64String(files[0]));
+            string small = Upload(call.Arg<string>("smallImageName"), Convert.FromBase64String(files[1]));
+            image["ImageURL"] = big.Substring(Url.Length);
+            image["SmallImageURL"] = small.Substring(Url.Length);
+            s["Images"] = new JArray(images);
+            return Ok(new { ImageURL = big, SmallImageURL = small });
+        }
+
+        /// <summary>The render tasks' exported (original) images.</summary>
+        JToken RenderStatusService(Call call)
+        {
+            var ids = call.Arg<int[]>("cloudRenderIDs") ?? new int[0];
+            var renders = ids.Select(id => Data["config"]["Renders"].FirstOrDefault(r => (int)r["CloudRenderID"] == id)).ToList();
+            if (renders.Count == 0 || renders.Any(r => r == null)) return Fail("渲染任务不存在");
+            return Ok(renders.Select(r => new
+            {
+                CloudRenderID = (int)r["CloudRenderID"],
+                ExportImageUrl = Url + (string)r["ExportImageUrl"],
+                ExportSmallImageUrl = Url + (string)r["ExportSmallImageUrl"],
+            }));
+        }
     }
 }

@@ -139,7 +139,7 @@ namespace UnityEngine
                     else if (ft == typeof(GameObject)) value = Child(mb, f.Name);
                     else if (typeof(Transform).IsAssignableFrom(ft)) value = Child(mb, f.Name).transform;
                     else if (CanAdd(ft) && !wiring.Contains(ft)) value = Child(mb, f.Name).GetComponent(ft);
-                    else if (ft == typeof(Sprite) || ft == typeof(Texture2D) || ft == typeof(Texture)) value = Blank(ft, f.Name);
+                    else if (ft == typeof(Sprite) || ft == typeof(Texture2D) || ft == typeof(Texture) || ft == typeof(Shader) || ft == typeof(Material)) value = Blank(ft, f.Name);
                     if (value != null) f.SetValue(mb, value);
                 }
             }
@@ -156,6 +156,8 @@ namespace UnityEngine
         /// <summary>A blank placeholder asset (missing art).</summary>
         internal static Object Blank(Type type, string name)
         {
+            if (type == typeof(Shader)) return new Shader { name = name };
+            if (type == typeof(Material)) return new Material(new Shader { name = name }) { name = name };
             var tex = new Texture2D(2, 2) { name = name };
             return type == typeof(Sprite) ? (Object)Sprite.Create(tex, new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f)) : tex;
         }

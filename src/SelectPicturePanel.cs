@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// 保存图片到本机（图片文件夹）
+/// </summary>
+public class SelectPicturePanel : MonoBehaviour
+{
+    private static SelectPicturePanel instance;
+
+    public static SelectPicturePanel Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                GameObject holder = new GameObject("SelectPicturePanel");
+                DontDestroyOnLoad(holder);
+                instance = holder.AddComponent<SelectPicturePanel>();
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>
+    /// 把图片存为 JPG，返回保存的路径
+    /// </summary>
+    public string SaveProject(Texture2D texture)
+    {
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+        if (string.IsNullOrEmpty(folder))
+            folder = Path.Combine(Application.persistentDataPath, "Pictures");
+        string path = Path.Combine(folder, "HomeDesign_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg");
+        ZFTools.FileWrite(path, texture.EncodeToJPG(100));
+        ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("图片已保存") + ": " + path);
+        return path;
+    }
+}
