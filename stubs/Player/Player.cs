@@ -66,7 +66,7 @@ namespace PlayerHost
                 default:
                     var (path, arg) = Split(rest);
                     var go = Find(path);
-                    if (go == null) return "no active object at " + path;
+                    if (go == null) return "no active object at " + path + Environment.NewLine;
                     return Do(cmd, go, arg);
             }
             Settle();
@@ -89,7 +89,14 @@ namespace PlayerHost
 
         static float Float(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
+        /// <summary>An exception in a handler is logged and the frame loop goes on, as Unity's event system does.</summary>
         string Act(string cmd, GameObject go, string arg)
+        {
+            try { return Dispatch(cmd, go, arg); }
+            catch (Exception ex) { Debug.LogException(ex); return ""; }
+        }
+
+        string Dispatch(string cmd, GameObject go, string arg)
         {
             var data = new PointerEventData(EventSystem.current);
             switch (cmd)
@@ -99,23 +106,23 @@ namespace PlayerHost
                     return "";
                 case "type":
                     var input = go.GetComponent<InputField>();
-                    if (input == null) return "no InputField at " + go.name;
+                    if (input == null) return "no InputField at " + go.name + Environment.NewLine;
                     input.text = arg;
                     input.onEndEdit.Invoke(input.text);
                     return "";
                 case "toggle":
                     var toggle = go.GetComponent<Toggle>();
-                    if (toggle == null) return "no Toggle at " + go.name;
+                    if (toggle == null) return "no Toggle at " + go.name + Environment.NewLine;
                     toggle.isOn = !toggle.isOn;
                     return "";
                 case "select":
                     var dropdown = go.GetComponent<Dropdown>();
-                    if (dropdown == null) return "no Dropdown at " + go.name;
+                    if (dropdown == null) return "no Dropdown at " + go.name + Environment.NewLine;
                     dropdown.value = int.Parse(arg);
                     return "";
                 case "slide":
                     var slider = go.GetComponent<Slider>();
-                    if (slider == null) return "no Slider at " + go.name;
+                    if (slider == null) return "no Slider at " + go.name + Environment.NewLine;
                     slider.value = Float(arg);
                     return "";
                 case "drag":
@@ -126,7 +133,7 @@ namespace PlayerHost
                     foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
                     return "";
                 default:
-                    return "unknown command " + cmd;
+                    return "unknown command " + cmd + Environment.NewLine;
             }
         }
 

@@ -148,7 +148,7 @@ namespace Server
 
         public static int Main(string[] args)
         {
-            using (var server = new BackEnd(args.Length > 0 ? int.Parse(args[0]) : 5080))
+            using (var server = new BackEnd(args.Length > 0 ? int.Parse(args[0]) : 5080, args.Length > 1 ? args[1] : null))
             {
                 Console.WriteLine("Server stand-in listening on " + server.Url);
                 Thread.Sleep(Timeout.Infinite);

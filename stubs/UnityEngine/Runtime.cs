@@ -1,4 +1,4 @@
-// Stand-in for Unity's Time, Input, Debug and the texture and sprite assets: simulated time
+// Stand-in for Unity's Time, Input, Debug, SystemInfo, QualitySettings and sprites: simulated time
 // (rule 7), axes set by the host, logs to standard output, images that hold their size.
 using System;
 

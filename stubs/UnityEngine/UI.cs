@@ -142,7 +142,8 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        internal override string State() => sprite ? $"{sprite.texture.width}x{sprite.texture.height}" : null;
+        internal override string State() =>
+            sprite ? (string.IsNullOrEmpty(sprite.name) ? "" : sprite.name + " ") + $"{sprite.texture.width}x{sprite.texture.height}" : null;
     }
 
     public class RawImage : Graphic
