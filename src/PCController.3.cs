@@ -232,22 +232,22 @@ public partial class PCController : MonoBehaviour
     public void personGetHouseLayoutSolutionDetails(int customerID, string solutionGUID, personGetHouseLayoutSolutionDetailsCallback callback)
     {
         UnityToService.unityToService.GetHouseLayoutSolutionDetailsService(customerID, solutionGUID,
-            Reply<GetHouseLayoutSolutionDetailReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<GetHouseLayoutSolutionDetailReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<GetHouseLayoutSolutionDetailReponseResultData>(callback.Invoke, true),
+            Reply<GetHouseLayoutSolutionDetailReponseResultData>(callback.Invoke, false));
     }
 
     public void personDeleteHouseLayoutSolution(int customerID, string solutionGUID, personDeleteHouseLayoutSolutionCallback callback)
     {
         UnityToService.unityToService.DeleteHouseLayoutSolutionService(customerID, solutionGUID,
-            Reply<DeleteHouseLayoutSolutionReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<DeleteHouseLayoutSolutionReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<DeleteHouseLayoutSolutionReponseResultData>(callback.Invoke, true),
+            Reply<DeleteHouseLayoutSolutionReponseResultData>(callback.Invoke, false));
     }
 
     public void personSetSolutionFavourite(string solutionGUID, bool isFavourite, personSetSolutionFavouriteCallback callback)
     {
         UnityToService.unityToService.SetSolutionFavouriteService(solutionGUID, isFavourite,
-            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<defaultData>(callback.Invoke, true),
+            Reply<defaultData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -311,8 +311,8 @@ public partial class PCController : MonoBehaviour
     public void personGetFeeConfs(int customerID, personGetFeeConfsCallback callback)
     {
         UnityToService.unityToService.GetFeeConfsService(customerID,
-            Reply<GetUpgradeFeeConfsReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<GetUpgradeFeeConfsReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<GetUpgradeFeeConfsReponseResultData>(callback.Invoke, true),
+            Reply<GetUpgradeFeeConfsReponseResultData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -321,8 +321,8 @@ public partial class PCController : MonoBehaviour
     public void personMemberShipQCUrl(int customerID, string licenseCode, int periodType, personMemberShipQCUrlCallback callback)
     {
         UnityToService.unityToService.MemberShipQCUrlService(customerID, licenseCode, periodType,
-            Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<MemberShipGetQCUrlReponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<MemberShipGetQCUrlReponseResultData>(callback.Invoke, true),
+            Reply<MemberShipGetQCUrlReponseResultData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -346,8 +346,8 @@ public partial class PCController : MonoBehaviour
     public Coroutine GetProductDetailOnlineController(List<string> productIDs, bool isProductPortal, GetProductDetailCallback callback)
     {
         return UnityToService.unityToService.GetProductDetailsService(productIDs, ZFTools.GetCustomerID(), isProductPortal,
-            Reply<GetProductDetailsResponseData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<GetProductDetailsResponseData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<GetProductDetailsResponseData>(callback.Invoke, true),
+            Reply<GetProductDetailsResponseData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -377,8 +377,8 @@ public partial class PCController : MonoBehaviour
     public void personUploadFeedBack(string content, int type, personUploadFeedBackCallback callback)
     {
         UnityToService.unityToService.UploadFeedBackService(content, type,
-            Reply<UploadFeedBackResponsetData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<UploadFeedBackResponsetData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<UploadFeedBackResponsetData>(callback.Invoke, true),
+            Reply<UploadFeedBackResponsetData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -387,8 +387,8 @@ public partial class PCController : MonoBehaviour
     public void personGetAllCustomerProduceBySeriesIDs(int customerID, List<int> seriesIDs, PersonGetProdcutSummaCallBack callback)
     {
         UnityToService.unityToService.GetAllCustomerProduceBySeriesIDsService(customerID, seriesIDs,
-            Reply<ProductSummariesReponseData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<ProductSummariesReponseData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<ProductSummariesReponseData>(callback.Invoke, true),
+            Reply<ProductSummariesReponseData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -397,8 +397,8 @@ public partial class PCController : MonoBehaviour
     public void personDeleteCustomerSeriesAndProduct(int customerID, List<int> seriesIDs, bool isDeleteBrand, personDeleteCustomerSeriesAndProductCallback callback)
     {
         UnityToService.unityToService.DeleteCustomerSeriesAndProductService(customerID, seriesIDs, isDeleteBrand,
-            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<defaultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<defaultData>(callback.Invoke, true),
+            Reply<defaultData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -407,8 +407,8 @@ public partial class PCController : MonoBehaviour
     public void personGetLittleAppUrl(int productID, int buyNum, personGetLittleAppUrlCallback callback)
     {
         UnityToService.unityToService.GetLittleAppUrlService(productID, buyNum,
-            Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<LittleAppUrlReponseData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<LittleAppUrlReponseData>(callback.Invoke, true),
+            Reply<LittleAppUrlReponseData>(callback.Invoke, false));
     }
 
     /// <summary>
@@ -417,8 +417,8 @@ public partial class PCController : MonoBehaviour
     public void personGetHouseAuditing(string keyword, int pageIndex, int pageSize, personGetHouseLayoutSolutionsCallback callback)
     {
         UnityToService.unityToService.GetHouseAuditingService(keyword, pageIndex, pageSize,
-            Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), true),
-            Reply<GetHouseLayoutSolutionResponseResultData>((isSuccess, data) => callback(isSuccess, data), false));
+            Reply<GetHouseLayoutSolutionResponseResultData>(callback.Invoke, true),
+            Reply<GetHouseLayoutSolutionResponseResultData>(callback.Invoke, false));
     }
 
     /// <summary>
