@@ -49,11 +49,15 @@ public class LoginPanel : UIView
             // No code is sent until the phone number passes validation.
             if (Validateion)
             {
+                // 先通过滑块验证，成功后才发送验证码
+                UIManger.Instance.OpenPanel<GetPermissionPanel>().CheckOpen(success =>
+                {
                 // 倒计时60秒
                 StartCoroutine(CoolDown(60, veriCodeTxt));
                 // The button stays disabled until the cooldown ends or ResetInfo runs.
                 veriCodeBtn.interactable = false;
                 PCController.pcController.personDeviceSendVerifyCode(phoneInput.text, SendCodeType.YZAPP_DesignerLogin, AppIDType.YZAapp, VerifyNewCallBack);
+                });
             }
         });
 

@@ -36,6 +36,11 @@ public class PersonHomePanel : UIView
     public Button SolutionStoreBtn;
     public Button HouseAuditBtn;
 
+    /// <summary>
+    /// 账号地址（省、市）：选中城市即保存
+    /// </summary>
+    public OptionSelector AddressSelector;
+
     public override void Init()
     {
         personSolutionGameObject.GetComponent<PersonSoluionPanel>();
@@ -49,6 +54,9 @@ public class PersonHomePanel : UIView
             else
                 UIManger.Instance.OpenPanel<ProductsPanel>().Close();
         });
+        AddressSelector.Init();
+        AddressSelector.city.CallBack += city => PCController.pcController.personIdentityAddress(AddressSelector.LocalPos,
+            (isSuccess, data) => ZFTools.AlertTips(isSuccess && data.IsOperationSuccess ? MultilingualController.GetLocalizationStringByKey("保存成功") : data.ErrorMessage));
     }
 
     /// <summary>

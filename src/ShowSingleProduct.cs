@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,9 +12,21 @@ public class ShowSingleProduct : UIView
     public Transform ItemTrans;
     public PageManager pageController;
     public Text RecordText;
+    public Button ClearBtn;
 
     private int pageNum = 10;
     private readonly List<Coroutine> _coroutines = new List<Coroutine>();
+    /// <summary>
+    /// 列表中产品的系列（ID 与名称）与品牌，清除产品时用
+    /// </summary>
+    private readonly Hashtable series = new Hashtable();
+    private string brandName;
+
+    public override void Init()
+    {
+        // 清除界面关闭时清空传入的表，所以传副本；清除完成后刷新列表
+        ClearBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<DeleteSeriesProductPanel>().ShowProducts(brandName, new Hashtable(series), RefreshCurCustomer));
+    }
 
     /// <summary>
     /// 重新取当前客户的产品（第一页）
@@ -63,8 +76,11 @@ public class ShowSingleProduct : UIView
         _coroutines.Clear();
         for (int i = ItemTrans.childCount - 1; i >= 0; i--)
             Destroy(ItemTrans.GetChild(i).gameObject);
+        series.Clear();
         foreach (ProductSummariesData product in data.Result.Products)
         {
+            series[product.SeriesID] = product.SeriesName;
+            brandName = product.BrandName;
             HotSellingItemNode item = Instantiate(ItemPrefab, ItemTrans).GetComponent<HotSellingItemNode>();
             item.NameText.text = product.Name;
             item.PriceText.text = string.Format("¥{0:F2}", product.DefaultFinallyPrice);

@@ -12,10 +12,14 @@ public class SingleDetailItem : UIView
     public Text PriceText;
     public RawImage ProductImage;
     public Button CloseBtn;
+    public Button Show3DBtn;
+
+    private ServiceResponseProductData product;
 
     public override void Init()
     {
         CloseBtn.onClick.AddListener(Close);
+        Show3DBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<ProductShow3DPanel>().OpenShow3D(product.Name, product.BrandName, product.ID));
     }
 
     /// <summary>
@@ -40,7 +44,7 @@ public class SingleDetailItem : UIView
             ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("产品信息获取失败，请重试"));
             return;
         }
-        ServiceResponseProductData product = data.Result.Products[0];
+        product = data.Result.Products[0];
         NameText.text = product.Name;
         BrandText.text = product.BrandName;
         PriceText.text = string.Format("¥{0:F2}", product.DefaultFinallyPrice);

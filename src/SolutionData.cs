@@ -232,6 +232,7 @@ public class BuildingImages
     public int Type;
     public bool IsMainImage;
     public int RenderLightPackage;
+    public int CloudRenderID;
 }
 
 public class SolutionAreaData

@@ -23,9 +23,12 @@ public class UltimateLoginPanel : UIView
         {
             if (!Validateion)
                 return;
+            UIManger.Instance.OpenPanel<GetPermissionPanel>().CheckOpen(success =>
+            {
             StartCoroutine(CoolDown(60, veriCodeTxt));
             veriCodeBtn.interactable = false;
             PCController.pcController.personDeviceSendVerifyCode(phoneInput.text, SendCodeType.ZXB_SendPhoneCode, AppIDType.ZXB, VerifyNewCallBack);
+            });
         });
         loginBtn.onClick.AddListener(() =>
         {

@@ -56,6 +56,10 @@ public class ViewSolutionsDetailsPanel : UIView
 
     //添加编辑和删除面板
     public Button EditBtn, solutionImageBtn, BiggerBtn, DeleteBtn;
+    /// <summary>
+    /// 修图：自己的方案可修改当前图片
+    /// </summary>
+    public Button ChangePhotoBtn;
 
 
     //添加登录时长面板
@@ -430,6 +434,12 @@ public class ViewSolutionsDetailsPanel : UIView
         });
 
 
+        ChangePhotoBtn.onClick.AddListener(() =>
+        {
+            BuildingImages image = imagesList[pageIndex];
+            ChangePhotoPanel.Instance.SetTexture(image.ImageURL, image.GUID, image.CloudRenderID, Result.GUID, solutionID);
+        });
+
         DeleteBtn.onClick.AddListener(() =>
         {
             if (!ZFTools.IsVip)
@@ -607,6 +617,7 @@ public class ViewSolutionsDetailsPanel : UIView
 
         PageIndex = 0;
         solutionID = id;
+        ChangePhotoBtn.gameObject.SetActive(IsCustomer);
         if (isHouseAudit)
         {
             favrioutnBtn.gameObject.SetActive(false);

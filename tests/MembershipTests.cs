@@ -97,57 +97,50 @@ public class MembershipTests
     }
 
     [Fact]
-    public void SliderCheckPassesOnTheGapAndResetsOnAMiss()
+    public void CodeButtonSendsTheCodeOnlyAfterTheSliderCheck()
     {
         using (var s = new Session())
         {
             const string Ctl = "MobileCanvas/GetPermissionPanel/ctr";
-            var panel = UIManger.Instance.OpenPanel<GetPermissionPanel>();
-            var ctl = panel.ctr;
-            ctl.images.Add(Sprite.Create(new Texture2D(430, 270), new Rect(0, 0, 430, 270), Vector2.zero));
-            bool? passed = null;
-            panel.CheckOpen(ok => passed = ok);
+            s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
+            s.Run("type MobileCanvas/LoginPanel/Center/PhoneInput 13700000007");
+            s.Run("click MobileCanvas/LoginPanel/Center/Check/VeriCodeBtn");
+            var ctl = s.Find<GetPermissionCtl>(Ctl);
+            Assert.Null(s.Player.Find(Ctl + "/FailTipTrans"));
 
             float gap = (ctl.PhotoSquare.localPosition.x + 215) / 330;
-            s.Run("slide " + Ctl + "/DragSlider " + (gap > 0.5f ? 0.05f : 0.95f));
+            s.Run("slide " + Ctl + "/DragSlider " + (gap > 0.5f ? "0.05" : "0.95"));
             s.Run("drag " + Ctl + " 0 0");
             Assert.Equal(0f, ctl.DragSlider.value);
             Assert.Equal(-215f, ctl.MaskTrans.localPosition.x);
-            Assert.True(ctl.FailTipTrans.gameObject.activeSelf);
-            Assert.Null(passed);
-
+            Assert.NotNull(s.Player.Find(Ctl + "/FailTipTrans"));
             s.Run("slide " + Ctl + "/DragSlider 0.5");
             s.Run("click MobileCanvas/GetPermissionPanel/RefreshBtn");
             Assert.Equal(0f, ctl.DragSlider.value);
+            Assert.DoesNotContain("SMS to", s.Output);
 
-            gap = (ctl.PhotoSquare.localPosition.x + 215) / 330;
-            s.Run("slide " + Ctl + "/DragSlider " + gap.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            s.Run("drag " + Ctl + " 0 0");
-            s.Run("wait 3");
-            Assert.True(passed);
+            s.PassSliderCheck();
+            Assert.Contains("SMS to 13700000007", s.Output);
             Assert.Null(s.Player.Find("MobileCanvas/GetPermissionPanel"));
         }
     }
 
     [Fact]
-    public void ChoosingAProvinceFillsItsCities()
+    public void ChoosingACitySavesTheAccountsAddress()
     {
         using (var s = new Session())
         {
-            var region = new GameObject("Region");
-            region.transform.SetParent(GameObject.Find("MobileCanvas").transform, false);
-            var selector = region.AddComponent<OptionSelector>();
-            selector.Init();
+            const string Address = "MobileCanvas/PersonHomePanel/AddressSelector/";
+            s.SignIn();
+            var selector = s.Find<OptionSelector>(Address);
             var provinces = selector.provice.dropdown.options.Select(o => o.text).ToList();
             Assert.Equal(34, provinces.Count);
 
-            s.Run("select MobileCanvas/Region/provice/dropdown " + provinces.IndexOf("广东"));
+            s.Run("select " + Address + "provice/dropdown " + provinces.IndexOf("广东"));
             Assert.Equal(new[] { "广州", "深圳", "佛山", "东莞" }, selector.city.dropdown.options.Select(o => o.text).ToArray());
-            s.Run("select MobileCanvas/Region/city/dropdown 1");
-            Assert.Equal("广东-深圳", selector.LocalPos);
-
-            selector.SetSelectPos("浙江省-杭州市");
-            Assert.Equal("浙江-杭州", selector.LocalPos);
+            s.Run("select " + Address + "city/dropdown 1");
+            Assert.Equal("广东-深圳", (string)s.Server.Account(1001)["Address"]);
+            Assert.Contains("Tip: 保存成功", s.Output);
         }
     }
 }

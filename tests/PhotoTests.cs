@@ -9,17 +9,14 @@ public class PhotoTests
 {
     const string Panel = "Canvas/ChangePotoPanel(Clone)/";
 
-    /// <summary>The panel with its sliders' range (0..2) as the prefab sets it, opened on a solution's plain image.</summary>
-    static (ChangePhotoPanel photo, JObject solution, JObject image) OpenFromList(Session s)
+    /// <summary>The photo panel opened from the details of the user's solution 我的方案2, on its first image.</summary>
+    static (ChangePhotoPanel photo, JObject solution) OpenFromDetails(Session s)
     {
-        var solution = s.Server.Table("solutions").OfType<JObject>().Single(x => (string)x["Name"] == "我的方案2");
-        var photo = ChangePhotoPanel.Instance;
-        foreach (var slider in new[] { photo.LightSlider, photo.ContrastSlider, photo.SaturabilitySlider, photo.GradationSlider })
-            slider.maxValue = 2;
-        string guid = string.Format("{0:D8}-0000-4000-8000-{1:D12}", (int)solution["ID"], 1);
-        photo.SetTexture(s.Server.Url + "files/images/room.jpg", guid, 9001, (string)solution["GUID"], (int)solution["ID"]);
-        s.Settle();
-        return (photo, solution, (JObject)s.Server.Data["config"]["SolutionDefaults"]["Images"][0]);
+        var node = s.Player.Find("MobileCanvas/PersonHomePanel/personSolutionGameObject/solutionParent")
+            .GetComponentsInChildren<SolutionButtonNode>().Single(n => n.nameText.text == "我的方案2");
+        s.Player.Do("click", node.gameObject);
+        s.Run("click MobileCanvas/ViewSolutionsDetailsPanel/ChangePhotoBtn");
+        return (ChangePhotoPanel.Instance, s.Server.Table("solutions").OfType<JObject>().Single(x => (string)x["Name"] == "我的方案2"));
     }
 
     static Session SignedIn()
@@ -34,7 +31,7 @@ public class PhotoTests
     {
         using (var s = SignedIn())
         {
-            var (photo, _, _) = OpenFromList(s);
+            var (photo, _) = OpenFromDetails(s);
             Assert.Equal(new Vector2(1268, 634), photo.Photo.rectTransform.sizeDelta);
             Assert.True(photo.LightSlider.enabled);
 
@@ -57,7 +54,7 @@ public class PhotoTests
     {
         using (var s = SignedIn())
         {
-            var (photo, solution, _) = OpenFromList(s);
+            var (photo, solution) = OpenFromDetails(s);
             s.Run("click " + Panel + "ConfirmBtn");
             Assert.Contains("Tip: 请先修改图片属性", s.Output);
 
@@ -82,7 +79,7 @@ public class PhotoTests
     {
         using (var s = SignedIn())
         {
-            var (photo, solution, _) = OpenFromList(s);
+            var (photo, solution) = OpenFromDetails(s);
             s.Run("slide " + Panel + "LightSlider 1.2");
             s.Run("click " + Panel + "ResetBtn");
             Assert.Contains("Tip: 已恢复至原图", s.Output);
@@ -102,7 +99,7 @@ public class PhotoTests
     {
         using (var s = SignedIn())
         {
-            var (photo, _, _) = OpenFromList(s);
+            var (photo, _) = OpenFromDetails(s);
             s.Run("click " + Panel + "ShareBtn");
             var qr = s.Find<QrCodeManger>("MobileCanvas/QrCodeManger");
             Assert.Equal(256, qr.QRImage.texture.width);
@@ -126,10 +123,7 @@ public class PhotoTests
     {
         using (var s = SignedIn())
         {
-            var node = s.Player.Find("MobileCanvas/PersonHomePanel/personSolutionGameObject/solutionParent")
-                .GetComponentsInChildren<SolutionButtonNode>().Single(n => n.nameText.text == "我的方案2");
-            s.Player.Do("click", node.gameObject);
-            var (photo, _, _) = OpenFromList(s);
+            var (photo, _) = OpenFromDetails(s);
             s.Run("click " + Panel + "CloseBtn");
             Assert.False(photo.gameObject.activeSelf);
             var details = s.Find<ViewSolutionsDetailsPanel>("MobileCanvas/ViewSolutionsDetailsPanel");
@@ -148,7 +142,6 @@ public class PhotoTests
             string guid = string.Format("{0:D8}-0000-4000-8000-{1:D12}", (int)solution["ID"], 1);
             ShareMethods.currentProgramData = new HouseLayoutSolutionDto { solutionTextures = { new SolutionTextureDto { gUID = guid } } };
             var photo = ChangePhotoPanel.Instance;
-            photo.LightSlider.maxValue = 2;
             photo.SetTexture(new RoomImage { imagepath = s.Server.Url + "files/images/room.jpg", imageID = guid, CloudRenderID = 9001, HouseGUID = (string)solution["GUID"] }, null);
             s.Settle();
             s.Run("slide " + Panel + "LightSlider 1.3");

@@ -1,4 +1,4 @@
-using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -8,18 +8,6 @@ using Xunit;
 public class ProductTests
 {
     const string Hot = "MobileCanvas/HotSellingPanel/";
-
-    /// <summary>The products panel's tab row is scene data: both toggles sit in one row.</summary>
-    static ProductsPanel PlaceProductsPanel()
-    {
-        var panel = new GameObject("ProductsPanel");
-        panel.transform.SetParent(GameObject.Find("MobileCanvas").transform, false);
-        var products = panel.AddComponent<ProductsPanel>();
-        var row = panel.transform.Find("Tabs");
-        products.SingleItemTog.transform.SetParent(row, false);
-        products.HotSellingTog.transform.SetParent(row, false);
-        return products;
-    }
 
     static Session SignedIn(int identity)
     {
@@ -31,19 +19,21 @@ public class ProductTests
     static HotSellingItemNode[] Items(Session s) => s.Player.Find(Hot + "ItemTrans").GetComponentsInChildren<HotSellingItemNode>();
 
     [Fact]
-    public void OfficeSeesBothTabsAndTheTabsSwapTheViews()
+    public void OfficeSeesBothTabsAndOnlyOneIsOn()
     {
         using (var s = SignedIn((int)CustomerIdentity.Office))
         {
-            var products = PlaceProductsPanel();
             s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
-            Assert.True(s.Player.Find("MobileCanvas/ProductsPanel/Tabs").activeSelf);
+            var products = s.Find<ProductsPanel>("MobileCanvas/ProductsPanel");
             Assert.True(products.HotSellingTog.isOn);
+            Assert.False(products.SingleItemTog.isOn);
             Assert.True(products.HotSellingPanel.activeSelf);
 
-            s.Run("toggle MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
-            s.Run("toggle MobileCanvas/ProductsPanel/Tabs/HotSellingTog");
+            s.Run("click MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
+            s.Run("click MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
             s.Run("wait 0.5");
+            Assert.True(products.SingleItemTog.isOn);
+            Assert.False(products.HotSellingTog.isOn);
             Assert.Equal(0f, products.SingleItemPanel.transform.localPosition.x);
             Assert.Equal(2600f, products.HotSellingPanel.transform.localPosition.x);
             Assert.Equal(0f, products.HotSellingPanel.GetComponent<CanvasGroup>().alpha);
@@ -51,12 +41,12 @@ public class ProductTests
     }
 
     [Fact]
-    public void OtherIdentitiesSeeOnlyTheirOwnProducts()
+    public void DesignerSeesOnlyTheirOwnProducts()
     {
         using (var s = SignedIn(4))
         {
-            var products = PlaceProductsPanel();
             s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
+            var products = s.Find<ProductsPanel>("MobileCanvas/ProductsPanel");
             Assert.Null(s.Player.Find("MobileCanvas/ProductsPanel/Tabs"));
             Assert.False(products.HotSellingPanel.activeSelf);
             Assert.True(products.SingleItemPanel.activeSelf);
@@ -93,16 +83,17 @@ public class ProductTests
     }
 
     [Fact]
-    public void PreviewFetchesStoresAndDownloadsTheModel()
+    public void PreviewFromTheDetailFetchesStoresAndDownloadsTheModel()
     {
         using (var s = SignedIn(4))
         {
-            var preview = UIManger.Instance.OpenPanel<ProductShow3DPanel>();
-            preview.OpenShow3D("北欧吊灯", "光年照明", 3);
-            s.Settle();
-            Assert.Equal("[光年照明]北欧吊灯", preview.TitleText.text);
-            Assert.True(PCDatabase.allProductsDataDic.ContainsKey("3"));
-            var model = ShareMethods.ReturnChoosePath(s.Server.Url + "files/models/lamp.u3d", "3");
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
+            s.Run("click MobileCanvas/ShowSingleProduct/ItemTrans/ItemPrefab(Clone)/DetailBtn");
+            s.Run("click MobileCanvas/SingleDetailItem/Show3DBtn");
+            var preview = s.Find<ProductShow3DPanel>("MobileCanvas/ProductShow3DPanel");
+            Assert.Equal("[喜云定制]定制床头柜", preview.TitleText.text);
+            Assert.True(PCDatabase.allProductsDataDic.ContainsKey("9"));
+            var model = ShareMethods.ReturnChoosePath(s.Server.Url + "files/models/sofa.u3d", "9");
             Assert.Equal(20000, new FileInfo(model).Length);
             s.Run("wait 0.5");
             Assert.True(preview.CameraImage.activeSelf);
@@ -146,23 +137,24 @@ public class ProductTests
     }
 
     [Fact]
-    public void ClearingASeriesDeletesItsProducts()
+    public void ClearingTheOwnSeriesDeletesTheirProductsAndRefreshesTheList()
     {
         using (var s = SignedIn(4))
         {
-            bool cleared = false;
-            var panel = UIManger.Instance.OpenPanel<DeleteSeriesProductPanel>();
-            panel.ShowProducts("喜云定制", new Hashtable { { 402, "卧室系列" } }, () => cleared = true);
-            s.Settle();
-            Assert.Equal("卧室系列", panel.Content.GetChild(0).GetComponentInChildren<Text>().text);
-            Assert.Equal(2, panel.Content.GetChild(0).GetComponentInChildren<GridLayoutGroup>().transform.childCount);
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
+            s.Run("click MobileCanvas/ShowSingleProduct/ClearBtn");
+            var panel = s.Find<DeleteSeriesProductPanel>("MobileCanvas/DeleteSeriesProductPanel");
+            Assert.Equal("喜云定制", panel.TitleText.text);
+            var series = panel.Content.Cast<Transform>().ToDictionary(t => t.GetComponentInChildren<Text>().text, t => t.GetComponentInChildren<GridLayoutGroup>().transform.childCount);
+            Assert.Equal(new Dictionary<string, int> { { "书房系列", 1 }, { "卧室系列", 2 } }, series);
 
             s.Run("click MobileCanvas/DeleteSeriesProductPanel/ClearAllBtn");
             Assert.Contains("该品牌下的所有系列和产品", s.Text("MobileCanvas/GlobalAlterPanel/ContentText"));
             s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
-            Assert.True(cleared);
-            Assert.DoesNotContain(s.Server.Table("products"), p => (int)p["SeriesID"] == 402);
+            Assert.DoesNotContain(s.Server.Table("products"), p => (int)p["CustomerID"] == 1001);
             Assert.Null(s.Player.Find("MobileCanvas/DeleteSeriesProductPanel"));
+            Assert.Equal("0", s.Text("MobileCanvas/ShowSingleProduct/RecordText"));
+            Assert.Empty(s.Player.Find("MobileCanvas/ShowSingleProduct/ItemTrans").GetComponentsInChildren<HotSellingItemNode>());
         }
     }
 }

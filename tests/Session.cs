@@ -53,9 +53,20 @@ public sealed class Session : IDisposable
         Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
         Run("type " + Login + "PhoneInput " + phone);
         Run("click " + Login + "Check/VeriCodeBtn");
+        PassSliderCheck();
         if (Find<UnityEngine.UI.InputField>(Login + "Check/CheckInput").text == "")
             Run("type " + Login + "Check/CheckInput " + System.Text.RegularExpressions.Regex.Match(Output, "SMS to " + phone + ": (\\d+)").Groups[1].Value);
         Run("click " + Login + "LoginBtn");
+    }
+
+    /// <summary>Slides the check's piece onto the gap it shows, and waits until the check has reported and closed.</summary>
+    public void PassSliderCheck()
+    {
+        const string Ctl = "MobileCanvas/GetPermissionPanel/ctr";
+        float gap = (Player.Find(Ctl + "/PhotoSquare").transform.localPosition.x + 215) / 330;
+        Run("slide " + Ctl + "/DragSlider " + gap.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Run("drag " + Ctl + " 0 0");
+        Run("wait 3");
     }
 
     /// <summary>Runs frames until the replies of the calls just made have come back.</summary>

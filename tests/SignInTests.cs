@@ -52,12 +52,13 @@ public class SignInTests
 
             s.Run("type " + Login + "Center/PhoneInput 13700000007");
             s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+            s.PassSliderCheck();
             var button = s.Find<Button>(Login + "Center/Check/VeriCodeBtn");
             Assert.False(button.interactable);
-            Assert.Equal("60S", button.GetComponentInChildren<Text>().text);
-            s.Run("wait 59.5");
+            Assert.Equal("59S", button.GetComponentInChildren<Text>().text);
+            s.Run("wait 57");
             Assert.False(button.interactable);
-            s.Run("wait 1");
+            s.Run("wait 2");
             Assert.True(button.interactable);
             Assert.Equal("获取验证码", button.GetComponentInChildren<Text>().text);
         }
@@ -71,6 +72,7 @@ public class SignInTests
             s.Run("click MobileCanvas/HomePanel/Bttom/LoginBtn");
             s.Run("type " + Login + "Center/PhoneInput 13700000007");
             s.Run("click " + Login + "Center/Check/VeriCodeBtn");
+            s.PassSliderCheck();
             s.Run("type " + Login + "Center/Check/CheckInput 000000");
             s.Run("click " + Login + "Center/LoginBtn");
             Assert.Contains("Tip: 验证码错误", s.Output);
@@ -80,27 +82,11 @@ public class SignInTests
         }
     }
 
-    /// <summary>The identity panel's tiles are scene data (named by identity ID, each with a Mask).</summary>
-    static void PlaceIdentityTiles(Session s)
-    {
-        var panel = new GameObject("CustomerIdentityPanel");
-        panel.transform.SetParent(GameObject.Find("MobileCanvas").transform, false);
-        var identity = panel.AddComponent<CustomerIdentityPanel>();
-        foreach (var id in new[] { "1", "3" })
-        {
-            var tile = new GameObject(id);
-            tile.transform.SetParent(identity.ContentFirst.transform, false);
-            tile.transform.Find("Mask");
-            identity.initGame.Add(tile);
-        }
-    }
-
     [Fact]
     public void NewPhoneRegistersAndCompletesItsIdentity()
     {
         using (var s = new Session())
         {
-            PlaceIdentityTiles(s);
             s.SignIn("13700000007");
             var account = s.Server.Table("accounts").Last();
             Assert.Equal("13700000007", (string)account["PhoneNumber"]);
@@ -125,6 +111,7 @@ public class SignInTests
             Assert.Null(s.Player.Find("MobileCanvas/HomePanel"));
             s.Run("type " + Panel + "phoneInput 13800000000");
             s.Run("click " + Panel + "veriCodeBtn");
+            s.PassSliderCheck();
             s.Run("type " + Panel + "inviteInput WRONG");
             s.Run("click " + Panel + "loginBtn");
             Assert.Contains("Tip: 邀请码错误", s.Output);
@@ -132,6 +119,7 @@ public class SignInTests
 
             s.Run("type " + Panel + "phoneInput 13800000000");
             s.Run("click " + Panel + "veriCodeBtn");
+            s.PassSliderCheck();
             s.Run("type " + Panel + "inviteInput ZXB2026");
             s.Run("click " + Panel + "loginBtn");
             Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));

@@ -163,6 +163,7 @@ namespace PlayerHost
             var parts = go.GetComponents<Component>().Where(c => !(c is Transform)).Select(Engine.Describe);
             sb.Append(' ', depth * 2).Append(go.name);
             foreach (var p in parts) sb.Append("  ").Append(p);
+            if (go.transform.localPosition != Vector3.zero) sb.Append("  at ").Append(go.transform.localPosition);
             sb.AppendLine();
             foreach (Transform child in go.transform)
                 if (child.gameObject.activeSelf) Print(sb, child.gameObject, depth + 1);

@@ -105,6 +105,7 @@ namespace Server
                     Type = (int)i["Type"],
                     IsMainImage = (bool)i["IsMainImage"],
                     RenderLightPackage = (int)i["RenderLightPackage"],
+                    CloudRenderID = (int?)i["CloudRenderID"] ?? 0,
                 }),
                 SolutionArea = Field(s, "SolutionArea"),
                 SummaryItem = Field(s, "SummaryItem"),

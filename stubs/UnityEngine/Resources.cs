@@ -1,5 +1,6 @@
 // Stand-in for Unity's Resources and the legacy WWW: Resources.Load gives placeholder prefabs
-// (rule 4) named after the path's last part; WWW does real HTTP like UnityWebRequest.
+// (rule 4) named after the path's last part, to which the program's prefab data is applied (the
+// editor's part, handed to prefabLoaded by the program's start); WWW does real HTTP like UnityWebRequest.
 using System.Collections.Generic;
 using UnityEngine.Networking;
 
@@ -8,6 +9,9 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        /// <summary>Not Unity's: set by the program's start, applies its prefab data to a prefab loaded by path.</summary>
+        public static System.Action<string, GameObject> prefabLoaded;
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
@@ -19,6 +23,7 @@ namespace UnityEngine
             {
                 var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1)) { placeholder = true, asset = true };
                 Engine.roots.Remove(go);
+                prefabLoaded?.Invoke(path, go);
                 asset = go;
             }
             else asset = Engine.Blank(type, path);

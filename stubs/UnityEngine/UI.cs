@@ -2,6 +2,7 @@
 // Canvas): controls hold their state and raise their events; nothing is drawn. Called members only.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -180,10 +181,20 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         bool on;
+        /// <summary>Toggles of one group: turning one on turns the others off; the one that is on stays on.</summary>
+        public ToggleGroup group { get; set; }
         public bool isOn
         {
             get => on;
-            set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+            set { if (value || !group) Set(value); }
+        }
+        void Set(bool value)
+        {
+            if (on == value) return;
+            on = value;
+            if (value && group)
+                foreach (var t in Engine.behaviours.OfType<Toggle>().ToArray()) if (t != this && t.group == group) t.Set(false);
+            onValueChanged.Invoke(value);
         }
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -191,6 +202,8 @@ namespace UnityEngine.UI
         }
         internal override string State() => (isOn ? "on" : "off") + (interactable ? "" : ", disabled");
     }
+
+    public class ToggleGroup : UIBehaviour { }
 
     public class Slider : Selectable
     {

@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 场景与预制件数据：编辑器里摆好、代码依赖的布局（只有这些）。启动时应用于首页场景，预制件在从 Resources 加载时应用
+/// </summary>
+public static class SceneData
+{
+    /// <summary>
+    /// 首页场景：MobileCanvas 下各界面的布局（界面先关闭，由 UIManger 初始化）
+    /// </summary>
+    public static void ApplyHome(Transform canvas)
+    {
+        // 选择身份：服务器接受的每个身份一块，以身份ID命名，带遮罩
+        CustomerIdentityPanel identity = Panel<CustomerIdentityPanel>(canvas);
+        foreach (string id in new[] { "1", "2", "3", "4", "10" })
+        {
+            Transform tile = identity.ContentFirst.transform.Find(id);
+            tile.Find("Mask");
+            identity.initGame.Add(tile.gameObject);
+        }
+
+        // 产品：两个页签在同一行、同一组
+        ProductsPanel products = Panel<ProductsPanel>(canvas);
+        Transform tabs = products.transform.Find("Tabs");
+        foreach (Toggle tog in new[] { products.SingleItemTog, products.HotSellingTog })
+        {
+            tog.transform.SetParent(tabs, false);
+            tog.group = tabs.GetComponent<ToggleGroup>();
+        }
+
+        // 滑块验证：底图（美术缺失，空白）；提示先隐藏
+        GetPermissionCtl check = Panel<GetPermissionPanel>(canvas).ctr;
+        for (int i = 0; i < 3; i++)
+            check.images.Add(Sprite.Create(new Texture2D(430, 270), new Rect(0, 0, 430, 270), Vector2.zero));
+        foreach (Transform tip in new[] { check.FailTipTrans, check.SucessTipTrans, check.SuceessPanelTrans })
+            tip.gameObject.SetActive(false);
+
+        Resources.prefabLoaded = ApplyPrefab;
+    }
+
+    static T Panel<T>(Transform canvas) where T : Component
+    {
+        Transform node = canvas.Find(typeof(T).Name);
+        node.gameObject.SetActive(false);
+        return node.GetComponent<T>();
+    }
+
+    /// <summary>
+    /// 预制件：修图界面的四个滑条范围 0 到 2（1 为原图）
+    /// </summary>
+    static void ApplyPrefab(string path, GameObject prefab)
+    {
+        if (path != "PC/3D/ChangePotoPanel")
+            return;
+        ChangePhotoPanel photo = prefab.GetComponent<ChangePhotoPanel>();
+        foreach (Slider slider in new[] { photo.LightSlider, photo.ContrastSlider, photo.SaturabilitySlider, photo.GradationSlider })
+            slider.maxValue = 2;
+    }
+}
