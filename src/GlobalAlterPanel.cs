@@ -33,9 +33,9 @@ public class GlobalAlterPanel : UIView
         ContentText.text = content;
         TitleText.text = title ?? "";
         CancelBtn.gameObject.SetActive(!string.IsNullOrEmpty(cancelText));
-        CancelBtn.GetComponentInChildren<Text>().text = cancelText ?? "";
+        CancelBtn.GetComponentInChildren<Text>(true).text = cancelText ?? "";
         ConfirmBtn.gameObject.SetActive(!string.IsNullOrEmpty(confirmText));
-        ConfirmBtn.GetComponentInChildren<Text>().text = confirmText ?? "";
+        ConfirmBtn.GetComponentInChildren<Text>(true).text = confirmText ?? "";
         CloseBtn.gameObject.SetActive(showCloseBtn);
         Open();
     }

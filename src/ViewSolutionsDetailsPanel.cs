@@ -507,7 +507,7 @@ public class ViewSolutionsDetailsPanel : UIView
         favrioutSate = result.IsCustomerFavourite;
         Result = result;
         FavrioutImage.sprite = result.IsCustomerFavourite ? favrioutSprite : unFavrioutSprite;
-        favrioutnBtn.GetComponentInChildren<Text>().text = MultilingualController.GetLocalizationStringByKey("收藏");  //收藏
+        favrioutnBtn.GetComponentInChildren<Text>(true).text = MultilingualController.GetLocalizationStringByKey("收藏");  //收藏
 
         if (isDisplayToFactory)
         {
@@ -624,6 +624,7 @@ public class ViewSolutionsDetailsPanel : UIView
             DeleteBtn.gameObject.SetActive(!display);
             saveAsBtn.gameObject.SetActive(!display);
             enterBtn.gameObject.SetActive(true);
+            favrioutnBtn.gameObject.SetActive(true);
             BiggerBtn.gameObject.SetActive(true);
             ShowPanoBtn.gameObject.SetActive(false);
         }

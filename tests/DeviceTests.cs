@@ -42,6 +42,22 @@ public class DeviceTests
             var rules = s.Text("MobileCanvas/GlobalAlterPanel/ContentText");
             Assert.Contains("2.手机可绑定1台设备; iPad可绑定1台设备;电脑端可绑定2台设备;web端可绑定1台设备", rules);
             Assert.Contains("3.每年支持最多解绑3次", rules);
+            Assert.DoesNotContain("设备登录规则详细", rules);
+            Assert.Equal("每年可解绑3次", s.Text(Panel + "UnbindMaxText"));
+        }
+    }
+
+    [Fact]
+    public void TwoAlertsInARowKeepOneLabelPerButton()
+    {
+        using (var s = OpenDevices())
+        {
+            s.Run("click " + Panel + "ruleBtn");
+            s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
+            s.Player.Do("click", Row(s, SystemInfo.deviceName).RemoveBtn.gameObject);
+            var alert = s.Find<GlobalAlterPanel>("MobileCanvas/GlobalAlterPanel");
+            Assert.Equal(new[] { "取消" }, alert.CancelBtn.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text));
+            Assert.Equal(new[] { "解绑本机" }, alert.ConfirmBtn.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text));
         }
     }
 
@@ -66,7 +82,7 @@ public class DeviceTests
     }
 
     [Fact]
-    public void UsedUpQuotaIsRefused()
+    public void UsedUpQuotaRefusesUnbindingAndRemovingThisMachine()
     {
         using (var s = OpenDevices())
         {
@@ -75,6 +91,11 @@ public class DeviceTests
             Remove(s, "手机");
             Assert.Contains("Tip: 解绑失败: 本年度解绑次数已用完", s.Output);
             Assert.Contains(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == "PHONE-1001");
+
+            Remove(s, SystemInfo.deviceName);
+            Assert.Contains("Tip: 本年度解绑次数已用完", s.Output);
+            Assert.NotNull(s.Player.Find(Panel));
+            Assert.Contains(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == ZFTools.GetDeviceID());
         }
     }
 

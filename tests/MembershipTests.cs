@@ -21,7 +21,7 @@ public class MembershipTests
         {
             var panel = NoPermissionPanel.Instance;
             var contents = new[] { panel.SolutionFullContent, panel.TimeOutContent, panel.AddLicenceContent, panel.UnUseContent, panel.FullRoomContent };
-            var titles = new[] { "升级扩容2", "升级扩容2", "添加工厂授权码2", "会员专享2", "房间已满" };
+            var titles = new[] { "升级扩容", "升级扩容", "添加工厂授权码", "会员专享", "房间已满" };
             for (int type = 0; type < 5; type++)
             {
                 panel.Open(type);
@@ -65,7 +65,7 @@ public class MembershipTests
         {
             var (pay, calls) = OpenOrder(s);
             s.Run("wait 3");
-            Assert.Contains("Tip: 扫码完成", s.Output);
+            Assert.DoesNotContain("Tip: 扫码完成", s.Output);
             s.Run("click " + Pay + "compleBtn");
             Assert.Equal(1, calls());
             Assert.False(pay.gameObject.activeSelf);

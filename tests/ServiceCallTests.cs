@@ -203,8 +203,9 @@ public class ServiceCallTests
             Assert.Contains("opened home", PCExampleClass.current.pcLogStr);
 
             float before = Time.time;
+            QualitySettings.globalTextureMipmapLimit = 0;
             s.Run("wait 11");
-            Assert.Contains("GlobalMemoryStatus", s.Output);
+            Assert.Equal(2, QualitySettings.globalTextureMipmapLimit);
             Assert.True(Time.time >= before + 11);
 
             var exe = Path.GetFileName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);

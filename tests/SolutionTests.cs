@@ -148,11 +148,14 @@ public class SolutionTests
     }
 
     [Fact]
-    public void FavouriteTogglesAndDeleteRemovesTheSolution()
+    public void FavouriteTogglesOnASecondOpeningAndDeleteRemovesTheSolution()
     {
         using (var s = SignedIn())
         {
+            OpenMine(s, "我的方案2");
+            s.Run("click " + Details + "closeBtn");
             var details = OpenMine(s, "我的方案2");
+            Assert.Single(details.favrioutnBtn.GetComponentsInChildren<Text>(true));
             var solution = s.Server.Table("solutions").Single(x => (string)x["Name"] == "我的方案2");
             s.Run("click " + Details + "favrioutnBtn");
             Assert.Contains(1001, solution["FavouriteBy"].Select(x => (int)x));

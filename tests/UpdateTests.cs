@@ -15,14 +15,17 @@ public class UpdateTests
         s.Server.Data["config"]["Version"]["IsForceUpdate"] = force;
     });
 
-    /// <summary>Runs an action with no program on the PATH that could open a file or a page.</summary>
-    static void WithoutOpeners(Action action)
+    /// <summary>Runs an action with an environment variable set to a value.</summary>
+    static void With(string variable, string value, Action action)
     {
-        var path = Environment.GetEnvironmentVariable("PATH");
-        Environment.SetEnvironmentVariable("PATH", "");
+        var old = Environment.GetEnvironmentVariable(variable);
+        Environment.SetEnvironmentVariable(variable, value);
         try { action(); }
-        finally { Environment.SetEnvironmentVariable("PATH", path); }
+        finally { Environment.SetEnvironmentVariable(variable, old); }
     }
+
+    /// <summary>Runs an action with no program on the PATH that could open a file or a page.</summary>
+    static void WithoutOpeners(Action action) => With("PATH", "", action);
 
     [Fact]
     public void SameVersionOpensTheFirstPanel()
@@ -61,19 +64,18 @@ public class UpdateTests
     }
 
     [Fact]
-    public void DownloadFillsTheProgressAndAFailedInstallIsReported()
+    public void DownloadButtonSavesTheInstallerInDownloadsAndAFailedInstallIsReported()
     {
         using (var s = Newer(false))
         {
             var panel = s.Find<UpdatePanel>(Panel);
-            var target = Path.Combine(UnityEngine.Application.persistentDataPath, "Downloads", "HomeDesignSetup.msi");
-            WithoutOpeners(() =>
-            {
-                panel.StartDownload(target);
-                s.Settle();
-            });
+            var home = UnityEngine.Application.persistentDataPath;
+            Directory.CreateDirectory(Path.Combine(home, "Downloads"));
+            With("HOME", home, () => WithoutOpeners(() => s.Run("click " + Panel + "DownLoadButton")));
             var served = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "files", "installer", "HomeDesignSetup.msi"));
-            Assert.Equal(served, File.ReadAllBytes(target));
+            // the program joins the name on with Windows' separator
+            Assert.Equal(served, File.ReadAllBytes(Path.Combine(home, "Downloads\\HomeDesignSetup.msi")));
+            Assert.Equal("下载更新", panel.TitleText.text);
             Assert.Equal(panel.ProcessSlider.maxValue, panel.ProcessSlider.value);
             Assert.Equal("100.00%", panel.ProcessText.text);
             Assert.Equal("Total:0.12Mb", panel.TotalText.text);

@@ -83,6 +83,7 @@ namespace Server
         {
             var account = Account(call.CustomerID);
             if (account == null) return Fail("账号未登录");
+            if (UnbindsLeft(account) <= 0) return Fail("本年度解绑次数已用完");
             var device = account["Devices"].FirstOrDefault(d => (string)d["DeviceID"] == call.DeviceID);
             if (device != null) Unbind(account, (JObject)device, (string)device["DeviceName"]);
             return Ok();

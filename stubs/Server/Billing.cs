@@ -37,16 +37,15 @@ namespace Server
             });
         }
 
-        /// <summary>The status of an order: 0 waiting for payment, 1 paid (with the new expiry date).</summary>
+        /// <summary>The status of an order: no result while unpaid (nobody scans the code here), 1 paid (with the new expiry date).</summary>
         JToken OrderStatus(string path)
         {
             var order = List("orders").FirstOrDefault(o => (string)o["OrderID"] == path.Substring(path.LastIndexOf('/') + 1));
             if (order == null)
                 return new JObject { ["IsSuccess"] = true, ["JsonResult"] = new JObject { ["Status"] = 5, ["StatusDescription"] = "订单不存在" } };
-            bool paid = (bool)order["Paid"];
-            var result = new JObject { ["Status"] = paid ? 1 : 0, ["StatusDescription"] = paid ? "支付完成" : "等待支付" };
-            if (paid) result["TransResult"] = new JObject { ["MemberShipExpriedOn"] = Account((int)order["CustomerID"])["MemberShipExpriedOn"] };
-            return new JObject { ["IsSuccess"] = true, ["JsonResult"] = result };
+            if (!(bool)order["Paid"]) return new JObject { ["IsSuccess"] = true };
+            var expiry = new JObject { ["MemberShipExpriedOn"] = Account((int)order["CustomerID"])["MemberShipExpriedOn"] };
+            return new JObject { ["IsSuccess"] = true, ["JsonResult"] = new JObject { ["Status"] = 1, ["StatusDescription"] = "支付完成", ["TransResult"] = expiry } };
         }
 
         /// <summary>Marks an order paid and extends its account's membership. Only an in-process caller can.</summary>
