@@ -5,13 +5,82 @@ using System.Collections.Generic;
 /// </summary>
 public class Products
 {
-    public int ID;
+    public string ID;
     public string Name;
     public string BrandName;
     public int CategoryID;
     public int ProductCompanyID;
     public string SmallImageURL;
     public double DefaultFinallyPrice;
+    public int DefaultPriceID;
+    public int proSort;
+    public bool isMiniVersion;
+    public bool CanUseIn3D;
+    public float ModelLength;
+    public float ModelWidth;
+    public float ModelHeight;
+    public List<ProductModels> ModelList = new List<ProductModels>();
+}
+
+/// <summary>
+/// 产品规格（模型）：尺寸（毫米）、俯视图、模型文件与贴图
+/// </summary>
+public class ProductModels
+{
+    public string ID;
+    public float Length;
+    public float Weight;
+    public float Height;
+    public string PlanformUrl;
+    public string U3DFileUrl;
+    public List<ProductModelTextures> ModelMakeUPList = new List<ProductModelTextures>();
+}
+
+/// <summary>
+/// 规格的贴图（材质）
+/// </summary>
+public class ProductModelTextures
+{
+    public string ID;
+}
+
+/// <summary>
+/// 产品在设计中的分类（Products.proSort）
+/// </summary>
+public static class ProduceSortList
+{
+    public const int defaultCommon = 0;
+    public const int defaultQiangZhiID = 1;
+    public const int defaultZhengQiang = 2;
+    public const int defaultQiangZhuanID = 3;
+    public const int defaultTiJiaoXian = 4;
+    public const int defaultDingXian = 5;
+    public const int defaultDiBanID = 6;
+    public const int defaultDiZhuanID = 7;
+    public const int defaultDiJiaoID = 8;
+    public const int defaultTianHuaBanID = 9;
+    public const int defaultDingQi = 10;
+    public const int defaultKouBan = 11;
+    public const int defaultYaoXian = 12;
+    public const int defaultGuiZaoNiChanPin = 13;
+    public const int defaultGuiZaoNiSuCai = 14;
+    public const int defaultMenID = 15;
+    public const int defaultChuangID = 16;
+    public const int defaultLuoDiChuangID = 17;
+    public const int defultYangTai = 18;
+    public const int defaultWallHole = 19;
+    public const int defaultBedID = 20;
+    public const int defaultShiPinID = 21;
+    public const int defaultDiTanID = 22;
+    public const int defaultPinHua = 23;
+    public const int defaultHuanRaoZhuo = 24;
+    public const int defaultHuanRaoYi = 25;
+    public const int defaultDiaoDengID = 26;
+    public const int defaultDiaoDing = 27;
+    public const int defaultXiDingDengID = 28;
+    public const int defaultLiang = 29;
+    public const int defaultZhuZi = 30;
+    public const int defaultDiTai = 31;
 }
 
 /// <summary>
@@ -61,16 +130,11 @@ public class ServiceResponseProductModelData
 /// <summary>
 /// 产品详情
 /// </summary>
-public class ServiceResponseProductData
+public class ServiceResponseProductData : Products
 {
-    public int ID;
-    public string Name;
-    public string BrandName;
     public string SeriesName;
-    public int CategoryID;
     public string CompanyAccountManagePhone;
     public string ImageURL;
-    public double DefaultFinallyPrice;
     public List<ServiceResponseProductModelData> Models = new List<ServiceResponseProductModelData>();
 }
 

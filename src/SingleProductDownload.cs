@@ -14,9 +14,9 @@ public class SingleProductDownload : MonoBehaviour
     /// <summary>
     /// 下载模型文件，完成后回调本地路径
     /// </summary>
-    public IEnumerator _download_unityWebRequest(string url, int timeout, int productID, Action<string> onDownloaded)
+    public IEnumerator _download_unityWebRequest(string url, int timeout, string productID, Action<string> onDownloaded)
     {
-        string path = ShareMethods.ReturnChoosePath(url, productID.ToString());
+        string path = ShareMethods.ReturnChoosePath(url, productID);
         if (!File.Exists(path))
         {
             // 先写临时文件，完整下载后再改名，中断的下载不会被当作缓存

@@ -17,6 +17,36 @@ public class HouseLayoutSolutionDto
     public List<RoomProSubTexDto> roomProSubTexs = new List<RoomProSubTexDto>();
     public List<SolutionProductDto> ProductsList = new List<SolutionProductDto>();
     public List<AiRoomDto> AiRooms = new List<AiRoomDto>();
+    public List<RoomWallDto> WallList = new List<RoomWallDto>();
+    public List<RoomPointDto> PointList = new List<RoomPointDto>();
+    public List<RoomProductDto> RoomProductDtoList = new List<RoomProductDto>();
+    public List<HouseUsedCustomImage> HouseUsedCustomImage = new List<HouseUsedCustomImage>();
+    public int DisplayType;
+    public float Scale = 1;
+    public float houseHeight;
+    public string originalGUID;
+
+    /// <summary>
+    /// 房间（按 GUID）
+    /// </summary>
+    public Dictionary<string, RoomDto> getRoomDic()
+    {
+        Dictionary<string, RoomDto> dic = new Dictionary<string, RoomDto>();
+        foreach (RoomDto room in RoomList)
+            dic[room.gUID] = room;
+        return dic;
+    }
+
+    /// <summary>
+    /// 墙点（按 GUID）
+    /// </summary>
+    public Dictionary<string, RoomPointDto> getPointDic()
+    {
+        Dictionary<string, RoomPointDto> dic = new Dictionary<string, RoomPointDto>();
+        foreach (RoomPointDto point in PointList)
+            dic[point.gUID] = point;
+        return dic;
+    }
 }
 
 public class RoomDto
@@ -26,6 +56,17 @@ public class RoomDto
     public int DeleteStatus;
     public int roomStyleID;
     public List<int> Products = new List<int>();
+    public string romeTypeCode;
+    public string floorTextureID;
+    public string ceilingTextureID;
+    public MyTextureDto FloorTex;
+    public float ExposureControlValue;
+    public List<string> WallGUIDList = new List<string>();
+    public List<string> PointGUIDList = new List<string>();
+    public List<string> RoomProductDtoGUIDList = new List<string>();
+    public List<BoDaXianDto> BoDaXianList = new List<BoDaXianDto>();
+    public List<CeilingPartitionDto> CeilingPartitionList = new List<CeilingPartitionDto>();
+    public List<LightDto> addLightList = new List<LightDto>();
 }
 
 /// <summary>

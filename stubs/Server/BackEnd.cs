@@ -32,6 +32,9 @@ namespace Server
             this.dataDir = dataDir ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
             foreach (var file in System.IO.Directory.GetFiles(this.dataDir, "*.json"))
                 Data[Path.GetFileNameWithoutExtension(file)] = JToken.Parse(File.ReadAllText(file));
+            // The seed solutions' house JSON files, by solution GUID, as if saved.
+            foreach (var file in System.IO.Directory.GetFiles(Path.Combine(this.dataDir, "houses"), "*.json"))
+                HouseFiles[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
             Port = port > 0 ? port : FreePort();
             listener.Prefixes.Add(Url);
             listener.Start();

@@ -1,5 +1,6 @@
 // Stand-in for the back-end's product catalogue: summaries with paging, filtering and ordering,
-// details by ID with the model file, feedback, clearing a customer's own series, buy links.
+// details by ID with the model file (for the design also its sort, size, top view and texture),
+// feedback, clearing a customer's own series, buy links.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -48,8 +49,23 @@ namespace Server
                     ImageURL = Url + (string)p["ImageURL"],
                     DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
                     Models = new[] { new { U3DFileUrl = Url + (string)p["Model"] } },
+                    proSort = (int?)p["proSort"] ?? 0,
+                    ModelList = ModelList(p),
                 }),
             });
+        }
+
+        /// <summary>For the design: the product's model (size "L_W_H" in mm, top view, model file, its texture), if it has one.</summary>
+        object[] ModelList(JToken p)
+        {
+            if (p["ModelID"] == null) return new object[0];
+            var size = ((string)p["Size"]).Split('_').Select(float.Parse).ToArray();
+            return new object[] { new
+            {
+                ID = (string)p["ModelID"], Length = size[0], Weight = size[1], Height = size[2],
+                PlanformUrl = Url + (string)p["TopView"], U3DFileUrl = Url + (string)p["Model"],
+                ModelMakeUPList = new[] { new { ID = (string)p["TextureID"], ImageURL = Url + (string)p["Texture"] } },
+            } };
         }
 
         JToken UploadFeedBackService(Call call)
