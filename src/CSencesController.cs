@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -5,8 +7,78 @@ using UnityEngine;
 /// </summary>
 public class CSencesController : MonoBehaviour
 {
+    public static CSencesController Instance;
+
     /// <summary>
     /// 当前语言
     /// </summary>
     public static string curLanguageStr = "zh-hans";
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    /// <summary>
+    /// 新建设计：按选择的绘制方式开始一个空户型，进入设计场景
+    /// </summary>
+    public void uiSelectDesignHouseLayoutInfo(string designHouseInfoJson)
+    {
+        DesignHouseLayoutInfoData info = JsonConvert.DeserializeObject<DesignHouseLayoutInfoData>(designHouseInfoJson);
+        ShareMethods.currentProgramData = new HouseLayoutSolutionDto
+        {
+            gUID = System.Guid.NewGuid().ToString(),
+            name = ShareMethods.GetHouseLayoutSolutionDefName(),
+            ProviderVersion = info.ProvideVersion,
+        };
+        SceneSwitchEventHandler.CallSwitchScenes(1, true);
+    }
+
+    /// <summary>
+    /// 已取得详情的产品
+    /// </summary>
+    public Products fnGetProducts(string productID, object arg1 = null, object arg2 = null)
+    {
+        ServiceResponseProductData product;
+        return PCDatabase.allProductsDataDic.TryGetValue(productID, out product) ? product : null;
+    }
+
+    public Dictionary<string, Products> fnGetProductsByIDs(List<string> productIDs)
+    {
+        Dictionary<string, Products> products = new Dictionary<string, Products>();
+        foreach (string id in productIDs)
+        {
+            Products product = fnGetProducts(id);
+            if (product != null)
+                products[id] = product;
+        }
+        return products;
+    }
+
+    /// <summary>
+    /// 设计场景的提示
+    /// </summary>
+    public void fnNewAlertCommonToast3DToIOS(string message, int type = 0)
+    {
+        AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey(message), 2.5f);
+    }
+}
+
+/// <summary>
+/// 户型绘制方式：1 2D
+/// </summary>
+public enum EDrawWay
+{
+    P2D = 1,
+}
+
+/// <summary>
+/// 新建设计的户型信息
+/// </summary>
+public class DesignHouseLayoutInfoData
+{
+    public int ProvideVersion;
+    public string ScanningJsonUrl;
+    public int mobileSelectDrawType;
+    public string ScanningID;
 }

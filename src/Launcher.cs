@@ -1,5 +1,7 @@
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Launch
@@ -7,20 +9,13 @@ namespace Launch
     /// <summary>
     /// The start of the program: creates what scene 0 holds, then checks the version; the first
     /// panel of the edition named in settings ("App": "YZAapp" designer, "ZXB" factory) follows.
+    /// When a scene loads, it creates that scene's objects: the home (0) or the design scene (1).
     /// </summary>
     public class Launcher : MonoBehaviour
     {
         private void Awake()
         {
-            GameObject root = new GameObject("MobileCanvas");
-            root.AddComponent<Canvas>();
-            CanvasScaler scaler = root.AddComponent<CanvasScaler>();
-            scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-            scaler.referenceResolution = new Vector2(1920, 1080);
-            SceneData.ApplyHome(root.transform);
-            GameObject canvas = new GameObject("Canvas");
-            canvas.AddComponent<Canvas>();
-            canvas.AddComponent<CanvasScaler>();
+            CreateCanvases();
             GameObject eventSystem = new GameObject("EventSystem");
             eventSystem.AddComponent<EventSystem>();
             DontDestroyOnLoad(eventSystem);
@@ -33,9 +28,46 @@ namespace Launch
             managers.AddComponent<CUserInterface>();
             managers.AddComponent<UIManger>();
             PCExampleClass.current = new PCExampleClass();
+            SceneManager.sceneLoaded += OnSceneLoaded;
 
             UIManger.Instance.OpenPanel<LoadingPanel>();
             PCController.pcController.checkVersion(UIManger.Instance.myCheckVersionCallback);
+        }
+
+        /// <summary>
+        /// The canvas of the panels (MobileCanvas, in both scenes) and the overlay canvas.
+        /// </summary>
+        static void CreateCanvases()
+        {
+            GameObject root = new GameObject("MobileCanvas");
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasScaler>();
+            PanelManger.GetRoot();
+            SceneData.ApplyHome(root.transform);
+            GameObject canvas = new GameObject("Canvas");
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+        }
+
+        static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            CreateCanvases();
+            UIManger.Instance.OpenPanel<LoadingPanel>();
+            if (scene.buildIndex == 1)
+            {
+                new GameObject("PCCanvas").AddComponent<Canvas>();
+                GameObject design = new GameObject("DesignScene");
+                design.AddComponent<ShareMethods>();
+                design.AddComponent<CSencesController>();
+                design.AddComponent<DrawRoomScript>();
+                UIBaseManger.GetWindow<TopOpratePanel>();
+            }
+            else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))
+            {
+                PersonHomePanel home = UIManger.Instance.OpenPanel<PersonHomePanel>();
+                home.ReceivePersonInfo(JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr()));
+                home.Open();
+            }
         }
     }
 }

@@ -47,6 +47,11 @@ public class PersonHomePanel : UIView
         SolutionStoreBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<SolutionStorePanel>().Open());
         HouseAuditBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<HouseAuditPanel>().Open());
         DeviceManageBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<DeviceManagePanel>().Open());
+        designBtn.onValueChanged.AddListener(isOn =>
+        {
+            if (isOn)
+                PanelManger.CombineInfo();
+        });
         singleItemBtn.onValueChanged.AddListener(isOn =>
         {
             if (isOn)

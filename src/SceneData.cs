@@ -36,6 +36,10 @@ public static class SceneData
         foreach (Transform tip in new[] { check.FailTipTrans, check.SucessTipTrans, check.SuceessPanelTrans })
             tip.gameObject.SetActive(false);
 
+        // 更新：说明文字在自己的区域里（下载时隐藏的是这个区域）
+        UpdatePanel update = Panel<UpdatePanel>(canvas);
+        update.AlertText.transform.SetParent(update.transform.Find("AlertContent"), false);
+
         Resources.prefabLoaded = ApplyPrefab;
     }
 

@@ -24,9 +24,29 @@ public class ShareMethods : MonoBehaviour
         shareMethods = this;
     }
 
-    public void AddLogStrMessage(string message)
+    /// <summary>
+    /// 当前选中的房间
+    /// </summary>
+    public static string currentClickRoomGUID;
+
+    public void AddLogStrMessage(string message, bool isSendLog = true)
     {
         logStr = logStr + " \r\n" + message;
+    }
+
+    public static RoomDto GetRoomDtoDataByGUID(string guid)
+    {
+        return currentProgramData.RoomList.Find(room => room != null && room.gUID == guid);
+    }
+
+    public static RoomWallDto GetWallDataByGUID(string guid)
+    {
+        return currentProgramData.WallList.Find(wall => wall != null && wall.gUID == guid);
+    }
+
+    public static RoomProductDto GetProductDataByGUID(string guid)
+    {
+        return currentProgramData.RoomProductDtoList.Find(product => product != null && product.gUID == guid);
     }
 
     /// <summary>

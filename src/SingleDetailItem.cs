@@ -19,7 +19,7 @@ public class SingleDetailItem : UIView
     public override void Init()
     {
         CloseBtn.onClick.AddListener(Close);
-        Show3DBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<ProductShow3DPanel>().OpenShow3D(product.Name, product.BrandName, product.ID));
+        Show3DBtn.onClick.AddListener(() => UIManger.Instance.OpenPanel<ProductShow3DPanel>().OpenShow3D(product.Name, product.BrandName, int.Parse(product.ID)));
     }
 
     /// <summary>

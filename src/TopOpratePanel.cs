@@ -10,6 +10,16 @@ public class TopOpratePanel : UIBase
     public Button SaveBtn;
     public GameObject facHardTip;
 
+    /// <summary>
+    /// 回到首页
+    /// </summary>
+    public Button HomeBtn;
+
+    private void Start()
+    {
+        HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
+    }
+
     public void setSaveBtnStatus(bool status)
     {
         SaveBtn.interactable = status;

@@ -43,7 +43,7 @@ public class UpdateTests
         using (var s = Newer(false))
         {
             Assert.Null(s.Player.Find("MobileCanvas/HomePanel"));
-            Assert.StartsWith("1. 新增渲染灯光包", s.Text(Panel + "AlertText"));
+            Assert.StartsWith("1. 新增渲染灯光包", s.Text(Panel + "AlertContent/AlertText"));
             s.Run("click " + Panel + "CancelBtn");
             Assert.Null(s.Player.Find(Panel));
             Assert.NotNull(s.Player.Find("MobileCanvas/HomePanel"));
@@ -58,7 +58,7 @@ public class UpdateTests
             Assert.Null(s.Player.Find(Panel + "CancelBtn"));
             s.Server.Data["config"]["Version"]["UpdateNotes"] = "必须更新";
             s.Run("click " + Panel + "CloseBtn");
-            Assert.Equal("必须更新", s.Text(Panel + "AlertText"));
+            Assert.Equal("必须更新", s.Text(Panel + "AlertContent/AlertText"));
             Assert.Null(s.Player.Find("MobileCanvas/HomePanel"));
         }
     }
@@ -75,6 +75,7 @@ public class UpdateTests
             var served = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "files", "installer", "HomeDesignSetup.msi"));
             // the program joins the name on with Windows' separator
             Assert.Equal(served, File.ReadAllBytes(Path.Combine(home, "Downloads\\HomeDesignSetup.msi")));
+            Assert.True(panel.gameObject.activeSelf);
             Assert.Equal("下载更新", panel.TitleText.text);
             Assert.Equal(panel.ProcessSlider.maxValue, panel.ProcessSlider.value);
             Assert.Equal("100.00%", panel.ProcessText.text);

@@ -92,8 +92,10 @@ namespace PlayerHost
         /// <summary>An exception in a handler is logged and the frame loop goes on, as Unity's event system does.</summary>
         string Act(string cmd, GameObject go, string arg)
         {
+            EventSystem.pointerTarget = go;
             try { return Dispatch(cmd, go, arg); }
             catch (Exception ex) { Debug.LogException(ex); return ""; }
+            finally { EventSystem.pointerTarget = null; }
         }
 
         string Dispatch(string cmd, GameObject go, string arg)

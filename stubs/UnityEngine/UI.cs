@@ -74,6 +74,25 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
         void OnEnable() => current = this;
         void OnDisable() { if (current == this) current = null; }
+        public GameObject currentSelectedGameObject { get; set; }
+        /// <summary>The object the host's pointer acts on (click, drag), while it acts.</summary>
+        public static GameObject pointerTarget;
+        /// <summary>True while the pointer acts on an object under a Canvas.</summary>
+        public bool IsPointerOverGameObject()
+        {
+            for (var t = pointerTarget?.transform; t != null; t = t.parent)
+                if (t.gameObject.components.Exists(c => c is Canvas)) return true;
+            return false;
+        }
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = pointerTarget });
+        }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
     }
 
     public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
