@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -61,6 +62,14 @@ public class CSencesController : MonoBehaviour
     public void fnNewAlertCommonToast3DToIOS(string message, int type = 0)
     {
         AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey(message), 2.5f);
+    }
+
+    /// <summary>
+    /// 造型墙的分类 ID
+    /// </summary>
+    public void fnZaoXingQiangCategory(out List<string> categorys)
+    {
+        categorys = PCDatabase.allD3ProductCategoryDic.Values.Where(category => category.Value == "造型墙").Select(category => category.ID.ToString()).ToList();
     }
 }
 

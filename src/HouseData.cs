@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -194,4 +195,30 @@ public class LightDto
     public float brightness;
     public bool isWindowsLight;
     public bool openAffectReflections;
+    public bool isSun;
+    public float spotAngle;
+
+    /// <summary>
+    /// 默认设置（JSON），恢复默认时用
+    /// </summary>
+    public string defJsonStr;
+
+    /// <summary>
+    /// 记下当前设置为默认设置
+    /// </summary>
+    public void saveDefJsonStr()
+    {
+        defJsonStr = null;
+        defJsonStr = JsonConvert.SerializeObject(this);
+    }
+}
+
+/// <summary>
+/// 渲染灯光包
+/// </summary>
+public enum RenderLightPackage
+{
+    Real,
+    CVRenderNormalGamma22,
+    CVRenderHandleGamma22,
 }

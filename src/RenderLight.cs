@@ -288,10 +288,9 @@ public partial class RenderLight : MonoBehaviour
                                         lightDto.angle = -DrawRoomScript.drawRoomScript.shareMathD.anglefromLine(beginCode.MyV2(), endCode.MyV2());
                                     }
                                     lightDto.size = width.ToString() + "_" + height.ToString();
-                                    // Mathf.Sin takes radians, so this uses sin(60 rad) ≈ -0.305.
-                                    // The offset is therefore negative, and MoveTowards moves the
-                                    // light away from centerVector by about 0.03 times the height.
-                                    float offTpM = Mathf.Sin(60) * height / 10;
+                                    // The light moves from the outer point toward the inner one
+                                    // by sin(60°) times a tenth of the height.
+                                    float offTpM = Mathf.Sin(60 * Mathf.Deg2Rad) * height / 10;
                                     centerVector2 = Vector3.MoveTowards(centerVector2, centerVector, offTpM);
                                     lightDto.coordinate = centerVector2.x.ToString() + "_" + centerVector2.y.ToString();
                                     // Raises the light to the middle of the window height.

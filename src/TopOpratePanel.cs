@@ -15,9 +15,31 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button HomeBtn;
 
+    /// <summary>
+    /// 默认灯光与所用的灯光包
+    /// </summary>
+    public Button DefaultLightBtn;
+    public Dropdown LightPackageDropdown;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
+        DefaultLightBtn.onClick.AddListener(SetDefaultLights);
+    }
+
+    /// <summary>
+    /// 按所选灯光包为 3D 中的房间生成默认灯光，存入房间数据
+    /// </summary>
+    void SetDefaultLights()
+    {
+        RoomDto room = ShareMethods.GetRoomDtoDataByGUID(ShareMethods.currentClickRoomGUID);
+        if (room == null)
+        {
+            CSencesController.Instance.fnNewAlertCommonToast3DToIOS("需选中一间房间");
+            return;
+        }
+        RenderLight.setDefaultByCV(room, (RenderLightPackage)LightPackageDropdown.value);
+        CSencesController.Instance.fnNewAlertCommonToast3DToIOS("默认灯光：" + room.addLightList.Count + " 盏");
     }
 
     public void setSaveBtnStatus(bool status)
