@@ -42,4 +42,23 @@ public class CUserInterface : MonoBehaviour
         if (!ZFTools.IsCurrentScene(0))
             SceneManager.LoadScene(0);
     }
+
+    /// <summary>
+    /// 在设计场景保存当前方案（另存为打开的方案存成新方案）；自动保存时不转圈
+    /// </summary>
+    public void fnSaveProgramData()
+    {
+        HouseLayoutSolutionDto data = ShareMethods.currentProgramData;
+        if (PCController.openExistingStateID == 1)
+        {
+            data.gUID = System.Guid.NewGuid().ToString();
+            PCController.openExistingStateID = 0;
+        }
+        PCController.saveStatus = 1;
+        UIBaseManger.GetWindow<TopOpratePanel>().setSaveBtnStatus(false);
+        if (!AutoSave.autoSaving)
+            LoadingPanel.loadingPanel.openLoading();
+        // 已在服务器上的客户（ID 非 0）不随保存再发送
+        PCController.pcController.saveHouseLayoutSolution(data, ZFTools.GetCurSelectClientDataJsonStr() ?? new ClientsResponseData { ID = 1 }, new System.Collections.Generic.List<string>());
+    }
 }

@@ -44,10 +44,13 @@ public partial class DrawRoomScript : MonoBehaviour
     }
 
     /// <summary>
-    /// 进入设计场景：新建设计画空户型，打开已有方案时读取方案文件
+    /// 进入设计场景：工厂硬装方案显示其提示；新建设计画空户型，打开已有方案时读取方案文件
     /// </summary>
     private void Start()
     {
+        isDisplayFacHard = !PCController.isNewBuildBtnClick && PCController.openExistingDisplayFactoryHard;
+        isSaveAsFacHard = isDisplayFacHard && PCController.openExistingStateID == 1;
+        UIBaseManger.GetWindow<TopOpratePanel>().facHardTip.SetActive(isDisplayFacHard);
         if (PCController.isNewBuildBtnClick)
             Draw2DHouse();
         else

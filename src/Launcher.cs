@@ -60,6 +60,7 @@ namespace Launch
                 design.AddComponent<ShareMethods>();
                 design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
+                design.AddComponent<AutoSave>();
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

@@ -438,4 +438,13 @@ public partial class PCController : MonoBehaviour
     {
         UnityToService.unityToService.RenderStatusService(customerID, cloudRenderIDs, Reply(callback, true), Reply(callback, false));
     }
+
+    /// <summary>
+    /// 分享方案，应答交给 shareHouseCallBack
+    /// </summary>
+    public void personShareHouseLayoutSolution(string solutionGUID)
+    {
+        UnityToService.unityToService.ShareHouseLayoutSolutionService(solutionGUID,
+            Reply<SaveRoomSolutionResponseData>(shareHouseCallBack, true), Reply<SaveRoomSolutionResponseData>(shareHouseCallBack, false));
+    }
 }

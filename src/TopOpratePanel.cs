@@ -15,9 +15,22 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button HomeBtn;
 
+    /// <summary>
+    /// 分享方案
+    /// </summary>
+    public Button ShareBtn;
+
+    /// <summary>
+    /// 图库
+    /// </summary>
+    public Button PictureBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
+        SaveBtn.onClick.AddListener(() => UIBaseManger.GetWindow<SaveWithEditPanel>().Open());
+        ShareBtn.onClick.AddListener(() => UIBaseManger.GetWindow<ShareHousePanel>().Open());
+        PictureBtn.onClick.AddListener(() => UIBaseManger.GetWindow<PictureLibraryPanel>().Open(""));
     }
 
     public void setSaveBtnStatus(bool status)

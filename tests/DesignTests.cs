@@ -10,14 +10,14 @@ public class DesignTests
     public const string Plan = "DesignScene/houseParent/";
     public const string LivingRoom = "a1000000-0000-4000-8000-000000000001", Bedroom = "a1000000-0000-4000-8000-000000000002";
 
-    /// <summary>Signs in, finds the sample design in my solutions and enters it.</summary>
-    public static Session OpenSample()
+    /// <summary>Signs in, finds the sample design in my solutions and enters it (or saves it as, with saveAsBtn).</summary>
+    public static Session OpenSample(string button = "enterBtn")
     {
         var s = new Session();
         s.SignIn();
         s.Run("type " + Mine + "mInput 设计示例");
         s.Player.Do("click", s.Player.Find(Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>().Single(n => n.nameText.text == "设计示例").gameObject);
-        s.Run("click MobileCanvas/ViewSolutionsDetailsPanel/enterBtn");
+        s.Run("click MobileCanvas/ViewSolutionsDetailsPanel/" + button);
         return s;
     }
 

@@ -150,12 +150,20 @@ namespace Server
             return Ok(Url + "files/pano/" + call.Arg<string>("ImageGUID") + "/index.html");
         }
 
-        /// <summary>A solution's house JSON: the one last saved, or one made from the solution's record.</summary>
+        /// <summary>
+        /// A solution's house JSON: the one last saved (a seed house without images gets the
+        /// solution's gallery), or one made from the solution's record.
+        /// </summary>
         byte[] HouseFile(string name)
         {
             string guid = name.Substring(0, name.Length - ".json".Length);
-            if (HouseFiles.TryGetValue(guid, out var saved)) return System.Text.Encoding.UTF8.GetBytes(saved);
             var s = Solution(guid);
+            if (HouseFiles.TryGetValue(guid, out var saved))
+            {
+                var seed = JObject.Parse(saved);
+                if (seed["solutionTextures"] == null && s != null) seed["solutionTextures"] = Textures(s);
+                return System.Text.Encoding.UTF8.GetBytes(seed.ToString());
+            }
             if (s == null) return null;
             var house = new JObject
             {
@@ -164,18 +172,22 @@ namespace Server
                 ["name"] = s["Name"],
                 ["ProviderVersion"] = Field(s, "ProviderVersion"),
                 ["RoomList"] = new JArray(new JObject { ["gUID"] = guid + "-room", ["name"] = "客厅", ["DeleteStatus"] = 0 }),
-                ["solutionTextures"] = new JArray(Images(s).Select(i => new JObject
-                {
-                    ["gUID"] = i["GUID"],
-                    ["isMainPhoto"] = i["IsMainImage"],
-                    ["Type"] = i["Type"],
-                    ["downLoadUrl"] = Url + (string)i["ImageURL"],
-                    ["downLoadAllUrl"] = Url + (string)i["ImageURL"],
-                    ["SmallImageUrl"] = Url + (string)i["SmallImageURL"],
-                })),
+                ["solutionTextures"] = Textures(s),
             };
             return System.Text.Encoding.UTF8.GetBytes(house.ToString());
         }
+
+        /// <summary>The solution's gallery as the house JSON's images.</summary>
+        JArray Textures(JObject s) => new JArray(Images(s).Select(i => new JObject
+        {
+            ["gUID"] = i["GUID"],
+            ["isMainPhoto"] = i["IsMainImage"],
+            ["Type"] = i["Type"],
+            ["CloudRenderID"] = i["CloudRenderID"] ?? 0,
+            ["downLoadUrl"] = Url + (string)i["ImageURL"],
+            ["downLoadAllUrl"] = Url + (string)i["ImageURL"],
+            ["SmallImageUrl"] = Url + (string)i["SmallImageURL"],
+        }));
     
         /// <summary>
         /// Saves the customer's own solution: name, main image, the uploaded files by key (the house
@@ -231,6 +243,16 @@ namespace Server
             });
         }
     
+        /// <summary>Shares the customer's saved solution; one not saved yet (or another's) is refused.</summary>
+        JToken ShareHouseLayoutSolutionService(Call call)
+        {
+            var s = Solution(call.Arg<string>("solutionGUID"));
+            if (s == null) return Fail("请先保存方案");
+            if ((int)s["OwnerCustomerID"] != call.CustomerID) return Fail("只能分享自己的方案");
+            s["Shared"] = true;
+            return Ok(new { });
+        }
+
         /// <summary>Stores the adjusted big and small JPGs as the image's new files.</summary>
         JToken UpdateImageWithFilterService(Call call)
         {
