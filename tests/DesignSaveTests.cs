@@ -117,4 +117,18 @@ public class DesignSaveTests
             Assert.Equal(s.Server.Url + (string)image["ImageURL"], ClickPhotoPanel.Instance.url);
         }
     }
+
+    [Fact]
+    public void SaveFromAnUnboundDeviceLeavesTheDesignAfterTheAlert()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            ((JArray)s.Server.Account(1001)["Devices"]).Where(d => (string)d["DeviceID"] == ZFTools.GetDeviceID()).ToList().ForEach(d => d.Remove());
+            SaveAs(s, "样板间改");
+            Assert.StartsWith("您的账户在另一个电脑登录", s.Text("MobileCanvas/GlobalAlterPanel/ContentText"));
+            Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+            s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
+            Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        }
+    }
 }
