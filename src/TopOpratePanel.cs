@@ -21,10 +21,23 @@ public class TopOpratePanel : UIBase
     public Button DefaultLightBtn;
     public Dropdown LightPackageDropdown;
 
+    /// <summary>
+    /// 分享方案
+    /// </summary>
+    public Button ShareBtn;
+
+    /// <summary>
+    /// 图库
+    /// </summary>
+    public Button PictureBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
         DefaultLightBtn.onClick.AddListener(SetDefaultLights);
+        SaveBtn.onClick.AddListener(() => UIBaseManger.GetWindow<SaveWithEditPanel>().Open());
+        ShareBtn.onClick.AddListener(() => UIBaseManger.GetWindow<ShareHousePanel>().Open());
+        PictureBtn.onClick.AddListener(() => UIBaseManger.GetWindow<PictureLibraryPanel>().Open(""));
     }
 
     /// <summary>
