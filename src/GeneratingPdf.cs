@@ -1,23 +1,17 @@
 using System;
 using System.IO;
 using System.Resources;
-using Ionic.Zip;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using System.Collections.Generic;
-using GbxrManager.GbxrAPI;
 
 using Document = iTextSharp.text.Document;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 using Image = iTextSharp.text.Image;
 using Font = iTextSharp.text.Font;
-using uPlus;
 using System.Linq;
-using i5.Toolkit.Core.ServiceCenter;
-using i5.Toolkit.Core.ExperienceCenter;
-using GbxrManager.UploadAPI;
 using System.Runtime.InteropServices.ComTypes;
 
 //生成pdf需要用到
@@ -108,7 +102,7 @@ public class GeneratingPdf
                 SetTitleIcon();
             }
         }
-        Paragraph title = new Paragraph(ExprotDataSource.companyName + "\n\n", new Font(baseFont, 70, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK));
+        Paragraph title = new Paragraph(ExprotDataSource.companyName + "\n\n", new Font(baseFont, 70, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black));
         title.Alignment = Element.ALIGN_CENTER;
         document.Add(title);
         PdfPCell cell = null;
@@ -119,11 +113,11 @@ public class GeneratingPdf
         var widths = new float[] { 1025, 1025 };
         pdfPTablePeople.SetWidthPercentage(widths, rectPageSize);
 
-        cell = new PdfPCell(new Paragraph(MultilingualController.GetLocalizationStringByKey("业务员信息"), new Font(baseFont, 35, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK)));//标题字体
+        cell = new PdfPCell(new Paragraph(MultilingualController.GetLocalizationStringByKey("业务员信息"), new Font(baseFont, 35, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black)));//标题字体
         cell.BorderColor = new BaseColor(255, 255, 255);
         pdfPTablePeople.AddCell(cell);
 
-        cell = new PdfPCell(new Paragraph(MultilingualController.GetLocalizationStringByKey("客户信息"), new Font(baseFont, 35, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK)));//标题字体
+        cell = new PdfPCell(new Paragraph(MultilingualController.GetLocalizationStringByKey("客户信息"), new Font(baseFont, 35, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black)));//标题字体
         cell.BorderColor = new BaseColor(255, 255, 255);
         pdfPTablePeople.AddCell(cell);
 
@@ -144,7 +138,7 @@ public class GeneratingPdf
         document.Add(paragraph);
 
         PdfPTable pdfPTable = new PdfPTable(list.Count);
-        pdfPTable.PaddingTop = 10f;					//设置表格顶部到表格第一行的间距为 10		
+        pdfPTable.DefaultCell.PaddingTop = 10f;					//设置表格顶部到表格第一行的间距为 10		
         // One width per header label; these must match list.Count, or the table's widths no longer
         // line up with its columns.
         var widthsTable = new float[] { 100f, 250, 250, 250, 100, 100, 250f, 250f, 500 };
@@ -170,7 +164,7 @@ public class GeneratingPdf
                 Paragraph p = new Paragraph(listKey[i].Remove(listKey[i].Length - 1), cellCeneerFont);
                 p.Alignment = PdfPCell.ALIGN_LEFT;
                 cell.AddElement(p);
-                cell.AddElement(new Paragraph("\n", new Font(baseFont, 20, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK)));
+                cell.AddElement(new Paragraph("\n", new Font(baseFont, 20, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black)));
 
                 pdfPTable.AddCell(cell);
                 // The header row is repeated under every group heading. Its nonzero leading gives

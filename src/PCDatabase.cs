@@ -72,4 +72,16 @@ public class PCDatabase : MonoBehaviour
         categoryProperties.Clear();
         categoryProperties.AddRange(properties);
     }
+
+    /// <summary>
+    /// 价格的材质说明（按价格ID，在已取得详情的产品中找）
+    /// </summary>
+    public string GetPriceDescription(int priceID)
+    {
+        foreach (ServiceResponseProductData product in allProductsDataDic.Values)
+            foreach (ServiceResponseProductPriceData price in product.Prices)
+                if (price.ID == priceID)
+                    return price.MaterialDescription;
+        return "";
+    }
 }

@@ -136,6 +136,7 @@ public class ServiceResponseProductData : Products
     public string CompanyAccountManagePhone;
     public string ImageURL;
     public List<ServiceResponseProductModelData> Models = new List<ServiceResponseProductModelData>();
+    public List<ServiceResponseProductPriceData> Prices = new List<ServiceResponseProductPriceData>();
 }
 
 public class GetProductDetailsResultData
@@ -166,4 +167,21 @@ public class LittleAppUrlData
     public string ProductName;
     public int BuyNum;
     public string Url;
+}
+
+/// <summary>
+/// 产品的价格（规格）：描述（“名称:值”以空格分隔）、售价、单位、材质说明、编码、体积、包装数、重量
+/// </summary>
+public class ServiceResponseProductPriceData
+{
+    public int ID;
+    public int ProductID;
+    public string Description;
+    public double FinallyPrice;
+    public string Unit;
+    public string MaterialDescription;
+    public string ProductCode;
+    public double VolumeCubicMeter;
+    public int PackageCount;
+    public double WeightKG;
 }

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
 using System;
-using Ookii.Dialogs;
 using UnityEngine.UI;
-using ZFBrowser;
 using Newtonsoft.Json;
 using UnityEngine.EventSystems;
-using ZF.BGUtils;
-using AnotherFileBrowser.Windows;
 using UnityEngine.Networking;
 
 /// <summary>

@@ -242,7 +242,7 @@ public class QuotationProductNode : MonoBehaviour
             }
             totalCount = value;
             // This stores the clamped value, so the shown total is never negative.
-            TotalContent = value.ToString();
+            TotalContent = value.ToString("F2");
         }
     }
 
@@ -319,7 +319,7 @@ public class QuotationProductNode : MonoBehaviour
             {
                 if (!PCController.DisplayLogoOnQuotation)
                 {
-                    node[i].ContactButton.gameObject.SetActive(false);
+                    node[i].Logoimage.gameObject.SetActive(false);
                 }
                 else
                 {
@@ -501,7 +501,7 @@ public class QuotationProductNode : MonoBehaviour
         {
             ZFTools.OpenLoadingPanel(MultilingualController.GetLocalizationStringByKey("正在上传..."));
             //上传该产品的图片到服务器上
-            PCController.pcController.personUploadFiles(ImagePath, this.name, delegate (bool n, UploadFilesReponseData tempData)
+            PCController.pcController.personUploadFiles(ImagePath, System.IO.Path.GetFileName(ImagePath), delegate (bool n, UploadFilesReponseData tempData)
             {
                 if (n && tempData != null && tempData.IsOperationSuccess)
                 {

@@ -40,6 +40,10 @@ public static class SceneData
         UpdatePanel update = Panel<UpdatePanel>(canvas);
         update.AlertText.transform.SetParent(update.transform.Find("AlertContent"), false);
 
+        // 单品详情：价格详情的文字模板是列表的第一个子节点
+        PriceDetailNode priceDetail = Panel<SingleDetailItem>(canvas).PriceDetail;
+        priceDetail.txtPrefab.transform.SetParent(priceDetail.detailParent, false);
+
         Resources.prefabLoaded = ApplyPrefab;
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// 保存图片到本机（图片文件夹）
@@ -35,5 +36,22 @@ public class SelectPicturePanel : MonoBehaviour
         ZFTools.FileWrite(path, texture.EncodeToJPG(100));
         ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("图片已保存") + ": " + path);
         return path;
+    }
+
+    /// <summary>
+    /// 打开文件对话框选一张本机图片：文件名框里填路径，点“打开”后回调（图片、路径、true）
+    /// </summary>
+    public InputField FileNameInput;
+    public Button OpenBtn;
+
+    public void OpenDiaogBack(Action<Texture2D, string, bool> callBack)
+    {
+        OpenBtn.onClick.RemoveAllListeners();
+        OpenBtn.onClick.AddListener(() =>
+        {
+            Texture2D texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(FileNameInput.text));
+            callBack(texture, FileNameInput.text, true);
+        });
     }
 }

@@ -104,4 +104,13 @@ public class ShareMethods : MonoBehaviour
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
     }
+
+    /// <summary>
+    /// 当前账号的公司是否为 SolriTia（其报价单不放公司图标）
+    /// </summary>
+    public static bool curCompanyIsSolriTia_PC()
+    {
+        MutilDeviceLoginReponseResultData user = Newtonsoft.Json.JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr());
+        return user != null && string.Equals(user.CompanyName, "SolriTia", StringComparison.OrdinalIgnoreCase);
+    }
 }

@@ -13,6 +13,7 @@ public class SingleDetailItem : UIView
     public RawImage ProductImage;
     public Button CloseBtn;
     public Button Show3DBtn;
+    public PriceDetailNode PriceDetail;
 
     private ServiceResponseProductData product;
 
@@ -48,6 +49,8 @@ public class SingleDetailItem : UIView
         NameText.text = product.Name;
         BrandText.text = product.BrandName;
         PriceText.text = string.Format("¥{0:F2}", product.DefaultFinallyPrice);
+        ServiceResponseProductPriceData price = product.Prices.Find(p => p.ID == product.DefaultPriceID);
+        PriceDetail.SetPriceDetail(price, price == null ? "" : price.Unit, "", true);
         if (!string.IsNullOrEmpty(product.ImageURL) && gameObject.activeInHierarchy)
             StartCoroutine(PCController.pcController.downloadImageURLSetSprite(product.ImageURL, null, ProductImage, product.ID.ToString(), true, 600, 600));
     }

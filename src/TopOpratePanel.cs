@@ -15,9 +15,15 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button HomeBtn;
 
+    /// <summary>
+    /// 报价单
+    /// </summary>
+    public Button QuotationBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
+        QuotationBtn.onClick.AddListener(() => UIBaseManger.GetWindow<QuotationOrderPanel>().Open());
     }
 
     public void setSaveBtnStatus(bool status)

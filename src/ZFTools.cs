@@ -245,4 +245,24 @@ public static class ZFTools
         mipTexture.Apply();
         return mipTexture;
     }
+
+    /// <summary>
+    /// 公司图标的本地路径（按公司ID）
+    /// </summary>
+    public static string GetLogoPath(string companyId)
+    {
+        return Path.Combine(Application.persistentDataPath, "Logo", companyId + ".png");
+    }
+
+    public static bool isExit(string path)
+    {
+        return File.Exists(path);
+    }
+
+    public static Texture2D ReadTexture(string path)
+    {
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(File.ReadAllBytes(path));
+        return texture;
+    }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the back-end's product catalogue: summaries with paging, filtering and ordering,
-// details by ID with the model file (for the design also its sort, size, top view and texture),
+// details by ID with the model file and prices (for the design also its sort, size, top view and texture),
 // feedback, clearing a customer's own series, buy links.
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -48,11 +48,23 @@ namespace Server
                     CompanyAccountManagePhone = (string)p["CompanyAccountManagePhone"],
                     ImageURL = Url + (string)p["ImageURL"],
                     DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
+                    DefaultPriceID = (int?)p["DefaultPriceID"] ?? 0,
+                    ProductCompanyID = (int)p["BrandID"],
+                    Prices = Table("prices").Where(x => (int)x["ProductID"] == (int)p["ID"]).Select(Price),
                     Models = new[] { new { U3DFileUrl = Url + (string)p["Model"] } },
                     proSort = (int?)p["proSort"] ?? 0,
                     ModelList = ModelList(p),
                 }),
             });
+        }
+
+        /// <summary>A price of a product as the details give it (its ID, sale price, unit and specification).</summary>
+        static JObject Price(JToken x)
+        {
+            var price = (JObject)x.DeepClone();
+            price["ID"] = x["ProductPriceID"];
+            price["FinallyPrice"] = x["SalePrice"];
+            return price;
         }
 
         /// <summary>For the design: the product's model (size "L_W_H" in mm, top view, model file, its texture), if it has one.</summary>

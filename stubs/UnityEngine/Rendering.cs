@@ -7,6 +7,7 @@ namespace UnityEngine
 {
     public enum HideFlags { None = 0, DontSave = 52 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
     public sealed class Shader : Object
     {
@@ -36,11 +37,14 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default) =>
             new RenderTexture(width, height, depthBuffer);
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) =>
+            new RenderTexture(width, height, depthBuffer);
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
     public static class Graphics
     {
+        public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, null);
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
             var from = source is RenderTexture rt ? rt.pixels : ((Texture2D)source).GetPixels32();

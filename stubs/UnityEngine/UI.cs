@@ -8,6 +8,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
     public sealed class Canvas : Behaviour { }
 
     public sealed class CanvasGroup : Behaviour
@@ -169,12 +172,16 @@ namespace UnityEngine.UI
     public class RawImage : Graphic
     {
         public Texture texture { get; set; }
+        /// <summary>The texture drawn: Unity's white texture when none is set.</summary>
+        public Texture mainTexture => texture ? texture : Texture2D.whiteTexture;
         internal override string State() => texture ? $"{texture.width}x{texture.height}" : null;
     }
 
     public class Text : Graphic
     {
         public string text { get; set; } = "";
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor alignment { get; set; }
         internal override string State() => "\"" + text + "\"";
     }
 
