@@ -31,6 +31,11 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button PictureBtn;
 
+    /// <summary>
+    /// 报价单
+    /// </summary>
+    public Button QuotationBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
@@ -38,6 +43,7 @@ public class TopOpratePanel : UIBase
         SaveBtn.onClick.AddListener(() => UIBaseManger.GetWindow<SaveWithEditPanel>().Open());
         ShareBtn.onClick.AddListener(() => UIBaseManger.GetWindow<ShareHousePanel>().Open());
         PictureBtn.onClick.AddListener(() => UIBaseManger.GetWindow<PictureLibraryPanel>().Open(""));
+        QuotationBtn.onClick.AddListener(() => UIBaseManger.GetWindow<QuotationOrderPanel>().Open());
     }
 
     /// <summary>
