@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -61,6 +62,34 @@ public class CSencesController : MonoBehaviour
     public void fnNewAlertCommonToast3DToIOS(string message, int type = 0)
     {
         AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey(message), 2.5f);
+    }
+
+    /// <summary>
+    /// 锁定 3D 操作 / 锁定 2D 与 3D 操作
+    /// </summary>
+    public bool IsLock3D;
+    public bool IsLock2Dand3D;
+
+    public Dictionary<string, ProductModels> fnGetProductModelsByIDs(List<string> modelIDs)
+    {
+        Dictionary<string, ProductModels> models = new Dictionary<string, ProductModels>();
+        foreach (ProductModels model in PCDatabase.allProductsDataDic.Values.SelectMany(product => product.ModelList))
+            if (modelIDs.Contains(model.ID))
+                models[model.ID] = model;
+        return models;
+    }
+
+    /// <summary>
+    /// 材质（ID 以逗号分隔）
+    /// </summary>
+    public Dictionary<string, ProductModelTextures> fnGetProductModelTexturesListProductIDs(string makeupIDs)
+    {
+        List<string> ids = makeupIDs.Split(',').ToList();
+        Dictionary<string, ProductModelTextures> textures = new Dictionary<string, ProductModelTextures>();
+        foreach (ProductModelTextures texture in PCDatabase.allProductsDataDic.Values.SelectMany(product => product.ModelList).SelectMany(model => model.ModelMakeUPList))
+            if (ids.Contains(texture.ID))
+                textures[texture.ID] = texture;
+        return textures;
     }
 }
 

@@ -42,4 +42,25 @@ public class CUserInterface : MonoBehaviour
         if (!ZFTools.IsCurrentScene(0))
             SceneManager.LoadScene(0);
     }
+
+    /// <summary>
+    /// 加载面板："1" 显示（cancelType 为 ShowCancle 时可取消），"0" 关闭
+    /// </summary>
+    public static void fnSetLoading(string state)
+    {
+        if (state == "1")
+            UIManger.Instance.OpenPanel<LoadingPanel>();
+        else
+        {
+            LoadingPanel.loadingPanel.cancelType = LoadingCancelType.None;
+            LoadingPanel.loadingPanel.closeLoading();
+        }
+    }
+
+    /// <summary>
+    /// 读取可用内存（由 PCController 定时读取）
+    /// </summary>
+    public static void fnGetMemoryToIOS()
+    {
+    }
 }

@@ -102,4 +102,101 @@ public partial class DrawRoomScript : MonoBehaviour
     {
         ShareMethods.currentClickRoomGUID = room.gUID;
     }
+
+    /// <summary>
+    /// 3D 户型
+    /// </summary>
+    public CHouse3D cHouse3D => CHouse3D.cHouse3D;
+
+    public SendLogController mySendLogController = new SendLogController();
+
+    /// <summary>
+    /// 进入 3D 的协程
+    /// </summary>
+    public Coroutine go3DCoroutine;
+
+    public AppMode AppCurrentMode;
+
+    /// <summary>
+    /// 正在设置临摹底图 / 临摹底图是否显示 / 正在画房间 / 正在拖动点或墙
+    /// </summary>
+    public bool facsimileStart;
+    public bool facsimileState;
+    public bool isDrawRoom;
+    public bool isMovePointOrWall;
+    public bool isLoadHouseFromData;
+    public bool load2DOrGo3DScene;
+
+    /// <summary>
+    /// 公司所属行业（"办公"、"民用"），决定默认地面
+    /// </summary>
+    public string UserCompanyRange = "民用";
+
+    /// <summary>
+    /// 当前房间的地台数
+    /// </summary>
+    public int CurRoomhasDiTai;
+
+    /// <summary>
+    /// 墙面产品、造型墙产品的类别
+    /// </summary>
+    public List<string> wallCategorys = new List<string> { "22120", "22140" };
+    public List<string> modelingWallCategorys = new List<string>();
+
+    /// <summary>
+    /// 本次进入 3D 已创建的门窗洞
+    /// </summary>
+    public List<string> Go3DIsCreateDoorWin = new List<string>();
+
+    /// <summary>
+    /// 已作为相邻房间创建的房间
+    /// </summary>
+    public List<RoomDto> dontRenderRoom = new List<RoomDto>();
+
+    /// <summary>
+    /// 拖动时跟随鼠标的对象
+    /// </summary>
+    public GameObject followMouseGObj;
+
+    /// <summary>
+    /// 结束画房间
+    /// </summary>
+    public void EndDrawRoom()
+    {
+        isDrawRoom = false;
+    }
+
+    /// <summary>
+    /// 地面、天花的贴图：地面按所选产品，无产品时为默认地面
+    /// </summary>
+    IEnumerator SetChoose3DCeilingFloorTexture(RoomDto room)
+    {
+        GameObject ceil, floor;
+        ShareMethods.GetRoom3DCeilAnd3DFloorByRoomGUID(room.gUID, out ceil, out floor);
+        if (floor != null)
+        {
+            if (string.IsNullOrEmpty(room.floorTextureID))
+                ChangeFloorMaterial.changeFloorMaterial(floor, room);
+            else
+                floor.GetComponent<Renderer>().material.name = room.floorTextureID;
+        }
+        yield break;
+    }
+
+    /// <summary>
+    /// 墙面贴图：有墙面产品的墙用该产品，其余为默认墙面材质
+    /// </summary>
+    IEnumerator SetAllWallTexture(List<RoomWallDto> walls, Dictionary<string, Products> proDic = null)
+    {
+        foreach (RoomWallDto wall in walls ?? new List<RoomWallDto>())
+        {
+            GameObject wallObj = ShareMethods.getWallObjectByGUID(wall.gUID);
+            if (wallObj == null)
+                continue;
+            Material material = wallObj.transform.Find(wall.gUID + "_Wall").GetComponent<Renderer>().material;
+            if (!string.IsNullOrEmpty(wall.WallmeshATextureID))
+                material.name = wall.WallmeshATextureID;
+        }
+        yield break;
+    }
 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Ookii.Dialogs;
-using System.Windows.Forms;
 using DestMath;
 using UnityEngine.SceneManagement;
 using System.Linq;

@@ -97,6 +97,9 @@ public class RoomWallDoorDto
     public string doorProductID;
     public bool isGaiaDefault;
     public int DeleteStatus;
+    public double distanceFromStart;
+    public float marginFloor;
+    public string realSize;
 }
 
 public class RoomWallWindowDto
@@ -118,6 +121,9 @@ public class RoomWallHoleDto
     public string doorProductID;
     public bool isGaiaDefault;
     public int DeleteStatus;
+    public double distanceFromStart;
+    public float marginFloor;
+    public string realSize;
 }
 
 /// <summary>
@@ -137,6 +143,8 @@ public class BoDaXianDto
     public string RoomGUID;
     public int DeleteStatus;
     public MyTextureDto FloorTex;
+    public List<BoDaXianPointDto> BoDaXianPointList = new List<BoDaXianPointDto>();
+    public List<BoDaXianWallDto> BoDaXianWallList = new List<BoDaXianWallDto>();
 }
 
 /// <summary>
@@ -194,4 +202,24 @@ public class LightDto
     public float brightness;
     public bool isWindowsLight;
     public bool openAffectReflections;
+}
+
+/// <summary>
+/// 波打线的点（平面坐标，毫米）
+/// </summary>
+public class BoDaXianPointDto
+{
+    public string GUID;
+    public double X;
+    public double Y;
+}
+
+/// <summary>
+/// 波打线的一段
+/// </summary>
+public class BoDaXianWallDto
+{
+    public string GUID;
+    public string BeginPointGUID;
+    public string EndPointGUID;
 }

@@ -60,6 +60,15 @@ namespace Launch
                 design.AddComponent<ShareMethods>();
                 design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
+                design.AddComponent<GlobalObject>();
+                design.AddComponent<CHouse3D>();
+                design.AddComponent<DrawHouseImage>();
+                design.AddComponent<DrawCeilingPartition>();
+                design.AddComponent<AccurateDrawCreateGObj>();
+                design.AddComponent<CHouse3D_DragObject>();
+                design.AddComponent<GroupController>();
+                design.AddComponent<DownloadManage>();
+                design.AddComponent<DownloadAndCreateAssect>();
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

@@ -10,9 +10,22 @@ public class LoadingPanel : UIView
 
     public Text LoadingText;
 
+    /// <summary>
+    /// 取消按钮：停止进入 3D
+    /// </summary>
+    public Button CancelBtn;
+
+    public LoadingCancelType cancelType;
+
     private void Awake()
     {
         loadingPanel = this;
+        CancelBtn.onClick.AddListener(() => DrawRoomScript.drawRoomScript.stopGo3DCoroutine());
+    }
+
+    private void OnEnable()
+    {
+        CancelBtn.gameObject.SetActive(cancelType == LoadingCancelType.ShowCancle);
     }
 
     public void openLoading(string message = "")

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using UnityEngine;
 
@@ -103,5 +105,218 @@ public class ShareMethods : MonoBehaviour
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
+    }
+
+    /// <summary>
+    /// 毫米与 3D 单位（米）的比例
+    /// </summary>
+    public static float exceptNum = 1000f;
+
+    /// <summary>
+    /// 默认地砖、地板纹理尺寸（毫米）
+    /// </summary>
+    public static int defFloorTileSIze = 800;
+    public static int defFloorSize = 1000;
+
+    public static int curIsYeZhuGuide = 0;
+    public static bool isNewDrawHouseCode = true;
+    public static bool isDragWallandPoint = false;
+    public bool isAddProductGroup = false;
+    public DragArrow3D my3DDragArrow;
+    public Dictionary<string, Products> willDownloadedShiPin = new Dictionary<string, Products>();
+    public Dictionary<string, Products> willDownloadedWallShiPin = new Dictionary<string, Products>();
+
+    /// <summary>
+    /// 当前方案用到的产品
+    /// </summary>
+    public List<string> usedProductIDs = new List<string>();
+
+    public static string GetCurTime()
+    {
+        return DateTime.Now.ToString("HH:mm:ss.fff");
+    }
+
+    public void addProToUsed(string productID)
+    {
+        if (!usedProductIDs.Contains(productID))
+            usedProductIDs.Add(productID);
+    }
+
+    /// <summary>
+    /// 拼花产品（本方案无拼花数据）
+    /// </summary>
+    public bool CheckRoomProductIsPinHua(RoomProductDto roomProduct)
+    {
+        return false;
+    }
+
+    public static RoomWallDto GetWallDataByGUIDContainDelete(string guid)
+    {
+        return currentProgramData.WallList.Find(wall => wall != null && wall.gUID == guid);
+    }
+
+    public static void GetWallBeginAndEndPoint(RoomWallDto wall, out RoomPointDto begin, out RoomPointDto end)
+    {
+        begin = currentProgramData.PointList.Find(p => p.gUID == wall.BeginPointGUID);
+        end = currentProgramData.PointList.Find(p => p.gUID == wall.EndPointGUID);
+    }
+
+    /// <summary>
+    /// 点是否在墙围成的房间内（射线穿越墙段的次数为奇数）
+    /// </summary>
+    public static bool TriangleInPolygonOuterOther_lantavia(List<string> wallGUIDs, Vector2 point)
+    {
+        bool inside = false;
+        foreach (string guid in wallGUIDs)
+        {
+            RoomWallDto wall = GetWallDataByGUID(guid);
+            if (wall == null) continue;
+            GetWallBeginAndEndPoint(wall, out RoomPointDto a, out RoomPointDto b);
+            if (a == null || b == null) continue;
+            if ((a.y > point.y) != (b.y > point.y) && point.x < (b.x - a.x) * (point.y - a.y) / (b.y - a.y) + a.x)
+                inside = !inside;
+        }
+        return inside;
+    }
+
+    /// <summary>
+    /// 点是否在墙围成的房间外
+    /// </summary>
+    public static bool TriangleInPolygonOuterOther(List<string> wallGUIDs, Vector2 point)
+    {
+        return !TriangleInPolygonOuterOther_lantavia(wallGUIDs, point);
+    }
+
+    /// <summary>
+    /// 平面坐标所在的房间
+    /// </summary>
+    public static string GetLoactionInRoomInside(Vector2 point)
+    {
+        RoomDto room = currentProgramData.RoomList.Find(r => r != null && r.DeleteStatus != 1 && TriangleInPolygonOuterOther_lantavia(r.WallGUIDList, point));
+        return room == null ? "" : room.gUID;
+    }
+
+    /// <summary>
+    /// 墙两侧（A 面、B 面）的房间
+    /// </summary>
+    public static void Get2DWallMeshInRoom(RoomWallDto wall, out RoomDto left, out RoomDto right)
+    {
+        left = string.IsNullOrEmpty(wall.WallmeshARoomGuid) ? null : GetRoomDtoDataByGUID(wall.WallmeshARoomGuid);
+        right = string.IsNullOrEmpty(wall.WallmeshBRoomGuid) ? null : GetRoomDtoDataByGUID(wall.WallmeshBRoomGuid);
+    }
+
+    /// <summary>
+    /// 墙面所属房间由墙数据的 A/B 面房间给出，无需另行计算
+    /// </summary>
+    public static void SetWallMeshRoomVecDic()
+    {
+    }
+
+    public static GameObject getWallObjectByGUID(string guid)
+    {
+        return CHouse3D.all3DWallParent.Find(w => w != null && w.name == guid);
+    }
+
+    public static GameObject GetSubGameObjectBySubName(GameObject parent, string subName)
+    {
+        List<GameObject> found = GetSubGameObjectsBySubName(parent, subName);
+        return found.Count > 0 ? found[0] : null;
+    }
+
+    public static List<GameObject> GetSubGameObjectsBySubName(GameObject parent, string subName)
+    {
+        List<GameObject> found = new List<GameObject>();
+        if (parent != null)
+            foreach (Transform child in parent.GetComponentsInChildren<Transform>(true))
+                if (child != parent.transform && child.name.Contains(subName))
+                    found.Add(child.gameObject);
+        return found;
+    }
+
+    /// <summary>
+    /// 产品在 3D 中的对象（家具节点下以产品 GUID 命名）
+    /// </summary>
+    public static GameObject GetProduct3DGObj(string guid)
+    {
+        foreach (Transform child in GlobalObject.furniturePanel.GetComponentsInChildren<Transform>(true))
+            if (child.name == guid)
+                return child.gameObject;
+        return null;
+    }
+
+    /// <summary>
+    /// 门窗洞在 3D 中的对象（墙节点下以 "GUID_" 开头命名）
+    /// </summary>
+    public static GameObject GetWinAndDoor3DGObj(string guid)
+    {
+        foreach (GameObject wall in CHouse3D.all3DWallParent)
+        {
+            GameObject found = wall == null ? null : GetSubGameObjectBySubName(wall, guid + "_");
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    public static void GetRoom3DCeilAnd3DFloorByRoomGUID(string roomGUID, out GameObject ceil, out GameObject floor)
+    {
+        GameObject ceilParent = CHouse3D.all3DCeilingParent.Find(c => c != null && c.name.Contains(roomGUID));
+        GameObject floorParent = CHouse3D.all3DFloorParent.Find(f => f != null && f.name.Contains(roomGUID));
+        ceil = ceilParent == null ? null : ceilParent.transform.GetChild(0).gameObject;
+        floor = floorParent == null ? null : floorParent.transform.GetChild(0).gameObject;
+    }
+
+    /// <summary>
+    /// 按纹理尺寸（毫米）设置地面纹理的平铺
+    /// </summary>
+    public static void Refresh3DFloorMesh(GameObject floor, float texWidth, float texHeight, bool isFloor)
+    {
+        Material material = floor.GetComponent<Renderer>().material;
+        material.SetFloat("tilingX", exceptNum / texWidth);
+        material.SetFloat("tilingY", exceptNum / texHeight);
+    }
+
+    /// <summary>
+    /// 墙 A/B 面的踢脚线、顶线（以墙 GUID、面与种类命名）
+    /// </summary>
+    public static void GetWallTiJiaoXianAndDingXian(string wallGUID, string face, out GameObject tijiao1, out GameObject tijiao2, out GameObject dingx1, out GameObject dingx2, out GameObject cTijiao1, out GameObject cTijiao2)
+    {
+        GameObject wall = getWallObjectByGUID(wallGUID);
+        tijiao1 = GetSubGameObjectBySubName(wall, wallGUID + "_TiJiaoXian1" + face);
+        tijiao2 = GetSubGameObjectBySubName(wall, wallGUID + "_TiJiaoXian2" + face);
+        dingx1 = GetSubGameObjectBySubName(wall, wallGUID + "_DingXian1" + face);
+        dingx2 = GetSubGameObjectBySubName(wall, wallGUID + "_DingXian2" + face);
+        cTijiao1 = GetSubGameObjectBySubName(wall, wallGUID + "_CTiJiaoXian1" + face);
+        cTijiao2 = GetSubGameObjectBySubName(wall, wallGUID + "_CTiJiaoXian2" + face);
+    }
+
+    public List<RoomWallDto> getCurrentRoomAllWallData(RoomDto room)
+    {
+        return room.WallGUIDList.Select(GetWallDataByGUID).Where(wall => wall != null).ToList();
+    }
+
+    /// <summary>
+    /// 清空 2D 中未使用的产品记录
+    /// </summary>
+    public void clearAll2DDontUsedPro()
+    {
+        usedProductIDs.Clear();
+    }
+
+    /// <summary>
+    /// 不在该房间使用的产品 ID
+    /// </summary>
+    public List<string> getRemoveProductIDsByRoom(RoomDto room)
+    {
+        return usedProductIDs.Where(id => !currentProgramData.RoomProductDtoList.Exists(p => p != null && p.productID == id && p.RoomDtoGuid == room.gUID)).ToList();
+    }
+
+    public void clearDontUsedProByIDs(List<string> productIDs, RoomDto room)
+    {
+        usedProductIDs.RemoveAll(productIDs.Contains);
+    }
+
+    public static Ray DiliScreenPointToRay(Vector3 screenPoint, Camera camera)
+    {
+        return camera.ScreenPointToRay(screenPoint);
     }
 }

@@ -15,9 +15,15 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button HomeBtn;
 
+    /// <summary>
+    /// 进入 3D
+    /// </summary>
+    public Button Go3DBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
+        Go3DBtn.onClick.AddListener(() => DrawRoomScript.drawRoomScript.Go3D(false));
     }
 
     public void setSaveBtnStatus(bool status)

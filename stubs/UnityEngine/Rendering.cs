@@ -22,6 +22,10 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
+        public Material(Material source) { shader = source.shader; name = source.name; color = source.color; mainTexture = source.mainTexture; }
+        public Color color { get; set; } = Color.white;
+        public bool HasProperty(string name) => floats.ContainsKey(name);
+        public Texture mainTexture { get; set; }
     }
 
     public sealed class RenderTexture : Texture

@@ -19,6 +19,14 @@ namespace UnityEngine
         }
         public Vector3 localEulerAngles { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
+        public Quaternion localRotation { get => Quaternion.Euler(localEulerAngles.x, localEulerAngles.y, localEulerAngles.z); set => localEulerAngles = value.eulerAngles; }
+        /// <summary>World rotation: the parents' angles added up.</summary>
+        public Quaternion rotation
+        {
+            get { var e = parentTransform == null ? Vector3.zero : parentTransform.rotation.eulerAngles; return Quaternion.Euler(e.x + localEulerAngles.x, e.y + localEulerAngles.y, e.z + localEulerAngles.z); }
+        }
+        /// <summary>World to local point (positions only, as position does).</summary>
+        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
 
         public Transform parent
         {

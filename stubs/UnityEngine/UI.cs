@@ -20,6 +20,8 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        /// <summary>An orthographic view along +z, one screen pixel a world unit.</summary>
+        public Ray ScreenPointToRay(Vector3 pos) => new Ray(new Vector3(pos.x, pos.y, -1000), new Vector3(0, 0, 1));
     }
 
     public static class GUIUtility

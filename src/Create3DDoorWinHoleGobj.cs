@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// 3D 门窗洞的摆放
+/// </summary>
+public static class Create3DDoorWinHoleGobj
+{
+    /// <summary>
+    /// 门（1）、窗（2）、洞（3）放在其墙上：距墙起点的距离为其中心，离地高度，尺寸 "宽_厚_高"（毫米）
+    /// </summary>
+    public static void Set3DDoorWinHoleTransform(GameObject obj, object dto, int kind, RoomPointDto beginPoint, RoomPointDto endPoint, Products product)
+    {
+        double distance = 0;
+        float marginFloor = 0;
+        string realSize = null;
+        if (dto is RoomWallDoorDto door) { distance = door.distanceFromStart; marginFloor = door.marginFloor; realSize = door.realSize; }
+        else if (dto is RoomWallWindowDto window) { distance = window.distanceFromStart; marginFloor = window.marginFloor; realSize = window.realSize; }
+        else if (dto is RoomWallHoleDto hole) { distance = hole.distanceFromStart; marginFloor = hole.marginFloor; realSize = hole.realSize; }
+        string[] size = (string.IsNullOrEmpty(realSize) ? "900_240_2100" : realSize).Split('_');
+        float length = Vector2.Distance(beginPoint.MyV2(), endPoint.MyV2());
+        obj.transform.localPosition = new Vector3((float)(distance - length / 2) / ShareMethods.exceptNum, (marginFloor + float.Parse(size[2]) / 2) / ShareMethods.exceptNum, 0);
+        obj.transform.localEulerAngles = Vector3.zero;
+        obj.transform.localScale = new Vector3(float.Parse(size[0]), float.Parse(size[2]), float.Parse(size[1])) / ShareMethods.exceptNum;
+    }
+}

@@ -1,0 +1,117 @@
+// Stand-in for Unity's 3D types as far as the design scene's scripts use them: planes, rays,
+// raycast hits, quaternions, renderers, meshes and colliders. Nothing is rendered; values are held
+// and computed (Physics.Raycast tests colliders' bounds, rule 10).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public struct Plane
+    {
+        public Vector3 normal;
+        public float distance;
+        public Plane(Vector3 inNormal, Vector3 inPoint)
+        {
+            normal = inNormal;
+            distance = -(inNormal.x * inPoint.x + inNormal.y * inPoint.y + inNormal.z * inPoint.z);
+        }
+    }
+
+    /// <summary>A rotation held as Euler angles (degrees).</summary>
+    public struct Quaternion
+    {
+        public Vector3 eulerAngles;
+        public static Quaternion identity => new Quaternion();
+        public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
+        /// <summary>Rotates the point (about y, then x, then z as Unity's order z-x-y applies).</summary>
+        public static Vector3 operator *(Quaternion q, Vector3 p)
+        {
+            float r = q.eulerAngles.z * (float)System.Math.PI / 180, c = (float)System.Math.Cos(r), s = (float)System.Math.Sin(r);
+            p = new Vector3(p.x * c - p.y * s, p.x * s + p.y * c, p.z);
+            r = q.eulerAngles.x * (float)System.Math.PI / 180; c = (float)System.Math.Cos(r); s = (float)System.Math.Sin(r);
+            p = new Vector3(p.x, p.y * c - p.z * s, p.y * s + p.z * c);
+            r = q.eulerAngles.y * (float)System.Math.PI / 180; c = (float)System.Math.Cos(r); s = (float)System.Math.Sin(r);
+            return new Vector3(p.x * c + p.z * s, p.y, -p.x * s + p.z * c);
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Collider collider;
+        public Transform transform => collider?.transform;
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, size;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 min => center - size / 2;
+        public Vector3 max => center + size / 2;
+    }
+
+    public class Collider : Component
+    {
+        /// <summary>World bounds: the object's world position and its scale.</summary>
+        public Bounds bounds => new Bounds(transform.position, transform.localScale);
+    }
+    public sealed class BoxCollider : Collider { }
+
+    public static class Physics
+    {
+        /// <summary>The nearest active collider whose bounds the ray enters (slab test).</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = new RaycastHit();
+            float best = float.MaxValue;
+            foreach (var c in Engine.AllComponents().OfType<Collider>().Where(c => c.gameObject.activeInHierarchy))
+            {
+                Bounds b = c.bounds;
+                float t0 = 0, t1 = float.MaxValue;
+                float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+                float[] lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
+                bool hit = true;
+                for (int i = 0; i < 3 && hit; i++)
+                {
+                    if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
+                    float a = (lo[i] - o[i]) / d[i], e = (hi[i] - o[i]) / d[i];
+                    t0 = System.Math.Max(t0, System.Math.Min(a, e));
+                    t1 = System.Math.Min(t1, System.Math.Max(a, e));
+                    hit = t0 <= t1;
+                }
+                if (hit && t0 < best)
+                {
+                    best = t0;
+                    hitInfo = new RaycastHit { collider = c, point = ray.origin + new Vector3(d[0] * t0, d[1] * t0, d[2] * t0) };
+                }
+            }
+            return best < float.MaxValue;
+        }
+    }
+
+    public class Renderer : Component
+    {
+        Material mat;
+        /// <summary>The object's own material (Unity copies the shared one on first access).</summary>
+        public Material material { get => mat ?? (mat = new Material((Shader)null)); set => mat = value; }
+        public Material sharedMaterial { get => material; set => mat = value; }
+        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + mat.mainTexture.name : "");
+    }
+    public sealed class MeshRenderer : Renderer { }
+
+    public sealed class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+    }
+    public sealed class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+    }
+}

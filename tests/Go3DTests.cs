@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Entering 3D from the toolbar: the selected room, its neighbour, the other room, the floor border.
+/// Products are asserted as loading boxes only (issue 17 turns them into models).</summary>
+public class Go3DTests
+{
+    const string Go3D = "click PCCanvas/TopOpratePanel/Go3DBtn", Tip = "MobileCanvas/AlertGlobalTipPanel/TipText";
+    const string Walls = "DesignScene/WallParent/", Furniture = "DesignScene/FurniturePanel/";
+    const string Border = "DesignScene/Lines/BoDaXian_e1000000-0000-4000-8000-000000000001/";
+
+    [Fact]
+    public void ThreeDNeedsASelectedRoomOrAClosedOne()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run(Go3D);
+            Assert.Equal("需选中一间房间", s.Text(Tip));
+            Assert.Null(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001"));
+        }
+        using (var s = new Session())
+        {
+            s.SignIn();
+            s.Run("toggle MobileCanvas/PersonHomePanel/designBtn");
+            s.Run(Go3D);
+            Assert.Equal("没有封闭房间", s.Text(Tip));
+        }
+    }
+
+    [Fact]
+    public void ThreeDBuildsTheSelectedRoomAndItsNeighbour()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            Transform window = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001/d2000000-0000-4000-8000-000000000001_window").transform;
+            Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), window.localScale);
+            Assert.Equal(new Vector3(-0.75f, 1.65f, 0), window.localPosition);
+            Transform wall = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000003/c1000000-0000-4000-8000-000000000003_Wall").transform;
+            Assert.Equal(new Vector3(4, 2.8f, 0.24f), wall.localScale);
+            Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door"));
+            Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000004/f1000000-0000-4000-8000-000000000001_CustomImage"));
+            Assert.Equal("floor124396", s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom + "/Floor").GetComponent<Renderer>().material.name);
+            Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001").transform.localPosition);
+            Assert.Equal("105", s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000006/c1000000-0000-4000-8000-000000000006_Wall").GetComponent<Renderer>().material.name);
+            Assert.Equal(4, s.Player.Find(Border).transform.childCount);
+            Assert.Contains("进入3D完成", ShareMethods.shareMethods.logStr);
+        }
+    }
+
+    [Fact]
+    public void TheOtherRoomClearsThePreviousPassBeforeBuilding()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            GameObject lamp = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom);
+            s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
+            s.Run(Go3D);
+            Assert.True(lamp == null && floor == null);
+            Assert.NotNull(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004"));
+            Assert.Single(CHouse3D.all3DFloorParent, f => f != null && f.name.Contains(DesignTests.Bedroom));
+        }
+    }
+}
