@@ -61,4 +61,25 @@ public class CUserInterface : MonoBehaviour
         // 已在服务器上的客户（ID 非 0）不随保存再发送
         PCController.pcController.saveHouseLayoutSolution(data, ZFTools.GetCurSelectClientDataJsonStr() ?? new ClientsResponseData { ID = 1 }, new System.Collections.Generic.List<string>());
     }
+
+    /// <summary>
+    /// 加载面板："1" 显示（cancelType 为 ShowCancle 时可取消），"0" 关闭
+    /// </summary>
+    public static void fnSetLoading(string state)
+    {
+        if (state == "1")
+            UIManger.Instance.OpenPanel<LoadingPanel>();
+        else
+        {
+            LoadingPanel.loadingPanel.cancelType = LoadingCancelType.None;
+            LoadingPanel.loadingPanel.closeLoading();
+        }
+    }
+
+    /// <summary>
+    /// 读取可用内存（由 PCController 定时读取）
+    /// </summary>
+    public static void fnGetMemoryToIOS()
+    {
+    }
 }

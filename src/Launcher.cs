@@ -61,6 +61,15 @@ namespace Launch
                 design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
                 design.AddComponent<AutoSave>();
+                design.AddComponent<GlobalObject>();
+                design.AddComponent<CHouse3D>();
+                design.AddComponent<DrawHouseImage>();
+                design.AddComponent<DrawCeilingPartition>();
+                design.AddComponent<AccurateDrawCreateGObj>();
+                design.AddComponent<CHouse3D_DragObject>();
+                design.AddComponent<GroupController>();
+                design.AddComponent<DownloadManage>();
+                design.AddComponent<DownloadAndCreateAssect>();
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

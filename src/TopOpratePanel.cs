@@ -36,6 +36,11 @@ public class TopOpratePanel : UIBase
     /// </summary>
     public Button QuotationBtn;
 
+    /// <summary>
+    /// 进入 3D
+    /// </summary>
+    public Button Go3DBtn;
+
     private void Start()
     {
         HomeBtn.onClick.AddListener(CUserInterface.userInterface.fnClickHomepageLeave3D);
@@ -44,6 +49,7 @@ public class TopOpratePanel : UIBase
         ShareBtn.onClick.AddListener(() => UIBaseManger.GetWindow<ShareHousePanel>().Open());
         PictureBtn.onClick.AddListener(() => UIBaseManger.GetWindow<PictureLibraryPanel>().Open(""));
         QuotationBtn.onClick.AddListener(() => UIBaseManger.GetWindow<QuotationOrderPanel>().Open());
+        Go3DBtn.onClick.AddListener(() => DrawRoomScript.drawRoomScript.Go3D(false));
     }
 
     /// <summary>
