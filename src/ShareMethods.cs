@@ -24,6 +24,7 @@ public class ShareMethods : MonoBehaviour
     private void Awake()
     {
         shareMethods = this;
+        currentClickRoomGUID = null;
     }
 
     /// <summary>
