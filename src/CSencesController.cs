@@ -62,6 +62,54 @@ public class CSencesController : MonoBehaviour
     {
         AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey(message), 2.5f);
     }
+
+    /// <summary>
+    /// 模型加载状态（按产品 ID）
+    /// </summary>
+    public Dictionary<string, SourcesLoadStatus> modelLoadStatusDic = new Dictionary<string, SourcesLoadStatus>();
+
+    public void fnSetModelLoadStatus(string productID, SourcesLoadStatus status)
+    {
+        modelLoadStatusDic[productID] = status;
+    }
+
+    /// <summary>
+    /// 2D 已加载产品数
+    /// </summary>
+    public int downLoadNum2D = 0;
+
+    public void fnreutrnDownLoadNum2D(int num)
+    {
+        downLoadNum2D = num;
+    }
+
+    /// <summary>
+    /// 拖入的产品不能放下时提示
+    /// </summary>
+    public void fnDragProDontAdd(bool isDontAdd)
+    {
+        if (isDontAdd)
+            fnNewAlertCommonToast3DToIOS("产品不能放在这里");
+    }
+
+    /// <summary>
+    /// 产品贴图的宽高（像素）
+    /// </summary>
+    public void fnGetTextureWidthHeight(string productID, out double width, out double height)
+    {
+        Products product = fnGetProducts(productID);
+        Texture2D tex = product == null || product.ModelList.Count == 0 ? null : ShareMethods.searchDownLoadTexture(product.ModelList[0].PlanformUrl);
+        width = tex == null ? 1000 : tex.width;
+        height = tex == null ? 1000 : tex.height;
+    }
+
+    /// <summary>
+    /// 方案（户型）GUID 的 ID，0 为没有
+    /// </summary>
+    public int GetHouseLayoutIDByGUID(string gUID)
+    {
+        return ShareMethods.currentProgramData != null && ShareMethods.currentProgramData.gUID == gUID ? ShareMethods.currentProgramData.id : 0;
+    }
 }
 
 /// <summary>

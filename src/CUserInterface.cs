@@ -42,4 +42,19 @@ public class CUserInterface : MonoBehaviour
         if (!ZFTools.IsCurrentScene(0))
             SceneManager.LoadScene(0);
     }
+
+    /// <summary>
+    /// 向 iOS 报告内存（此平台无须报告）
+    /// </summary>
+    public static void fnGetMemoryToIOS()
+    {
+    }
+
+    /// <summary>
+    /// 组合下载完成
+    /// </summary>
+    public void GruopDownloaded(string groupGUID)
+    {
+        Debug.Log("GruopDownloaded " + groupGUID);
+    }
 }

@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Ionic.Zip;
-using DiaoDeng;
 using System.Linq;
-using UnityEngine.AI;
 
 
 public partial class DownloadAndCreateAssect : MonoBehaviour

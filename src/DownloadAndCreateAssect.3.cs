@@ -1,8 +1,5 @@
-using Aspose.Slides.Export;
 using DestMath;
-using DilitechUnityShare;
 using Newtonsoft.Json;
-using Siccity.GLTFUtility;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -93,6 +93,9 @@ public partial class DrawRoomScript : MonoBehaviour
             roomObj.transform.SetParent(houseParent.transform, false);
             roomObj.AddComponent<Button>().onClick.AddListener(() => TapSelectRoom(room));
         }
+        //产品：缓存中有顶视图的直接显示，否则显示占位框并下载顶视图
+        foreach (RoomProductDto product in ShareMethods.currentProgramData.RoomProductDtoList.Where(product => product != null && product.DeleteStatus != 1))
+            DownloadAndCreateAssect.downloadAndCreateAssect.createProductGObj2D(product);
     }
 
     /// <summary>
@@ -101,5 +104,20 @@ public partial class DrawRoomScript : MonoBehaviour
     public void TapSelectRoom(RoomDto room)
     {
         ShareMethods.currentClickRoomGUID = room.gUID;
+    }
+
+    /// <summary>
+    /// 是否显示家具尺寸、墙长
+    /// </summary>
+    [HideInInspector]
+    public bool IsFurnitureSizeShow = false;
+    [HideInInspector]
+    public bool IsLengthShow = false;
+
+    /// <summary>
+    /// 家具尺寸标注的显示
+    /// </summary>
+    public void SetSingleFurnitureSize(GameObject sizeObj, GameObject furniture, bool isShow)
+    {
     }
 }

@@ -195,3 +195,13 @@ public class LightDto
     public bool isWindowsLight;
     public bool openAffectReflections;
 }
+
+/// <summary>
+/// 组合（成组的产品）
+/// </summary>
+public class HouseGroupProduct
+{
+    public string GUID;
+    public string RoomDtoGUID;
+    public int DeleteStatus;
+}

@@ -60,6 +60,12 @@ namespace Launch
                 design.AddComponent<ShareMethods>();
                 design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
+                design.AddComponent<DownloadManage>();
+                design.AddComponent<DownloadAndCreateAssect>();
+                design.AddComponent<CHouse2D>();
+                design.AddComponent<GroupController>();
+                design.AddComponent<ChangeProduct>();
+                design.AddComponent<CHouse2D_UndoAndRedo>();
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

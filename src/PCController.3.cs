@@ -438,4 +438,12 @@ public partial class PCController : MonoBehaviour
     {
         UnityToService.unityToService.RenderStatusService(customerID, cloudRenderIDs, Reply(callback, true), Reply(callback, false));
     }
+
+    /// <summary>
+    /// 收藏组合的详情（服务器）
+    /// </summary>
+    public void personGroupsDetailOnline(string groupGUID, System.Action<bool, FavrioutGroupsDetailReponseData> callback)
+    {
+        UnityToService.unityToService.GetFavrioutGroupsDetailService(groupGUID, Reply(callback, true), Reply(callback, false));
+    }
 }

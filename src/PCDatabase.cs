@@ -72,4 +72,14 @@ public class PCDatabase : MonoBehaviour
         categoryProperties.Clear();
         categoryProperties.AddRange(properties);
     }
+
+    /// <summary>
+    /// 收藏的组合（按 GUID）
+    /// </summary>
+    public Dictionary<string, HouseGroupProduct> favrioutGroups = new Dictionary<string, HouseGroupProduct>();
+
+    public void InsertFavrioutGroup(HouseGroupProduct group)
+    {
+        favrioutGroups[group.GUID] = group;
+    }
 }

@@ -33,6 +33,11 @@ public class ProductModels
     public float Height;
     public string PlanformUrl;
     public string U3DFileUrl;
+    /// <summary>
+    /// 顶视图与模型文件的大小（字节）
+    /// </summary>
+    public int PlanformSize;
+    public int U3DFileSize;
     public List<ProductModelTextures> ModelMakeUPList = new List<ProductModelTextures>();
 }
 

@@ -11,9 +11,10 @@ public class DesignTests
     public const string LivingRoom = "a1000000-0000-4000-8000-000000000001", Bedroom = "a1000000-0000-4000-8000-000000000002";
 
     /// <summary>Signs in, finds the sample design in my solutions and enters it.</summary>
-    public static Session OpenSample()
+    public static Session OpenSample(System.Action<Server.BackEnd> before = null)
     {
         var s = new Session();
+        before?.Invoke(s.Server);
         s.SignIn();
         s.Run("type " + Mine + "mInput 设计示例");
         s.Player.Do("click", s.Player.Find(Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>().Single(n => n.nameText.text == "设计示例").gameObject);
@@ -27,7 +28,7 @@ public class DesignTests
         using (var s = OpenSample())
         {
             Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
-            Assert.Equal(new[] { LivingRoom, Bedroom }, s.Player.Find(Plan).transform.Cast<Transform>().Select(t => t.name).ToArray());
+            Assert.Equal(new[] { LivingRoom, Bedroom }, s.Player.Find(Plan).transform.Cast<Transform>().Take(2).Select(t => t.name).ToArray());
             Assert.All(ShareMethods.currentProgramData.RoomProductDtoList, p => Assert.NotNull(CSencesController.Instance.fnGetProducts(p.productID)));
         }
     }

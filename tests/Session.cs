@@ -31,6 +31,7 @@ public sealed class Session : IDisposable
             OrderUrl = Server.Url.TrimEnd('/'),
             App = app,
             Version = version,
+            Key3D = (string)Server.Data["config"]["ModelKey"],
         }));
         Console.SetOut(output);
         beforeBoot?.Invoke(this);

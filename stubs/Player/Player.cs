@@ -105,6 +105,12 @@ namespace PlayerHost
             {
                 case "click":
                     foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                    if (go.GetComponent<Collider>() != null)
+                    {   // NGUI's UICamera: press, release and click on the object under the pointer
+                        go.SendMessage("OnPress", true);
+                        go.SendMessage("OnPress", false);
+                        go.SendMessage("OnClick");
+                    }
                     return "";
                 case "type":
                     var input = go.GetComponent<InputField>();

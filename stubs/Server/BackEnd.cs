@@ -35,6 +35,7 @@ namespace Server
             // The seed solutions' house JSON files, by solution GUID, as if saved.
             foreach (var file in System.IO.Directory.GetFiles(Path.Combine(this.dataDir, "houses"), "*.json"))
                 HouseFiles[Path.GetFileNameWithoutExtension(file)] = File.ReadAllText(file);
+            WriteModelFiles();
             Port = port > 0 ? port : FreePort();
             listener.Prefixes.Add(Url);
             listener.Start();
@@ -111,6 +112,7 @@ namespace Server
             lock (sync)
             {
                 if (Uploads.TryGetValue(name, out var uploaded)) return uploaded;
+                if (ModelFiles.TryGetValue(name, out var model)) return model;
                 if (name.StartsWith("solutions/") && name.EndsWith(".json")) return HouseFile(name.Substring("solutions/".Length));
             }
             var path = Path.GetFullPath(Path.Combine(dataDir, "files", name));

@@ -64,6 +64,7 @@ namespace Server
             {
                 ID = (string)p["ModelID"], Length = size[0], Weight = size[1], Height = size[2],
                 PlanformUrl = Url + (string)p["TopView"], U3DFileUrl = Url + (string)p["Model"],
+                PlanformSize = Bundle(p, "Texture2D").Length, U3DFileSize = Bundle(p, "GameObject").Length,
                 ModelMakeUPList = new[] { new { ID = (string)p["TextureID"], ImageURL = Url + (string)p["Texture"] } },
             } };
         }

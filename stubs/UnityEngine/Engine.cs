@@ -29,8 +29,8 @@ namespace UnityEngine
 
         /// <summary>Web requests in flight; the host runs frames until none is left.</summary>
         public static int PendingRequests => Volatile.Read(ref pending);
-        internal static void RequestStarted() => Interlocked.Increment(ref pending);
-        internal static void RequestEnded() => Interlocked.Decrement(ref pending);
+        public static void RequestStarted() => Interlocked.Increment(ref pending);
+        public static void RequestEnded() => Interlocked.Decrement(ref pending);
 
         public static IEnumerable<GameObject> Roots => roots.ToArray();
 

@@ -93,8 +93,32 @@ namespace UnityEngine.Networking
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
+    /// <summary>Hands the body to the script as it arrives (ReceiveData), then CompleteContent.</summary>
+    public abstract class DownloadHandlerScript : DownloadHandler
+    {
+        protected virtual bool ReceiveData(byte[] data, int dataLength) => true;
+        protected virtual void CompleteContent() { }
+        internal override Stream Open() => new Forward(this);
+        internal override void Close(Stream stream) => CompleteContent();
+        public void Dispose() { }
+        sealed class Forward : MemoryStream
+        {
+            readonly DownloadHandlerScript to;
+            public Forward(DownloadHandlerScript to) { this.to = to; }
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                var part = new byte[count];
+                Array.Copy(buffer, offset, part, 0, count);
+                to.ReceiveData(part, count);
+            }
+        }
+    }
+
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
+        public DownloadHandlerTexture() { }
+        public DownloadHandlerTexture(bool readable) { }
+        public void Dispose() { }
         public Texture2D texture
         {
             get { var t = new Texture2D(2, 2); return t.LoadImage(bytes) ? t : null; }
@@ -123,6 +147,7 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public int timeout { get; set; }
+        public bool useHttpContinue { get; set; } = true;
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
@@ -169,6 +194,7 @@ namespace UnityEngine.Networking
             request.Timeout = timeout > 0 ? timeout * 1000 : 30000;
             foreach (var h in headers)
                 if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) request.ContentType = h.Value;
+                else if (h.Key.Equals("Range", StringComparison.OrdinalIgnoreCase)) request.AddRange(long.Parse(h.Value.Split('=')[1].TrimEnd('-')));
                 else request.Headers[h.Key] = Uri.EscapeDataString(h.Value ?? "");
             if (uploadHandler?.data != null)
                 using (var s = request.GetRequestStream()) s.Write(uploadHandler.data, 0, uploadHandler.data.Length);

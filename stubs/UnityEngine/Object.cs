@@ -28,6 +28,13 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj) => Engine.KeepOnLoad(obj);
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            var copy = (T)Engine.Clone(original, null);
+            var t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
+            if (t != null) { t.position = position; t.localRotation = rotation; }
+            return copy;
+        }
         public static T FindObjectOfType<T>() where T : Object =>
             Engine.AllComponents().OfType<T>().FirstOrDefault(c => (c as Component).gameObject.activeInHierarchy);
     }
@@ -98,6 +105,18 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public static GameObject Find(string name) => Engine.FindActive(name);
+
+        /// <summary>Calls the method by name on every script of the object (private ones too); no receiver is no error.</summary>
+        public void SendMessage(string methodName, object value = null)
+        {
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
+            {
+                var m = mb.GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (m == null) continue;
+                try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { value }); }
+                catch (System.Reflection.TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
+            }
+        }
     }
 
     public class Component : Object

@@ -22,6 +22,35 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get; set; }
+        public bool HasColor(string name) => colors.ContainsKey(name);
+        public void SetColor(string name, Color value) => colors[name] = value;
+        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
+    }
+
+    /// <summary>Holds its material (an own instance once read, as Unity gives it); draws nothing.</summary>
+    public class Renderer : Component
+    {
+        Material own;
+        public Material sharedMaterial { get; set; }
+        public Material material
+        {
+            get => own ?? (own = new Material(sharedMaterial?.shader ?? new Shader { name = "Standard" }) { name = name });
+            set => own = value;
+        }
+        internal override string State() => "color " + material.color;
+    }
+
+    public sealed class MeshRenderer : Renderer { }
+
+    /// <summary>Physics is not simulated: a collider holds its size.</summary>
+    public class Collider : Component { }
+
+    public sealed class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public sealed class RenderTexture : Texture

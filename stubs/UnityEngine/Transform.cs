@@ -18,6 +18,24 @@ namespace UnityEngine
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
         public Vector3 localEulerAngles { get; set; }
+        /// <summary>World rotation as Euler angles: the parents' angles added up.</summary>
+        public Vector3 eulerAngles
+        {
+            get => parentTransform == null ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles;
+            set => localEulerAngles = parentTransform == null ? value : value - parentTransform.eulerAngles;
+        }
+        public Quaternion rotation
+        {
+            get => Quaternion.Euler(eulerAngles);
+            set => eulerAngles = value.eulerAngles;
+        }
+        public Quaternion localRotation
+        {
+            get => Quaternion.Euler(localEulerAngles);
+            set => localEulerAngles = value.eulerAngles;
+        }
+        /// <summary>Moves along the object's own axes (rotation is held, not applied).</summary>
+        public void Translate(Vector3 translation) => localPosition += translation;
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent

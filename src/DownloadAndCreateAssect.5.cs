@@ -1,0 +1,99 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public partial class DownloadAndCreateAssect : MonoBehaviour
+{
+    public static DownloadAndCreateAssect downloadAndCreateAssect;
+
+    /// <summary>
+    /// 当前点中的占位框（键为 GUID）
+    /// </summary>
+    [HideInInspector]
+    public string currentChooseBox;
+
+    private void Awake()
+    {
+        downloadAndCreateAssect = this;
+    }
+
+    /// <summary>
+    /// 组合中此产品的模型已下载完成
+    /// </summary>
+    public void ChangeGroupDownloadProIDs(string productID)
+    {
+        foreach (List<string> proIDs in groupDownloadProIDs.Values)
+            proIDs.Remove(productID);
+    }
+
+    /// <summary>
+    /// 3D 对象的位置（毫米→米）与旋转
+    /// </summary>
+    public void Set3DGObjPointAndRotation(Products proDto, RoomProductDto roomProDto, GameObject obj, bool isInGroup = false)
+    {
+        string[] pos = roomProDto.coordinate.Split('_');
+        obj.transform.localPosition = new Vector3(float.Parse(pos[0]) / ShareMethods.exceptNum, roomProDto.marginFloor / ShareMethods.exceptNum, float.Parse(pos[1]) / ShareMethods.exceptNum);
+        obj.transform.localEulerAngles = new Vector3(0, roomProDto.angle, 0);
+    }
+
+    /// <summary>
+    /// 模型下载后在 3D 中创建产品，替换占位框
+    /// </summary>
+    public IEnumerator createProductGobjIn3D(Products proDto, RoomProductDto roomProDto, bool isError, string waitingGUID)
+    {
+        string gUID = waitingGUID.Split('_')[0];
+        RoomProductDto dto = roomProDto ?? ShareMethods.GetProductDataByGUID(gUID);
+        waitingLoadDic.Destroy(waitingGUID);
+        Object model;
+        if (dto != null && ShareMethods.shareMethods.loaderObjectDic.TryGetValue(proDto.ModelList[0].U3DFileUrl, out model))
+        {
+            GameObject obj = (GameObject)Instantiate(model);
+            obj.name = dto.gUID + "_3D";
+            obj.tag = "Furniture";
+            Set3DGObjPointAndRotation(proDto, dto, obj);
+        }
+        _3DLoadingBoxDic.Destroy(gUID);
+        loadingBoxs.Destroy(gUID);
+        yield return null;
+    }
+
+    /// <summary>
+    /// 等待此产品的占位框：逐个创建
+    /// </summary>
+    IEnumerator CreateProductGobj(Products proDto, string waitingGUID)
+    {
+        foreach (string key in waitingLoadDic.Where(pair => pair.Value == proDto.ID).Select(pair => pair.Key).ToList())
+            yield return createProductGobjIn3D(proDto, null, false, key);
+    }
+
+    IEnumerator CreateDoorGobj(Products proDto, string waitingGUID)
+    {
+        return CreateProductGobj(proDto, waitingGUID);
+    }
+
+    IEnumerator CreateWinGobj(Products proDto, string waitingGUID)
+    {
+        return CreateProductGobj(proDto, waitingGUID);
+    }
+
+    IEnumerator CreateHoleGobj(Products proDto, string waitingGUID)
+    {
+        return CreateProductGobj(proDto, waitingGUID);
+    }
+
+    IEnumerator ModificationFloorTexture(Products proDto, string waitingGUID)
+    {
+        return CreateProductGobj(proDto, waitingGUID);
+    }
+
+    IEnumerator ModificationCellingTexture(Products proDto, string waitingGUID)
+    {
+        return CreateProductGobj(proDto, waitingGUID);
+    }
+
+    void ModificationWallPaper(Products proDto, RoomProductDto roomProDto, string waitingGUID)
+    {
+        StartCoroutine(CreateProductGobj(proDto, waitingGUID));
+    }
+}

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// 产品模型与贴图的下载：本地缓存（大小与 ResourceSize 相符）直接读取，否则由 DiliDownload 下载
+/// </summary>
+public class DownloadManage : MonoBehaviour
+{
+    public static DownloadManage downloadManage;
+
+    public delegate void downLoadProductDtoAssetCallback(Products proDto, RoomProductDto roomProDto, bool isError, string waitingGUID);
+    public delegate void downloadTestureAssetCallback(Texture2D tex, GameObject obj, Products proDto, string downloadURL);
+
+    /// <summary>
+    /// 3D 中要加载的产品
+    /// </summary>
+    public List<string> TotalProduct = new List<string>();
+
+    /// <summary>
+    /// 从服务器下载的文件数
+    /// </summary>
+    public int downloadCount = 0;
+
+    /// <summary>
+    /// 下载计时
+    /// </summary>
+    public string downloadTimerStr = "";
+
+    DiliDownload diliDownload;
+
+    private void Awake()
+    {
+        downloadManage = this;
+        diliDownload = gameObject.AddComponent<DiliDownload>();
+    }
+
+    public void addDownloadTimerStr(string str)
+    {
+        downloadTimerStr = downloadTimerStr + str + "\r\n";
+    }
+
+    /// <summary>
+    /// 下载产品的模型（AB 包），完成后回调
+    /// </summary>
+    public void downLoadProductDtoAsset(Products proDto, int modelIndex, downLoadProductDtoAssetCallback callback, RoomProductDto roomProDto, string waitingGUID)
+    {
+        ProductModels model = proDto.ModelList[modelIndex];
+        download(model.U3DFileUrl, "1", model.U3DFileSize, "downLoadProductDtoAsset", proDto, isSuccess => callback(proDto, roomProDto, !isSuccess, waitingGUID));
+    }
+
+    /// <summary>
+    /// 下载贴图（产品顶视图等），完成后以贴图回调（失败为 null）
+    /// </summary>
+    public void downloadTestureAsset2(string url, int arg1, object arg2, int arg3, object arg4, int arg5, downloadTestureAssetCallback callback, GameObject obj, Products proDto)
+    {
+        ProductModels model = proDto == null ? null : proDto.ModelList.Find(m => m.PlanformUrl == url);
+        download(url, "2", model == null ? 0 : model.PlanformSize, "downloadTestureAsset2", proDto, isSuccess =>
+            callback(isSuccess ? ShareMethods.searchDownLoadTexture(url) : null, obj, proDto, url));
+    }
+
+    /// <summary>
+    /// 已加载的直接完成；本地缓存文件大小相符时读缓存，否则从服务器下载
+    /// </summary>
+    void download(string url, string urlType, int resourceSize, string functionType, Products proDto, System.Action<bool> end)
+    {
+        if (ShareMethods.shareMethods.textureAssetDic.ContainsKey(url) || ShareMethods.shareMethods.loaderObjectDic.ContainsKey(url))
+        {
+            end(true);
+            return;
+        }
+        string localURL = ShareMethods.ReturnChoosePath(url, proDto == null ? "" : proDto.ID);
+        bool isCached = File.Exists(localURL) && new FileInfo(localURL).Length == resourceSize;
+        if (!isCached)
+            downloadCount++;
+        Dictionary<string, object> downloadDic = new Dictionary<string, object>
+        {
+            { "URLStr", isCached ? localURL : url },
+            { "UserInfo", new Dictionary<string, object> { { "UrlStr", url }, { "FunctionType", functionType }, { "ResourceSize", resourceSize }, { "UrlType", urlType }, { "ProDto", proDto } } },
+        };
+        StartCoroutine(diliDownload.downloadByDownloadDic(downloadDic, (dic, isSuccess) => end(isSuccess)));
+    }
+
+    /// <summary>
+    /// 删除占位框时移出下载队列（下载不排队，无须移出）
+    /// </summary>
+    public void deleteLoadingBoxRemoveLoadList(string gUID)
+    {
+    }
+}

@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The design's products: top views in the 2D plan, downloads and the cache, failed boxes, retry and delete.</summary>
+public class DownloadTests
+{
+    const string Sofa = "a2000000-0000-4000-8000-000000000001", SofaTop = "models/design/10301_top.unity3d";
+
+    static Session Open(System.Action<Server.BackEnd> before = null)
+    {
+        var s = DesignTests.OpenSample(before);
+        s.Run("wait 5");
+        return s;
+    }
+
+    static LoadingBoxDto Box(Session s) => s.Player.Find(DesignTests.Plan + Sofa).GetComponents<LoadingBoxDto>().SingleOrDefault();
+
+    [Fact]
+    public void OpeningShowsEachFloorProductsTopView()
+    {
+        using (var s = Open())
+        {
+            var top = s.Find<UITexture>(DesignTests.Plan + Sofa);
+            Assert.Equal(new[] { 200, 90, 11 }, new[] { top.width, top.height, top.depth });
+            Assert.Equal("简约布艺沙发", top.mainTexture.name);
+            Assert.Equal(new Vector3(2000, 2200, ShareMethods.defaultJiaJu2DZNum), top.transform.localPosition);
+            Assert.Empty(s.Player.Find(DesignTests.Plan).GetComponentsInChildren<LoadingBoxDto>());
+            Assert.Equal(2, DownloadManage.downloadManage.downloadCount);
+        }
+    }
+
+    [Fact]
+    public void ASecondOpeningReadsTheCache()
+    {
+        using (var s = Open())
+        {
+            s.Run("click PCCanvas/TopOpratePanel/HomeBtn");
+            s.Run("type " + DesignTests.Mine + "mInput 设计示例");
+            s.Player.Do("click", s.Player.Find(DesignTests.Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>().Single().gameObject);
+            s.Run("click MobileCanvas/ViewSolutionsDetailsPanel/enterBtn");
+            s.Run("wait 1");
+            Assert.NotNull(s.Find<UITexture>(DesignTests.Plan + Sofa).mainTexture);
+            Assert.Equal(0, DownloadManage.downloadManage.downloadCount);
+        }
+    }
+
+    [Fact]
+    public void AMissingTopViewLeavesAFailedBoxThatRetryBuilds()
+    {
+        byte[] file = null;
+        using (var s = Open(server => { file = server.ModelFiles[SofaTop]; server.ModelFiles.Remove(SofaTop); }))
+        {
+            Assert.True(Box(s).isDownloadError);
+            Assert.Equal(0.6f, Box(s).loadingfillGObj.GetComponent<Renderer>().material.color.a);
+            s.Server.ModelFiles[SofaTop] = file;
+            s.Run("click " + DesignTests.Plan + Sofa + "/retryBtn");
+            s.Run("wait 1");
+            Assert.Null(Box(s));
+            Assert.Equal("简约布艺沙发", s.Find<UITexture>(DesignTests.Plan + Sofa).mainTexture.name);
+        }
+    }
+
+    [Fact]
+    public void AFileOfAnotherSizeLeavesAFailedBoxThatDeleteRemoves()
+    {
+        using (var s = Open(server => server.ModelFiles[SofaTop] = server.ModelFiles[SofaTop].Concat(new byte[16]).ToArray()))
+        {
+            Assert.True(Box(s).isDownloadError);
+            s.Run("click " + DesignTests.Plan + Sofa);
+            Assert.Equal(Sofa, DownloadAndCreateAssect.downloadAndCreateAssect.currentChooseBox);
+            s.Run("click " + DesignTests.Plan + Sofa + "/deleteBtn");
+            Assert.Null(s.Player.Find(DesignTests.Plan + Sofa));
+            Assert.Equal(1, ShareMethods.GetProductDataByGUID(Sofa).DeleteStatus);
+        }
+    }
+
+    [Fact]
+    public void AWrongKeyGivesAFailedBox()
+    {
+        using (var s = Open(server =>
+        {
+            string settings = Path.Combine(Application.streamingAssetsPath, "settings.json");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace((string)server.Data["config"]["ModelKey"], "wrong-key"));
+        }))
+        {
+            Assert.True(Box(s).isDownloadError);
+        }
+    }
+}
