@@ -66,4 +66,11 @@ public class CHouse3D : MonoBehaviour
                 Go3DScript.SetWallTransform(wallObj, wall);
         }
     }
+
+    /// <summary>
+    /// 按门窗重建墙的网格
+    /// </summary>
+    public void CreateWinAndDoorWallMesh(RoomWallDto wall)
+    {
+    }
 }

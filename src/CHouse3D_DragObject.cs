@@ -29,4 +29,16 @@ public class CHouse3D_DragObject : MonoBehaviour
         }
         yield break;
     }
+
+    public void SetMiniVersion3DProTexture(GameObject obj, Products proDto)
+    {
+    }
+
+    /// <summary>
+    /// 下载产品的贴图
+    /// </summary>
+    public IEnumerator DownLoadTexture(GameObject obj, Products proDto)
+    {
+        yield return null;
+    }
 }

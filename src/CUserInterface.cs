@@ -82,4 +82,12 @@ public class CUserInterface : MonoBehaviour
     public static void fnGetMemoryToIOS()
     {
     }
+
+    /// <summary>
+    /// 组合下载完成
+    /// </summary>
+    public void GruopDownloaded(string groupGUID)
+    {
+        Debug.Log("GruopDownloaded " + groupGUID);
+    }
 }

@@ -93,5 +93,10 @@ namespace DestMath
             point = new Vector2((float)(a1.x + t * rx), (float)(a1.y + t * ry));
             return 1;
         }
+
+        /// <summary>
+        /// 模型与贴图 AB 包文件的密钥（settings.json 的 Key3D）
+        /// </summary>
+        public string key_3D = ZFTools.GetSetting("Key3D");
     }
 }

@@ -1,15 +1,26 @@
 using UnityEngine;
 
 /// <summary>
-/// 3D 对象对应的产品或波打线数据
+/// 场景中产品对象的信息（产品或波打线）
 /// </summary>
 public class FurnitureInfo3D : MonoBehaviour
 {
-    public string productGUID;
+    public int myType;
+    public string myProGUID;
+    public int myProSort;
+    public GameObject furniture;
+    public Products dtoParms;
+    public GameObject parentWall;
     public BoDaXianDto boDaXianDto;
+
+    /// <summary>
+    /// 产品的方案数据
+    /// </summary>
+    public RoomProductDto myProductDto;
 
     public RoomProductDto GetMyProductDto()
     {
-        return ShareMethods.GetProductDataByGUID(productGUID);
+        myProductDto = ShareMethods.GetProductDataByGUID(myProGUID);
+        return myProductDto;
     }
 }

@@ -14,6 +14,7 @@ public class GlobalObject : MonoBehaviour
     public static GameObject yaoXianParent;
     public static GameObject lines;
     public static GameObject facsimileTexture;
+    public static GameObject GuiZaoNiSuCai;
     public static Material floor160153;
     public static Material floor127113;
     public static Material floor124396;

@@ -10,4 +10,5 @@ public class HouseGroupProduct
     public string coordinate;
     public string RoomDtoGUID;
     public List<string> ProductGUIDList = new List<string>();
+    public int DeleteStatus;
 }

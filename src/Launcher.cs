@@ -70,6 +70,10 @@ namespace Launch
                 design.AddComponent<GroupController>();
                 design.AddComponent<DownloadManage>();
                 design.AddComponent<DownloadAndCreateAssect>();
+                design.AddComponent<CHouse2D>();
+                design.AddComponent<ChangeProduct>();
+                design.AddComponent<CHouse2D_UndoAndRedo>();
+                SceneData.ApplyDesign(design.transform);
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

@@ -1,15 +1,29 @@
 using UnityEngine;
 
 /// <summary>
-/// 模型所在的层
+/// 2D、3D 对象的层
 /// </summary>
 public static class Model3DLayer
 {
-    /// <summary>
-    /// 3D 模型的默认层（迷你版产品另用一层）
-    /// </summary>
-    public static void setModel3DDefaultLayer(GameObject obj, bool isMiniVersion)
+    public enum GameObjectType
     {
-        obj.layer = isMiniVersion ? 9 : 8;
+        _3DModel = 0,
+        _2DModel = 1,
+    }
+
+    public const int layer2D = 8;
+    public const int layer3D = 9;
+
+    public static void set2DGObjLayer(GameObject obj)
+    {
+        obj.layer = layer2D;
+    }
+
+    public static void setModel3DDefaultLayer(GameObject obj, bool includeChildren)
+    {
+        obj.layer = layer3D;
+        if (includeChildren)
+            foreach (Transform child in obj.transform)
+                setModel3DDefaultLayer(child.gameObject, true);
     }
 }

@@ -447,4 +447,12 @@ public partial class PCController : MonoBehaviour
         UnityToService.unityToService.ShareHouseLayoutSolutionService(solutionGUID,
             Reply<SaveRoomSolutionResponseData>(shareHouseCallBack, true), Reply<SaveRoomSolutionResponseData>(shareHouseCallBack, false));
     }
+
+    /// <summary>
+    /// 收藏组合的详情（服务器）
+    /// </summary>
+    public void personGroupsDetailOnline(string groupGUID, System.Action<bool, FavrioutGroupsDetailReponseData> callback)
+    {
+        UnityToService.unityToService.GetFavrioutGroupsDetailService(groupGUID, Reply(callback, true), Reply(callback, false));
+    }
 }

@@ -84,4 +84,14 @@ public class PCDatabase : MonoBehaviour
                     return price.MaterialDescription;
         return "";
     }
+
+    /// <summary>
+    /// 收藏的组合（按 GUID）
+    /// </summary>
+    public Dictionary<string, HouseGroupProduct> favrioutGroups = new Dictionary<string, HouseGroupProduct>();
+
+    public void InsertFavrioutGroup(HouseGroupProduct group)
+    {
+        favrioutGroups[group.GUID] = group;
+    }
 }

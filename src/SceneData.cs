@@ -47,6 +47,22 @@ public static class SceneData
         Resources.prefabLoaded = ApplyPrefab;
     }
 
+    /// <summary>
+    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT）
+    /// </summary>
+    public static void ApplyDesign(Transform design)
+    {
+        GameObject suCai = new GameObject("GuiZaoNiSuCai");
+        suCai.transform.SetParent(design, false);
+        GameObject model = new GameObject("Model");
+        model.transform.SetParent(suCai.transform, false);
+        new GameObject("Furniture01").transform.SetParent(model.transform, false);
+        GameObject xnt = new GameObject("Furniture_XNT");
+        xnt.transform.SetParent(model.transform, false);
+        xnt.AddComponent<FurnitureInfo3D>();
+        GlobalObject.GuiZaoNiSuCai = suCai;
+    }
+
     static T Panel<T>(Transform canvas) where T : Component
     {
         Transform node = canvas.Find(typeof(T).Name);

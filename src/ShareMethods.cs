@@ -213,23 +213,10 @@ public class ShareMethods : MonoBehaviour
     /// </summary>
     public List<string> usedProductIDs = new List<string>();
 
-    public static string GetCurTime()
-    {
-        return DateTime.Now.ToString("HH:mm:ss.fff");
-    }
-
     public void addProToUsed(string productID)
     {
         if (!usedProductIDs.Contains(productID))
             usedProductIDs.Add(productID);
-    }
-
-    /// <summary>
-    /// 拼花产品（本方案无拼花数据）
-    /// </summary>
-    public bool CheckRoomProductIsPinHua(RoomProductDto roomProduct)
-    {
-        return false;
     }
 
     public static RoomWallDto GetWallDataByGUIDContainDelete(string guid)
@@ -316,12 +303,12 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 产品在 3D 中的对象（家具节点下以产品 GUID 命名）
+    /// 产品在 3D 中的对象（家具节点下以 "产品GUID_3D" 或 GUID 命名）
     /// </summary>
     public static GameObject GetProduct3DGObj(string guid)
     {
         foreach (Transform child in GlobalObject.furniturePanel.GetComponentsInChildren<Transform>(true))
-            if (child.name == guid)
+            if (child.name == guid || child.name == guid + "_3D")
                 return child.gameObject;
         return null;
     }
@@ -400,5 +387,224 @@ public class ShareMethods : MonoBehaviour
     public static Ray DiliScreenPointToRay(Vector3 screenPoint, Camera camera)
     {
         return camera.ScreenPointToRay(screenPoint);
+    }
+
+    /// <summary>
+    /// 诊断日志
+    /// </summary>
+    public void AddDiagnosisLogStrMessage(string message, bool isSendLog = true)
+    {
+        AddLogStrMessage(message, isSendLog);
+    }
+
+    /// <summary>
+    /// 当前是否为 3D 视图
+    /// </summary>
+    public static bool is3D = false;
+
+    /// <summary>
+    /// 当前设备类型
+    /// </summary>
+    public static MyDeviceType curDeviceType = MyDeviceType.Windows;
+
+    /// <summary>
+    /// 2D 平面图：毫米与 2D 单位之比
+    /// </summary>
+    public static float furnitureScale = 10f;
+
+    /// <summary>
+    /// 2D 节点的 z（地毯、饰品、家具、组合）
+    /// </summary>
+    public static float defaultDiTan2DZNum = -1f;
+    public static float defaultShiPin2DZNum = -3f;
+    public static float defaultJiaJu2DZNum = -2f;
+    public static float default2DZNum = -2f;
+
+    /// <summary>
+    /// 2D 已加载的产品数
+    /// </summary>
+    public static int my2DProductTheCurrentLoad = 0;
+
+    /// <summary>
+    /// 已加载的贴图（键为下载地址）与模型
+    /// </summary>
+    public Dictionary<string, Texture2D> textureAssetDic = new Dictionary<string, Texture2D>();
+    public Dictionary<string, UnityEngine.Object> loaderObjectDic = new Dictionary<string, UnityEngine.Object>();
+    public static Dictionary<string, Material> loadedMaterial = new Dictionary<string, Material>();
+
+    /// <summary>
+    /// 金属、不锈钢、玻璃与默认的家具材质
+    /// </summary>
+    public Material lvZhiMat_PC;
+    public Material buXiuGangMat;
+    public Material BoLiMat;
+    public Material furnitureDefMat;
+
+    /// <summary>
+    /// 拼花产品
+    /// </summary>
+    public bool CheckRoomProductIsPinHua(RoomProductDto roomProDto)
+    {
+        Products product = CSencesController.Instance.fnGetProducts(roomProDto.productID);
+        return product != null && product.proSort == ProduceSortList.defaultPinHua;
+    }
+
+    /// <summary>
+    /// 已加载的贴图
+    /// </summary>
+    public static Texture2D searchDownLoadTexture(string url)
+    {
+        Texture2D tex;
+        return url != null && shareMethods.textureAssetDic.TryGetValue(url, out tex) ? tex : null;
+    }
+
+    /// <summary>
+    /// 场景中带此标签、以 GUID 命名的产品对象
+    /// </summary>
+    public static GameObject GetProductGObj(string guid, string tag = "Furniture")
+    {
+        foreach (Transform child in DrawRoomScript.drawRoomScript.houseParent.transform)
+            if (child.name == guid && child.CompareTag(tag))
+                return child.gameObject;
+        return null;
+    }
+
+    /// <summary>
+    /// 按文件大小（字节）给下载超时（秒）：至少 30 秒，每 1M 加 10 秒
+    /// </summary>
+    public static int GetTimeoutSeconds(int resourceSize)
+    {
+        return 30 + resourceSize / (1024 * 1024) * 10;
+    }
+
+    public static string GetCurTime(object arg = null)
+    {
+        return DateTime.Now.ToString("HH:mm:ss.fff");
+    }
+
+    /// <summary>
+    /// 写缓存文件
+    /// </summary>
+    public static void CreateAssetsFile(string path, byte[] data, int length)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        using (FileStream file = File.Create(path))
+            file.Write(data, 0, length);
+    }
+
+    /// <summary>
+    /// 材质文件的本地缓存路径
+    /// </summary>
+    public static string materialsPath(string materialID, string fileName)
+    {
+        return Path.Combine(Application.persistentDataPath, "Materials", materialID, fileName);
+    }
+
+    /// <summary>
+    /// 点是否在房间（墙围成的多边形）之外
+    /// </summary>
+    public static bool TriangleInPolygonOuter(List<string> wallGUIDList, Vector2 point)
+    {
+        return TriangleInPolygonOuterOther(wallGUIDList, point);
+    }
+
+    /// <summary>
+    /// 组合按钮的显示（有组合时显示）
+    /// </summary>
+    public static void CheckZuHeBtnShowOrHidden()
+    {
+    }
+
+    /// <summary>
+    /// 按贴图设置产品的亮度等级
+    /// </summary>
+    public static void GetLightlevelByTexture(Texture2D tex, string productID)
+    {
+    }
+
+    /// <summary>
+    /// 模型的标签
+    /// </summary>
+    public static void setModeTag(GameObject obj)
+    {
+        obj.tag = "Furniture";
+    }
+
+    /// <summary>
+    /// 给模型加碰撞盒
+    /// </summary>
+    public static void ModificationObjCollider(GameObject obj, bool isMiniVersion)
+    {
+        if (obj.GetComponent<BoxCollider>() == null)
+            obj.AddComponent<BoxCollider>();
+    }
+
+    /// <summary>
+    /// 场景中的墙、2D 门窗对象（以 GUID 命名）
+    /// </summary>
+    public static GameObject GetWallGObj(RoomWallDto wall)
+    {
+        return wall == null ? null : GameObject.Find(wall.gUID);
+    }
+
+    public static GameObject GetWinAndDoor2DGObj(string guid, bool is3D)
+    {
+        return GameObject.Find(guid);
+    }
+
+    /// <summary>
+    /// 方案中的门、窗、洞
+    /// </summary>
+    public static RoomWallDoorDto searchDoorFromData(string guid, bool includeDeleted)
+    {
+        return currentProgramData.WallList.SelectMany(wall => wall.WallDoorList).FirstOrDefault(door => door.gUID == guid && (includeDeleted || door.DeleteStatus != 1));
+    }
+
+    public static RoomWallWindowDto searchWindowFromData(string guid, bool includeDeleted)
+    {
+        return currentProgramData.WallList.SelectMany(wall => wall.WallWindowList).FirstOrDefault(win => win.gUID == guid && (includeDeleted || win.DeleteStatus != 1));
+    }
+
+    public static RoomWallHoleDto searchHoleFromData(string guid, bool includeDeleted)
+    {
+        return currentProgramData.WallList.SelectMany(wall => wall.WallHoleList).FirstOrDefault(hole => hole.gUID == guid && (includeDeleted || hole.DeleteStatus != 1));
+    }
+
+    /// <summary>
+    /// 分区 GUID 的波打线、腰线
+    /// </summary>
+    public BoDaXianDto getBoDaXianDtoByFenquGUID(string guid)
+    {
+        return null;
+    }
+
+    public YaoXianDto getYaoXianDtoByFenquGUID(string guid)
+    {
+        return currentProgramData.WallList.SelectMany(wall => wall.YaoXianList).FirstOrDefault(yaoXian => yaoXian.GUID == guid);
+    }
+
+    /// <summary>
+    /// 贴图像素尺寸换算为毫米（较长边为 referenceMM）
+    /// </summary>
+    public void getTextureWidthAndHeightToMillimeter(object arg, int width, int height, int referenceMM, out int widthMM, out int heightMM)
+    {
+        float scale = (float)referenceMM / System.Math.Max(1, System.Math.Max(width, height));
+        widthMM = (int)(width * scale);
+        heightMM = (int)(height * scale);
+    }
+
+    /// <summary>
+    /// 硅藻泥产品的网格与层
+    /// </summary>
+    public void createGuiZaoNiShangPinMesh(RoomWallDto wall, RoomProductDto roomProDto, GameObject obj, bool arg)
+    {
+        RoomPointDto a, b;
+        GetWallBeginAndEndPoint(wall, out a, out b);
+        float length = Vector2.Distance(a.MyV2(), b.MyV2()) / exceptNum, height = currentProgramData.houseHeight / exceptNum;
+        GetSubGameObjectBySubName(obj, "FurnitureDefault").AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(length, 0, 0), new Vector3(length, height, 0), new Vector3(0, height, 0) } };
+    }
+
+    public void setGuiZaoNiLayerByWallGUID(string wallGUID)
+    {
     }
 }

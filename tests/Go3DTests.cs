@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Entering 3D from the toolbar: the selected room, its neighbour, the other room, the floor border.
-/// Products are asserted as loading boxes only (issue 17 turns them into models).</summary>
+/// Products are built from their downloaded models.</summary>
 public class Go3DTests
 {
     const string Go3D = "click PCCanvas/TopOpratePanel/Go3DBtn", Tip = "MobileCanvas/AlertGlobalTipPanel/TipText";
@@ -35,6 +35,7 @@ public class Go3DTests
         {
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);
+            s.Run("wait 1");
             Transform window = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001/d2000000-0000-4000-8000-000000000001_window").transform;
             Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), window.localScale);
             Assert.Equal(new Vector3(-0.75f, 1.65f, 0), window.localPosition);
@@ -43,8 +44,8 @@ public class Go3DTests
             Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door"));
             Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000004/f1000000-0000-4000-8000-000000000001_CustomImage"));
             Assert.Equal("floor124396", s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom + "/Floor").GetComponent<Renderer>().material.name);
-            Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001").transform.localPosition);
-            Assert.Equal("105", s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000006/c1000000-0000-4000-8000-000000000006_Wall").GetComponent<Renderer>().material.name);
+            Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D").transform.localPosition);
+            Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
             Assert.Contains("进入3D完成", ShareMethods.shareMethods.logStr);
         }
@@ -57,11 +58,13 @@ public class Go3DTests
         {
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);
-            GameObject lamp = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom);
+            s.Run("wait 1");
+            GameObject lamp = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004_3D"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom);
             s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
             s.Run(Go3D);
+            s.Run("wait 1");
             Assert.True(lamp == null && floor == null);
-            Assert.NotNull(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004"));
+            Assert.NotNull(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004_3D"));
             Assert.Single(CHouse3D.all3DFloorParent, f => f != null && f.name.Contains(DesignTests.Bedroom));
         }
     }

@@ -24,7 +24,11 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public Material(Material source) { shader = source.shader; name = source.name; color = source.color; mainTexture = source.mainTexture; }
-        public Color color { get; set; } = Color.white;
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public bool HasColor(string name) => colors.ContainsKey(name);
+        public void SetColor(string name, Color value) => colors[name] = value;
+        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
         public bool HasProperty(string name) => floats.ContainsKey(name);
         public Texture mainTexture { get; set; }
     }

@@ -23,6 +23,7 @@ namespace UnityEngine
         public Vector3 eulerAngles;
         public static Quaternion identity => new Quaternion();
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
+        public static Quaternion Euler(Vector3 euler) => new Quaternion { eulerAngles = euler };
         /// <summary>Rotates the point (about y, then x, then z as Unity's order z-x-y applies).</summary>
         public static Vector3 operator *(Quaternion q, Vector3 p)
         {
@@ -61,7 +62,10 @@ namespace UnityEngine
         /// <summary>World bounds: the object's world position and its scale.</summary>
         public Bounds bounds => new Bounds(transform.position, transform.localScale);
     }
-    public sealed class BoxCollider : Collider { }
+    public sealed class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+    }
 
     public static class Physics
     {
