@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -41,5 +43,153 @@ public class CUserInterface : MonoBehaviour
         isProgramDataSaved = false;
         if (!ZFTools.IsCurrentScene(0))
             SceneManager.LoadScene(0);
+    }
+
+    /// <summary>
+    /// 3D 中点击的房间产品（GUID）
+    /// </summary>
+    public string curProductGUID;
+
+    /// <summary>
+    /// 待替换的产品
+    /// </summary>
+    public OpenReplaceProductData replaceProductData;
+
+    /// <summary>
+    /// 产品弹框的指令：确定尺寸、微调、旋转、删除、复制、镜像、换型号
+    /// </summary>
+    public void fnModifyProduce3D(string json)
+    {
+        ChangeType cType = JsonConvert.DeserializeObject<ChangeType>(json);
+        ChangeTypeParams p = cType.paramsAry;
+        RoomProductDto product = ShareMethods.currentProgramData.RoomProductDtoList.Find(dto => dto.gUID == curProductGUID);
+        GameObject obj = GlobalObject.furniturePanel.transform.Find(product.gUID).gameObject;
+        string[] xy = product.coordinate.Split('_');
+        float x = float.Parse(xy[0]), y = float.Parse(xy[1]);
+        switch (cType.methodType)
+        {
+            case "sure_3DProductSucai":
+                product.realSize = p.length + "_" + p.width + "_" + p.height;
+                product.lastSetSize = p.SelectOptionSize;
+                product.FlipStatus = p.MirrorValue;
+                product.marginFloor = (float)p.margin / 10;
+                break;
+            case "finetuning_3DProduct":
+                x += p.changeType == "left" ? -10 : p.changeType == "right" ? 10 : 0;
+                y += p.changeType == "down" ? -10 : p.changeType == "up" ? 10 : 0;
+                product.coordinate = x + "_" + y;
+                break;
+            case "rotation_3DProduct":
+                product.angle = (product.angle + p.angle) % 360;
+                break;
+            case "mirror_3DProduct":
+                product.FlipStatus = p.MirrorValue;
+                break;
+            case "delete_3DProduct":
+                product.DeleteStatus = 1;
+                Destroy(obj);
+                return;
+            case "copy_3DProduct":
+                RoomProductDto copy = JsonConvert.DeserializeObject<RoomProductDto>(JsonConvert.SerializeObject(product));
+                copy.gUID = System.Guid.NewGuid().ToString();
+                copy.coordinate = (x + float.Parse(product.realSize.Split('_')[0])) + "_" + y;
+                ShareMethods.currentProgramData.RoomProductDtoList.Add(copy);
+                fnCreateProductGObj(copy);
+                return;
+            case "ChangeModel_3DProduct":
+                if (p.ChildProductID > 0)
+                {
+                    product.productID = p.ChildProductID.ToString();
+                    product.ModelID = null;
+                }
+                else
+                {
+                    product.ModelID = p.ModelID.ToString();
+                    product.MakeupID = p.MakeupID.ToString();
+                }
+                product.productPriceID = p.PriceID.ToString();
+                Destroy(obj);
+                PCController.pcController.GetProductDetailController(new List<string> { product.productID }, false, (isSuccess, data) =>
+                {
+                    if (!isSuccess || !data.IsOperationSuccess)
+                        return;
+                    PCDatabase.pcDatabase.insertProductByServiceResponseDatas(data.Result.Products);
+                    if (product.ModelID == null)
+                    {
+                        product.ModelID = data.Result.Products[0].ModelList[0].ID;
+                        product.MakeupID = data.Result.Products[0].ModelList[0].ModelMakeUPList[0].ID;
+                    }
+                    fnCreateProductGObj(product);
+                });
+                return;
+        }
+        SetProductGObj(product, obj);
+    }
+
+    /// <summary>
+    /// 点选规格：改产品尺寸
+    /// </summary>
+    public void fnClickToModifyTheProductSize(string json)
+    {
+        ChangeTypeParams p = JsonConvert.DeserializeObject<ChangeType>(json).paramsAry;
+        RoomProductDto product = ShareMethods.currentProgramData.RoomProductDtoList.Find(dto => dto.gUID == curProductGUID);
+        product.realSize = p.length + "_" + p.width + "_" + p.height;
+        SetProductGObj(product, GlobalObject.furniturePanel.transform.Find(product.gUID).gameObject);
+    }
+
+    /// <summary>
+    /// 房间产品的 3D 物体：以 GUID 命名，放在 furniturePanel 下，子节点为其型号
+    /// </summary>
+    public GameObject fnCreateProductGObj(RoomProductDto product)
+    {
+        GameObject obj = new GameObject(product.gUID);
+        obj.transform.SetParent(GlobalObject.furniturePanel.transform, false);
+        obj.AddComponent<FurnitureInfo3D>().myProGUID = product.gUID;
+        new GameObject(product.ModelID).transform.SetParent(obj.transform, false);
+        SetProductGObj(product, obj);
+        return obj;
+    }
+
+    /// <summary>
+    /// 按房间产品摆放物体：坐标与离地（米）、角度、尺寸（米）与镜像
+    /// </summary>
+    void SetProductGObj(RoomProductDto product, GameObject obj)
+    {
+        string[] xy = product.coordinate.Split('_');
+        string[] size = product.realSize.Split('_');
+        obj.transform.localPosition = new Vector3(float.Parse(xy[0]) / 1000, product.marginFloor / 100, float.Parse(xy[1]) / 1000);
+        obj.transform.localEulerAngles = new Vector3(0, product.angle, 0);
+        obj.transform.localScale = new Vector3(float.Parse(size[0]) / 1000 * (product.FlipStatus[0] == '1' ? -1 : 1),
+            float.Parse(size[2]) / 1000, float.Parse(size[1]) / 1000 * (product.FlipStatus[1] == '1' ? -1 : 1));
+    }
+
+    /// <summary>
+    /// 开始摆椅子：提示
+    /// </summary>
+    public void fnGetCurrentAroundData(string tips)
+    {
+        ZFTools.AlertTips(tips);
+    }
+
+    /// <summary>
+    /// 编辑迷你模型材质
+    /// </summary>
+    public void fnEditMiniModelMaterial()
+    {
+    }
+
+    /// <summary>
+    /// 材质同步到相同产品
+    /// </summary>
+    public void fnSetMatSameAs()
+    {
+    }
+
+    /// <summary>
+    /// 替换产品：记下被替换的产品
+    /// </summary>
+    public void fnOpenReplaceProduct(string json)
+    {
+        replaceProductData = JsonConvert.DeserializeObject<OpenReplaceProductData>(json);
     }
 }

@@ -102,4 +102,14 @@ public partial class DrawRoomScript : MonoBehaviour
     {
         ShareMethods.currentClickRoomGUID = room.gUID;
     }
+
+    /// <summary>
+    /// 可在四周摆椅子的桌子分类（餐桌）
+    /// </summary>
+    public List<string> aroundTableCategorys = new List<string> { "13" };
+
+    /// <summary>
+    /// 客户额外合作的公司（其产品在搭配页显示新标记）
+    /// </summary>
+    public List<int> CustomerExtraCompanyIDs = new List<int>();
 }

@@ -438,4 +438,25 @@ public partial class PCController : MonoBehaviour
     {
         UnityToService.unityToService.RenderStatusService(customerID, cloudRenderIDs, Reply(callback, true), Reply(callback, false));
     }
+
+    /// <summary>
+    /// 产品的父产品
+    /// </summary>
+    public Coroutine GetProductParentController(long productID, System.Action<bool, GetProductParentResponseData> callback)
+    {
+        return UnityToService.unityToService.GetProductParentService(productID, Reply(callback, true), Reply(callback, false));
+    }
+
+    /// <summary>
+    /// 产品是否已收藏；收藏或取消收藏产品
+    /// </summary>
+    public Coroutine personGetProductFavourite(string productID, System.Action<bool, GetProductFavouriteResponseData> callback)
+    {
+        return UnityToService.unityToService.GetProductFavouriteService(productID, Reply(callback, true), Reply(callback, false));
+    }
+
+    public void personSetProductFavourite(int productID, bool isFavourite, System.Action<bool, defaultData> callback)
+    {
+        UnityToService.unityToService.SetProductFavouriteService(productID, isFavourite, Reply(callback, true), Reply(callback, false));
+    }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -44,6 +45,12 @@ public class PCDatabase : MonoBehaviour
         {
             if (isReplace || !allProductsDataDic.ContainsKey(product.ID.ToString()))
                 allProductsDataDic[product.ID.ToString()] = product;
+            proAndModelRelationalDic[product.ID.ToString()] = product.Models.Select(model => model.ID).ToList();
+            product.Models.ForEach(model => allProductModelsDataDic[model.ID] = model);
+            product.Prices.ForEach(price => allProductPriceDic[price.ID.ToString()] = price);
+            product.PriceDetails.ForEach(detail => allProductPriceDetailsDic[detail.PriceID + "_" + detail.PriceOptionDetailID] = detail);
+            product.PriceOptions.ForEach(option => allProductPriceOptionsDic[option.ID.ToString()] = option);
+            product.PriceOptionDetails.ForEach(detail => allProductPriceOptionsDetailDic[detail.ID.ToString()] = detail);
         }
         return products.Count > 0;
     }
@@ -71,5 +78,23 @@ public class PCDatabase : MonoBehaviour
     {
         categoryProperties.Clear();
         categoryProperties.AddRange(properties);
+    }
+
+    /// <summary>
+    /// 产品的型号（产品 ID → 型号 ID）、型号、定价、定价明细、选项组与选项值（按 ID）
+    /// </summary>
+    public static Dictionary<string, List<string>> proAndModelRelationalDic = new Dictionary<string, List<string>>();
+    public static Dictionary<string, ServiceResponseProductModelData> allProductModelsDataDic = new Dictionary<string, ServiceResponseProductModelData>();
+    public static Dictionary<string, ServiceResponseProductPriceData> allProductPriceDic = new Dictionary<string, ServiceResponseProductPriceData>();
+    public static Dictionary<string, ServiceResponseProductPriceDetailData> allProductPriceDetailsDic = new Dictionary<string, ServiceResponseProductPriceDetailData>();
+    public static Dictionary<string, ServiceResponseProductPriceOptionData> allProductPriceOptionsDic = new Dictionary<string, ServiceResponseProductPriceOptionData>();
+    public static Dictionary<string, ServiceResponseProductPriceOptionDetailData> allProductPriceOptionsDetailDic = new Dictionary<string, ServiceResponseProductPriceOptionDetailData>();
+
+    /// <summary>
+    /// 已取得详情的产品中的这些产品
+    /// </summary>
+    public List<ServiceResponseProductData> GetProduct(List<int> productIDs)
+    {
+        return productIDs.Where(id => allProductsDataDic.ContainsKey(id.ToString())).Select(id => allProductsDataDic[id.ToString()]).ToList();
     }
 }

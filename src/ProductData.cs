@@ -124,7 +124,18 @@ public class ProductSummariesReponseData : defaultData
 
 public class ServiceResponseProductModelData
 {
+    public string ID;
     public string U3DFileUrl;
+    public List<ServiceResponseProductModelTextureData> Textures = new List<ServiceResponseProductModelTextureData>();
+}
+
+/// <summary>
+/// 产品型号的贴图
+/// </summary>
+public class ServiceResponseProductModelTextureData
+{
+    public int ID;
+    public int ModelID;
 }
 
 /// <summary>
@@ -136,6 +147,10 @@ public class ServiceResponseProductData : Products
     public string CompanyAccountManagePhone;
     public string ImageURL;
     public List<ServiceResponseProductModelData> Models = new List<ServiceResponseProductModelData>();
+    public List<ServiceResponseProductPriceData> Prices = new List<ServiceResponseProductPriceData>();
+    public List<ServiceResponseProductPriceDetailData> PriceDetails = new List<ServiceResponseProductPriceDetailData>();
+    public List<ServiceResponseProductPriceOptionData> PriceOptions = new List<ServiceResponseProductPriceOptionData>();
+    public List<ServiceResponseProductPriceOptionDetailData> PriceOptionDetails = new List<ServiceResponseProductPriceOptionDetailData>();
 }
 
 public class GetProductDetailsResultData
@@ -166,4 +181,74 @@ public class LittleAppUrlData
     public string ProductName;
     public int BuyNum;
     public string Url;
+}
+
+/// <summary>
+/// 产品定价：一个定价由各选项组各选一个选项值组成（PriceDetails）
+/// </summary>
+public class ServiceResponseProductPriceData
+{
+    public int ID;
+    public int ProductID;
+    public double SalePrice;
+}
+
+public class ServiceResponseProductPriceDetailData
+{
+    public int PriceID;
+    public int PriceOptionDetailID;
+}
+
+/// <summary>
+/// 定价选项组（如 规格、产品型号）
+/// </summary>
+public class ServiceResponseProductPriceOptionData
+{
+    public int ID;
+    public int ProductID;
+    public string Title;
+}
+
+/// <summary>
+/// 选项值：子产品、规格（标题 长*宽*高）或贴图
+/// </summary>
+public class ServiceResponseProductPriceOptionDetailData
+{
+    public int ID;
+    public int PriceOptionID;
+    public int ProductID;
+    public int? ChildProductID;
+    public ProductPriceOptionDetailDtoBindType BindType;
+    public string Title;
+    public int DisplayType;
+    public string TitleImageURL;
+    public int? TextureID;
+}
+
+public enum ProductPriceOptionDetailDtoBindType
+{
+    ProductPriceOptionDetailDtoProductModel,
+    ProductPriceOptionDetailDtoSpecification,
+    ProductPriceOptionDetailDtoTexture,
+}
+
+/// <summary>
+/// 产品的父产品（子产品属于父产品的选项）
+/// </summary>
+public class GetProductParentResponseData : defaultData
+{
+    public GetProductParentResultData Result;
+}
+
+public class GetProductParentResultData
+{
+    public long ParentProductID;
+}
+
+/// <summary>
+/// 产品收藏状态
+/// </summary>
+public class GetProductFavouriteResponseData : defaultData
+{
+    public bool Result;
 }

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// 公共工具：本地保存的登录信息（PlayerPrefs）、提示、设置
@@ -244,5 +245,39 @@ public static class ZFTools
         mipTexture.SetPixels32(texture.GetPixels32());
         mipTexture.Apply();
         return mipTexture;
+    }
+
+    /// <summary>
+    /// 输入框的数值须在 min 到 max 之间，否则提示
+    /// </summary>
+    public static bool JudgeInput(InputField input, float min, float max, string name)
+    {
+        float value;
+        if (float.TryParse(input.text, out value) && value >= min && value <= max)
+            return true;
+        AlertTips(string.Format(MultilingualController.GetLocalizationStringByKey("{0}须在{1}到{2}之间"), name, min, max));
+        return false;
+    }
+
+    /// <summary>
+    /// 产品收藏状态：0 已收藏，1 未收藏，2 未取得
+    /// </summary>
+    public static Coroutine GetProductFavrioutState(string productID, System.Action<int> callback)
+    {
+        return PCController.pcController.personGetProductFavourite(productID, (isSuccess, data) =>
+            callback(isSuccess && data.IsOperationSuccess ? (data.Result ? 0 : 1) : 2));
+    }
+
+    /// <summary>
+    /// 收藏或取消收藏产品
+    /// </summary>
+    public static void SetFavrioutState(int productID, bool isFavourite, System.Action<bool> callback)
+    {
+        PCController.pcController.personSetProductFavourite(productID, isFavourite, (isSuccess, data) =>
+        {
+            if (!isSuccess || !data.IsOperationSuccess)
+                AlertTips(data.ErrorMessage);
+            callback(isSuccess && data.IsOperationSuccess);
+        });
     }
 }

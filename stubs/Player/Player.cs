@@ -109,7 +109,9 @@ namespace PlayerHost
                 case "type":
                     var input = go.GetComponent<InputField>();
                     if (input == null) return "no InputField at " + go.name + Environment.NewLine;
+                    input.isFocused = true;
                     input.text = arg;
+                    input.isFocused = false;
                     input.onEndEdit.Invoke(input.text);
                     return "";
                 case "toggle":

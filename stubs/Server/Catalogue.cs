@@ -48,7 +48,12 @@ namespace Server
                     CompanyAccountManagePhone = (string)p["CompanyAccountManagePhone"],
                     ImageURL = Url + (string)p["ImageURL"],
                     DefaultFinallyPrice = (double)p["DefaultFinallyPrice"],
-                    Models = new[] { new { U3DFileUrl = Url + (string)p["Model"] } },
+                    Models = new[] { new { ID = (string)p["ModelID"] ?? (string)p["ID"], U3DFileUrl = Url + (string)p["Model"],
+                        Textures = p["TextureID"] == null ? new object[0] : new object[] { new { ID = (int)p["TextureID"], ModelID = (int)p["ModelID"] } } } },
+                    Prices = p["Prices"] ?? new JArray(),
+                    PriceDetails = p["PriceDetails"] ?? new JArray(),
+                    PriceOptions = p["PriceOptions"] ?? new JArray(),
+                    PriceOptionDetails = p["PriceOptionDetails"] ?? new JArray(),
                     proSort = (int?)p["proSort"] ?? 0,
                     ModelList = ModelList(p),
                 }),
@@ -66,6 +71,32 @@ namespace Server
                 PlanformUrl = Url + (string)p["TopView"], U3DFileUrl = Url + (string)p["Model"],
                 ModelMakeUPList = new[] { new { ID = (string)p["TextureID"], ImageURL = Url + (string)p["Texture"] } },
             } };
+        }
+
+        /// <summary>A child product's parent (the product with its price options), or the product itself.</summary>
+        JToken GetProductParentService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            return Ok(new { ParentProductID = (int?)product["ParentProductID"] ?? (int)product["ID"] });
+        }
+
+        /// <summary>Whether the customer has the product among the favourites (FavouriteBy).</summary>
+        JToken GetProductFavouriteService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            return Ok(product["FavouriteBy"] is JArray by && by.Values<int>().Contains(call.CustomerID));
+        }
+
+        JToken SetProductFavouriteService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            if (!(product["FavouriteBy"] is JArray by)) product["FavouriteBy"] = by = new JArray();
+            by.Where(c => (int)c == call.CustomerID).ToList().ForEach(c => c.Remove());
+            if (call.Arg<bool>("isFavourite")) by.Add(call.CustomerID);
+            return Ok();
         }
 
         JToken UploadFeedBackService(Call call)

@@ -142,6 +142,8 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopRoutine(routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopRoutine(routine);
+        /// <summary>Stops coroutines started by name; none is (StartCoroutine(string) is not called), so nothing stops.</summary>
+        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() => Engine.StopRoutines(this);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
         public void CancelInvoke() => Engine.CancelInvoke(this);

@@ -245,6 +245,8 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        /// <summary>True while the user types in it (the host's type command).</summary>
+        public bool isFocused { get; set; }
         string current = "";
         public string text
         {

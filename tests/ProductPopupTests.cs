@@ -1,0 +1,153 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The product pop-up in 3D: size, nudge, rotate, mirror, copy, delete, favourite, price options, replace.</summary>
+public class ProductPopupTests
+{
+    const string Pop = "PCCanvas/HouseChick3DEventPanel/", Sofa = "a2000000-0000-4000-8000-000000000001", Table = "a2000000-0000-4000-8000-000000000006";
+
+    /// <summary>Opens the sample, selects the living room, shows its products in 3D and clicks one.</summary>
+    static Session OpenOn(string guid)
+    {
+        var s = DesignTests.OpenSample();
+        s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+        foreach (var p in ShareMethods.currentProgramData.RoomProductDtoList.Where(p => p.RoomDtoGuid == ShareMethods.currentClickRoomGUID))
+            CUserInterface.userInterface.fnCreateProductGObj(p);
+        s.Run("click furniturePanel/" + guid);
+        return s;
+    }
+
+    static RoomProductDto Dto(string guid) => ShareMethods.currentProgramData.RoomProductDtoList.Single(p => p.gUID == guid);
+    static Transform Obj(Session s, string guid) => s.Player.Find("furniturePanel/" + guid).transform;
+    static string Input(Session s, string name) => s.Find<InputField>(Pop + name).text;
+
+    [Fact]
+    public void ClickingAProductOpensItsPopup()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            var pop = s.Find<HouseChick3DEventPanel>(Pop);
+            Assert.Equal("103", s.Text(Pop + "text"));
+            Assert.Equal(new[] { "2000", "900", "800", "0" }, new[] { "lengthInput", "widthInput", "heightIput", "disLandInput" }.Select(n => Input(s, n)));
+            Assert.Same(pop.unFavrioutSprite, s.Find<Image>(Pop + "favroiteBtn/Image").sprite);
+            Assert.False(pop.putChiarBtn.gameObject.activeSelf);
+            s.Run("click " + Pop + "closeBtn");
+            s.Run("click furniturePanel/" + Table);
+            Assert.Equal("110", s.Text(Pop + "text"));
+            Assert.True(pop.putChiarBtn.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void SureSetsSizeAndClearanceUnlessAnInputIsOutOfRange()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            var pop = s.Find<HouseChick3DEventPanel>(Pop);
+            s.Run("type " + Pop + "widthInput 5");
+            s.Run("click " + Pop + "sureBtn");
+            Assert.Contains("Tip: 宽须在10到9999999之间", s.Output);
+            Assert.Equal("2000_900_800", Dto(Sofa).realSize);
+            s.Run("type " + Pop + "widthInput 1000");
+            s.Run("type " + Pop + "lengthInput 2400");
+            s.Run("type " + Pop + "disLandInput 100");
+            s.Run("click " + Pop + "sureBtn");
+            Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
+            Assert.Equal(10, Dto(Sofa).marginFloor);
+            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Obj(s, Sofa).localScale);
+            Assert.Equal(0.1f, Obj(s, Sofa).localPosition.y, 3);
+            Assert.False(pop.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void NudgeRotateAndMirrorMoveTheProduct()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            s.Run("click " + Pop + "rightBtn");
+            s.Run("click " + Pop + "upBtn");
+            Assert.Equal("2010_2210", Dto(Sofa).coordinate);
+            Assert.Equal(2.01f, Obj(s, Sofa).localPosition.x, 3);
+            s.Run("drag " + Pop + "dragRotation 30 0");
+            Assert.Equal(30, Dto(Sofa).angle);
+            Assert.Equal(30, Obj(s, Sofa).localEulerAngles.y, 3);
+            var states = Enumerable.Range(0, 4).Select(i => { s.Run("click " + Pop + "mirrorBtn"); return Dto(Sofa).FlipStatus + (Obj(s, Sofa).localScale.x < 0 ? "-x" : "") + (Obj(s, Sofa).localScale.z < 0 ? "-z" : ""); });
+            Assert.Equal(new[] { "10-x", "11-x-z", "01-z", "00" }, states.ToArray());
+        }
+    }
+
+    [Fact]
+    public void CopyAddsOneBesideItAndDeleteRemovesIt()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            s.Run("click " + Pop + "copyBtn");
+            var copy = ShareMethods.currentProgramData.RoomProductDtoList.Last();
+            Assert.Equal(new[] { "103", "4000_2200" }, new[] { copy.productID, copy.coordinate });
+            Assert.Equal(4f, Obj(s, copy.gUID).localPosition.x, 3);
+            s.Run("click " + Pop + "delBtn");
+            s.Settle();
+            Assert.Equal(1, Dto(Sofa).DeleteStatus);
+            Assert.Null(GlobalObject.furniturePanel.transform.Cast<Transform>().FirstOrDefault(t => t.name == Sofa));
+        }
+    }
+
+    [Fact]
+    public void TheSizeLockKeepsTheRatios()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            s.Run("toggle " + Pop + "lockTogle");
+            s.Run("type " + Pop + "lengthInput 3000");
+            Assert.Equal(new[] { "1350", "1200" }, new[] { Input(s, "widthInput"), Input(s, "heightIput") });
+        }
+    }
+
+    [Fact]
+    public void FavouriteGoesOnAndOffOnTheServer()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            var pop = s.Find<HouseChick3DEventPanel>(Pop);
+            s.Run("click " + Pop + "favroiteBtn");
+            Assert.Equal(new[] { ZFTools.GetCustomerID() }, s.Server.Table("products").Single(p => (int)p["ID"] == 103)["FavouriteBy"].Values<int>());
+            Assert.Same(pop.favrioutSprite, s.Find<Image>(Pop + "favroiteBtn/Image").sprite);
+            s.Run("click " + Pop + "favroiteBtn");
+            Assert.Empty(s.Server.Table("products").Single(p => (int)p["ID"] == 103)["FavouriteBy"]);
+            Assert.Same(pop.unFavrioutSprite, s.Find<Image>(Pop + "favroiteBtn/Image").sprite);
+        }
+    }
+
+    [Fact]
+    public void PriceOptionsResizeAndSwapTheModel()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            s.Run("toggle " + Pop + "orderTog");
+            Assert.Equal(new[] { "规格", "规格Panel", "产品型号", "产品型号Panel" }, s.Player.Find(Pop + "priceParent").transform.Cast<Transform>().Select(t => t.name));
+            s.Run("click " + Pop + "priceParent/规格Panel/2400*1000*800");
+            Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
+            Assert.Equal(2.4f, Obj(s, Sofa).localScale.x, 3);
+            s.Run("click " + Pop + "priceParent/产品型号Panel/贵妃款");
+            Assert.Equal(new[] { "109", "10901", "1034" }, new[] { Dto(Sofa).productID, Dto(Sofa).ModelID, Dto(Sofa).productPriceID });
+            Assert.Equal("10901", Obj(s, Sofa).GetChild(0).name);
+        }
+    }
+
+    [Fact]
+    public void ReplaceOpensTheLeftMenuOnTheCategory()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            var pop = s.Find<HouseChick3DEventPanel>(Pop);
+            s.Run("click " + Pop + "ReplaceBtn");
+            Assert.Equal(11, s.Find<LeftMenuManger>("PCCanvas/LeftMenuManger").replaceCategoryID);
+            Assert.Equal(Sofa, CUserInterface.userInterface.replaceProductData.productGUID);
+            Assert.False(pop.gameObject.activeSelf);
+        }
+    }
+}
