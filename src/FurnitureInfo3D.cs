@@ -1,9 +1,11 @@
+using Newtonsoft.Json;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// 场景中产品对象的信息（产品或波打线）
+/// 场景中产品对象的信息（产品或波打线）；点击产品打开产品弹框
 /// </summary>
-public class FurnitureInfo3D : MonoBehaviour
+public class FurnitureInfo3D : MonoBehaviour, IPointerClickHandler
 {
     public int myType;
     public string myProGUID;
@@ -22,5 +24,13 @@ public class FurnitureInfo3D : MonoBehaviour
     {
         myProductDto = ShareMethods.GetProductDataByGUID(myProGUID);
         return myProductDto;
+    }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (PanelManger.IsClickOnUGUI || GetMyProductDto() == null)
+            return;
+        CUserInterface.userInterface.curProductGUID = myProGUID;
+        UIBaseManger.GetWindow<HouseChick3DEventPanel>().Open(JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = myProductDto }));
     }
 }

@@ -27,7 +27,7 @@ public class DownloadTests
             Assert.Equal("简约布艺沙发", top.mainTexture.name);
             Assert.Equal(new Vector3(2000, 2200, ShareMethods.defaultJiaJu2DZNum), top.transform.localPosition);
             Assert.Empty(s.Player.Find(DesignTests.Plan).GetComponentsInChildren<LoadingBoxDto>());
-            Assert.Equal(2, DownloadManage.downloadManage.downloadCount);
+            Assert.Equal(3, DownloadManage.downloadManage.downloadCount);
         }
     }
 

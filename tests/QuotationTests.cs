@@ -27,7 +27,7 @@ public class QuotationTests
         using (var s = Open())
         {
             Assert.Equal(new[] { "客厅", "卧室" }, s.Player.Find(Q + "sectionParent").transform.Cast<Transform>().Select(t => t.GetComponent<QuotationProductNode>().title.text).ToArray());
-            Assert.Equal(new[] { "103", "102", "106" }, s.Player.Find(Living + "productParent").transform.Cast<Transform>().Select(t => t.name).ToArray());
+            Assert.Equal(new[] { "103", "110", "102", "106" }, s.Player.Find(Living + "productParent").transform.Cast<Transform>().Select(t => t.name).ToArray());
             Assert.Equal("简约布艺沙发", s.Find<InputField>(Sofa + "nameInput").text);
             Assert.Equal("2000*900*800", s.Find<InputField>(Sofa + "sizeInput").text);
             Assert.Equal("套", s.Text(Sofa + "unitText"));
@@ -35,8 +35,8 @@ public class QuotationTests
             Assert.Equal("3299.00", s.Find<InputField>(Sofa + "priceInput").text);
             Assert.Equal("3299.00", s.Text(Sofa + "amountText"));
             Assert.Equal(400, s.Find<Image>(Sofa + "image").sprite.texture.width);
-            Assert.Equal("<color=red>￥3432.00</color>", s.Text(Living + "totalText"));
-            Assert.Equal("￥4289.00", s.Text(Q + "totalText"));
+            Assert.Equal("<color=red>￥5031.00</color>", s.Text(Living + "totalText"));
+            Assert.Equal("￥5888.00", s.Text(Q + "totalText"));
         }
     }
 
@@ -47,18 +47,18 @@ public class QuotationTests
         {
             s.Run("type " + Sofa + "numberInput 2");
             Assert.Equal("6598.00", s.Text(Sofa + "amountText"));
-            Assert.Equal("<color=red>￥6731.00</color>", s.Text(Living + "totalText"));
-            Assert.Equal("￥7588.00", s.Text(Q + "totalText"));
+            Assert.Equal("<color=red>￥8330.00</color>", s.Text(Living + "totalText"));
+            Assert.Equal("￥9187.00", s.Text(Q + "totalText"));
             s.Run("type " + Sofa + "priceInput 3000");
             Assert.Equal("6000.00", s.Text(Sofa + "amountText"));
-            Assert.Equal("￥6990.00", s.Text(Q + "totalText"));
+            Assert.Equal("￥8589.00", s.Text(Q + "totalText"));
             s.Run("type " + Sofa + "numberInput 两");
             Assert.Equal("0", s.Find<InputField>(Sofa + "numberInput").text);
-            Assert.Equal("￥990.00", s.Text(Q + "totalText"));
+            Assert.Equal("￥2589.00", s.Text(Q + "totalText"));
             s.Run("click " + Living + "productParent/102/DeleteBtn");
             Assert.Null(s.Player.Find(Living + "productParent/102"));
-            Assert.Equal("<color=red>￥45.00</color>", s.Text(Living + "totalText"));
-            Assert.Equal("￥902.00", s.Text(Q + "totalText"));
+            Assert.Equal("<color=red>￥1644.00</color>", s.Text(Living + "totalText"));
+            Assert.Equal("￥2501.00", s.Text(Q + "totalText"));
         }
     }
 

@@ -51,7 +51,11 @@ namespace Server
                     DefaultPriceID = (int?)p["DefaultPriceID"] ?? 0,
                     ProductCompanyID = (int)p["BrandID"],
                     Prices = Table("prices").Where(x => (int)x["ProductID"] == (int)p["ID"]).Select(Price),
-                    Models = new[] { new { U3DFileUrl = Url + (string)p["Model"] } },
+                    Models = new[] { new { ID = (string)p["ModelID"] ?? (string)p["ID"], U3DFileUrl = Url + (string)p["Model"],
+                        Textures = p["TextureID"] == null ? new object[0] : new object[] { new { ID = (int)p["TextureID"], ModelID = (int)p["ModelID"] } } } },
+                    PriceDetails = p["PriceDetails"] ?? new JArray(),
+                    PriceOptions = p["PriceOptions"] ?? new JArray(),
+                    PriceOptionDetails = p["PriceOptionDetails"] ?? new JArray(),
                     proSort = (int?)p["proSort"] ?? 0,
                     ModelList = ModelList(p),
                 }),
@@ -79,6 +83,32 @@ namespace Server
                 PlanformSize = Bundle(p, "Texture2D").Length, U3DFileSize = Bundle(p, "GameObject").Length,
                 ModelMakeUPList = new[] { new { ID = (string)p["TextureID"], ImageURL = Url + (string)p["Texture"] } },
             } };
+        }
+
+        /// <summary>A child product's parent (the product with its price options), or the product itself.</summary>
+        JToken GetProductParentService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            return Ok(new { ParentProductID = (int?)product["ParentProductID"] ?? (int)product["ID"] });
+        }
+
+        /// <summary>Whether the customer has the product among the favourites (FavouriteBy).</summary>
+        JToken GetProductFavouriteService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            return Ok(product["FavouriteBy"] is JArray by && by.Values<int>().Contains(call.CustomerID));
+        }
+
+        JToken SetProductFavouriteService(Call call)
+        {
+            var product = Product(call.Arg<int>("productID"));
+            if (product == null) return Fail("产品不存在");
+            if (!(product["FavouriteBy"] is JArray by)) product["FavouriteBy"] = by = new JArray();
+            by.Where(c => (int)c == call.CustomerID).ToList().ForEach(c => c.Remove());
+            if (call.Arg<bool>("isFavourite")) by.Add(call.CustomerID);
+            return Ok();
         }
 
         JToken UploadFeedBackService(Call call)
