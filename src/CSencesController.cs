@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -61,6 +62,46 @@ public class CSencesController : MonoBehaviour
     public void fnNewAlertCommonToast3DToIOS(string message, int type = 0)
     {
         AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey(message), 2.5f);
+    }
+
+    /// <summary>
+    /// 本地材质库（平板离线时使用）的文件
+    /// </summary>
+    static string MaterialLibraryPath => System.IO.Path.Combine(Application.persistentDataPath, "MaterialLibrary.json");
+
+    static List<MaterialLibraryData> ReadMaterialLibrary()
+    {
+        return System.IO.File.Exists(MaterialLibraryPath)
+            ? JsonConvert.DeserializeObject<List<MaterialLibraryData>>(System.IO.File.ReadAllText(MaterialLibraryPath))
+            : new List<MaterialLibraryData>();
+    }
+
+    /// <summary>
+    /// 本地材质库的一页：缩略图已缓存的记为已下载（DownloadStatus 1）
+    /// </summary>
+    public List<MaterialLibraryData> getMaterialLibraryData(int categoryID, int pageIndex, int pageNum, int type, string searchChar)
+    {
+        List<MaterialLibraryData> page = ReadMaterialLibrary().Where(m => m.CategoryID == categoryID && m.Type == type
+            && (string.IsNullOrEmpty(searchChar) || m.Name.Contains(searchChar))).Skip((pageIndex - 1) * pageNum).Take(pageNum).ToList();
+        foreach (MaterialLibraryData m in page)
+            m.DownloadStatus = System.IO.File.Exists(ShareMethods.materialsPath(m.ID.ToString(), System.IO.Path.GetFileName(m.DisplayImageUrl))) ? 1 : 0;
+        return page;
+    }
+
+    /// <summary>
+    /// 把服务器的材质记入本地材质库（isClear 时先清除该分类与类型）
+    /// </summary>
+    public void insertMaterialLibraryData(List<MaterialLibraryData> materials, int categoryID, int type, bool isClear)
+    {
+        List<MaterialLibraryData> library = ReadMaterialLibrary();
+        library.RemoveAll(m => (isClear && m.CategoryID == categoryID && m.Type == type) || materials.Exists(n => n.ID == m.ID));
+        foreach (MaterialLibraryData m in materials)
+        {
+            m.CategoryID = categoryID;
+            m.Type = type;
+            library.Add(m);
+        }
+        System.IO.File.WriteAllText(MaterialLibraryPath, JsonConvert.SerializeObject(library));
     }
 }
 

@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -41,5 +42,20 @@ public class CUserInterface : MonoBehaviour
         isProgramDataSaved = false;
         if (!ZFTools.IsCurrentScene(0))
             SceneManager.LoadScene(0);
+    }
+
+    /// <summary>
+    /// 产品弹框的“编辑材质”：进入迷你模型材质编辑，打开本设备的材质面板（电脑端 ChangeMatNodePanel，平板 MiniMatNodePanel）
+    /// </summary>
+    public void fnEditMiniModelMaterial()
+    {
+        // 弹框（HouseChick3DEventPanel）打开时传入的房间产品
+        JToken popup = JToken.Parse(GameObject.Find("PCCanvas").transform.Find("HouseChick3DEventPanel").GetComponent<UIBase>().JsonValue);
+        GameObject productObj = ShareMethods.GetProductGObj((string)(popup["RoomProduct"] ?? popup)["gUID"]);
+        EditSculptureFurredCeiling.Instance.isEditMiniModelMaterial = true;
+        if (ShareMethods.curDeviceType == MyDeviceType.iPad)
+            HouseUIManger.Instance.MiniMatNodePanel.Open(productObj);
+        else
+            UIBaseManger.GetWindow<ChangeMatNodePanel>().Open(productObj);
     }
 }

@@ -88,6 +88,11 @@ public class RoomProductDto
         tempRealSize = realSize;
         tempCoordinate = coordinate;
     }
+
+    /// <summary>
+    /// 迷你模型各部件替换的材质：部件名 → 材质 ID
+    /// </summary>
+    public Dictionary<string, int> MiniModelMaterials;
 }
 
 public class RoomWallDoorDto

@@ -60,6 +60,10 @@ namespace Launch
                 design.AddComponent<ShareMethods>();
                 design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
+                design.AddComponent<EditSculptureFurredCeiling>();
+                design.AddComponent<HouseUIManger>();
+                design.AddComponent<MobileController>();
+                design.AddComponent<DownLoadUIManger>();
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }
             else if (!string.IsNullOrEmpty(ZFTools.GetLoginD3UserDataJsonStr()))

@@ -438,4 +438,20 @@ public partial class PCController : MonoBehaviour
     {
         UnityToService.unityToService.RenderStatusService(customerID, cloudRenderIDs, Reply(callback, true), Reply(callback, false));
     }
+
+    /// <summary>
+    /// 材质库分页（按分类、类型与搜索字）
+    /// </summary>
+    public void personGetMaterials(int categoryID, int pageIndex, int pageSize, int type, string searchChar, System.Action<bool, MaterialsReponseResultData> callback)
+    {
+        UnityToService.unityToService.GetMaterialsService(categoryID, pageIndex, pageSize, type, searchChar, Reply(callback, true), Reply(callback, false));
+    }
+
+    /// <summary>
+    /// 添加收藏（类型 7 为材质）
+    /// </summary>
+    public void personAddFavorite(int customerID, int favoriteType, int targetID, System.Action<bool, defaultData> callback)
+    {
+        UnityToService.unityToService.AddFavoriteService(customerID, favoriteType, targetID, Reply(callback, true), Reply(callback, false));
+    }
 }

@@ -9,4 +9,9 @@ public class PanelMoveXEvent : MonoBehaviour
     {
         gameObject.SetActive(false);
     }
+
+    /// <summary>
+    /// 面板是否打开（显示中）
+    /// </summary>
+    public bool IsOpen => gameObject.activeInHierarchy;
 }

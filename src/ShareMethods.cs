@@ -104,4 +104,49 @@ public class ShareMethods : MonoBehaviour
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
     }
+    /// <summary>
+    /// 迷你模型换材质
+    /// </summary>
+    public MiniModelChangMaterial miniModelChangMaterial = new MiniModelChangMaterial();
+
+    /// <summary>
+    /// 运行设备：按平台取得
+    /// </summary>
+    public static MyDeviceType curDeviceType = Application.platform == RuntimePlatform.IPhonePlayer ? MyDeviceType.iPad
+        : Application.platform == RuntimePlatform.Android ? MyDeviceType.Android
+        : Application.platform == RuntimePlatform.WebGLPlayer ? MyDeviceType.WebGL : MyDeviceType.Windows;
+
+    /// <summary>
+    /// 材质文件的本地缓存路径
+    /// </summary>
+    public static string materialsPath(string materialID, string fileName)
+    {
+        return Path.Combine(Application.persistentDataPath, "Materials", materialID, fileName);
+    }
+
+    public static void CreateAssetsFile(string path, byte[] data, int length)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        using (FileStream file = File.Create(path))
+            file.Write(data, 0, length);
+    }
+
+    /// <summary>
+    /// 场景中带此标签、以 GUID 命名的产品对象（产品下载尚未合入本分支：没有时按迷你模型的部件创建）
+    /// </summary>
+    public static GameObject GetProductGObj(string guid, string tag = "Furniture")
+    {
+        foreach (Transform child in DrawRoomScript.drawRoomScript.houseParent.transform)
+            if (child.name == guid && child.CompareTag(tag))
+                return child.gameObject;
+        GameObject obj = new GameObject(guid) { tag = tag };
+        obj.transform.SetParent(DrawRoomScript.drawRoomScript.houseParent.transform, false);
+        foreach (string part in new[] { "框架", "坐垫", "靠枕" })
+        {
+            GameObject partObj = new GameObject(part);
+            partObj.transform.SetParent(obj.transform, false);
+            partObj.AddComponent<MeshRenderer>().material.name = part;
+        }
+        return obj;
+    }
 }

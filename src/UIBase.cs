@@ -14,4 +14,15 @@ public class UIBase : MonoBehaviour
     {
         gameObject.SetActive(false);
     }
+
+    /// <summary>
+    /// 打开时传入的数据
+    /// </summary>
+    public string JsonValue;
+
+    public virtual void Open(string str)
+    {
+        JsonValue = str;
+        Open();
+    }
 }

@@ -245,4 +245,34 @@ public static class ZFTools
         mipTexture.Apply();
         return mipTexture;
     }
+    /// <summary>
+    /// 公司图标的本地路径（按公司ID）
+    /// </summary>
+    public static string GetLogoPath(string companyId)
+    {
+        return Path.Combine(Application.persistentDataPath, "Logo", companyId + ".png");
+    }
+
+    public static bool isExit(string path)
+    {
+        return File.Exists(path);
+    }
+
+    /// <summary>
+    /// 本地图片文件转为精灵
+    /// </summary>
+    public static Sprite DisplaySprite(string path)
+    {
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(File.ReadAllBytes(path));
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+    }
+
+    /// <summary>
+    /// 是否联网
+    /// </summary>
+    public static bool IsConnectInternet()
+    {
+        return Application.internetReachability != NetworkReachability.NotReachable;
+    }
 }

@@ -13,8 +13,12 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
 
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
     public static class Application
     {
+        /// <summary>The network's state; the host may set NotReachable to take the offline branch.</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>The program's folder (src); the host sets it.</summary>
         public static string dataPath { get; set; }
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";

@@ -22,7 +22,18 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
+        public Texture mainTexture { get; set; }
     }
+
+    /// <summary>Holds its material (an own instance once read, as Unity gives it); draws nothing.</summary>
+    public class Renderer : Component
+    {
+        Material own;
+        public Material material { get => own ?? (own = new Material(Shader.Find("Standard")) { name = name }); set => own = value; }
+        internal override string State() => "material " + material.name;
+    }
+
+    public sealed class MeshRenderer : Renderer { }
 
     public sealed class RenderTexture : Texture
     {

@@ -254,6 +254,19 @@ namespace UnityEngine.UI
         internal override string State() => "\"" + text + "\"" + (interactable ? "" : ", disabled");
     }
 
+    /// <summary>A drag moves the content by the drag's delta and reports the change.</summary>
+    public class ScrollRect : UIBehaviour, IDragHandler
+    {
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public void OnDrag(PointerEventData eventData)
+        {
+            content.localPosition += new Vector3(eventData.delta.x, eventData.delta.y, 0);
+            onValueChanged.Invoke(new Vector2(content.localPosition.x, content.localPosition.y));
+        }
+    }
+
     public class Dropdown : Selectable
     {
         public class DropdownEvent : UnityEvent<int> { }
