@@ -208,13 +208,6 @@ public class CUserInterface : MonoBehaviour
     }
 
     /// <summary>
-    /// 编辑迷你模型材质
-    /// </summary>
-    public void fnEditMiniModelMaterial()
-    {
-    }
-
-    /// <summary>
     /// 材质同步到相同产品
     /// </summary>
     public void fnSetMatSameAs()
@@ -227,5 +220,20 @@ public class CUserInterface : MonoBehaviour
     public void fnOpenReplaceProduct(string json)
     {
         replaceProductData = JsonConvert.DeserializeObject<OpenReplaceProductData>(json);
+    }
+
+
+    /// <summary>
+    /// 产品弹框的“编辑材质”：进入迷你模型材质编辑，打开本设备的材质面板（电脑端 ChangeMatNodePanel，平板 MiniMatNodePanel）
+    /// </summary>
+    public void fnEditMiniModelMaterial()
+    {
+        // 弹框（HouseChick3DEventPanel）打开时点击的房间产品
+        GameObject productObj = ShareMethods.GetProduct3DGObj(curProductGUID);
+        EditSculptureFurredCeiling.Instance.isEditMiniModelMaterial = true;
+        if (ShareMethods.curDeviceType == MyDeviceType.iPad)
+            HouseUIManger.Instance.MiniMatNodePanel.Open(productObj);
+        else
+            UIBaseManger.GetWindow<ChangeMatNodePanel>().Open(productObj);
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 造型吊顶与硅藻泥的子贴图
+/// 造型吊顶、硅藻泥的子贴图与编辑状态
 /// </summary>
 public class EditSculptureFurredCeiling : MonoBehaviour
 {
@@ -11,6 +11,11 @@ public class EditSculptureFurredCeiling : MonoBehaviour
     /// 硅藻泥默认颜色
     /// </summary>
     public Color defGuiZaoNiColor = Color.white;
+
+    /// <summary>
+    /// 是否在编辑迷你模型的材质
+    /// </summary>
+    public bool isEditMiniModelMaterial = false;
 
     private void Awake()
     {

@@ -73,6 +73,10 @@ namespace Launch
                 design.AddComponent<CHouse2D>();
                 design.AddComponent<ChangeProduct>();
                 design.AddComponent<CHouse2D_UndoAndRedo>();
+                design.AddComponent<EditSculptureFurredCeiling>();
+                design.AddComponent<HouseUIManger>();
+                design.AddComponent<MobileController>();
+                design.AddComponent<DownLoadUIManger>();
                 SceneData.ApplyDesign(design.transform);
                 UIBaseManger.GetWindow<TopOpratePanel>();
             }

@@ -403,11 +403,6 @@ public class ShareMethods : MonoBehaviour
     public static bool is3D = false;
 
     /// <summary>
-    /// 当前设备类型
-    /// </summary>
-    public static MyDeviceType curDeviceType = MyDeviceType.Windows;
-
-    /// <summary>
     /// 2D 平面图：毫米与 2D 单位之比
     /// </summary>
     public static float furnitureScale = 10f;
@@ -607,4 +602,16 @@ public class ShareMethods : MonoBehaviour
     public void setGuiZaoNiLayerByWallGUID(string wallGUID)
     {
     }
+
+    /// <summary>
+    /// 迷你模型换材质
+    /// </summary>
+    public MiniModelChangMaterial miniModelChangMaterial = new MiniModelChangMaterial();
+
+    /// <summary>
+    /// 运行设备：按平台取得
+    /// </summary>
+    public static MyDeviceType curDeviceType = Application.platform == RuntimePlatform.IPhonePlayer ? MyDeviceType.iPad
+        : Application.platform == RuntimePlatform.Android ? MyDeviceType.Android
+        : Application.platform == RuntimePlatform.WebGLPlayer ? MyDeviceType.WebGL : MyDeviceType.Windows;
 }

@@ -300,4 +300,22 @@ public static class ZFTools
             callback(isSuccess && data.IsOperationSuccess);
         });
     }
+
+    /// <summary>
+    /// 本地图片文件转为精灵
+    /// </summary>
+    public static Sprite DisplaySprite(string path)
+    {
+        Texture2D texture = new Texture2D(2, 2);
+        texture.LoadImage(File.ReadAllBytes(path));
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+    }
+
+    /// <summary>
+    /// 是否联网
+    /// </summary>
+    public static bool IsConnectInternet()
+    {
+        return Application.internetReachability != NetworkReachability.NotReachable;
+    }
 }

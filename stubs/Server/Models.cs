@@ -1,6 +1,6 @@
 // Stand-in for the back-end's model files. For each design product (one with a ModelID) the
 // server writes its model bundle ("Model", e.g. files/models/design/10301.u3d) and its top view as
-// a texture bundle ("TopView", ..._top.unity3d): a small JSON {"name", "type", "size"} that the
+// a texture bundle ("TopView", ..._top.unity3d): a small JSON {"name", "type", "size", "parts"} that the
 // AssetBundle stand-in reads, AES-encrypted with config.json's ModelKey (AES-256-CBC, PKCS7
 // padding; the key is the SHA-256 of the key string's UTF-8 bytes, the IV their MD5).
 // The details give each file's size as written; a test may change or remove the files held.
@@ -30,7 +30,7 @@ namespace Server
         /// <summary>A model or top-view bundle of the product, encrypted.</summary>
         byte[] Bundle(JToken p, string type)
         {
-            var json = JsonConvert.SerializeObject(new { name = (string)p["Name"], type, size = (string)p["Size"] });
+            var json = JsonConvert.SerializeObject(new { name = (string)p["Name"], type, size = (string)p["Size"], parts = p["Parts"] ?? new JArray() });
             var keyBytes = Encoding.UTF8.GetBytes((string)Data["config"]["ModelKey"]);
             using (var aes = Aes.Create())
             {

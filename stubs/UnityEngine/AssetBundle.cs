@@ -1,6 +1,7 @@
 // Stand-in for Unity's AssetBundle. A bundle here is the small JSON that the server stand-in
-// writes: {"name": NAME, "type": "GameObject" | "Texture2D", "size": "L_W_H"} (millimetres).
-// A model gives a placeholder prefab of that size (metres); a texture bundle (a top view) gives a
+// writes: {"name": NAME, "type": "GameObject" | "Texture2D", "size": "L_W_H"} (millimetres), with a
+// model's "parts" (names). A model gives a placeholder prefab of that size (metres), holding a
+// child with a renderer per part (its material named by the part); a texture bundle (a top view) gives a
 // blank texture of L/10 x W/10 pixels. Nothing is rendered. Data in another format gives no bundle
 // (assetBundle is null), as Unity gives for unreadable data.
 using System.Linq;
@@ -28,6 +29,12 @@ namespace UnityEngine
                 var go = new GameObject(name) { placeholder = true, asset = true };
                 Engine.roots.Remove(go);
                 go.transform.localScale = new Vector3(size[0] / 1000, size[2] / 1000, size[1] / 1000);
+                foreach (string part in bundle["parts"] ?? new JArray())
+                {
+                    var partObj = new GameObject(part);
+                    partObj.transform.SetParent(go.transform, false);
+                    partObj.AddComponent<MeshRenderer>().material.name = part;
+                }
                 return new AssetBundle { name = name, mainAsset = go };
             }
             catch (System.Exception) { return null; }
