@@ -48,7 +48,7 @@ public static class SceneData
     }
 
     /// <summary>
-    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT）
+    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT），平面图的相机与背景
     /// </summary>
     public static void ApplyDesign(Transform design)
     {
@@ -61,6 +61,13 @@ public static class SceneData
         xnt.transform.SetParent(model.transform, false);
         xnt.AddComponent<FurnitureInfo3D>();
         GlobalObject.GuiZaoNiSuCai = suCai;
+
+        // 平面图的相机（NGUI 的 UICamera 接收指针），线条层上接住指针的背景
+        GameObject camera2D = new GameObject("Camera2D");
+        camera2D.transform.SetParent(design, false);
+        camera2D.AddComponent<Camera>();
+        camera2D.AddComponent<UICamera>();
+        GlobalObject.lines.AddComponent<BoxCollider>().size = new Vector3(100000, 100000, 0);
     }
 
     static T Panel<T>(Transform canvas) where T : Component

@@ -68,4 +68,18 @@ public class Go3DTests
             Assert.Single(CHouse3D.all3DFloorParent, f => f != null && f.name.Contains(DesignTests.Bedroom));
         }
     }
+
+    [Fact]
+    public void DraggingAFloorBorderSegmentMovesItAndItsPoints()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("drag " + Border + "e3000000-0000-4000-8000-000000000001 0 200");
+            Assert.All(ShareMethods.GetRoomDtoDataByGUID(DesignTests.LivingRoom).BoDaXianList[0].BoDaXianPointList.Take(2), p => Assert.Equal(500, p.Y));
+            Assert.Equal(new Vector3(2000, 500, 0), s.Player.Find(Border + "e3000000-0000-4000-8000-000000000001").transform.localPosition);
+            Assert.Equal(1600, s.Player.Find(Border + "e3000000-0000-4000-8000-000000000002").transform.localPosition.y);
+        }
+    }
 }

@@ -141,6 +141,15 @@ namespace PlayerHost
                     foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
                     foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
                     foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                    if (go.GetComponent<Collider>() != null)
+                    {   // NGUI's UICamera: press with the pointer on the object, move it by the delta, release
+                        Vector3 at = go.transform.position;
+                        Input.mousePosition = at;
+                        go.SendMessage("OnPress", true);
+                        Input.mousePosition = new Vector3(at.x + data.delta.x, at.y + data.delta.y, at.z);
+                        go.SendMessage("OnDrag", data.delta);
+                        go.SendMessage("OnPress", false);
+                    }
                     return "";
                 default:
                     return "unknown command " + cmd + Environment.NewLine;

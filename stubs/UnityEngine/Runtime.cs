@@ -14,7 +14,8 @@ namespace UnityEngine
     public static class Input
     {
         public static float GetAxis(string axisName) => Engine.axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static Vector3 mousePosition => Vector3.zero;
+        /// <summary>The pointer, in screen units; the host moves it (the player's drag).</summary>
+        public static Vector3 mousePosition { get; set; }
     }
 
     public static class SystemInfo

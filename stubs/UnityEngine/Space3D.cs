@@ -60,11 +60,13 @@ namespace UnityEngine
     public class Collider : Component
     {
         /// <summary>World bounds: the object's world position and its scale.</summary>
-        public Bounds bounds => new Bounds(transform.position, transform.localScale);
+        public virtual Bounds bounds => new Bounds(transform.position, transform.localScale);
     }
     public sealed class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
+        /// <summary>World bounds: the object's world position, its scale times the box's size.</summary>
+        public override Bounds bounds => new Bounds(transform.position, new Vector3(transform.localScale.x * size.x, transform.localScale.y * size.y, transform.localScale.z * size.z));
     }
 
     public static class Physics
