@@ -70,7 +70,7 @@ public class CUserInterface : MonoBehaviour
     public static void fnSetLoading(string state)
     {
         if (state == "1")
-            UIManger.Instance.OpenPanel<LoadingPanel>();
+            UIManger.Instance.OpenPanel<LoadingPanel>().openLoading();
         else
         {
             LoadingPanel.loadingPanel.cancelType = LoadingCancelType.None;

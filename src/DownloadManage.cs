@@ -46,7 +46,29 @@ public class DownloadManage : MonoBehaviour
     public void downLoadProductDtoAsset(Products proDto, int modelIndex, downLoadProductDtoAssetCallback callback, RoomProductDto roomProDto, string waitingGUID)
     {
         ProductModels model = proDto.ModelList[modelIndex];
-        download(model.U3DFileUrl, "1", model.U3DFileSize, "downLoadProductDtoAsset", proDto, isSuccess => callback(proDto, roomProDto, !isSuccess, waitingGUID));
+        download(model.U3DFileUrl, "1", model.U3DFileSize, "downLoadProductDtoAsset", proDto, isSuccess =>
+        {
+            callback(proDto, roomProDto, !isSuccess, waitingGUID);
+            productLoadEnd(proDto, waitingGUID);
+        });
+    }
+
+    /// <summary>
+    /// 3D 中要加载的产品（GUID 或产品 ID）下载结束：移出 TotalProduct
+    /// </summary>
+    void productLoadEnd(Products proDto, string waitingGUID)
+    {
+        TotalProduct.Remove((waitingGUID ?? "").Split('_')[0]);
+        TotalProduct.Remove(proDto.ID);
+    }
+
+    /// <summary>
+    /// 进入 3D 的可取消加载面板：要加载的产品都结束时关闭
+    /// </summary>
+    private void LateUpdate()
+    {
+        if (TotalProduct.Count == 0 && LoadingPanel.loadingPanel.cancelType == LoadingCancelType.ShowCancle && LoadingPanel.loadingPanel.gameObject.activeSelf)
+            CUserInterface.fnSetLoading("0");
     }
 
     /// <summary>

@@ -35,6 +35,7 @@ public class Go3DTests
         {
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);
+            Assert.NotNull(s.Player.Find("MobileCanvas/LoadingPanel/CancelBtn"));
             s.Run("wait 1");
             Transform window = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001/d2000000-0000-4000-8000-000000000001_window").transform;
             Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), window.localScale);
@@ -48,6 +49,7 @@ public class Go3DTests
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
             Assert.Contains("进入3D完成", ShareMethods.shareMethods.logStr);
+            Assert.Null(s.Player.Find("MobileCanvas/LoadingPanel"));
         }
     }
 
