@@ -141,8 +141,8 @@ namespace PlayerHost
                     foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
                     foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
                     foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
-                    if (go.GetComponent<Collider>() != null)
-                    {   // NGUI's UICamera: press with the pointer on the object, move it by the delta, release
+                    if (go.GetComponent<Collider>() != null && go.GetComponents<IDragHandler>().Length == 0)
+                    {   // NGUI's UICamera (an object that takes no UI drag): press with the pointer on it, move it by the delta, release
                         Vector3 at = go.transform.position;
                         Input.mousePosition = at;
                         go.SendMessage("OnPress", true);
