@@ -20,7 +20,11 @@ public class LoadingPanel : UIView
     private void Awake()
     {
         loadingPanel = this;
-        CancelBtn.onClick.AddListener(() => DrawRoomScript.drawRoomScript.stopGo3DCoroutine());
+        CancelBtn.onClick.AddListener(() =>
+        {
+            DrawRoomScript.drawRoomScript.stopGo3DCoroutine();
+            CUserInterface.fnSetLoading("0");
+        });
     }
 
     private void OnEnable()

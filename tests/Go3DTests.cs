@@ -84,4 +84,17 @@ public class Go3DTests
             Assert.Equal(1600, s.Player.Find(Border + "e3000000-0000-4000-8000-000000000002").transform.localPosition.y);
         }
     }
+
+    [Fact]
+    public void CancellingTheLoadingPanelStopsTheBuild()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("click MobileCanvas/LoadingPanel/CancelBtn");
+            Assert.Null(DrawRoomScript.drawRoomScript.go3DCoroutine);
+            Assert.Null(s.Player.Find("MobileCanvas/LoadingPanel"));
+        }
+    }
 }

@@ -60,7 +60,8 @@ namespace Server
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                // A reply to a client or through a listener already gone (a test's server closed mid-reply) is dropped.
+                ThreadPool.QueueUserWorkItem(_ => { try { Answer(context); } catch (Exception) { } });
             }
         }
 
