@@ -111,7 +111,7 @@ public class CUserInterface : MonoBehaviour
     {
         ChangeType cType = JsonConvert.DeserializeObject<ChangeType>(json);
         ChangeTypeParams p = cType.paramsAry;
-        RoomProductDto product = ShareMethods.currentProgramData.RoomProductDtoList.Find(dto => dto.gUID == curProductGUID);
+        RoomProductDto product = ShareMethods.GetProductDataByGUID(curProductGUID);
         GameObject obj = ShareMethods.GetProduct3DGObj(product.gUID);
         string[] xy = product.coordinate.Split('_');
         float x = float.Parse(xy[0]), y = float.Parse(xy[1]);
@@ -181,7 +181,7 @@ public class CUserInterface : MonoBehaviour
     public void fnClickToModifyTheProductSize(string json)
     {
         ChangeTypeParams p = JsonConvert.DeserializeObject<ChangeType>(json).paramsAry;
-        RoomProductDto product = ShareMethods.currentProgramData.RoomProductDtoList.Find(dto => dto.gUID == curProductGUID);
+        RoomProductDto product = ShareMethods.GetProductDataByGUID(curProductGUID);
         product.realSize = p.length + "_" + p.width + "_" + p.height;
         SetProductGObj(product, ShareMethods.GetProduct3DGObj(product.gUID));
     }
@@ -191,12 +191,10 @@ public class CUserInterface : MonoBehaviour
     /// </summary>
     void SetProductGObj(RoomProductDto product, GameObject obj)
     {
-        string[] xy = product.coordinate.Split('_');
         string[] size = product.realSize.Split('_');
-        obj.transform.localPosition = new Vector3(float.Parse(xy[0]) / ShareMethods.exceptNum, product.marginFloor / ShareMethods.exceptNum, float.Parse(xy[1]) / ShareMethods.exceptNum);
-        obj.transform.localEulerAngles = new Vector3(0, product.angle, 0);
-        obj.transform.localScale = new Vector3(float.Parse(size[0]) / 1000 * (product.FlipStatus[0] == '1' ? -1 : 1),
-            float.Parse(size[2]) / 1000, float.Parse(size[1]) / 1000 * (product.FlipStatus[1] == '1' ? -1 : 1));
+        DownloadAndCreateAssect.downloadAndCreateAssect.Set3DGObjPointAndRotation(null, product, obj);
+        obj.transform.localScale = new Vector3(float.Parse(size[0]) / 1000, float.Parse(size[2]) / 1000, float.Parse(size[1]) / 1000);
+        ChangeProduct.Instance.MirrorOverturn(product.FlipStatus, obj);
     }
 
     /// <summary>
