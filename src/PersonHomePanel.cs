@@ -57,19 +57,33 @@ public class PersonHomePanel : UIView
             if (isOn)
                 UIManger.Instance.OpenPanel<ProductsPanel>().Open();
             else
+            {
                 UIManger.Instance.OpenPanel<ProductsPanel>().Close();
+                UIManger.Instance.OpenPanel<ShowSingleProduct>().Close();
+                UIManger.Instance.OpenPanel<HotSellingPanel>().Close();
+            }
         });
         AddressSelector.Init();
-        AddressSelector.city.CallBack += city => PCController.pcController.personIdentityAddress(AddressSelector.LocalPos,
+        AddressSelector.city.CallBack += SaveAddress;
+    }
+
+    private void SaveAddress(string city)
+    {
+        PCController.pcController.personIdentityAddress(AddressSelector.LocalPos,
             (isSuccess, data) => ZFTools.AlertTips(isSuccess && data.IsOperationSuccess ? MultilingualController.GetLocalizationStringByKey("保存成功") : data.ErrorMessage));
     }
 
     /// <summary>
-    /// 显示登录账号
+    /// 显示登录账号，按身份显示民用或办公首页，地址选择显示账号保存的“省-市”（不再保存）
     /// </summary>
     public void ReceivePersonInfo(MutilDeviceLoginReponseResultData data)
     {
         UserText.text = string.IsNullOrEmpty(data.Name) ? data.PhoneNumber : data.Name + " " + data.PhoneNumber;
+        if (data.IdentityType.HasValue)
+            SetCivleOrOffice(data.IdentityType == (int)CustomerIdentity.YeZhu || data.IdentityType == (int)CustomerIdentity.Home ? 0 : 1);
+        AddressSelector.city.CallBack -= SaveAddress;
+        AddressSelector.SetSelectPos(data.Address ?? "");
+        AddressSelector.city.CallBack += SaveAddress;
     }
 
     /// <summary>

@@ -20,8 +20,11 @@ public static class SceneData
             identity.initGame.Add(tile.gameObject);
         }
 
-        // 产品：两个页签在同一行、同一组
+        // 产品：两个页签在同一行、同一组（单品页签先选中），各自切换单品与热销两个列表
         ProductsPanel products = Panel<ProductsPanel>(canvas);
+        products.SingleItemTog.isOn = true;
+        products.SingleItemPanel = Panel<ShowSingleProduct>(canvas).gameObject;
+        products.HotSellingPanel = Panel<HotSellingPanel>(canvas).gameObject;
         Transform tabs = products.transform.Find("Tabs");
         foreach (Toggle tog in new[] { products.SingleItemTog, products.HotSellingTog })
         {

@@ -63,6 +63,7 @@ public class MutilDeviceLoginReponseResultData
     public string PhoneNumber;
     public string Name;
     public int? IdentityType;
+    public string Address;
     public bool IsReadRegisterXiyunGiftPack;
     public int RegisterfromSource;
     public int RangeType;

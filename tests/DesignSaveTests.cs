@@ -115,6 +115,11 @@ public class DesignSaveTests
             s.Run("click " + Photo + "CloseBtn");
             Assert.NotNull(s.Player.Find(Library));
             Assert.Equal(s.Server.Url + (string)image["ImageURL"], ClickPhotoPanel.Instance.url);
+
+            // a video is not an image: the photo editor reports it
+            s.Run("click " + Library + "content/" + Image.Replace("001", "003"));
+            Assert.Contains("Tip: 图片加载失败,请重试", s.Output);
+            Assert.DoesNotContain("Exception", s.Output);
         }
     }
 

@@ -28,15 +28,17 @@ public class ProductTests
             Assert.True(products.HotSellingTog.isOn);
             Assert.False(products.SingleItemTog.isOn);
             Assert.True(products.HotSellingPanel.activeSelf);
+            s.Run("wait 0.5");
+            Assert.Equal(2600f, s.Player.Find("MobileCanvas/ShowSingleProduct").transform.localPosition.x);
 
             s.Run("click MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
             s.Run("click MobileCanvas/ProductsPanel/Tabs/SingleItemTog");
             s.Run("wait 0.5");
             Assert.True(products.SingleItemTog.isOn);
             Assert.False(products.HotSellingTog.isOn);
-            Assert.Equal(0f, products.SingleItemPanel.transform.localPosition.x);
-            Assert.Equal(2600f, products.HotSellingPanel.transform.localPosition.x);
-            Assert.Equal(0f, products.HotSellingPanel.GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(0f, s.Player.Find("MobileCanvas/ShowSingleProduct").transform.localPosition.x);
+            Assert.Equal(2600f, s.Player.Find("MobileCanvas/HotSellingPanel").transform.localPosition.x);
+            Assert.Equal(0f, s.Find<CanvasGroup>("MobileCanvas/HotSellingPanel").alpha);
         }
     }
 
@@ -48,10 +50,12 @@ public class ProductTests
             s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
             var products = s.Find<ProductsPanel>("MobileCanvas/ProductsPanel");
             Assert.Null(s.Player.Find("MobileCanvas/ProductsPanel/Tabs"));
-            Assert.False(products.HotSellingPanel.activeSelf);
-            Assert.True(products.SingleItemPanel.activeSelf);
+            Assert.Null(s.Player.Find("MobileCanvas/HotSellingPanel"));
             var own = s.Player.Find("MobileCanvas/ShowSingleProduct/ItemTrans").GetComponentsInChildren<HotSellingItemNode>();
             Assert.Equal(new[] { "定制床头柜", "定制衣柜", "定制书柜" }, own.Select(n => n.NameText.text).ToArray());
+
+            s.Run("click MobileCanvas/PersonHomePanel/singleItemBtn");
+            Assert.Null(s.Player.Find("MobileCanvas/ShowSingleProduct"));
         }
     }
 

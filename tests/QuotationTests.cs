@@ -110,8 +110,7 @@ public class QuotationTests
             var glyphs = fonts.Keys.Cast<PdfName>().Select(k => ((PdfDictionary)PdfReader.GetPdfObject(fonts.Get(k))).Get(new PdfName("ToUnicode"))).Where(m => m != null)
                 .SelectMany(m => Regex.Matches(Latin1(PdfReader.GetStreamBytes((PrStream)PdfReader.GetPdfObject(m))), "<(\\w{4})><\\w{4}><(\\w{4})>").Cast<Match>())
                 .ToDictionary(m => (char)Convert.ToInt32(m.Groups[2].Value, 16), m => Convert.ToInt32(m.Groups[1].Value, 16));
-            // (the font has CJK glyphs only: digits and Latin letters are not drawn)
-            foreach (string text in new[] { "测试公司", "客厅", "简约布艺沙发", "小计", "卧室吊灯", "订单总价" })
+            foreach (string text in new[] { "测试公司", "客厅", "简约布艺沙发", "2000*900*800", "3299", "小计", "卧室吊灯", "订单总价", "5888.00" })
                 Assert.Contains(Latin1(PdfContentByte.EscapeString(text.SelectMany(c => new[] { (byte)(glyphs[c] >> 8), (byte)glyphs[c] }).ToArray())).Trim('(', ')'), content);
         }
     }

@@ -25,11 +25,15 @@ public class SignInTests
     }
 
     [Fact]
-    public void TestAccountSignsInAndOpensHome()
+    public void TestAccountSignsInAndOpensHomeForItsIdentityAndAddress()
     {
-        using (var s = new Session())
+        using (var s = new Session(beforeBoot: b => b.Server.Account(1001)["Address"] = "广东-深圳"))
         {
             s.SignIn();
+            Assert.True(s.Player.Find("MobileCanvas/PersonHomePanel/OfficeContent").activeSelf);
+            Assert.Null(s.Player.Find("MobileCanvas/PersonHomePanel/CivilContent"));
+            Assert.Equal("广东-深圳", s.Find<OptionSelector>("MobileCanvas/PersonHomePanel/AddressSelector").LocalPos);
+            Assert.DoesNotContain("保存成功", s.Output);
             Assert.Contains("测试账号,验证码自动输入", s.Output);
             Assert.Equal("测试账号 13800000000", s.Text("MobileCanvas/PersonHomePanel/UserText"));
             Assert.Equal(1001, PlayerPrefs.GetInt("CustomerID"));
@@ -90,6 +94,8 @@ public class SignInTests
             s.SignIn("13700000007");
             var account = s.Server.Table("accounts").Last();
             Assert.Equal("13700000007", (string)account["PhoneNumber"]);
+            Assert.Equal("新用户注册礼包已发放到您的账户", s.Text("MobileCanvas/GlobalAlterPanel/ContentText"));
+            Assert.True((bool)account["IsReadRegisterXiyunGiftPack"]);
             Assert.NotNull(s.Player.Find("MobileCanvas/CustomerIdentityPanel"));
 
             s.Run("click MobileCanvas/CustomerIdentityPanel/ContentFirst/3");

@@ -67,7 +67,9 @@ namespace Server
                 devices.Add(device);
             }
             device["LastLoginTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            return Ok(LoginData(account));
+            var data = LoginData(account);
+            account["IsReadRegisterXiyunGiftPack"] = true; // the gift is reported unread once
+            return Ok(data);
         }
 
         /// <summary>The login data the client keeps: the account without its devices and flags.</summary>

@@ -189,7 +189,7 @@ namespace UnityEngine.Networking
                 var path = url.StartsWith("file://") ? new Uri(url).LocalPath : url;
                 if (!File.Exists(path)) { result = Result.ConnectionError; error = "Cannot connect to destination host"; return; }
                 if (downloadHandler != null) downloadHandler.bytes = File.ReadAllBytes(path);
-                result = Result.Success;
+                Decoded();
                 return;
             }
             var request = (HttpWebRequest)WebRequest.Create(url);
@@ -222,8 +222,15 @@ namespace UnityEngine.Networking
                 handler.Close(body);
                 if (handler != downloadHandler && downloadHandler != null) downloadHandler.bytes = handler.bytes;
                 if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + response.StatusDescription; }
-                else result = Result.Success;
+                else Decoded();
             }
+        }
+
+        /// <summary>Success, unless a texture handler's bytes are not an image (Unity's data-processing error).</summary>
+        void Decoded()
+        {
+            if (downloadHandler is DownloadHandlerTexture t && t.texture == null) { result = Result.DataProcessingError; error = "Failed to decode texture"; }
+            else result = Result.Success;
         }
 
         public void Dispose() { }
