@@ -107,7 +107,7 @@ namespace UnityEngine
         /// <summary>The object's own material (Unity copies the shared one on first access).</summary>
         public Material material { get => mat ?? (mat = new Material((Shader)null)); set => mat = value; }
         public Material sharedMaterial { get => material; set => mat = value; }
-        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + mat.mainTexture.name : "");
+        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "");
     }
     public sealed class MeshRenderer : Renderer { }
 
@@ -119,5 +119,13 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
+        /// <summary>The mesh's world bounds (its vertices through the transforms), for the player's tree.</summary>
+        internal override string State()
+        {
+            if (mesh == null || mesh.vertices.Length == 0) return null;
+            var w = mesh.vertices.Select(transform.TransformPoint).ToArray();
+            string P(System.Func<IEnumerable<float>, float> f) => $"({f(w.Select(v => v.x)):0.###}, {f(w.Select(v => v.y)):0.###}, {f(w.Select(v => v.z)):0.###})";
+            return "bounds " + P(Enumerable.Min) + ".." + P(Enumerable.Max);
+        }
     }
 }

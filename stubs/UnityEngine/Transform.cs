@@ -33,8 +33,19 @@ namespace UnityEngine
         {
             get { var e = parentTransform == null ? Vector3.zero : parentTransform.rotation.eulerAngles; return Quaternion.Euler(e.x + localEulerAngles.x, e.y + localEulerAngles.y, e.z + localEulerAngles.z); }
         }
-        /// <summary>World to local point (positions only, as position does).</summary>
-        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
+        /// <summary>Local to world point, as Unity's: the object's and its parents' scale, rotation and position.</summary>
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            p = localRotation * new Vector3(p.x * localScale.x, p.y * localScale.y, p.z * localScale.z) + localPosition;
+            return parentTransform == null ? p : parentTransform.TransformPoint(p);
+        }
+        /// <summary>World to local point, the inverse of TransformPoint.</summary>
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 e = localEulerAngles;
+            p = Quaternion.Euler(0, 0, -e.z) * (Quaternion.Euler(-e.x, 0, 0) * (Quaternion.Euler(0, -e.y, 0) * ((parentTransform == null ? p : parentTransform.InverseTransformPoint(p)) - localPosition)));
+            return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
+        }
 
         public Transform parent
         {
