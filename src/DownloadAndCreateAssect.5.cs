@@ -63,17 +63,38 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
 
     IEnumerator CreateDoorGobj(Products proDto, string waitingGUID)
     {
-        return CreateProductGobj(proDto, waitingGUID);
+        return CreateOpeningGobj(proDto, waitingGUID);
     }
 
     IEnumerator CreateWinGobj(Products proDto, string waitingGUID)
     {
-        return CreateProductGobj(proDto, waitingGUID);
+        return CreateOpeningGobj(proDto, waitingGUID);
     }
 
     IEnumerator CreateHoleGobj(Products proDto, string waitingGUID)
     {
-        return CreateProductGobj(proDto, waitingGUID);
+        return CreateOpeningGobj(proDto, waitingGUID);
+    }
+
+    /// <summary>
+    /// 门窗洞的模型下载后替换其加载框：同名，放在墙上同一洞口（位置、尺寸）
+    /// </summary>
+    IEnumerator CreateOpeningGobj(Products proDto, string waitingGUID)
+    {
+        GameObject box = _3DLoadingBoxDic.ContainsKey(waitingGUID) ? _3DLoadingBoxDic[waitingGUID] : null;
+        if (box != null)
+        {
+            GameObject model = (GameObject)Instantiate(ShareMethods.shareMethods.loaderObjectDic[proDto.ModelList[0].U3DFileUrl]);
+            model.name = box.name;
+            model.transform.SetParent(box.transform.parent, false);
+            model.transform.localPosition = box.transform.localPosition;
+            model.transform.localEulerAngles = box.transform.localEulerAngles;
+            model.transform.localScale = box.transform.localScale;
+            DestroyImmediate(box);
+        }
+        waitingLoadDic.Destroy(waitingGUID);
+        _3DLoadingBoxDic.Destroy(waitingGUID);
+        yield break;
     }
 
     IEnumerator ModificationFloorTexture(Products proDto, string waitingGUID)

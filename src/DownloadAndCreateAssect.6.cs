@@ -13,10 +13,12 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     const float boDaXianWidth = 100;
 
     /// <summary>
-    /// 创建波打线：每段一个对象（以段 GUID 命名，可拖动），在平面层 GlobalObject.lines 下
+    /// 创建波打线：每段一个对象（以段 GUID 命名，可拖动），在平面层 GlobalObject.lines 下；3D 中也铺在房间的 3D 地面上
     /// </summary>
     public void CreateBoDaXianObj(BoDaXianDto dto, bool is3D, bool isGo3D)
     {
+        if (is3D)
+            CreateBoDaXian3D(dto);
         if (getBoDaXianGroupObjs(dto).Count == 0)
         {
             GameObject group = new GameObject("BoDaXian_" + dto.GUID);
@@ -52,6 +54,28 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// 3D 波打线：房间 3D 地面的节点下（与地面一起清除），每段一块（以段 GUID 命名）：两点之间、宽 boDaXianWidth、厚 1 毫米（米）
+    /// </summary>
+    void CreateBoDaXian3D(BoDaXianDto dto)
+    {
+        GameObject ceil, floor;
+        ShareMethods.GetRoom3DCeilAnd3DFloorByRoomGUID(dto.RoomGUID, out ceil, out floor);
+        if (floor == null || ShareMethods.GetSubGameObjectBySubName(floor.transform.parent.gameObject, "BoDaXian_" + dto.GUID) != null)
+            return;
+        GameObject group = new GameObject("BoDaXian_" + dto.GUID);
+        group.transform.SetParent(floor.transform.parent, false);
+        foreach (BoDaXianWallDto wallDto in dto.BoDaXianWallList)
+        {
+            BoDaXianPointDto from = getBoDaXianPointDto(wallDto.BeginPointGUID, dto), to = getBoDaXianPointDto(wallDto.EndPointGUID, dto);
+            GameObject segment = new GameObject(wallDto.GUID);
+            segment.transform.SetParent(group.transform, false);
+            segment.AddComponent<MeshRenderer>().material.name = dto.FloorTex == null ? "" : dto.FloorTex.ProductID;
+            segment.transform.localPosition = new Vector3((float)(from.X + to.X) / 2, 0, (float)(from.Y + to.Y) / 2) / ShareMethods.exceptNum;
+            segment.transform.localScale = new Vector3(Mathf.Abs((float)(to.X - from.X)) + boDaXianWidth, 1, Mathf.Abs((float)(to.Y - from.Y)) + boDaXianWidth) / ShareMethods.exceptNum;
+        }
+    }
+
     public BoDaXianWallDto getBoDaXianWallDto(string guid, BoDaXianDto dto)
     {
         return dto.BoDaXianWallList.Find(wall => wall.GUID == guid);
@@ -72,7 +96,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     }
 
     /// <summary>
-    /// 门或窗的加载框：在其墙上的位置与尺寸，以 "GUID_" 开头命名
+    /// 门或窗的加载框：在其墙上的位置与尺寸，以 "GUID_" 开头命名；下载其模型，下载完成后由模型替换（CreateOpeningGobj）
     /// </summary>
     public IEnumerator CreateDoorWinBoxIn3D(RoomWallDoorDto door, RoomWallWindowDto window, Products proDto, Dictionary<string, RoomPointDto> pointDic)
     {
@@ -99,6 +123,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         box.transform.SetParent(wallObj.transform, false);
         box.AddComponent<MeshRenderer>().material.name = proDto.ID;
         Create3DDoorWinHoleGobj.Set3DDoorWinHoleTransform(box, dto, kind, pointDic[wall.BeginPointGUID], pointDic[wall.EndPointGUID], proDto);
+        string gUID = objName.Split('_')[0];
+        _3DLoadingBoxDic[gUID] = box;
+        waitingLoadDic[gUID] = proDto.ID;
+        DownloadManage.downloadManage.downLoadProductDtoAsset(proDto, 0, downloadAssetEnd, null, gUID);
     }
 
     /// <summary>

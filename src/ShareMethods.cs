@@ -589,14 +589,17 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥产品的网格与层
+    /// 硅藻泥产品的网格：铺满其墙在房间一侧的墙面（墙起点到终点、地面到层高）。顶点为世界坐标换算到 FurnitureDefault 之内（其尺寸缩放、对象的位置与朝向已含在内）
     /// </summary>
     public void createGuiZaoNiShangPinMesh(RoomWallDto wall, RoomProductDto roomProDto, GameObject obj, bool arg)
     {
         RoomPointDto a, b;
         GetWallBeginAndEndPoint(wall, out a, out b);
-        float length = Vector2.Distance(a.MyV2(), b.MyV2()) / exceptNum, height = currentProgramData.houseHeight / exceptNum;
-        GetSubGameObjectBySubName(obj, "FurnitureDefault").AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(length, 0, 0), new Vector3(length, height, 0), new Vector3(0, height, 0) } };
+        Vector3 begin = new Vector3((float)a.x, 0, (float)a.y) / exceptNum, end = new Vector3((float)b.x, 0, (float)b.y) / exceptNum, up = new Vector3(0, currentProgramData.houseHeight / exceptNum, 0);
+        // 墙的 A 面在墙方向的左侧，离墙中线半个墙厚
+        Vector3 side = new Vector3(begin.z - end.z, 0, end.x - begin.x) * ((wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid ? 1 : -1) * Go3DScript.wallThickness / 2 / exceptNum / (end - begin).magnitude);
+        Transform node = GetSubGameObjectBySubName(obj, "FurnitureDefault").transform;
+        node.gameObject.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { begin, end, end + up, begin + up }.Select(v => node.InverseTransformPoint(v + side)).ToArray() };
     }
 
     public void setGuiZaoNiLayerByWallGUID(string wallGUID)

@@ -40,6 +40,7 @@ public class Go3DTests
             Transform window = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001/d2000000-0000-4000-8000-000000000001_window").transform;
             Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), window.localScale);
             Assert.Equal(new Vector3(-0.75f, 1.65f, 0), window.localPosition);
+            Assert.Equal(new[] { "窗框", "玻璃" }, window.Cast<Transform>().Select(t => t.name));
             Transform wall = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000003/c1000000-0000-4000-8000-000000000003_Wall").transform;
             Assert.Equal(new Vector3(4, 2.8f, 0.24f), wall.localScale);
             Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door"));
@@ -47,7 +48,11 @@ public class Go3DTests
             Assert.Equal("floor124396", s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom + "/Floor").GetComponent<Renderer>().material.name);
             Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D").transform.localPosition);
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
+            Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
+            Transform segment = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000001").transform;
+            Assert.Equal(new Vector3(2, 0, 0.3f), segment.localPosition);
+            Assert.Equal(new Vector3(3.5f, 0.001f, 0.1f), segment.localScale);
             Assert.Contains("进入3D完成", ShareMethods.shareMethods.logStr);
             Assert.Null(s.Player.Find("MobileCanvas/LoadingPanel"));
         }
@@ -58,16 +63,18 @@ public class Go3DTests
     {
         using (var s = DesignTests.OpenSample())
         {
-            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
-            s.Run(Go3D);
-            s.Run("wait 1");
-            GameObject lamp = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004_3D"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom);
             s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
             s.Run(Go3D);
             s.Run("wait 1");
-            Assert.True(lamp == null && floor == null);
-            Assert.NotNull(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000004_3D"));
-            Assert.Single(CHouse3D.all3DFloorParent, f => f != null && f.name.Contains(DesignTests.Bedroom));
+            Assert.Null(s.Player.Find("MobileCanvas/LoadingPanel"));
+            Assert.Equal(2, s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door").transform.childCount);
+            GameObject sofa = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom);
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("wait 1");
+            Assert.True(sofa == null && floor == null);
+            Assert.NotNull(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D"));
+            Assert.Single(CHouse3D.all3DFloorParent, f => f != null && f.name.Contains(DesignTests.LivingRoom));
         }
     }
 
