@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -30,15 +32,30 @@ public class CHouse3D_DragObject : MonoBehaviour
         yield break;
     }
 
+    /// <summary>
+    /// 迷你模型：各部件换上其房间产品记下的材质
+    /// </summary>
     public void SetMiniVersion3DProTexture(GameObject obj, Products proDto)
     {
+        Dictionary<string, MaterialLibraryData> materials = ShareMethods.GetProductDataByGUID(obj.name.Split('_')[0]).MiniModelMaterials ?? new Dictionary<string, MaterialLibraryData>();
+        foreach (Renderer part in obj.GetComponentsInChildren<Renderer>())
+            if (materials.ContainsKey(part.name))
+                ShareMethods.shareMethods.miniModelChangMaterial.changeMiniModelMaterial(materials[part.name], part);
     }
 
     /// <summary>
-    /// 下载产品的贴图
+    /// 下载产品所选的贴图（ModelList[0].ModelMakeUPList[0]），贴到模型的各渲染器上
     /// </summary>
     public IEnumerator DownLoadTexture(GameObject obj, Products proDto)
     {
+        ProductModelTextures makeup = proDto.ModelList[0].ModelMakeUPList.FirstOrDefault();
+        if (makeup != null && !string.IsNullOrEmpty(makeup.ImageURL))
+            DownloadManage.downloadManage.downloadTestureAsset2(makeup.ImageURL, 0, null, 0, null, 0, (tex, texObj, pro, url) =>
+            {
+                if (tex != null && texObj != null)
+                    foreach (Renderer renderer in texObj.GetComponentsInChildren<Renderer>())
+                        renderer.material.mainTexture = tex;
+            }, obj, proDto);
         yield return null;
     }
 }

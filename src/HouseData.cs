@@ -91,9 +91,9 @@ public class RoomProductDto
     }
 
     /// <summary>
-    /// 迷你模型各部件替换的材质：部件名 → 材质 ID
+    /// 迷你模型各部件替换的材质：部件名 → 材质
     /// </summary>
-    public Dictionary<string, int> MiniModelMaterials;
+    public Dictionary<string, MaterialLibraryData> MiniModelMaterials;
 }
 
 public class RoomWallDoorDto

@@ -14,8 +14,8 @@ public class MiniModelChangMaterial
         ShareMethods.shareMethods.StartCoroutine(LoadTexture(matData.DisplayBigImageUrl, part.material));
         RoomProductDto product = ShareMethods.GetProductDataByGUID(part.transform.parent.name.Split('_')[0]);
         if (product.MiniModelMaterials == null)
-            product.MiniModelMaterials = new Dictionary<string, int>();
-        product.MiniModelMaterials[part.name] = matData.ID;
+            product.MiniModelMaterials = new Dictionary<string, MaterialLibraryData>();
+        product.MiniModelMaterials[part.name] = matData;
     }
 
     IEnumerator LoadTexture(string url, Material material)

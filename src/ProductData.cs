@@ -47,6 +47,10 @@ public class ProductModels
 public class ProductModelTextures
 {
     public string ID;
+    /// <summary>
+    /// 贴图地址
+    /// </summary>
+    public string ImageURL;
 }
 
 /// <summary>

@@ -49,6 +49,7 @@ public class Go3DTests
             Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D").transform.localPosition);
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
             Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
+            Assert.Equal(new[] { 400, 400 }, s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000006_3D").GetComponentsInChildren<Renderer>().Select(r => r.material.mainTexture.width));
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
             Transform segment = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000001").transform;
             Assert.Equal(new Vector3(2, 0, 0.3f), segment.localPosition);

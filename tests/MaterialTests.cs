@@ -123,8 +123,16 @@ public class MaterialTests : IDisposable
             Assert.Equal("木纹01", part.material.name);
             Assert.Equal(400, part.material.mainTexture.width);
             Assert.Equal("木纹01", s.Text(Panel + "nodeParent/坐垫"));
-            Assert.Equal(1001, ShareMethods.GetProductDataByGUID(Sofa).MiniModelMaterials["坐垫"]);
+            Assert.Equal(1001, ShareMethods.GetProductDataByGUID(Sofa).MiniModelMaterials["坐垫"].ID);
             Assert.Contains(s.Server.Data["favourites"], f => (int)f["Type"] == 7 && (int)f["TargetID"] == 1001 && (int)f["CustomerID"] == ZFTools.GetCustomerID());
+            foreach (string room in new[] { DesignTests.Bedroom, DesignTests.LivingRoom })
+            {
+                s.Run("click " + DesignTests.Plan + room);
+                s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
+                s.Run("wait 1");
+            }
+            var rebuilt = s.Player.Find(Model + Sofa + "_3D/坐垫").GetComponent<Renderer>();
+            Assert.True(part == null && rebuilt.material.name == "木纹01" && rebuilt.material.mainTexture.width == 400);
         }
     }
 

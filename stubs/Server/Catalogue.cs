@@ -57,6 +57,7 @@ namespace Server
                     PriceOptions = p["PriceOptions"] ?? new JArray(),
                     PriceOptionDetails = p["PriceOptionDetails"] ?? new JArray(),
                     proSort = (int?)p["proSort"] ?? 0,
+                    isMiniVersion = (bool?)p["isMiniVersion"] ?? false,
                     ModelList = ModelList(p),
                 }),
             });
