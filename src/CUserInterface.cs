@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -157,6 +159,7 @@ public class CUserInterface : MonoBehaviour
                     product.MakeupID = p.MakeupID.ToString();
                 }
                 product.productPriceID = p.PriceID.ToString();
+                product.realSize = p.length + "_" + p.width + "_" + p.height;
                 Destroy(obj);
                 PCController.pcController.GetProductDetailController(new List<string> { product.productID }, false, (isSuccess, data) =>
                 {
@@ -169,6 +172,7 @@ public class CUserInterface : MonoBehaviour
                         product.MakeupID = data.Result.Products[0].ModelList[0].ModelMakeUPList[0].ID;
                     }
                     DownloadAndCreateAssect.downloadAndCreateAssect.CreateProLoadingBoxIn3D(product, CSencesController.Instance.fnGetProducts(product.productID));
+                    DownloadAndCreateAssect.downloadAndCreateAssect.StartCoroutine(SetProductGObjWhenBuilt(product));
                 });
                 return;
         }
@@ -184,6 +188,8 @@ public class CUserInterface : MonoBehaviour
         RoomProductDto product = ShareMethods.GetProductDataByGUID(curProductGUID);
         product.realSize = p.length + "_" + p.width + "_" + p.height;
         SetProductGObj(product, ShareMethods.GetProduct3DGObj(product.gUID));
+        // 弹框随后的指令（如换型号）带上新的尺寸
+        UIBaseManger.GetWindow<HouseChick3DEventPanel>().JsonValue = JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = product });
     }
 
     /// <summary>
@@ -195,6 +201,16 @@ public class CUserInterface : MonoBehaviour
         DownloadAndCreateAssect.downloadAndCreateAssect.Set3DGObjPointAndRotation(null, product, obj);
         obj.transform.localScale = new Vector3(float.Parse(size[0]) / 1000, float.Parse(size[2]) / 1000, float.Parse(size[1]) / 1000);
         ChangeProduct.Instance.MirrorOverturn(product.FlipStatus, obj);
+    }
+
+    /// <summary>
+    /// 换型号：新模型生成后按面板给的尺寸摆放
+    /// </summary>
+    IEnumerator SetProductGObjWhenBuilt(RoomProductDto product)
+    {
+        yield return new WaitWhile(() => DownloadAndCreateAssect.downloadAndCreateAssect._3DLoadingBoxDic.ContainsKey(product.gUID));
+        yield return null;
+        SetProductGObj(product, ShareMethods.GetProduct3DGObj(product.gUID));
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public static class SceneData
     }
 
     /// <summary>
-    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT），平面图的相机与背景
+    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT），平面图的相机与背景，产品弹框的页签
     /// </summary>
     public static void ApplyDesign(Transform design)
     {
@@ -68,6 +68,14 @@ public static class SceneData
         camera2D.AddComponent<Camera>();
         camera2D.AddComponent<UICamera>();
         GlobalObject.lines.AddComponent<BoxCollider>().size = new Vector3(100000, 100000, 0);
+
+        // 产品弹框：微调与报价两个页签同一组，各显示自己的面板（报价选项行在报价面板里）
+        HouseChick3DEventPanel pop = UIBaseManger.GetWindow<HouseChick3DEventPanel>();
+        pop.gameObject.SetActive(false);
+        pop.fineTog.group = pop.orderTog.group = pop.GetComponent<ToggleGroup>();
+        pop.priceParent.SetParent(pop.orderPanel.transform, false);
+        pop.fineTog.onValueChanged.AddListener(pop.finePanel.SetActive);
+        pop.orderTog.onValueChanged.AddListener(pop.orderPanel.SetActive);
     }
 
     static T Panel<T>(Transform canvas) where T : Component

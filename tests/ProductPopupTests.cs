@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>The product pop-up in 3D: size, nudge, rotate, mirror, copy, delete, favourite, price options, replace.</summary>
 public class ProductPopupTests
 {
-    const string Pop = "PCCanvas/HouseChick3DEventPanel/", Furniture = "DesignScene/FurniturePanel/", Sofa = "a2000000-0000-4000-8000-000000000001", Table = "a2000000-0000-4000-8000-000000000006";
+    const string Pop = "PCCanvas/HouseChick3DEventPanel/", Prices = Pop + "orderPanel/priceParent/", Furniture = "DesignScene/FurniturePanel/", Sofa = "a2000000-0000-4000-8000-000000000001", Table = "a2000000-0000-4000-8000-000000000006";
 
     /// <summary>Opens the sample, selects the living room, enters 3D and clicks one of its products.</summary>
     static Session OpenOn(string guid)
@@ -34,6 +34,7 @@ public class ProductPopupTests
             Assert.Equal(new[] { "2000", "900", "800", "0" }, new[] { "lengthInput", "widthInput", "heightIput", "disLandInput" }.Select(n => Input(s, n)));
             Assert.Same(pop.unFavrioutSprite, s.Find<Image>(Pop + "favroiteBtn/Image").sprite);
             Assert.False(pop.putChiarBtn.gameObject.activeSelf);
+            Assert.False(pop.ApplySameBtn.gameObject.activeSelf);
             s.Run("click " + Pop + "closeBtn");
             s.Run("click " + Furniture + Table + "_3D");
             Assert.Equal("110", s.Text(Pop + "text"));
@@ -128,16 +129,29 @@ public class ProductPopupTests
     {
         using (var s = OpenOn(Sofa))
         {
+            s.Run("wait 1");
             s.Run("toggle " + Pop + "orderTog");
-            Assert.Equal(new[] { "规格", "规格Panel", "产品型号", "产品型号Panel" }, s.Player.Find(Pop + "priceParent").transform.Cast<Transform>().Select(t => t.name));
-            s.Run("click " + Pop + "priceParent/规格Panel/2400*1000*800");
+            Assert.False(s.Find<Toggle>(Pop + "fineTog").isOn);
+            Assert.Equal(new[] { "规格", "规格Panel", "产品型号", "产品型号Panel" }, s.Player.Find(Prices).transform.Cast<Transform>().Select(t => t.name));
+            s.Run("click " + Prices + "规格Panel/2400*1000*800");
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
             Assert.Equal(2.4f, Obj(s, Sofa).localScale.x, 3);
-            s.Run("click " + Pop + "priceParent/产品型号Panel/贵妃款");
+            s.Run("click " + Prices + "产品型号Panel/贵妃款");
             Assert.Equal(new[] { "109", "10901", "1034" }, new[] { Dto(Sofa).productID, Dto(Sofa).ModelID, Dto(Sofa).productPriceID });
             s.Run("wait 1");
             Assert.Contains(ShareMethods.shareMethods.loaderObjectDic.Keys, url => url.EndsWith("10901.u3d"));
-            Assert.NotNull(Obj(s, Sofa));
+            Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
+            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Obj(s, Sofa).localScale);
+            s.Run("click " + Pop + "closeBtn");
+            s.Run("click " + Furniture + Sofa + "_3D");
+            Assert.Equal(new[] { "2400", "1000", "800" }, new[] { "lengthInput", "widthInput", "heightIput" }.Select(n => Input(s, n)));
+            // Another product's pop-up opens on the fine tab; its price tab lists its own (no) options
+            s.Run("click " + Pop + "closeBtn");
+            s.Run("click " + Furniture + Table + "_3D");
+            Assert.Null(s.Player.Find(Prices));
+            s.Run("wait 1");
+            s.Run("toggle " + Pop + "orderTog");
+            Assert.Empty(s.Player.Find(Prices).transform.Cast<Transform>());
         }
     }
 
