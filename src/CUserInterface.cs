@@ -226,6 +226,15 @@ public class CUserInterface : MonoBehaviour
     /// </summary>
     public void fnSetMatSameAs()
     {
+        RoomProductDto source = ShareMethods.GetProductDataByGUID(curProductGUID);
+        Renderer[] parts = ShareMethods.GetProduct3DGObj(curProductGUID).GetComponentsInChildren<Renderer>();
+        foreach (RoomProductDto same in ShareMethods.currentProgramData.RoomProductDtoList.Where(p => p != source && p.productID == source.productID && p.DeleteStatus != 1))
+        {
+            same.MiniModelMaterials = source.MiniModelMaterials == null ? null : new Dictionary<string, int>(source.MiniModelMaterials);
+            GameObject obj = ShareMethods.GetProduct3DGObj(same.gUID);
+            foreach (Renderer part in obj == null ? new Renderer[0] : obj.GetComponentsInChildren<Renderer>())
+                part.material = parts.FirstOrDefault(r => r.name == part.name)?.material ?? part.material;
+        }
     }
 
     /// <summary>

@@ -31,6 +31,8 @@ public class FurnitureInfo3D : MonoBehaviour, IPointerClickHandler
         if (PanelManger.IsClickOnUGUI || GetMyProductDto() == null)
             return;
         CUserInterface.userInterface.curProductGUID = myProGUID;
+        // 迷你模型在方案里另有同一产品时，可把材质同步过去
+        myProductDto.ShowMatSameAs = myProductDto.isMiniVersion && ShareMethods.currentProgramData.RoomProductDtoList.Exists(p => p != myProductDto && p.productID == myProductDto.productID && p.DeleteStatus != 1);
         UIBaseManger.GetWindow<HouseChick3DEventPanel>().Open(JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = myProductDto }));
     }
 }
