@@ -13,6 +13,7 @@ public class ChangeMatNodePanel : UIBase
     public Transform nodeParent;
     public GameObject nodePrefab;
     public Dropdown categoryDropdown;
+    public InputField searchInput;
 
     /// <summary>
     /// 当前选中的部件
@@ -29,6 +30,8 @@ public class ChangeMatNodePanel : UIBase
         categoryDropdown.ClearOptions();
         categoryDropdown.AddOptions(categories);
         categoryDropdown.onValueChanged.AddListener(index => ShowCategory(index + 1));
+        // 搜索：按输入的文字重新分页当前分类
+        searchInput.onEndEdit.AddListener(text => ShowCategory(categoryDropdown.value + 1));
         // 平板列表：滑动的是 ContentTrans，滑动时加载下一页
         padPageCtl.scroll.content = (RectTransform)padPageCtl.ContentTrans;
         padPageCtl.scroll.onValueChanged.AddListener(position => padPageCtl.ScrollRefresh());
@@ -56,9 +59,9 @@ public class ChangeMatNodePanel : UIBase
     void ShowCategory(int categoryID)
     {
         if (ShareMethods.curDeviceType == MyDeviceType.iPad)
-            padPageCtl.SetPageState(categoryID, 20, 0, "");
+            padPageCtl.SetPageState(categoryID, 20, 0, searchInput.text);
         else
-            pageCtl.SetPageState(categoryID, 20, 0, "");
+            pageCtl.SetPageState(categoryID, 20, 0, searchInput.text);
     }
 
     /// <summary>
