@@ -178,12 +178,17 @@ public class CSencesController : MonoBehaviour
     public void insertMaterialLibraryData(List<MaterialLibraryData> materials, int categoryID, int type, bool isClear)
     {
         List<MaterialLibraryData> library = ReadMaterialLibrary();
-        library.RemoveAll(m => (isClear && m.CategoryID == categoryID && m.Type == type) || materials.Exists(n => n.ID == m.ID));
+        library.RemoveAll(m => isClear && m.CategoryID == categoryID && m.Type == type);
         foreach (MaterialLibraryData m in materials)
         {
             m.CategoryID = categoryID;
             m.Type = type;
-            library.Add(m);
+            // 已有的在原位置更新，分类的顺序与服务器的页一致
+            int index = library.FindIndex(n => n.ID == m.ID);
+            if (index >= 0)
+                library[index] = m;
+            else
+                library.Add(m);
         }
         System.IO.File.WriteAllText(MaterialLibraryPath, JsonConvert.SerializeObject(library));
     }
