@@ -29,6 +29,11 @@ public class DownloadManage : MonoBehaviour
 
     DiliDownload diliDownload;
 
+    /// <summary>
+    /// 正在下载的文件与其结束时的回调：同一文件同时只下载一次，后来的请求等它结束
+    /// </summary>
+    readonly Dictionary<string, System.Action<bool>> downloading = new Dictionary<string, System.Action<bool>>();
+
     private void Awake()
     {
         downloadManage = this;
@@ -82,7 +87,7 @@ public class DownloadManage : MonoBehaviour
     }
 
     /// <summary>
-    /// 已加载的直接完成；本地缓存文件大小相符时读缓存，否则从服务器下载
+    /// 已加载的直接完成；正在下载的等它结束；本地缓存文件大小相符时读缓存，否则从服务器下载
     /// </summary>
     void download(string url, string urlType, int resourceSize, string functionType, Products proDto, System.Action<bool> end)
     {
@@ -91,6 +96,12 @@ public class DownloadManage : MonoBehaviour
             end(true);
             return;
         }
+        if (downloading.ContainsKey(url))
+        {
+            downloading[url] += end;
+            return;
+        }
+        downloading[url] = end;
         string localURL = ShareMethods.ReturnChoosePath(url, proDto == null ? "" : proDto.ID);
         bool isCached = File.Exists(localURL) && new FileInfo(localURL).Length == resourceSize;
         if (!isCached)
@@ -100,7 +111,12 @@ public class DownloadManage : MonoBehaviour
             { "URLStr", isCached ? localURL : url },
             { "UserInfo", new Dictionary<string, object> { { "UrlStr", url }, { "FunctionType", functionType }, { "ResourceSize", resourceSize }, { "UrlType", urlType }, { "ProDto", proDto } } },
         };
-        StartCoroutine(diliDownload.downloadByDownloadDic(downloadDic, (dic, isSuccess) => end(isSuccess)));
+        StartCoroutine(diliDownload.downloadByDownloadDic(downloadDic, (dic, isSuccess) =>
+        {
+            System.Action<bool> ends = downloading[url];
+            downloading.Remove(url);
+            ends(isSuccess);
+        }));
     }
 
     /// <summary>

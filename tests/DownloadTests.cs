@@ -1,12 +1,13 @@
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The design's products: top views in the 2D plan, downloads and the cache, failed boxes, retry and delete.</summary>
 public class DownloadTests
 {
-    const string Sofa = "a2000000-0000-4000-8000-000000000001", SofaTop = "models/design/10301_top.unity3d";
+    const string Sofa = "a2000000-0000-4000-8000-000000000001", Sofa2 = "a2000000-0000-4000-8000-000000000009", Sample = "00000039-1111-4000-8000-000000000039", SofaTop = "models/design/10301_top.unity3d";
 
     static Session Open(System.Action<Server.BackEnd> before = null)
     {
@@ -20,8 +21,16 @@ public class DownloadTests
     [Fact]
     public void OpeningShowsEachFloorProductsTopView()
     {
-        using (var s = Open())
+        using (var s = Open(server =>
+        {   // a second sofa: its top view is the same file, fetched once
+            var house = JObject.Parse(server.HouseFiles[Sample]);
+            var copy = house["RoomProductDtoList"].First(p => (string)p["gUID"] == Sofa).DeepClone();
+            copy["gUID"] = Sofa2;
+            ((JArray)house["RoomProductDtoList"]).Add(copy);
+            server.HouseFiles[Sample] = house.ToString();
+        }))
         {
+            Assert.Equal("简约布艺沙发", s.Find<UITexture>(DesignTests.Plan + Sofa2).mainTexture.name);
             var top = s.Find<UITexture>(DesignTests.Plan + Sofa);
             Assert.Equal(new[] { 200, 90, 11 }, new[] { top.width, top.height, top.depth });
             Assert.Equal("简约布艺沙发", top.mainTexture.name);
