@@ -13,7 +13,8 @@ public class SaveWithEditPanel : UIBase
     {
         SaveBtn.onClick.AddListener(() =>
         {
-            ShareMethods.currentProgramData.name = NameField.text;
+            // 空名取与 SaveWithSolutionPanel 相同的默认名
+            ShareMethods.currentProgramData.name = string.IsNullOrEmpty(NameField.text) ? ShareMethods.GetHouseLayoutSolutionDefName() : NameField.text;
             CUserInterface.userInterface.fnSaveProgramData();
         });
         CloseBtn.onClick.AddListener(Close);

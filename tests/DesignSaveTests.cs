@@ -29,8 +29,11 @@ public class DesignSaveTests
             Assert.Equal("样板间改", (string)JObject.Parse(s.Server.HouseFiles[Sample])["name"]);
             Assert.Null(s.Player.Find(Edit));
             Assert.Contains("Tip: 保存成功", s.Output);
+            SaveAs(s, "");
+            string name = (string)JObject.Parse(s.Server.HouseFiles[Sample])["name"];
+            Assert.StartsWith("未命名方案", name);
             s.Run("click " + Top + "HomeBtn");
-            Assert.Contains(s.Player.Find(DesignTests.Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>(), n => n.nameText.text == "样板间改");
+            Assert.Contains(s.Player.Find(DesignTests.Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>(), n => n.nameText.text == name);
         }
     }
 
