@@ -18,7 +18,7 @@ public class MaterialTests : IDisposable
     const string Model = "DesignScene/FurniturePanel/", Panel = "PCCanvas/ChangeMatNodePanel/", Pc = Panel + "pageCtl/", Pad = "DesignScene/MiniMatNodePanel/";
 
     /// <summary>Opens the sample design in 3D, the sofa's pop-up and its edit-material button.</summary>
-    static Session EditSofa(bool pad = false)
+    static Session EditSofa(bool pad = false, bool copy = false)
     {
         if (pad) ShareMethods.curDeviceType = MyDeviceType.iPad;
         var s = DesignTests.OpenSample();
@@ -26,6 +26,12 @@ public class MaterialTests : IDisposable
         s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
         s.Run("wait 1");
         s.Run("click " + Model + Sofa + "_3D");
+        if (copy)
+        {
+            s.Run("click PCCanvas/HouseChick3DEventPanel/copyBtn");
+            s.Run("wait 1");
+            s.Run("click " + Model + Sofa + "_3D");
+        }
         s.Run("click PCCanvas/HouseChick3DEventPanel/editMatBtn");
         return s;
     }
@@ -50,6 +56,9 @@ public class MaterialTests : IDisposable
             s.Run("click " + Pc + "PreBtn");
             Assert.Equal("木纹21", Names(s, Pc + "ParentTrans")[0]);
             Assert.False(Disabled(s, Pc + "PreBtn") || Disabled(s, Pc + "NextBtn"));
+            s.Run("type " + Panel + "searchInput 木纹4");
+            Assert.Equal(new[] { "木纹40", "木纹41", "木纹42", "木纹43", "木纹44", "木纹45" }, Names(s, Pc + "ParentTrans"));
+            Assert.Equal("/1", s.Text(Pc + "PageCountText"));
         }
     }
 
@@ -113,10 +122,11 @@ public class MaterialTests : IDisposable
     }
 
     [Fact]
-    public void AMaterialReplacesTheSelectedPartAndBecomesAFavourite()
+    public void AMaterialReplacesTheSelectedPartAndBecomesAFavouriteAndGoesToTheSameProducts()
     {
-        using (var s = EditSofa())
+        using (var s = EditSofa(copy: true))
         {
+            var copy = ShareMethods.currentProgramData.RoomProductDtoList.Last();
             s.Run("click " + Panel + "nodeParent/坐垫");
             s.Run("click " + Pc + "ParentTrans/ChangeMatPrefab(Clone)/ClickBtn");
             var part = s.Player.Find(Model + Sofa + "_3D/坐垫").GetComponent<Renderer>();
@@ -125,6 +135,11 @@ public class MaterialTests : IDisposable
             Assert.Equal("木纹01", s.Text(Panel + "nodeParent/坐垫"));
             Assert.Equal(1001, ShareMethods.GetProductDataByGUID(Sofa).MiniModelMaterials["坐垫"]);
             Assert.Contains(s.Server.Data["favourites"], f => (int)f["Type"] == 7 && (int)f["TargetID"] == 1001 && (int)f["CustomerID"] == ZFTools.GetCustomerID());
+            Assert.Equal("坐垫", s.Player.Find(Model + copy.gUID + "_3D/坐垫").GetComponent<Renderer>().material.name);
+            s.Run("click " + Model + Sofa + "_3D");
+            s.Run("click PCCanvas/HouseChick3DEventPanel/ApplySameBtn");
+            Assert.Equal("木纹01", s.Player.Find(Model + copy.gUID + "_3D/坐垫").GetComponent<Renderer>().material.name);
+            Assert.Equal(1001, copy.MiniModelMaterials["坐垫"]);
         }
     }
 
@@ -136,6 +151,8 @@ public class MaterialTests : IDisposable
             Assert.Equal(20, Names(s, Pad + "padPageCtl/ParentTrans").Length);
             s.Run("drag " + Pad + "padPageCtl/scroll 0 100");
             Assert.Equal(40, Names(s, Pad + "padPageCtl/ParentTrans").Length);
+            s.Run("type " + Pad + "searchInput 木纹4");
+            Assert.Equal(new[] { "木纹40", "木纹41", "木纹42", "木纹43", "木纹44", "木纹45" }, Names(s, Pad + "padPageCtl/ParentTrans"));
         }
     }
 
@@ -147,6 +164,7 @@ public class MaterialTests : IDisposable
             Func<int> marked = () => s.Player.Find(Pad + "padPageCtl/ParentTrans").GetComponentsInChildren<ChangeMatPadItem>().Count(i => i.DownLoadedObj.activeSelf);
             Assert.Equal(0, marked());
             s.Run("wait 2");
+            s.Run("drag " + Pad + "padPageCtl/scroll 0 100");
             s.Run("select " + Pad + "categoryDropdown 1");
             s.Run("select " + Pad + "categoryDropdown 0");
             Assert.Equal(20, marked());
@@ -154,6 +172,8 @@ public class MaterialTests : IDisposable
             s.Server.Dispose();
             s.Run("select " + Pad + "categoryDropdown 1");
             Assert.Equal(new[] { "布艺01", "布艺02", "布艺03" }, Names(s, Pad + "padPageCtl/ParentTrans"));
+            s.Run("select " + Pad + "categoryDropdown 0");
+            Assert.Equal("木纹01", Names(s, Pad + "padPageCtl/ParentTrans")[0]);
         }
     }
 

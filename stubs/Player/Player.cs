@@ -183,6 +183,7 @@ namespace PlayerHost
             sb.Append(' ', depth * 2).Append(go.name);
             foreach (var p in parts) sb.Append("  ").Append(p);
             if (go.transform.localPosition != Vector3.zero) sb.Append("  at ").Append(go.transform.localPosition);
+            if (go.transform.localScale != Vector3.one) sb.Append("  scale ").Append(go.transform.localScale);
             sb.AppendLine();
             foreach (Transform child in go.transform)
                 if (child.gameObject.activeSelf) Print(sb, child.gameObject, depth + 1);
@@ -191,7 +192,9 @@ namespace PlayerHost
         public static int Main(string[] args)
         {
             Console.OutputEncoding = new UTF8Encoding(false);
-            var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+            var files = args.Where(a => a != "--pad").ToArray();
+            if (files.Length < args.Length) Application.platform = RuntimePlatform.IPhonePlayer; // --pad: runs as on a pad
+            var input = files.Length > 0 ? new StreamReader(files[0]) : Console.In;
             var player = Boot();
             string line;
             while (!player.Quit && (line = input.ReadLine()) != null)
