@@ -123,9 +123,16 @@ namespace UnityEngine.Networking
         public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
         public void Dispose() { }
+        Texture2D decoded;
+        bool isDecoded;
+        /// <summary>The bytes decoded once, as Unity keeps the texture it made (null when they are not an image).</summary>
         public Texture2D texture
         {
-            get { var t = new Texture2D(2, 2); return t.LoadImage(bytes) ? t : null; }
+            get
+            {
+                if (!isDecoded) { var t = new Texture2D(2, 2); decoded = t.LoadImage(bytes) ? t : null; isDecoded = true; }
+                return decoded;
+            }
         }
         public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
