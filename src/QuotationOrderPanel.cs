@@ -73,7 +73,8 @@ public class QuotationOrderPanel : UIBase
                 if (row == null)
                 {
                     ServiceResponseProductData product = (ServiceResponseProductData)CSencesController.Instance.fnGetProducts(dto.productID);
-                    ServiceResponseProductPriceData price = product.Prices.Find(p => p.ID.ToString() == dto.productPriceID);
+                    // 换型号后房间产品是子产品，价格仍是原产品的价格：按价格 ID 在已取得的全部价格中找
+                    ServiceResponseProductPriceData price = PCDatabase.allProductPriceDic[dto.productPriceID];
                     row = new PrintDataproductlist
                     {
                         ID = dto.productID, Name = product.Name, GuiGe = (dto.lastSetSize ?? dto.realSize).Replace('_', '*'), unit = price.Unit,

@@ -145,6 +145,9 @@ public class ProductPopupTests
             s.Run("click " + Pop + "closeBtn");
             s.Run("click " + Furniture + Sofa + "_3D");
             Assert.Equal(new[] { "2400", "1000", "800" }, new[] { "lengthInput", "widthInput", "heightIput" }.Select(n => Input(s, n)));
+            // The quotation prices the swapped-in child at the option's price
+            s.Run("click PCCanvas/TopOpratePanel/QuotationBtn");
+            Assert.Equal("4299.00", s.Find<InputField>("PCCanvas/QuotationOrderPanel/sectionParent/" + DesignTests.LivingRoom + "/productParent/109/priceInput").text);
             // Another product's pop-up opens on the fine tab; its price tab lists its own (no) options
             s.Run("click " + Pop + "closeBtn");
             s.Run("click " + Furniture + Table + "_3D");
