@@ -26,6 +26,7 @@ namespace Launch
             managers.AddComponent<PCController>();
             managers.AddComponent<PCDatabase>();
             managers.AddComponent<CUserInterface>();
+            managers.AddComponent<CSencesController>();
             managers.AddComponent<UIManger>();
             PCExampleClass.current = new PCExampleClass();
             SceneManager.sceneLoaded += OnSceneLoaded;
@@ -58,7 +59,6 @@ namespace Launch
                 new GameObject("PCCanvas").AddComponent<Canvas>();
                 GameObject design = new GameObject("DesignScene");
                 design.AddComponent<ShareMethods>();
-                design.AddComponent<CSencesController>();
                 design.AddComponent<DrawRoomScript>();
                 design.AddComponent<AutoSave>();
                 design.AddComponent<GlobalObject>();

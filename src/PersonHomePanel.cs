@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -69,8 +70,16 @@ public class PersonHomePanel : UIView
 
     private void SaveAddress(string city)
     {
-        PCController.pcController.personIdentityAddress(AddressSelector.LocalPos,
-            (isSuccess, data) => ZFTools.AlertTips(isSuccess && data.IsOperationSuccess ? MultilingualController.GetLocalizationStringByKey("保存成功") : data.ErrorMessage));
+        PCController.pcController.personIdentityAddress(AddressSelector.LocalPos, (isSuccess, data) =>
+        {
+            ZFTools.AlertTips(isSuccess && data.IsOperationSuccess ? MultilingualController.GetLocalizationStringByKey("保存成功") : data.ErrorMessage);
+            if (!isSuccess || !data.IsOperationSuccess)
+                return;
+            // 从设计返回时首页按保存的登录数据显示地址：记入新地址
+            MutilDeviceLoginReponseResultData user = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr());
+            user.Address = AddressSelector.LocalPos;
+            ZFTools.SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(user));
+        });
     }
 
     /// <summary>

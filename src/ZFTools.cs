@@ -138,6 +138,10 @@ public static class ZFTools
     public static void SetCutomerIdentity(int? identity)
     {
         PlayerPrefs.SetInt("CustomerIdentity", identity ?? 0);
+        // 从设计返回时首页按保存的登录数据显示身份：记入选定的身份
+        MutilDeviceLoginReponseResultData user = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(GetLoginD3UserDataJsonStr());
+        user.IdentityType = identity;
+        SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(user));
     }
 
     /// <summary>

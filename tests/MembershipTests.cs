@@ -141,6 +141,10 @@ public class MembershipTests
             s.Run("select " + Address + "city/dropdown 1");
             Assert.Equal("广东-深圳", (string)s.Server.Account(1001)["Address"]);
             Assert.Contains("Tip: 保存成功", s.Output);
+            // the hub built again on returning from a design shows the saved address
+            s.Run("toggle MobileCanvas/PersonHomePanel/designBtn");
+            s.Run("click PCCanvas/TopOpratePanel/HomeBtn");
+            Assert.Equal("广东-深圳", s.Find<OptionSelector>(Address).LocalPos);
         }
     }
 }

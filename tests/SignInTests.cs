@@ -105,6 +105,11 @@ public class SignInTests
             Assert.Equal(CustomerIdentity.Office, ZFTools.PersonIdentity);
             Assert.Null(s.Player.Find("MobileCanvas/CustomerIdentityPanel"));
             Assert.True(s.Player.Find("MobileCanvas/PersonHomePanel/OfficeContent").activeSelf);
+            // the hub built again on returning from a design keeps the chosen identity
+            s.Run("toggle MobileCanvas/PersonHomePanel/designBtn");
+            s.Run("click PCCanvas/TopOpratePanel/HomeBtn");
+            Assert.NotNull(s.Player.Find("MobileCanvas/PersonHomePanel/OfficeContent"));
+            Assert.Null(s.Player.Find("MobileCanvas/PersonHomePanel/CivilContent"));
         }
     }
 
