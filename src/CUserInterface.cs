@@ -188,8 +188,12 @@ public class CUserInterface : MonoBehaviour
         RoomProductDto product = ShareMethods.GetProductDataByGUID(curProductGUID);
         product.realSize = p.length + "_" + p.width + "_" + p.height;
         SetProductGObj(product, ShareMethods.GetProduct3DGObj(product.gUID));
-        // 弹框随后的指令（如换型号）带上新的尺寸
-        UIBaseManger.GetWindow<HouseChick3DEventPanel>().JsonValue = JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = product });
+        // 弹框随后的指令（如换型号）带上新的尺寸，尺寸框显示新的尺寸
+        HouseChick3DEventPanel panel = UIBaseManger.GetWindow<HouseChick3DEventPanel>();
+        panel.JsonValue = JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = product });
+        panel.lengthInput.text = p.length.ToString();
+        panel.widthInput.text = p.width.ToString();
+        panel.heightIput.text = p.height.ToString();
     }
 
     /// <summary>

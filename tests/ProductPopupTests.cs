@@ -136,6 +136,7 @@ public class ProductPopupTests
             s.Run("click " + Prices + "规格Panel/2400*1000*800");
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
             Assert.Equal(2.4f, Obj(s, Sofa).localScale.x, 3);
+            Assert.Equal(new[] { "2400", "1000", "800" }, new[] { "lengthInput", "widthInput", "heightIput" }.Select(n => Input(s, n)));
             s.Run("click " + Prices + "产品型号Panel/贵妃款");
             Assert.Equal(new[] { "109", "10901", "1034" }, new[] { Dto(Sofa).productID, Dto(Sofa).ModelID, Dto(Sofa).productPriceID });
             s.Run("wait 1");
