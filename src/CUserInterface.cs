@@ -232,7 +232,7 @@ public class CUserInterface : MonoBehaviour
     {
         RoomProductDto source = ShareMethods.GetProductDataByGUID(curProductGUID);
         Renderer[] parts = ShareMethods.GetProduct3DGObj(curProductGUID).GetComponentsInChildren<Renderer>();
-        foreach (RoomProductDto same in ShareMethods.currentProgramData.RoomProductDtoList.Where(p => p != source && p.productID == source.productID && p.DeleteStatus != 1))
+        foreach (RoomProductDto same in ShareMethods.GetSameProducts(source))
         {
             same.MiniModelMaterials = source.MiniModelMaterials == null ? null : new Dictionary<string, MaterialLibraryData>(source.MiniModelMaterials);
             GameObject obj = ShareMethods.GetProduct3DGObj(same.gUID);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -32,7 +33,7 @@ public class FurnitureInfo3D : MonoBehaviour, IPointerClickHandler
             return;
         CUserInterface.userInterface.curProductGUID = myProGUID;
         // 迷你模型在方案里另有同一产品时，可把材质同步过去
-        myProductDto.ShowMatSameAs = myProductDto.isMiniVersion && ShareMethods.currentProgramData.RoomProductDtoList.Exists(p => p != myProductDto && p.productID == myProductDto.productID && p.DeleteStatus != 1);
+        myProductDto.ShowMatSameAs = myProductDto.isMiniVersion && ShareMethods.GetSameProducts(myProductDto).Any();
         UIBaseManger.GetWindow<HouseChick3DEventPanel>().Open(JsonConvert.SerializeObject(new DoubleClickProduct { RoomProduct = myProductDto }));
     }
 }

@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -76,9 +75,7 @@ public class PersonHomePanel : UIView
             if (!isSuccess || !data.IsOperationSuccess)
                 return;
             // 从设计返回时首页按保存的登录数据显示地址：记入新地址
-            MutilDeviceLoginReponseResultData user = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr());
-            user.Address = AddressSelector.LocalPos;
-            ZFTools.SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(user));
+            ZFTools.UpdateLoginD3UserData(user => user.Address = AddressSelector.LocalPos);
         });
     }
 

@@ -53,6 +53,14 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
+    /// 方案里同一产品的其他（未删除的）房间产品
+    /// </summary>
+    public static IEnumerable<RoomProductDto> GetSameProducts(RoomProductDto dto)
+    {
+        return currentProgramData.RoomProductDtoList.Where(p => p != dto && p.productID == dto.productID && p.DeleteStatus != 1);
+    }
+
+    /// <summary>
     /// 默认方案名
     /// </summary>
     public static string GetHouseLayoutSolutionDefName()

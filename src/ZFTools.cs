@@ -139,8 +139,16 @@ public static class ZFTools
     {
         PlayerPrefs.SetInt("CustomerIdentity", identity ?? 0);
         // 从设计返回时首页按保存的登录数据显示身份：记入选定的身份
+        UpdateLoginD3UserData(user => user.IdentityType = identity);
+    }
+
+    /// <summary>
+    /// 改保存的登录数据（首页重开时按它显示）
+    /// </summary>
+    public static void UpdateLoginD3UserData(System.Action<MutilDeviceLoginReponseResultData> change)
+    {
         MutilDeviceLoginReponseResultData user = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(GetLoginD3UserDataJsonStr());
-        user.IdentityType = identity;
+        change(user);
         SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(user));
     }
 
