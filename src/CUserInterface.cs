@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -166,13 +165,15 @@ public class CUserInterface : MonoBehaviour
                     if (!isSuccess || !data.IsOperationSuccess)
                         return;
                     PCDatabase.pcDatabase.insertProductByServiceResponseDatas(data.Result.Products);
+                    ProductModels model = data.Result.Products[0].ModelList[0];
                     if (product.ModelID == null)
                     {
-                        product.ModelID = data.Result.Products[0].ModelList[0].ID;
-                        product.MakeupID = data.Result.Products[0].ModelList[0].ModelMakeUPList[0].ID;
+                        product.ModelID = model.ID;
+                        product.MakeupID = model.ModelMakeUPList[0].ID;
                     }
+                    // 新模型自身的尺寸：生成时按 realSize 与它的比例缩放
+                    product.originalSize = model.Length + "_" + model.Weight + "_" + model.Height;
                     DownloadAndCreateAssect.downloadAndCreateAssect.CreateProLoadingBoxIn3D(product, CSencesController.Instance.fnGetProducts(product.productID));
-                    DownloadAndCreateAssect.downloadAndCreateAssect.StartCoroutine(SetProductGObjWhenBuilt(product));
                 });
                 return;
         }
@@ -197,24 +198,16 @@ public class CUserInterface : MonoBehaviour
     }
 
     /// <summary>
-    /// 按房间产品摆放物体：坐标与离地（米）、角度、尺寸（米）与镜像
+    /// 按房间产品摆放物体：坐标与离地（米）、角度、尺寸与镜像；尺寸如生成时（createProductGObj3D）按 realSize 比模型自身尺寸 originalSize 缩放，
+    /// 墙上的产品缩放物体本身，其他的缩放其模型节点（第一个子物体）
     /// </summary>
     void SetProductGObj(RoomProductDto product, GameObject obj)
     {
-        string[] size = product.realSize.Split('_');
+        float[] real = product.realSize.Split('_').Select(float.Parse).ToArray(), own = product.originalSize.Split('_').Select(float.Parse).ToArray();
         DownloadAndCreateAssect.downloadAndCreateAssect.Set3DGObjPointAndRotation(null, product, obj);
-        obj.transform.localScale = new Vector3(float.Parse(size[0]) / 1000, float.Parse(size[2]) / 1000, float.Parse(size[1]) / 1000);
+        bool onWall = !string.IsNullOrEmpty(product.wallGUID) && !product.wallGUID.Contains("_3DFloor");
+        (onWall ? obj.transform : obj.transform.GetChild(0)).localScale = new Vector3(real[0] / own[0], real[2] / own[2], real[1] / own[1]);
         ChangeProduct.Instance.MirrorOverturn(product.FlipStatus, obj);
-    }
-
-    /// <summary>
-    /// 换型号：新模型生成后按面板给的尺寸摆放
-    /// </summary>
-    IEnumerator SetProductGObjWhenBuilt(RoomProductDto product)
-    {
-        yield return new WaitWhile(() => DownloadAndCreateAssect.downloadAndCreateAssect._3DLoadingBoxDic.ContainsKey(product.gUID));
-        yield return null;
-        SetProductGObj(product, ShareMethods.GetProduct3DGObj(product.gUID));
     }
 
     /// <summary>

@@ -21,5 +21,19 @@ public static class Create3DDoorWinHoleGobj
         obj.transform.localPosition = new Vector3((float)(distance - length / 2) / ShareMethods.exceptNum, (marginFloor + float.Parse(size[2]) / 2) / ShareMethods.exceptNum, 0);
         obj.transform.localEulerAngles = Vector3.zero;
         obj.transform.localScale = new Vector3(float.Parse(size[0]), float.Parse(size[2]), float.Parse(size[1])) / ShareMethods.exceptNum;
+        // 加载框是单位方块（自带渲染器）；模型换成模型的摆放
+        if (obj.GetComponent<Renderer>() == null)
+            FitModel(obj, product);
+    }
+
+    /// <summary>
+    /// 按洞口摆放的对象换成模型的摆放：模型的尺寸在其网格中（自底部起），缩放为洞口尺寸比模型自身尺寸（长_宽_高），放在洞口底部
+    /// </summary>
+    public static void FitModel(GameObject model, Products product)
+    {
+        ProductModels own = product.ModelList[0];
+        Vector3 opening = model.transform.localScale * ShareMethods.exceptNum;
+        model.transform.localPosition -= new Vector3(0, model.transform.localScale.y / 2, 0);
+        model.transform.localScale = new Vector3(opening.x / own.Length, opening.y / own.Height, opening.z / own.Weight);
     }
 }

@@ -90,6 +90,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             model.transform.localPosition = box.transform.localPosition;
             model.transform.localEulerAngles = box.transform.localEulerAngles;
             model.transform.localScale = box.transform.localScale;
+            Create3DDoorWinHoleGobj.FitModel(model, proDto);
             DestroyImmediate(box);
         }
         waitingLoadDic.Destroy(waitingGUID);

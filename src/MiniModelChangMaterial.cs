@@ -12,7 +12,8 @@ public class MiniModelChangMaterial
     {
         part.material = new Material(Shader.Find("Standard")) { name = matData.Name };
         ShareMethods.shareMethods.StartCoroutine(LoadTexture(matData.DisplayBigImageUrl, part.material));
-        RoomProductDto product = ShareMethods.GetProductDataByGUID(part.transform.parent.name.Split('_')[0]);
+        // 部件在模型节点下，其上是产品对象（GUID_3D）
+        RoomProductDto product = ShareMethods.GetProductDataByGUID(part.transform.parent.parent.name.Split('_')[0]);
         if (product.MiniModelMaterials == null)
             product.MiniModelMaterials = new Dictionary<string, MaterialLibraryData>();
         product.MiniModelMaterials[part.name] = matData;

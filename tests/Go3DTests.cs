@@ -10,6 +10,14 @@ public class Go3DTests
     const string Walls = "DesignScene/WallParent/", Furniture = "DesignScene/FurniturePanel/";
     const string Border = "DesignScene/Lines/BoDaXian_e1000000-0000-4000-8000-000000000001/";
 
+    /// <summary>The world size of the object's meshes (their vertices through the transforms), in metres rounded to mm.</summary>
+    public static Vector3 WorldSize(GameObject obj)
+    {
+        var points = obj.GetComponentsInChildren<MeshFilter>().SelectMany(f => f.mesh.vertices.Select(f.transform.TransformPoint)).ToArray();
+        float Size(System.Func<Vector3, float> axis) => (float)System.Math.Round(points.Max(axis) - points.Min(axis), 3);
+        return new Vector3(Size(p => p.x), Size(p => p.y), Size(p => p.z));
+    }
+
     [Fact]
     public void ThreeDNeedsASelectedRoomOrAClosedOne()
     {
@@ -38,9 +46,9 @@ public class Go3DTests
             Assert.NotNull(s.Player.Find("MobileCanvas/LoadingPanel/CancelBtn"));
             s.Run("wait 1");
             Transform window = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000001/d2000000-0000-4000-8000-000000000001_window").transform;
-            Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), window.localScale);
-            Assert.Equal(new Vector3(-0.75f, 1.65f, 0), window.localPosition);
-            Assert.Equal(new[] { "窗框", "玻璃" }, window.Cast<Transform>().Select(t => t.name));
+            Assert.Equal(new Vector3(1.5f, 1.5f, 0.24f), WorldSize(window.gameObject));
+            Assert.Equal(new Vector3(-0.75f, 0.9f, 0), window.localPosition);
+            Assert.Equal(new[] { "窗框", "玻璃" }, window.GetChild(0).Cast<Transform>().Select(t => t.name));
             Transform wall = s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000003/c1000000-0000-4000-8000-000000000003_Wall").transform;
             Assert.Equal(new Vector3(4, 2.8f, 0.24f), wall.localScale);
             Assert.NotNull(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door"));
@@ -50,6 +58,7 @@ public class Go3DTests
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
             Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
             Assert.Equal(new[] { 400, 400 }, s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000006_3D").GetComponentsInChildren<Renderer>().Select(r => r.material.mainTexture.width));
+            Assert.All(((GameObject)ShareMethods.shareMethods.loaderObjectDic.Single(p => p.Key.EndsWith("11001.u3d")).Value).GetComponentsInChildren<Renderer>(), r => Assert.Null(r.sharedMaterial.mainTexture));
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
             Transform segment = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000001").transform;
             Assert.Equal(new Vector3(2, 0, 0.3f), segment.localPosition);
@@ -68,7 +77,7 @@ public class Go3DTests
             s.Run(Go3D);
             s.Run("wait 1");
             Assert.Null(s.Player.Find("MobileCanvas/LoadingPanel"));
-            Assert.Equal(2, s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door").transform.childCount);
+            Assert.Equal(2, s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door/Model").transform.childCount);
             GameObject sofa = s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D"), floor = s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom);
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);

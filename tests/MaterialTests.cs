@@ -117,7 +117,7 @@ public class MaterialTests : IDisposable
         {
             s.Run("click " + Pc + "ParentTrans/ChangeMatPrefab(Clone)/ClickBtn");
             Assert.Contains("Tip: 请先选择替换部分，或将材质拖拽至替换位置", s.Output);
-            Assert.Equal("框架", s.Player.Find(Model + Sofa + "_3D/框架").GetComponent<Renderer>().material.name);
+            Assert.Equal("框架", s.Player.Find(Model + Sofa + "_3D/Model/框架").GetComponent<Renderer>().material.name);
         }
     }
 
@@ -129,16 +129,16 @@ public class MaterialTests : IDisposable
             var copy = ShareMethods.currentProgramData.RoomProductDtoList.Last();
             s.Run("click " + Panel + "nodeParent/坐垫");
             s.Run("click " + Pc + "ParentTrans/ChangeMatPrefab(Clone)/ClickBtn");
-            var part = s.Player.Find(Model + Sofa + "_3D/坐垫").GetComponent<Renderer>();
+            var part = s.Player.Find(Model + Sofa + "_3D/Model/坐垫").GetComponent<Renderer>();
             Assert.Equal("木纹01", part.material.name);
             Assert.Equal(400, part.material.mainTexture.width);
             Assert.Equal("木纹01", s.Text(Panel + "nodeParent/坐垫"));
             Assert.Equal(1001, ShareMethods.GetProductDataByGUID(Sofa).MiniModelMaterials["坐垫"].ID);
             Assert.Contains(s.Server.Data["favourites"], f => (int)f["Type"] == 7 && (int)f["TargetID"] == 1001 && (int)f["CustomerID"] == ZFTools.GetCustomerID());
-            Assert.Equal("坐垫", s.Player.Find(Model + copy.gUID + "_3D/坐垫").GetComponent<Renderer>().material.name);
+            Assert.Equal("坐垫", s.Player.Find(Model + copy.gUID + "_3D/Model/坐垫").GetComponent<Renderer>().material.name);
             s.Run("click " + Model + Sofa + "_3D");
             s.Run("click PCCanvas/HouseChick3DEventPanel/ApplySameBtn");
-            Assert.Equal("木纹01", s.Player.Find(Model + copy.gUID + "_3D/坐垫").GetComponent<Renderer>().material.name);
+            Assert.Equal("木纹01", s.Player.Find(Model + copy.gUID + "_3D/Model/坐垫").GetComponent<Renderer>().material.name);
             Assert.Equal(1001, copy.MiniModelMaterials["坐垫"].ID);
             foreach (string room in new[] { DesignTests.Bedroom, DesignTests.LivingRoom })
             {
@@ -146,7 +146,7 @@ public class MaterialTests : IDisposable
                 s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
                 s.Run("wait 1");
             }
-            var rebuilt = s.Player.Find(Model + Sofa + "_3D/坐垫").GetComponent<Renderer>();
+            var rebuilt = s.Player.Find(Model + Sofa + "_3D/Model/坐垫").GetComponent<Renderer>();
             Assert.True(part == null && rebuilt.material.name == "木纹01" && rebuilt.material.mainTexture.width == 400);
         }
     }
@@ -192,7 +192,7 @@ public class MaterialTests : IDisposable
         {
             s.Run("click " + Pad + "nodeParent/靠枕");
             s.Run("click " + Pad + "padPageCtl/ParentTrans/ChangeMatPrefab(Clone)/ClickBtn");
-            Assert.Equal("木纹01", s.Player.Find(Model + Sofa + "_3D/靠枕").GetComponent<Renderer>().material.name);
+            Assert.Equal("木纹01", s.Player.Find(Model + Sofa + "_3D/Model/靠枕").GetComponent<Renderer>().material.name);
             Assert.Contains(s.Server.Data["favourites"], f => (int)f["TargetID"] == 1001);
         }
     }

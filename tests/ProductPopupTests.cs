@@ -58,7 +58,7 @@ public class ProductPopupTests
             s.Run("click " + Pop + "sureBtn");
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
             Assert.Equal(10, Dto(Sofa).marginFloor);
-            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Obj(s, Sofa).localScale);
+            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Go3DTests.WorldSize(Obj(s, Sofa).gameObject));
             Assert.Equal(0.01f, Obj(s, Sofa).localPosition.y, 3);
             Assert.False(pop.gameObject.activeSelf);
         }
@@ -99,6 +99,35 @@ public class ProductPopupTests
     }
 
     [Fact]
+    public void ACopyAndARebuiltProductKeepTheirSizeThroughSureAndNudge()
+    {
+        using (var s = OpenOn(Sofa))
+        {
+            s.Run("type " + Pop + "lengthInput 2400");
+            s.Run("type " + Pop + "widthInput 1000");
+            s.Run("type " + Pop + "heightIput 850");
+            s.Run("click " + Pop + "sureBtn");
+            s.Run("click " + Furniture + Sofa + "_3D");
+            s.Run("click " + Pop + "copyBtn");
+            s.Run("wait 1");
+            var copy = ShareMethods.currentProgramData.RoomProductDtoList.Last();
+            s.Run("click " + Furniture + copy.gUID + "_3D");
+            s.Run("click " + Pop + "sureBtn");
+            var size = new Vector3(2.4f, 0.85f, 1f);
+            Assert.Equal(size, Go3DTests.WorldSize(Obj(s, copy.gUID).gameObject));
+            foreach (string room in new[] { DesignTests.Bedroom, DesignTests.LivingRoom })
+            {
+                s.Run("click " + DesignTests.Plan + room);
+                s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
+                s.Run("wait 1");
+            }
+            s.Run("click " + Furniture + Sofa + "_3D");
+            s.Run("click " + Pop + "upBtn");
+            Assert.Equal(size, Go3DTests.WorldSize(Obj(s, Sofa).gameObject));
+        }
+    }
+
+    [Fact]
     public void TheSizeLockKeepsTheRatios()
     {
         using (var s = OpenOn(Sofa))
@@ -135,14 +164,14 @@ public class ProductPopupTests
             Assert.Equal(new[] { "规格", "规格Panel", "产品型号", "产品型号Panel" }, s.Player.Find(Prices).transform.Cast<Transform>().Select(t => t.name));
             s.Run("click " + Prices + "规格Panel/2400*1000*800");
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
-            Assert.Equal(2.4f, Obj(s, Sofa).localScale.x, 3);
+            Assert.Equal(2.4f, Go3DTests.WorldSize(Obj(s, Sofa).gameObject).x);
             Assert.Equal(new[] { "2400", "1000", "800" }, new[] { "lengthInput", "widthInput", "heightIput" }.Select(n => Input(s, n)));
             s.Run("click " + Prices + "产品型号Panel/贵妃款");
             Assert.Equal(new[] { "109", "10901", "1034" }, new[] { Dto(Sofa).productID, Dto(Sofa).ModelID, Dto(Sofa).productPriceID });
             s.Run("wait 1");
             Assert.Contains(ShareMethods.shareMethods.loaderObjectDic.Keys, url => url.EndsWith("10901.u3d"));
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
-            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Obj(s, Sofa).localScale);
+            Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Go3DTests.WorldSize(Obj(s, Sofa).gameObject));
             s.Run("click " + Pop + "closeBtn");
             s.Run("click " + Furniture + Sofa + "_3D");
             Assert.Equal(new[] { "2400", "1000", "800" }, new[] { "lengthInput", "widthInput", "heightIput" }.Select(n => Input(s, n)));

@@ -23,8 +23,15 @@ namespace UnityEngine
         public HideFlags hideFlags { get; set; }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public Material(Material source) { shader = source.shader; name = source.name; color = source.color; mainTexture = source.mainTexture; }
+        public Material(Material source)
+        {
+            shader = source.shader; name = source.name; mainTexture = source.mainTexture;
+            floats = new Dictionary<string, float>(source.floats);
+            colors = new Dictionary<string, Color>(source.colors);
+        }
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        /// <summary>The renderer whose own copy this is (Renderer.material).</summary>
+        internal Renderer instanceOf;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public bool HasColor(string name) => colors.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;

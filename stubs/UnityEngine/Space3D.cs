@@ -104,9 +104,18 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material mat;
-        /// <summary>The object's own material (Unity copies the shared one on first access).</summary>
-        public Material material { get => mat ?? (mat = new Material((Shader)null)); set => mat = value; }
-        public Material sharedMaterial { get => material; set => mat = value; }
+        /// <summary>The renderer's own material: as Unity's, the first access copies the shared one (a clone's renderer shares its original's until then).</summary>
+        public Material material
+        {
+            get
+            {
+                if (mat == null || mat.instanceOf != this)
+                    mat = new Material(mat ?? new Material((Shader)null)) { instanceOf = this };
+                return mat;
+            }
+            set => mat = value;
+        }
+        public Material sharedMaterial { get => mat; set => mat = value; }
         internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "");
     }
     public sealed class MeshRenderer : Renderer { }
