@@ -44,7 +44,7 @@ public class CHouse3D_DragObject : MonoBehaviour
     }
 
     /// <summary>
-    /// 下载产品所选的贴图（ModelList[0].ModelMakeUPList[0]），贴到模型的各渲染器上
+    /// 下载产品所选的贴图（ModelList[0].ModelMakeUPList[0]），贴到模型的各部件（模型节点即第一个子物体下）上；部件之下的（如硅藻泥的图案）不动
     /// </summary>
     public IEnumerator DownLoadTexture(GameObject obj, Products proDto)
     {
@@ -53,8 +53,9 @@ public class CHouse3D_DragObject : MonoBehaviour
             DownloadManage.downloadManage.downloadTestureAsset2(makeup.ImageURL, 0, null, 0, null, 0, (tex, texObj, pro, url) =>
             {
                 if (tex != null && texObj != null)
-                    foreach (Renderer renderer in texObj.GetComponentsInChildren<Renderer>())
-                        renderer.material.mainTexture = tex;
+                    foreach (Transform part in texObj.transform.GetChild(0))
+                        if (part.GetComponent<Renderer>() != null)
+                            part.GetComponent<Renderer>().material.mainTexture = tex;
             }, obj, proDto);
         yield return null;
     }

@@ -330,13 +330,10 @@ public class DiliDownload : MonoBehaviour
                     if (!ShareMethods.shareMethods.textureAssetDic.ContainsKey(keyUrl)) {
                         Texture2D texture = new Texture2D(1, 1, TextureFormat.RGBA32, false);
                         texture.LoadImage(encryptedData);
-                        // downloadResult.unityWebRequest is never set on the partial-download
-                        // path, so this dereference throws into the catch below for
-                        // DownloadGuiZaoNiSuCai images.
-                        if (functionType == "DownloadGuiZaoNiSuCai" && !downloadResult.unityWebRequest.url.ToLower().Contains("_wrapper")) {
+                        if (functionType == "DownloadGuiZaoNiSuCai" && !url.ToLower().Contains("_wrapper")) {
                             if (userInfoDic.ContainsKey("SubTex")) {
                                 RoomProductSubTexture subTexture = userInfoDic["SubTex"] as RoomProductSubTexture;
-                                if (subTexture.isPuMan || downloadResult.unityWebRequest.url.ToLower().Contains("_ping")) {
+                                if (subTexture.isPuMan || url.ToLower().Contains("_ping")) {
                                     // Tiled ("isPuMan") or "_ping" textures are resampled to
                                     // 512x512.
                                     texture = scaleTexture(texture, 512, 512, texture.format);

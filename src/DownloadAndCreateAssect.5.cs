@@ -91,6 +91,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             model.transform.localEulerAngles = box.transform.localEulerAngles;
             model.transform.localScale = box.transform.localScale;
             Create3DDoorWinHoleGobj.FitModel(model, proDto);
+            StartCoroutine(CHouse3D_DragObject.current.DownLoadTexture(model, proDto));
             DestroyImmediate(box);
         }
         waitingLoadDic.Destroy(waitingGUID);

@@ -87,9 +87,18 @@ public class DownloadManage : MonoBehaviour
     }
 
     /// <summary>
-    /// 已加载的直接完成；正在下载的等它结束；本地缓存文件大小相符时读缓存，否则从服务器下载
+    /// 下载硅藻泥产品的图案（子贴图）图片，完成后以贴图回调（失败为 null）
     /// </summary>
-    void download(string url, string urlType, int resourceSize, string functionType, Products proDto, System.Action<bool> end)
+    public void downloadGuiZaoNiSubTex(string url, Products proDto, RoomProductSubTexture subTex, System.Action<Texture2D> callback)
+    {
+        download(url, "2", 0, "DownloadGuiZaoNiSuCai", proDto, isSuccess => callback(isSuccess ? ShareMethods.searchDownLoadTexture(url) : null),
+            new Dictionary<string, object> { { "localURLStr", ShareMethods.ReturnChoosePath(url, proDto.ID) }, { "SubTex", subTex } });
+    }
+
+    /// <summary>
+    /// 已加载的直接完成；正在下载的等它结束；本地缓存文件大小相符时读缓存，否则从服务器下载；userInfo 为此类下载另带的信息
+    /// </summary>
+    void download(string url, string urlType, int resourceSize, string functionType, Products proDto, System.Action<bool> end, Dictionary<string, object> userInfo = null)
     {
         if (ShareMethods.shareMethods.textureAssetDic.ContainsKey(url) || ShareMethods.shareMethods.loaderObjectDic.ContainsKey(url))
         {
@@ -106,10 +115,14 @@ public class DownloadManage : MonoBehaviour
         bool isCached = File.Exists(localURL) && new FileInfo(localURL).Length == resourceSize;
         if (!isCached)
             downloadCount++;
+        Dictionary<string, object> info = new Dictionary<string, object> { { "UrlStr", url }, { "FunctionType", functionType }, { "ResourceSize", resourceSize }, { "UrlType", urlType }, { "ProDto", proDto } };
+        if (userInfo != null)
+            foreach (KeyValuePair<string, object> pair in userInfo)
+                info[pair.Key] = pair.Value;
         Dictionary<string, object> downloadDic = new Dictionary<string, object>
         {
             { "URLStr", isCached ? localURL : url },
-            { "UserInfo", new Dictionary<string, object> { { "UrlStr", url }, { "FunctionType", functionType }, { "ResourceSize", resourceSize }, { "UrlType", urlType }, { "ProDto", proDto } } },
+            { "UserInfo", info },
         };
         StartCoroutine(diliDownload.downloadByDownloadDic(downloadDic, (dic, isSuccess) =>
         {

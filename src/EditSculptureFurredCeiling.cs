@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -22,11 +24,41 @@ public class EditSculptureFurredCeiling : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// 硅藻泥产品的图案（子贴图）：下载其图片，下载后贴到 3D 中的图案对象上
+    /// </summary>
     public void CreateGuiZaoNiShangPinSubTex(Products proDto, RoomProductDto roomProDto)
     {
+        foreach (RoomProSubTexDto subTex in GetSubTexs(roomProDto))
+            DownloadManage.downloadManage.downloadGuiZaoNiSubTex(subTex.GuiZaoNiTuAnImageURL, proDto, new RoomProductSubTexture(), tex =>
+            {
+                GameObject obj = ShareMethods.GetProduct3DGObj(roomProDto.gUID);
+                GameObject pattern = obj == null ? null : ShareMethods.GetSubGameObjectBySubName(obj, subTex.gUID);
+                if (tex != null && pattern != null)
+                    pattern.GetComponent<Renderer>().material.mainTexture = tex;
+            });
     }
 
+    /// <summary>
+    /// 硅藻泥产品的 3D 对象上每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）上；图片已下载的贴上
+    /// </summary>
     public void create3DGObjSubTex(RoomProductDto roomProDto, GameObject obj, bool arg = true)
     {
+        GameObject face = ShareMethods.GetSubGameObjectBySubName(obj, "FurnitureDefault");
+        foreach (RoomProSubTexDto subTex in GetSubTexs(roomProDto))
+        {
+            GameObject pattern = new GameObject(subTex.gUID);
+            pattern.transform.SetParent(face.transform, false);
+            pattern.AddComponent<MeshFilter>().mesh = face.GetComponent<MeshFilter>().mesh;
+            pattern.AddComponent<MeshRenderer>().material.mainTexture = ShareMethods.searchDownLoadTexture(subTex.GuiZaoNiTuAnImageURL);
+        }
+    }
+
+    /// <summary>
+    /// 方案中此房间产品未删除的图案
+    /// </summary>
+    static IEnumerable<RoomProSubTexDto> GetSubTexs(RoomProductDto roomProDto)
+    {
+        return ShareMethods.currentProgramData.roomProSubTexs.Where(t => t.roomProductGUID == roomProDto.gUID && t.DeleteStatus != 1);
     }
 }

@@ -51,7 +51,7 @@ public static class SceneData
     }
 
     /// <summary>
-    /// 设计场景：硅藻泥素材的预制体（模型节点下的 Furniture01 与带产品信息的 Furniture_XNT），平面图的相机与背景，产品弹框的页签
+    /// 设计场景：硅藻泥素材的预制体（模型节点下带渲染器的 Furniture01 与带产品信息的 Furniture_XNT），平面图的相机与背景，产品弹框的页签
     /// </summary>
     public static void ApplyDesign(Transform design)
     {
@@ -59,7 +59,9 @@ public static class SceneData
         suCai.transform.SetParent(design, false);
         GameObject model = new GameObject("Model");
         model.transform.SetParent(suCai.transform, false);
-        new GameObject("Furniture01").transform.SetParent(model.transform, false);
+        GameObject furniture01 = new GameObject("Furniture01");
+        furniture01.transform.SetParent(model.transform, false);
+        furniture01.AddComponent<MeshRenderer>();
         GameObject xnt = new GameObject("Furniture_XNT");
         xnt.transform.SetParent(model.transform, false);
         xnt.AddComponent<FurnitureInfo3D>();

@@ -89,6 +89,22 @@ public class Go3DTests
     }
 
     [Fact]
+    public void TheCoatingShowsItsMakeupAndItsPatternsAndTheOpeningsTheirMakeup()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
+            s.Run(Go3D);
+            s.Run("wait 1");
+            const string Face = Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault";
+            Assert.Equal(400, s.Find<Renderer>(Face).material.mainTexture.width);
+            Assert.Equal(new[] { "b5000000-0000-4000-8000-000000000001" }, s.Player.Find(Face).transform.Cast<Transform>().Select(t => t.name));
+            Assert.Equal(200, s.Find<Renderer>(Face + "/b5000000-0000-4000-8000-000000000001").material.mainTexture.width);
+            Assert.All(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door").GetComponentsInChildren<Renderer>(), r => Assert.Equal(400, r.material.mainTexture.width));
+        }
+    }
+
+    [Fact]
     public void DraggingAFloorBorderSegmentMovesItAndItsPoints()
     {
         using (var s = DesignTests.OpenSample())

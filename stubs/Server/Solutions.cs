@@ -152,7 +152,7 @@ namespace Server
 
         /// <summary>
         /// A solution's house JSON: the one last saved (a seed house without images gets the
-        /// solution's gallery), or one made from the solution's record.
+        /// solution's gallery; a seed's pattern images under files/ get the server's address), or one made from the solution's record.
         /// </summary>
         byte[] HouseFile(string name)
         {
@@ -162,6 +162,8 @@ namespace Server
             {
                 var seed = JObject.Parse(saved);
                 if (seed["solutionTextures"] == null && s != null) seed["solutionTextures"] = Textures(s);
+                foreach (var pattern in seed["roomProSubTexs"] ?? new JArray())
+                    if (((string)pattern["GuiZaoNiTuAnImageURL"]).StartsWith("files/")) pattern["GuiZaoNiTuAnImageURL"] = Url + (string)pattern["GuiZaoNiTuAnImageURL"];
                 return System.Text.Encoding.UTF8.GetBytes(seed.ToString());
             }
             if (s == null) return null;
