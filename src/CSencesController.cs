@@ -179,16 +179,23 @@ public class CSencesController : MonoBehaviour
     {
         List<MaterialLibraryData> library = ReadMaterialLibrary();
         library.RemoveAll(m => isClear && m.CategoryID == categoryID && m.Type == type);
-        foreach (MaterialLibraryData m in materials)
+        // 分类的顺序与服务器的页一致：已有的在原位置更新；新的放在本页其后第一个已有的之前，没有时放在本页上一项之后，都没有时放在最后
+        // （搜索的页先记下时，之后的页插在它们之前）
+        int at = -1;
+        for (int i = 0; i < materials.Count; i++)
         {
+            MaterialLibraryData m = materials[i];
             m.CategoryID = categoryID;
             m.Type = type;
-            // 已有的在原位置更新，分类的顺序与服务器的页一致
             int index = library.FindIndex(n => n.ID == m.ID);
             if (index >= 0)
                 library[index] = m;
             else
-                library.Add(m);
+            {
+                index = materials.Skip(i + 1).Select(later => library.FindIndex(n => n.ID == later.ID)).Where(x => x >= 0).DefaultIfEmpty(at >= 0 ? at + 1 : library.Count).First();
+                library.Insert(index, m);
+            }
+            at = index;
         }
         System.IO.File.WriteAllText(MaterialLibraryPath, JsonConvert.SerializeObject(library));
     }

@@ -88,7 +88,11 @@ public class PersonHomePanel : UIView
         if (data.IdentityType.HasValue)
             SetCivleOrOffice(data.IdentityType == (int)CustomerIdentity.YeZhu || data.IdentityType == (int)CustomerIdentity.Home ? 0 : 1);
         AddressSelector.city.CallBack -= SaveAddress;
-        AddressSelector.SetSelectPos(data.Address ?? "");
+        // 没有保存地址的账号从第一个省市选起（不沿用上一个账号的）
+        if (string.IsNullOrEmpty(data.Address))
+            AddressSelector.BackPos();
+        else
+            AddressSelector.SetSelectPos(data.Address);
         AddressSelector.city.CallBack += SaveAddress;
     }
 

@@ -111,4 +111,22 @@ public class DeviceTests
             Assert.DoesNotContain(s.Server.Account(1001)["Devices"], d => (string)d["DeviceID"] == ZFTools.GetDeviceID());
         }
     }
+
+    [Fact]
+    public void AnAccountWithoutAnAddressSignedInAfterAnotherGetsThePickerAtItsStart()
+    {
+        using (var s = new Session(beforeBoot: b => b.Server.Account(1001)["Address"] = "广东-佛山"))
+        {
+            s.SignIn();
+            s.Run("click MobileCanvas/PersonHomePanel/DeviceManageBtn");
+            Remove(s, SystemInfo.deviceName);
+            s.SignIn("13700000041");
+            s.Run("click MobileCanvas/GlobalAlterPanel/ConfirmBtn");
+            s.Run("click MobileCanvas/CustomerIdentityPanel/ContentFirst/1");
+            s.Run("click MobileCanvas/CustomerIdentityPanel/completeBtn");
+            var selector = s.Find<OptionSelector>("MobileCanvas/PersonHomePanel/AddressSelector");
+            Assert.Equal(selector.provice.dropdown.options[0].text + "-" + selector.city.dropdown.options[0].text, selector.LocalPos);
+            Assert.Null(s.Server.Table("accounts").OfType<JObject>().Single(a => (string)a["PhoneNumber"] == "13700000041")["Address"]);
+        }
+    }
 }

@@ -186,6 +186,22 @@ public class MaterialTests : IDisposable
     }
 
     [Fact]
+    public void PadLibraryKeepsTheServersOrderAfterASearch()
+    {
+        using (var s = EditSofa(pad: true))
+        {
+            s.Run("type " + Pad + "searchInput 木纹4");
+            s.Run("type " + Pad + "searchInput ");
+            s.Run("drag " + Pad + "padPageCtl/scroll 0 100");
+            s.Run("wait 2");
+            s.Run("select " + Pad + "categoryDropdown 1");
+            s.Run("select " + Pad + "categoryDropdown 0");
+            s.Run("drag " + Pad + "padPageCtl/scroll 0 100");
+            Assert.Equal(40, s.Player.Find(Pad + "padPageCtl/ParentTrans").GetComponentsInChildren<ChangeMatPadItem>().Count(i => i.DownLoadedObj.activeSelf));
+        }
+    }
+
+    [Fact]
     public void PadAppliesAMaterialToTheSelectedPart()
     {
         using (var s = EditSofa(pad: true))
