@@ -44,19 +44,39 @@ public class CHouse3D_DragObject : MonoBehaviour
     }
 
     /// <summary>
-    /// 下载产品所选的贴图（ModelList[0].ModelMakeUPList[0]），贴到模型的各部件（模型节点即第一个子物体下）上；部件之下的（如硅藻泥的图案）不动
+    /// 下载产品的默认贴图（ModelList[0].ModelMakeUPList[0]），贴到模型的各部件（模型节点即第一个子物体下）上；部件之下的（如硅藻泥的图案）不动
     /// </summary>
     public IEnumerator DownLoadTexture(GameObject obj, Products proDto)
     {
-        ProductModelTextures makeup = proDto.ModelList[0].ModelMakeUPList.FirstOrDefault();
+        string makeupID = proDto.ModelList[0].ModelMakeUPList.Select(makeup => makeup.ID).FirstOrDefault();
+        DownLoadMakeup(proDto, obj, tex => SetModelTexture(obj, tex, makeupID));
+        yield return null;
+    }
+
+    /// <summary>
+    /// 贴图 makeupID 贴到模型的各部件上；房间产品选的是另一个贴图时不贴（后到的默认贴图不覆盖所选的）
+    /// </summary>
+    public void SetModelTexture(GameObject obj, Texture2D tex, string makeupID)
+    {
+        RoomProductDto roomProDto = ShareMethods.GetProductDataByGUID(obj.name.Split('_')[0]);
+        if (roomProDto != null && !string.IsNullOrEmpty(roomProDto.MakeupID) && roomProDto.MakeupID != makeupID)
+            return;
+        foreach (Transform part in obj.transform.GetChild(0))
+            if (part.GetComponent<Renderer>() != null)
+                part.GetComponent<Renderer>().material.mainTexture = tex;
+    }
+
+    /// <summary>
+    /// 下载产品的贴图（默认为其第一个模型的第一个贴图），下载成功且对象还在时交给 apply；下载失败则不变
+    /// </summary>
+    public void DownLoadMakeup(Products proDto, GameObject obj, System.Action<Texture2D> apply, ProductModelTextures makeup = null)
+    {
+        makeup = makeup ?? proDto.ModelList.Select(model => model.ModelMakeUPList.FirstOrDefault()).FirstOrDefault();
         if (makeup != null && !string.IsNullOrEmpty(makeup.ImageURL))
             DownloadManage.downloadManage.downloadTestureAsset2(makeup.ImageURL, 0, null, 0, null, 0, (tex, texObj, pro, url) =>
             {
                 if (tex != null && texObj != null)
-                    foreach (Transform part in texObj.transform.GetChild(0))
-                        if (part.GetComponent<Renderer>() != null)
-                            part.GetComponent<Renderer>().material.mainTexture = tex;
+                    apply(tex);
             }, obj, proDto);
-        yield return null;
     }
 }

@@ -10,13 +10,10 @@ public static class Create3DDoorWinHoleGobj
     /// </summary>
     public static void Set3DDoorWinHoleTransform(GameObject obj, object dto, int kind, RoomPointDto beginPoint, RoomPointDto endPoint, Products product)
     {
-        double distance = 0;
-        float marginFloor = 0;
-        string realSize = null;
-        if (dto is RoomWallDoorDto door) { distance = door.distanceFromStart; marginFloor = door.marginFloor; realSize = door.realSize; }
-        else if (dto is RoomWallWindowDto window) { distance = window.distanceFromStart; marginFloor = window.marginFloor; realSize = window.realSize; }
-        else if (dto is RoomWallHoleDto hole) { distance = hole.distanceFromStart; marginFloor = hole.marginFloor; realSize = hole.realSize; }
-        string[] size = (string.IsNullOrEmpty(realSize) ? "900_240_2100" : realSize).Split('_');
+        double distance;
+        float marginFloor;
+        string[] size;
+        GetOpening(dto, out distance, out marginFloor, out size);
         float length = Vector2.Distance(beginPoint.MyV2(), endPoint.MyV2());
         obj.transform.localPosition = new Vector3((float)(distance - length / 2) / ShareMethods.exceptNum, (marginFloor + float.Parse(size[2]) / 2) / ShareMethods.exceptNum, 0);
         obj.transform.localEulerAngles = Vector3.zero;
@@ -24,6 +21,20 @@ public static class Create3DDoorWinHoleGobj
         // 加载框是单位方块（自带渲染器）；模型换成模型的摆放
         if (obj.GetComponent<Renderer>() == null)
             FitModel(obj, product);
+    }
+
+    /// <summary>
+    /// 门、窗或洞的距墙起点的距离（其中心）、离地高度与尺寸 "宽_厚_高"（毫米）
+    /// </summary>
+    public static void GetOpening(object dto, out double distance, out float marginFloor, out string[] size)
+    {
+        distance = 0;
+        marginFloor = 0;
+        string realSize = null;
+        if (dto is RoomWallDoorDto door) { distance = door.distanceFromStart; marginFloor = door.marginFloor; realSize = door.realSize; }
+        else if (dto is RoomWallWindowDto window) { distance = window.distanceFromStart; marginFloor = window.marginFloor; realSize = window.realSize; }
+        else if (dto is RoomWallHoleDto hole) { distance = hole.distanceFromStart; marginFloor = hole.marginFloor; realSize = hole.realSize; }
+        size = (string.IsNullOrEmpty(realSize) ? "900_240_2100" : realSize).Split('_');
     }
 
     /// <summary>

@@ -77,7 +77,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     }
 
     /// <summary>
-    /// 门窗洞的模型下载后替换其加载框：同名，放在墙上同一洞口（位置、尺寸）
+    /// 门窗洞的模型下载后替换其加载框（"GUID_3D"）：名为 "GUID_door"、"GUID_window" 或 "GUID_hole"，放在墙上同一洞口（位置、尺寸）
     /// </summary>
     IEnumerator CreateOpeningGobj(Products proDto, string waitingGUID)
     {
@@ -85,7 +85,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         if (box != null)
         {
             GameObject model = (GameObject)Instantiate(ShareMethods.shareMethods.loaderObjectDic[proDto.ModelList[0].U3DFileUrl]);
-            model.name = box.name;
+            model.name = waitingGUID + "_" + loadingBoxs[waitingGUID];
             model.transform.SetParent(box.transform.parent, false);
             model.transform.localPosition = box.transform.localPosition;
             model.transform.localEulerAngles = box.transform.localEulerAngles;
@@ -96,6 +96,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         }
         waitingLoadDic.Destroy(waitingGUID);
         _3DLoadingBoxDic.Destroy(waitingGUID);
+        loadingBoxs.Destroy(waitingGUID);
         yield break;
     }
 

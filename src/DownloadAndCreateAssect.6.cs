@@ -55,7 +55,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     }
 
     /// <summary>
-    /// 3D 波打线：房间 3D 地面的节点下（与地面一起清除），每段一块（以段 GUID 命名）：两点之间、宽 boDaXianWidth、厚 1 毫米（米）
+    /// 3D 波打线：房间 3D 地面的节点下（与地面一起清除），每段一块（以段 GUID 命名）：两点之间、宽 boDaXianWidth、厚 1 毫米（米），贴其产品的贴图
     /// </summary>
     void CreateBoDaXian3D(BoDaXianDto dto)
     {
@@ -68,9 +68,16 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         foreach (BoDaXianWallDto wallDto in dto.BoDaXianWallList)
         {
             BoDaXianPointDto from = getBoDaXianPointDto(wallDto.BeginPointGUID, dto), to = getBoDaXianPointDto(wallDto.EndPointGUID, dto);
-            GameObject segment = new GameObject(wallDto.GUID);
+            GameObject segment = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            segment.name = wallDto.GUID;
             segment.transform.SetParent(group.transform, false);
-            segment.AddComponent<MeshRenderer>().material.name = dto.FloorTex == null ? "" : dto.FloorTex.ProductID;
+            if (dto.FloorTex != null && !string.IsNullOrEmpty(dto.FloorTex.ProductID))
+                DrawRoomScript.SetSurfaceProductTexture(segment, dto.FloorTex.ProductID, () =>
+                {
+                    float width, height;
+                    ChangeFloorMaterial.getFloorWidthAndHeight(dto, out width, out height);
+                    ShareMethods.Refresh3DFloorMesh(segment, width, height, true);
+                });
             segment.transform.localPosition = new Vector3((float)(from.X + to.X) / 2, 0, (float)(from.Y + to.Y) / 2) / ShareMethods.exceptNum;
             segment.transform.localScale = new Vector3(Mathf.Abs((float)(to.X - from.X)) + boDaXianWidth, 1, Mathf.Abs((float)(to.Y - from.Y)) + boDaXianWidth) / ShareMethods.exceptNum;
         }
@@ -96,34 +103,39 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     }
 
     /// <summary>
-    /// 门或窗的加载框：在其墙上的位置与尺寸，以 "GUID_" 开头命名；下载其模型，下载完成后由模型替换（CreateOpeningGobj）
+    /// 门或窗的加载框：在其墙上的位置与尺寸，以 "GUID_3D" 命名（占位框预制体 ga2DBox：可点选、删除）；下载其模型，下载完成后由模型替换（CreateOpeningGobj）
     /// </summary>
     public IEnumerator CreateDoorWinBoxIn3D(RoomWallDoorDto door, RoomWallWindowDto window, Products proDto, Dictionary<string, RoomPointDto> pointDic)
     {
         if (door != null)
-            CreateOpeningBox(door.gUID + "_door", door.wallGUID, door, 1, proDto, pointDic);
+            CreateOpeningBox(door.gUID, door.wallGUID, door, 1, proDto, pointDic);
         else
-            CreateOpeningBox(window.gUID + "_window", window.wallGUID, window, 2, proDto, pointDic);
+            CreateOpeningBox(window.gUID, window.wallGUID, window, 2, proDto, pointDic);
         yield break;
     }
 
     public IEnumerator CreateHoleLoadingBoxIn3D(RoomWallHoleDto hole, Products proDto, Dictionary<string, RoomPointDto> pointDic)
     {
-        CreateOpeningBox(hole.gUID + "_hole", hole.wallGUID, hole, 3, proDto, pointDic);
+        CreateOpeningBox(hole.gUID, hole.wallGUID, hole, 3, proDto, pointDic);
         yield break;
     }
 
-    void CreateOpeningBox(string objName, string wallGUID, object dto, int kind, Products proDto, Dictionary<string, RoomPointDto> pointDic)
+    /// <summary>
+    /// 门（1）、窗（2）、洞（3）的占位框在 loadingBoxs 中的种类，也是其模型名的后缀
+    /// </summary>
+    static readonly string[] openingKinds = { "", "door", "window", "hole" };
+
+    void CreateOpeningBox(string gUID, string wallGUID, object dto, int kind, Products proDto, Dictionary<string, RoomPointDto> pointDic)
     {
         GameObject wallObj = ShareMethods.getWallObjectByGUID(wallGUID);
         RoomWallDto wall = ShareMethods.GetWallDataByGUID(wallGUID);
         if (wallObj == null || wall == null)
             return;
-        GameObject box = new GameObject(objName);
-        box.transform.SetParent(wallObj.transform, false);
-        box.AddComponent<MeshRenderer>().material.name = proDto.ID;
+        GameObject box = Instantiate(CHouse2D.cHouse2D.ga2DBox, wallObj.transform);
+        box.name = gUID + "_3D";
+        box.GetComponent<Renderer>().material.name = proDto.ID;
         Create3DDoorWinHoleGobj.Set3DDoorWinHoleTransform(box, dto, kind, pointDic[wall.BeginPointGUID], pointDic[wall.EndPointGUID], proDto);
-        string gUID = objName.Split('_')[0];
+        loadingBoxs[gUID] = openingKinds[kind];
         _3DLoadingBoxDic[gUID] = box;
         waitingLoadDic[gUID] = proDto.ID;
         DownloadManage.downloadManage.downLoadProductDtoAsset(proDto, 0, downloadAssetEnd, null, gUID);

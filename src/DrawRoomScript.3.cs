@@ -44,10 +44,11 @@ public partial class DrawRoomScript : MonoBehaviour
     }
 
     /// <summary>
-    /// 进入设计场景：工厂硬装方案显示其提示；新建设计画空户型，打开已有方案时读取方案文件
+    /// 进入设计场景（2D 视图）：工厂硬装方案显示其提示；新建设计画空户型，打开已有方案时读取方案文件
     /// </summary>
     private void Start()
     {
+        ShareMethods.is3D = false;
         isDisplayFacHard = !PCController.isNewBuildBtnClick && PCController.openExistingDisplayFactoryHard;
         isSaveAsFacHard = isDisplayFacHard && PCController.openExistingStateID == 1;
         UIBaseManger.GetWindow<TopOpratePanel>().facHardTip.SetActive(isDisplayFacHard);
@@ -72,7 +73,8 @@ public partial class DrawRoomScript : MonoBehaviour
         ShareMethods.currentProgramData = JsonConvert.DeserializeObject<HouseLayoutSolutionDto>(request.downloadHandler.text);
         HouseLayoutSolutionDto house = ShareMethods.currentProgramData;
         List<string> productIDs = house.RoomProductDtoList.Select(product => product.productID)
-            .Concat(house.RoomList.Select(room => room.floorTextureID))
+            .Concat(house.RoomList.SelectMany(room => new[] { room.floorTextureID, room.ceilingTextureID }.Concat(room.BoDaXianList.Select(boDaXian => boDaXian.FloorTex == null ? null : boDaXian.FloorTex.ProductID))))
+            .Concat(house.WallList.Select(wall => wall.WallmeshATextureID))
             .Concat(house.WallList.SelectMany(wall => wall.WallDoorList.Select(door => door.doorProductID).Concat(wall.WallWindowList.Select(win => win.doorProductID)).Concat(wall.WallHoleList.Select(hole => hole.doorProductID))))
             .Where(id => !string.IsNullOrEmpty(id)).Distinct().ToList();
         if (productIDs.Count > 0)
@@ -173,7 +175,7 @@ public partial class DrawRoomScript : MonoBehaviour
     }
 
     /// <summary>
-    /// 地面、天花的贴图：地面按所选产品，无产品时为默认地面
+    /// 地面、天花的贴图：地面按所选产品（贴图按其尺寸平铺），无产品时为默认地面；天花有所选产品时用其贴图
     /// </summary>
     IEnumerator SetChoose3DCeilingFloorTexture(RoomDto room)
     {
@@ -184,24 +186,49 @@ public partial class DrawRoomScript : MonoBehaviour
             if (string.IsNullOrEmpty(room.floorTextureID))
                 ChangeFloorMaterial.changeFloorMaterial(floor, room);
             else
-                floor.GetComponent<Renderer>().material.name = room.floorTextureID;
+                SetSurfaceProductTexture(floor, room.floorTextureID, () =>
+                {
+                    float width, height;
+                    ChangeFloorMaterial.getFloorWidthAndHeight(room, out width, out height);
+                    ShareMethods.Refresh3DFloorMesh(floor, width, height, true);
+                });
         }
+        if (ceil != null && !string.IsNullOrEmpty(room.ceilingTextureID))
+            SetSurfaceProductTexture(ceil, room.ceilingTextureID);
         yield break;
     }
 
     /// <summary>
-    /// 墙面贴图：有墙面产品的墙用该产品，其余为默认墙面材质
+    /// 面（地面、天花、波打线）的材质以产品 ID 命名，并下载该产品的贴图贴上（然后 tiled）；产品未知或下载失败时保持原材质
+    /// </summary>
+    public static void SetSurfaceProductTexture(GameObject surface, string productID, System.Action tiled = null)
+    {
+        surface.GetComponent<Renderer>().material.name = productID;
+        Products product = CSencesController.Instance.fnGetProducts(productID);
+        if (product != null)
+            CHouse3D_DragObject.current.DownLoadMakeup(product, surface, tex =>
+            {
+                surface.GetComponent<Renderer>().material.mainTexture = tex;
+                if (tiled != null)
+                    tiled();
+            });
+    }
+
+    /// <summary>
+    /// 墙面贴图：有墙面产品的墙，其各块的材质以该产品命名，带产品时（第二遍）贴其贴图；其余为默认墙面材质
     /// </summary>
     IEnumerator SetAllWallTexture(List<RoomWallDto> walls, Dictionary<string, Products> proDic = null)
     {
         foreach (RoomWallDto wall in walls ?? new List<RoomWallDto>())
         {
             GameObject wallObj = ShareMethods.getWallObjectByGUID(wall.gUID);
-            if (wallObj == null)
+            if (wallObj == null || string.IsNullOrEmpty(wall.WallmeshATextureID))
                 continue;
-            Material material = wallObj.transform.Find(wall.gUID + "_Wall").GetComponent<Renderer>().material;
-            if (!string.IsNullOrEmpty(wall.WallmeshATextureID))
-                material.name = wall.WallmeshATextureID;
+            CHouse3D.GetWallPieces(wall).ForEach(piece => piece.material.name = wall.WallmeshATextureID);
+            Products product = proDic == null ? null : CSencesController.Instance.fnGetProducts(wall.WallmeshATextureID);
+            //贴到贴图下载完成时墙的各块上（墙可能已按门窗重建）
+            if (product != null)
+                CHouse3D_DragObject.current.DownLoadMakeup(product, wallObj, tex => CHouse3D.GetWallPieces(wall).ForEach(piece => piece.material.mainTexture = tex));
         }
         yield break;
     }

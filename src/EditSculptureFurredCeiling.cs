@@ -25,7 +25,7 @@ public class EditSculptureFurredCeiling : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥产品的图案（子贴图）：下载其图片，下载后贴到 3D 中的图案对象上
+    /// 硅藻泥产品的图案（子贴图）：下载其图片，下载后在 3D 对象上显示该图案
     /// </summary>
     public void CreateGuiZaoNiShangPinSubTex(Products proDto, RoomProductDto roomProDto)
     {
@@ -33,20 +33,21 @@ public class EditSculptureFurredCeiling : MonoBehaviour
             DownloadManage.downloadManage.downloadGuiZaoNiSubTex(subTex.GuiZaoNiTuAnImageURL, proDto, new RoomProductSubTexture(), tex =>
             {
                 GameObject obj = ShareMethods.GetProduct3DGObj(roomProDto.gUID);
-                GameObject pattern = obj == null ? null : ShareMethods.GetSubGameObjectBySubName(obj, subTex.gUID);
-                if (tex != null && pattern != null)
-                    pattern.GetComponent<Renderer>().material.mainTexture = tex;
+                if (tex != null && obj != null)
+                    create3DGObjSubTex(roomProDto, obj);
             });
     }
 
     /// <summary>
-    /// 硅藻泥产品的 3D 对象上每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）上；图片已下载的贴上
+    /// 硅藻泥产品的 3D 对象上，图片已下载的每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）上，贴其图片
     /// </summary>
     public void create3DGObjSubTex(RoomProductDto roomProDto, GameObject obj, bool arg = true)
     {
         GameObject face = ShareMethods.GetSubGameObjectBySubName(obj, "FurnitureDefault");
         foreach (RoomProSubTexDto subTex in GetSubTexs(roomProDto))
         {
+            if (ShareMethods.searchDownLoadTexture(subTex.GuiZaoNiTuAnImageURL) == null || ShareMethods.GetSubGameObjectBySubName(face, subTex.gUID) != null)
+                continue;
             GameObject pattern = new GameObject(subTex.gUID);
             pattern.transform.SetParent(face.transform, false);
             pattern.AddComponent<MeshFilter>().mesh = face.GetComponent<MeshFilter>().mesh;

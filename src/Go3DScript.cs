@@ -12,10 +12,11 @@ public static class Go3DScript
     public const float wallThickness = 240;
 
     /// <summary>
-    /// 进入 3D 的初始状态：显示 3D 相机
+    /// 进入 3D 的初始状态：处于 3D 视图，显示 3D 相机
     /// </summary>
     public static void Go3DSetDefault(bool isRelationRoom)
     {
+        ShareMethods.is3D = true;
         if (!isRelationRoom)
             GlobalObject.camera3D.SetActive(true);
     }
@@ -31,29 +32,21 @@ public static class Go3DScript
                 continue;
             GameObject wallObj = new GameObject(wall.gUID);
             wallObj.transform.SetParent(GlobalObject.wallParent.transform, false);
-            GameObject box = new GameObject(wall.gUID + "_Wall");
-            box.transform.SetParent(wallObj.transform, false);
-            box.AddComponent<MeshRenderer>().material = new Material(GlobalObject.defWallMat);
-            box.AddComponent<BoxCollider>();
             CHouse3D.all3DWallParent.Add(wallObj);
             SetWallTransform(wallObj, wall);
         }
     }
 
     /// <summary>
-    /// 墙节点位于墙中点、沿墙方向旋转；墙体为长 x 层高 x 墙厚的盒子
+    /// 墙节点位于墙中点、沿墙方向旋转；墙体按其门窗洞重建（CHouse3D.CreateWinAndDoorWallMesh）
     /// </summary>
     public static void SetWallTransform(GameObject wallObj, RoomWallDto wall)
     {
         RoomPointDto begin, end;
         ShareMethods.GetWallBeginAndEndPoint(wall, out begin, out end);
-        float height = ShareMethods.currentProgramData.houseHeight / ShareMethods.exceptNum;
-        float length = Vector2.Distance(begin.MyV2(), end.MyV2()) / ShareMethods.exceptNum;
         wallObj.transform.localPosition = new Vector3((float)(begin.x + end.x) / 2 / ShareMethods.exceptNum, 0, (float)(begin.y + end.y) / 2 / ShareMethods.exceptNum);
         wallObj.transform.localEulerAngles = new Vector3(0, -DrawRoomScript.drawRoomScript.shareMathD.anglefromLine(begin.MyV2(), end.MyV2()), 0);
-        Transform box = wallObj.transform.Find(wall.gUID + "_Wall");
-        box.localPosition = new Vector3(0, height / 2, 0);
-        box.localScale = new Vector3(length, height, wallThickness / ShareMethods.exceptNum);
+        CHouse3D.cHouse3D.CreateWinAndDoorWallMesh(wall);
     }
 
     /// <summary>

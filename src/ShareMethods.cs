@@ -347,9 +347,7 @@ public class ShareMethods : MonoBehaviour
     /// </summary>
     public static void Refresh3DFloorMesh(GameObject floor, float texWidth, float texHeight, bool isFloor)
     {
-        Material material = floor.GetComponent<Renderer>().material;
-        material.SetFloat("tilingX", exceptNum / texWidth);
-        material.SetFloat("tilingY", exceptNum / texHeight);
+        floor.GetComponent<Renderer>().material.mainTextureScale = new Vector2(exceptNum / texWidth, exceptNum / texHeight);
     }
 
     /// <summary>

@@ -104,6 +104,55 @@ public class Go3DTests
         }
     }
 
+    /// <summary>The world bounds of each piece of the wall, in order.</summary>
+    static string[] Pieces(Session s, string wall) => s.Player.Find(Walls + wall).transform.Cast<Transform>().Where(t => t.name.StartsWith(wall + "_Wall"))
+        .Select(t => Engine.Describe(t.GetComponent<MeshFilter>())).Select(d => d.Substring(18, d.Length - 19)).ToArray();
+
+    [Fact]
+    public void TheSurfacesShowTheirProductsAndEachWallIsBuiltAroundItsOpenings()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("wait 1");
+            const string Floor = "DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/";
+            Material floor = s.Find<Renderer>(Floor + "Floor").material, border = s.Find<Renderer>(Floor + "BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000002").material;
+            Assert.Equal(new[] { 400f, 1.25f, 400f, 1.667f }, new[] { floor.mainTexture.width, floor.mainTextureScale.x, border.mainTexture.width, (float)System.Math.Round(border.mainTextureScale.y, 3) });
+            const string Window = "c1000000-0000-4000-8000-000000000001", Hole = "c1000000-0000-4000-8000-000000000005";
+            Assert.Equal(new[] { "(0, 0, -0.12)..(0.5, 2.8, 0.12)", "(0.5, 0, -0.12)..(2, 0.9, 0.12)", "(0.5, 2.4, -0.12)..(2, 2.8, 0.12)", "(2, 0, -0.12)..(4, 2.8, 0.12)" }, Pieces(s, Window));
+            Assert.All(s.Player.Find(Walls + Window).GetComponentsInChildren<Renderer>().Where(r => r.name.Contains("_Wall")), r => Assert.Equal("102 400", r.material.name + " " + r.material.mainTexture.width));
+            Assert.Equal(new[] { "(4, 0, -0.12)..(5.1, 2.8, 0.12)", "(5.1, 2, -0.12)..(5.9, 2.8, 0.12)", "(5.9, 0, -0.12)..(7, 2.8, 0.12)" }, Pieces(s, Hole));
+            Assert.Null(s.Find<Renderer>(Walls + "c1000000-0000-4000-8000-000000000003/c1000000-0000-4000-8000-000000000003_Wall").material.mainTexture);
+            Assert.Equal("MeshFilter(bounds (0, 0, 2.87)..(4, 2.8, 2.88))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000002_3D/Model/浅灰墙纸")));
+            Assert.Equal("MeshFilter(bounds (0.12, 0, 0)..(0.135, 0.08, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000003_3D/Model/实木踢脚线")));
+        }
+    }
+
+    [Fact]
+    public void AFailedImageLeavesTheDefaultAndDeletingAFailedDoorMakesItsWallWhole()
+    {
+        using (var s = DesignTests.OpenSample(before: server =>
+        {
+            server.ModelFiles.Remove("models/design/10701.u3d");
+            server.Table("products").First(p => (int)p["ID"] == 101)["Texture"] = "files/images/missing.jpg";
+            server.HouseFiles["00000039-1111-4000-8000-000000000039"] = server.HouseFiles["00000039-1111-4000-8000-000000000039"].Replace("files/images/tall.png", "files/images/missing.png");
+        }))
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("wait 5");
+            Assert.Null(s.Find<Renderer>("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/Floor").material.mainTexture);
+            Assert.Empty(s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault").transform.Cast<Transform>());
+            const string Door = "c1000000-0000-4000-8000-000000000002";
+            Assert.Equal(3, Pieces(s, Door).Length);
+            Assert.True(s.Find<LoadingBoxDto>(Walls + Door + "/d1000000-0000-4000-8000-000000000001_3D").isDownloadError);
+            s.Run("click " + Walls + Door + "/d1000000-0000-4000-8000-000000000001_3D/deleteBtn");
+            Assert.Equal(new[] { "(3.88, 0, 0)..(4.12, 2.8, 3)" }, Pieces(s, Door));
+            Assert.Equal(1, ShareMethods.searchDoorFromData("d1000000-0000-4000-8000-000000000001", true).DeleteStatus);
+        }
+    }
+
     [Fact]
     public void DraggingAFloorBorderSegmentMovesItAndItsPoints()
     {

@@ -114,6 +114,16 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public static GameObject Find(string name) => Engine.FindActive(name);
+        /// <summary>A unit cube centred on its pivot, with its mesh, a renderer (the default material) and a box collider, as Unity makes it.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var cube = new GameObject(type.ToString());
+            var corners = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
+            cube.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString(), vertices = corners };
+            cube.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Default-Material" };
+            cube.AddComponent<BoxCollider>();
+            return cube;
+        }
 
         /// <summary>Calls the method by name on every script of the object (private ones too); no receiver is no error.</summary>
         public void SendMessage(string methodName, object value = null)

@@ -116,9 +116,12 @@ namespace UnityEngine
             set => mat = value;
         }
         public Material sharedMaterial { get => mat; set => mat = value; }
-        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "");
+        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "")
+            + (mat.mainTextureScale.x != 1 || mat.mainTextureScale.y != 1 ? $" tiling {mat.mainTextureScale.x:0.###}x{mat.mainTextureScale.y:0.###}" : "");
     }
     public sealed class MeshRenderer : Renderer { }
+
+    public enum PrimitiveType { Cube = 3 }
 
     public sealed class Mesh : Object
     {
