@@ -165,7 +165,8 @@ public class CUserInterface : MonoBehaviour
                     if (!isSuccess || !data.IsOperationSuccess)
                         return;
                     PCDatabase.pcDatabase.insertProductByServiceResponseDatas(data.Result.Products);
-                    ProductModels model = data.Result.Products[0].ModelList[0];
+                    List<ProductModels> models = data.Result.Products[0].ModelList;
+                    ProductModels model = models.Find(m => m.ID == product.ModelID) ?? models[0];
                     if (product.ModelID == null)
                     {
                         product.ModelID = model.ID;

@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -41,9 +43,37 @@ public class ChangeProduct : MonoBehaviour
         MirrorOverturn(flipStatus, obj);
     }
 
+    /// <summary>
+    /// 房间产品用默认之外的模型或贴图：modelID 为产品的另一个模型时下载它（按模型序号），换掉已生成的模型节点（尺寸同其，即按房间产品的尺寸比该模型自身尺寸 originalSize）；
+    /// 再下载该模型的贴图 makeupID 贴到各部件上
+    /// </summary>
     public IEnumerator ChangeProductModelAndMakeUp(string modelID, string makeupID, int priceID, GameObject obj)
     {
-        yield return null;
+        RoomProductDto roomProDto = ShareMethods.GetProductDataByGUID(obj.name.Split('_')[0]);
+        Products proDto = CSencesController.Instance.fnGetProducts(roomProDto.productID);
+        int modelIndex = proDto.ModelList.FindIndex(model => model.ID == modelID);
+        if (modelIndex < 0)
+            yield break;
+        if (modelIndex > 0)
+        {
+            bool? isError = null;
+            DownloadManage.downloadManage.downLoadProductDtoAsset(proDto, modelIndex, (pro, roomPro, error, waitingGUID) => isError = error, roomProDto, roomProDto.gUID);
+            yield return new WaitUntil(() => isError != null);
+            if (isError == true || obj == null)
+                yield break;
+            Transform oldNode = obj.transform.GetChild(0);
+            GameObject newModel = Instantiate((GameObject)ShareMethods.shareMethods.loaderObjectDic[proDto.ModelList[modelIndex].U3DFileUrl]);
+            Transform newNode = newModel.transform.GetChild(0);
+            newNode.SetParent(obj.transform, false);
+            newNode.localPosition = oldNode.localPosition;
+            newNode.localRotation = oldNode.localRotation;
+            newNode.localScale = oldNode.localScale;
+            DestroyImmediate(oldNode.gameObject);
+            DestroyImmediate(newModel);
+            newNode.SetSiblingIndex(0);
+        }
+        List<ProductModelTextures> makeups = proDto.ModelList[modelIndex].ModelMakeUPList;
+        CHouse3D_DragObject.current.DownLoadMakeup(proDto, obj, tex => CHouse3D_DragObject.current.SetModelTexture(obj, tex, makeupID), makeups.Find(makeup => makeup.ID == makeupID) ?? makeups.FirstOrDefault());
     }
 
     public void BespreadGuiZaoNiWithAllWall(RoomWallDto wall, RoomProductDto roomProDto)

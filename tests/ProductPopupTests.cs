@@ -178,13 +178,46 @@ public class ProductPopupTests
             // The quotation prices the swapped-in child at the option's price
             s.Run("click PCCanvas/TopOpratePanel/QuotationBtn");
             Assert.Equal("4299.00", s.Find<InputField>("PCCanvas/QuotationOrderPanel/sectionParent/" + DesignTests.LivingRoom + "/productParent/109/priceInput").text);
-            // Another product's pop-up opens on the fine tab; its price tab lists its own (no) options
+            // Another product's pop-up opens on the fine tab; its price tab lists its own options
             s.Run("click " + Pop + "closeBtn");
             s.Run("click " + Furniture + Table + "_3D");
             Assert.Null(s.Player.Find(Prices));
             s.Run("wait 1");
             s.Run("toggle " + Pop + "orderTog");
-            Assert.Empty(s.Player.Find(Prices).transform.Cast<Transform>());
+            Assert.Equal(new[] { "颜色", "颜色Panel" }, s.Player.Find(Prices).transform.Cast<Transform>().Select(t => t.name));
+        }
+    }
+
+    [Fact]
+    public void AColourShowsItsMakeupOrItsModelAndIsKeptOnReopening()
+    {
+        using (var s = OpenOn(Table))
+        {
+            string Parts() => string.Join(" ", Obj(s, Table).GetChild(0).Cast<Transform>().Select(t => t.name + " " + t.GetComponent<Renderer>().material.mainTexture.width));
+            s.Run("wait 1");
+            s.Run("toggle " + Pop + "orderTog");
+            s.Run("click " + Prices + "颜色Panel/胡桃色");
+            s.Run("wait 1");
+            Assert.Equal("桌面 300 桌腿 300", Parts());
+            s.Run("click " + Prices + "颜色Panel/岩板");
+            s.Run("wait 1");
+            Assert.Equal("岩板桌面 240 金属桌腿 240", Parts());
+            Assert.Equal(new Vector3(1.4f, 0.75f, 0.8f), Go3DTests.WorldSize(Obj(s, Table).gameObject));
+            Assert.Equal(new[] { "11002", "1100201", "1103" }, new[] { Dto(Table).ModelID, Dto(Table).MakeupID, Dto(Table).productPriceID });
+            s.Run("click " + Pop + "closeBtn");
+            s.Run("click PCCanvas/TopOpratePanel/QuotationBtn");
+            Assert.Equal("2299.00", s.Find<InputField>("PCCanvas/QuotationOrderPanel/sectionParent/" + DesignTests.LivingRoom + "/productParent/110/priceInput").text);
+            s.Run("click PCCanvas/TopOpratePanel/SaveBtn");
+            s.Run("click PCCanvas/SaveWithEditPanel/SaveBtn");
+            s.Run("click PCCanvas/TopOpratePanel/HomeBtn");
+            s.Run("type " + DesignTests.Mine + "mInput 设计示例");
+            s.Player.Do("click", s.Player.Find(DesignTests.Mine + "solutionParent").GetComponentsInChildren<SolutionButtonNode>().Single().gameObject);
+            s.Run("click MobileCanvas/ViewSolutionsDetailsPanel/enterBtn");
+            s.Run("wait 1");
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
+            s.Run("wait 1");
+            Assert.Equal("岩板桌面 240 金属桌腿 240", Parts());
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the back-end's product catalogue: summaries with paging, filtering and ordering,
 // details by ID with the model file and prices (for the design also its sort, size, top view and texture),
 // feedback, clearing a customer's own series, buy links.
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -51,8 +52,9 @@ namespace Server
                     DefaultPriceID = (int?)p["DefaultPriceID"] ?? 0,
                     ProductCompanyID = (int)p["BrandID"],
                     Prices = Table("prices").Where(x => (int)x["ProductID"] == (int)p["ID"]).Select(Price),
-                    Models = new[] { new { ID = (string)p["ModelID"] ?? (string)p["ID"], U3DFileUrl = Url + (string)p["Model"],
-                        Textures = p["TextureID"] == null ? new object[0] : new object[] { new { ID = (int)p["TextureID"], ModelID = (int)p["ModelID"] } } } },
+                    Models = p["ModelID"] == null ? new object[] { new { ID = (string)p["ID"], U3DFileUrl = Url + (string)p["Model"], Textures = new object[0] } }
+                        : Models(p).Select(m => (object)new { ID = (string)m["ModelID"], U3DFileUrl = Url + (string)m["Model"],
+                            Textures = Makeups(m).Select(t => new { ID = (int)t["TextureID"], ModelID = (int)m["ModelID"] }) }).ToArray(),
                     PriceDetails = p["PriceDetails"] ?? new JArray(),
                     PriceOptions = p["PriceOptions"] ?? new JArray(),
                     PriceOptionDetails = p["PriceOptionDetails"] ?? new JArray(),
@@ -72,19 +74,25 @@ namespace Server
             return price;
         }
 
-        /// <summary>For the design: the product's model (size "L_W_H" in mm, top view, model file, its texture), if it has one.</summary>
-        object[] ModelList(JToken p)
+        /// <summary>For the design: the product's models (size "L_W_H" in mm, top view, model file, its makeups), if it has any.</summary>
+        object[] ModelList(JToken p) => Models(p).Select(m =>
         {
-            if (p["ModelID"] == null) return new object[0];
-            var size = ((string)p["Size"]).Split('_').Select(float.Parse).ToArray();
-            return new object[] { new
+            var size = ((string)m["Size"]).Split('_').Select(float.Parse).ToArray();
+            return (object)new
             {
-                ID = (string)p["ModelID"], Length = size[0], Weight = size[1], Height = size[2],
-                PlanformUrl = Url + (string)p["TopView"], U3DFileUrl = Url + (string)p["Model"],
-                PlanformSize = Bundle(p, "Texture2D").Length, U3DFileSize = Bundle(p, "GameObject").Length,
-                ModelMakeUPList = new[] { new { ID = (string)p["TextureID"], ImageURL = Url + (string)p["Texture"] } },
-            } };
-        }
+                ID = (string)m["ModelID"], Length = size[0], Weight = size[1], Height = size[2],
+                PlanformUrl = Url + (string)m["TopView"], U3DFileUrl = Url + (string)m["Model"],
+                PlanformSize = Bundle(m, "Texture2D").Length, U3DFileSize = Bundle(m, "GameObject").Length,
+                ModelMakeUPList = Makeups(m).Select(t => new { ID = (string)t["TextureID"], ImageURL = Url + (string)t["Texture"] }),
+            };
+        }).ToArray();
+
+        /// <summary>A design product's models: its own (the product's ModelID, Name, Model, Size, TopView, Parts, TextureID, Texture, Makeups),
+        /// then its OtherModels, each with the same fields.</summary>
+        static IEnumerable<JToken> Models(JToken p) => p["ModelID"] == null ? new JToken[0] : new[] { p }.Concat(p["OtherModels"] ?? new JArray());
+
+        /// <summary>A model's makeups: its texture (TextureID, Texture), then its further Makeups, each with the same fields.</summary>
+        static IEnumerable<JToken> Makeups(JToken m) => new[] { m }.Concat(m["Makeups"] ?? new JArray());
 
         /// <summary>A child product's parent (the product with its price options), or the product itself.</summary>
         JToken GetProductParentService(Call call)

@@ -1,4 +1,4 @@
-// Stand-in for the back-end's model files. For each design product (one with a ModelID) the
+// Stand-in for the back-end's model files. For each model of a design product (one with a ModelID) the
 // server writes its model bundle ("Model", e.g. files/models/design/10301.u3d) and its top view as
 // a texture bundle ("TopView", ..._top.unity3d): a small JSON {"name", "type", "size", "parts"} that the
 // AssetBundle stand-in reads, AES-encrypted with config.json's ModelKey (AES-256-CBC, PKCS7
@@ -20,14 +20,14 @@ namespace Server
 
         void WriteModelFiles()
         {
-            foreach (var p in Table("products").Where(p => p["ModelID"] != null))
+            foreach (var m in Table("products").SelectMany(Models))
             {
-                ModelFiles[((string)p["Model"]).Substring("files/".Length)] = Bundle(p, "GameObject");
-                ModelFiles[((string)p["TopView"]).Substring("files/".Length)] = Bundle(p, "Texture2D");
+                ModelFiles[((string)m["Model"]).Substring("files/".Length)] = Bundle(m, "GameObject");
+                ModelFiles[((string)m["TopView"]).Substring("files/".Length)] = Bundle(m, "Texture2D");
             }
         }
 
-        /// <summary>A model or top-view bundle of the product, encrypted.</summary>
+        /// <summary>A model or top-view bundle of a product's model, encrypted.</summary>
         byte[] Bundle(JToken p, string type)
         {
             var json = JsonConvert.SerializeObject(new { name = (string)p["Name"], type, size = (string)p["Size"], parts = p["Parts"] ?? new JArray() });
