@@ -51,7 +51,7 @@ public class CSencesController : MonoBehaviour
         {
             Products product = fnGetProducts(id);
             if (product != null)
-                products[id] = product;
+                products[id] = Copy(product);
         }
         return products;
     }
@@ -83,8 +83,16 @@ public class CSencesController : MonoBehaviour
         Dictionary<string, ProductModels> models = new Dictionary<string, ProductModels>();
         foreach (ProductModels model in PCDatabase.allProductsDataDic.Values.SelectMany(product => product.ModelList))
             if (modelIDs.Contains(model.ID))
-                models[model.ID] = model;
+                models[model.ID] = Copy(model);
         return models;
+    }
+
+    /// <summary>
+    /// 如从产品库新读出的一份：读方案时按所存规格、贴图改的只是这份
+    /// </summary>
+    private static T Copy<T>(T item)
+    {
+        return (T)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(item), item.GetType());
     }
 
     /// <summary>
@@ -96,7 +104,7 @@ public class CSencesController : MonoBehaviour
         Dictionary<string, ProductModelTextures> textures = new Dictionary<string, ProductModelTextures>();
         foreach (ProductModelTextures texture in PCDatabase.allProductsDataDic.Values.SelectMany(product => product.ModelList).SelectMany(model => model.ModelMakeUPList))
             if (ids.Contains(texture.ID))
-                textures[texture.ID] = texture;
+                textures[texture.ID] = Copy(texture);
         return textures;
     }
 

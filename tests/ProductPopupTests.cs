@@ -218,6 +218,16 @@ public class ProductPopupTests
             s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
             s.Run("wait 1");
             Assert.Equal("岩板桌面 240 金属桌腿 240", Parts());
+            // Reading the design narrowed only its own copy: the pop-up still has every model and makeup, and the options their images
+            s.Run("click " + Furniture + Table + "_3D");
+            s.Run("wait 1");
+            s.Run("toggle " + Pop + "orderTog");
+            Assert.Equal(300, s.Find<Image>(Prices + "颜色Panel/胡桃色/Image").sprite.texture.width);
+            s.Run("click " + Prices + "颜色Panel/胡桃色");
+            s.Run("wait 1");
+            Assert.Equal("桌面 300 桌腿 300", Parts());
+            Assert.Equal(new Vector3(1.4f, 0.75f, 0.8f), Go3DTests.WorldSize(Obj(s, Table).gameObject));
+            Assert.Equal(new[] { "11001", "1100102", "1400_800_750" }, new[] { Dto(Table).ModelID, Dto(Table).MakeupID, Dto(Table).originalSize });
         }
     }
 

@@ -57,7 +57,7 @@ namespace Server
                             Textures = Makeups(m).Select(t => new { ID = (int)t["TextureID"], ModelID = (int)m["ModelID"] }) }).ToArray(),
                     PriceDetails = p["PriceDetails"] ?? new JArray(),
                     PriceOptions = p["PriceOptions"] ?? new JArray(),
-                    PriceOptionDetails = p["PriceOptionDetails"] ?? new JArray(),
+                    PriceOptionDetails = (p["PriceOptionDetails"] ?? new JArray()).Select(OptionDetail),
                     proSort = (int?)p["proSort"] ?? 0,
                     isMiniVersion = (bool?)p["isMiniVersion"] ?? false,
                     ModelList = ModelList(p),
@@ -72,6 +72,14 @@ namespace Server
             price["ID"] = x["ProductPriceID"];
             price["FinallyPrice"] = x["SalePrice"];
             return price;
+        }
+
+        /// <summary>A price option's value as the details give it: its image with the server's address.</summary>
+        JObject OptionDetail(JToken x)
+        {
+            var detail = (JObject)x.DeepClone();
+            if (!string.IsNullOrEmpty((string)x["TitleImageURL"])) detail["TitleImageURL"] = Url + (string)x["TitleImageURL"];
+            return detail;
         }
 
         /// <summary>For the design: the product's models (size "L_W_H" in mm, top view, model file, its makeups), if it has any.</summary>
