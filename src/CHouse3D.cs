@@ -26,22 +26,29 @@ public class CHouse3D : MonoBehaviour
             return;
         float height = ShareMethods.currentProgramData.houseHeight / ShareMethods.exceptNum;
         Vector3[] outline = room.PointGUIDList.Where(pointDic.ContainsKey).Select(guid => new Vector3((float)pointDic[guid].x / ShareMethods.exceptNum, 0, (float)pointDic[guid].y / ShareMethods.exceptNum)).ToArray();
-        GameObject floor = CreateSurface("Floor_" + room.gUID, GlobalObject.floorParent, outline, 0);
+        GameObject floor = CreateSurface("Floor_" + room.gUID, GlobalObject.floorParent, outline, 0, true);
         all3DFloorParent.Add(floor.transform.parent.gameObject);
         if (createDefaultFloor)
             ChangeFloorMaterial.changeFloorMaterial(floor, room);
-        GameObject ceil = CreateSurface("Ceiling_" + room.gUID, GlobalObject.ceilingParent, outline, height);
+        GameObject ceil = CreateSurface("Ceiling_" + room.gUID, GlobalObject.ceilingParent, outline, height, false);
         all3DCeilingParent.Add(ceil.transform.parent.gameObject);
     }
 
-    static GameObject CreateSurface(string parentName, GameObject root, Vector3[] outline, float height)
+    /// <summary>
+    /// 轮廓的三角形网格：地面朝上、天花朝下（朝向房间），UV 为表面的米数（x、z）
+    /// </summary>
+    static GameObject CreateSurface(string parentName, GameObject root, Vector3[] outline, float height, bool facingUp)
     {
         GameObject parent = new GameObject(parentName);
         parent.transform.SetParent(root.transform, false);
         GameObject surface = new GameObject(parentName.Split('_')[0]);
         surface.transform.SetParent(parent.transform, false);
         surface.transform.localPosition = new Vector3(0, height, 0);
-        surface.AddComponent<MeshFilter>().mesh = new Mesh { vertices = outline };
+        Vector2[] plan = outline.Select(v => new Vector2(v.x, v.z)).ToArray();
+        int[] triangles = ShareMethods.TriangulateOutline(plan);
+        Mesh mesh = new Mesh { vertices = outline, uv = plan, triangles = facingUp ? triangles : triangles.Reverse().ToArray() };
+        mesh.RecalculateNormals();
+        surface.AddComponent<MeshFilter>().mesh = mesh;
         surface.AddComponent<MeshRenderer>();
         return surface;
     }

@@ -71,6 +71,9 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             GameObject segment = GameObject.CreatePrimitive(PrimitiveType.Cube);
             segment.name = wallDto.GUID;
             segment.transform.SetParent(group.transform, false);
+            segment.transform.localPosition = new Vector3((float)(from.X + to.X) / 2, 0, (float)(from.Y + to.Y) / 2) / ShareMethods.exceptNum;
+            segment.transform.localScale = new Vector3(Mathf.Abs((float)(to.X - from.X)) + boDaXianWidth, 1, Mathf.Abs((float)(to.Y - from.Y)) + boDaXianWidth) / ShareMethods.exceptNum;
+            //贴图已下载时回调即刻执行，按段的世界尺寸算 UV，故先摆好
             if (dto.FloorTex != null && !string.IsNullOrEmpty(dto.FloorTex.ProductID))
                 DrawRoomScript.SetSurfaceProductTexture(segment, dto.FloorTex.ProductID, () =>
                 {
@@ -78,8 +81,6 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                     ChangeFloorMaterial.getFloorWidthAndHeight(dto, out width, out height);
                     ShareMethods.Refresh3DFloorMesh(segment, width, height, true);
                 });
-            segment.transform.localPosition = new Vector3((float)(from.X + to.X) / 2, 0, (float)(from.Y + to.Y) / 2) / ShareMethods.exceptNum;
-            segment.transform.localScale = new Vector3(Mathf.Abs((float)(to.X - from.X)) + boDaXianWidth, 1, Mathf.Abs((float)(to.Y - from.Y)) + boDaXianWidth) / ShareMethods.exceptNum;
         }
     }
 

@@ -23,7 +23,7 @@ public class PCExampleClass
         Debug.Log("Diagnosis: " + message);
         string folder = Path.Combine(Application.persistentDataPath, "Diagnosis");
         Directory.CreateDirectory(folder);
-        string zipPath = Path.Combine(folder, DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".zip");
+        string zipPath = Path.Combine(folder, DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + Guid.NewGuid().ToString("N") + ".zip");
         using (ZipArchive zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
         using (StreamWriter writer = new StreamWriter(zip.CreateEntry("diagnosis.txt").Open()))
         {

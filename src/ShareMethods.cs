@@ -343,11 +343,53 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 按纹理尺寸（毫米）设置地面纹理的平铺
+    /// 按纹理尺寸（毫米）重算表面网格的 UV：顶点的世界坐标（x、z，毫米）比纹理尺寸，纹理每 texWidth x texHeight 毫米重复一次
     /// </summary>
     public static void Refresh3DFloorMesh(GameObject floor, float texWidth, float texHeight, bool isFloor)
     {
-        floor.GetComponent<Renderer>().material.mainTextureScale = new Vector2(exceptNum / texWidth, exceptNum / texHeight);
+        Mesh mesh = floor.GetComponent<MeshFilter>().mesh;
+        mesh.uv = mesh.vertices.Select(floor.transform.TransformPoint).Select(v => new Vector2(v.x * exceptNum / texWidth, v.z * exceptNum / texHeight)).ToArray();
+    }
+
+    /// <summary>
+    /// 多边形（房间轮廓，凹的也可）分成三角形（耳切法）：每个三角形的顶点序号按顺时针（x 向右、y 向上看），三点共线的顶点不成三角形
+    /// </summary>
+    public static int[] TriangulateOutline(Vector2[] points)
+    {
+        List<int> left = Enumerable.Range(0, points.Length).ToList();
+        float area = 0;
+        for (int i = 0; i < points.Length; i++)
+            area += Cross(points[i], points[(i + 1) % points.Length], Vector2.zero);
+        if (area > 0)
+            left.Reverse();
+        List<int> triangles = new List<int>();
+        while (left.Count > 2)
+        {
+            int ear = -1;
+            for (int i = 0; i < left.Count && ear < 0; i++)
+            {
+                int a = left[(i + left.Count - 1) % left.Count], b = left[i], c = left[(i + 1) % left.Count];
+                float turn = Cross(points[a], points[b], points[c]);
+                if (turn == 0 || turn < 0 && !left.Any(k => k != a && k != b && k != c && Cross(points[a], points[b], points[k]) < 0 && Cross(points[b], points[c], points[k]) < 0 && Cross(points[c], points[a], points[k]) < 0))
+                {
+                    ear = i;
+                    if (turn < 0)
+                        triangles.AddRange(new[] { a, b, c });
+                }
+            }
+            if (ear < 0)
+                break;
+            left.RemoveAt(ear);
+        }
+        return triangles.ToArray();
+    }
+
+    /// <summary>
+    /// (b - a) x (c - a)：负为顺时针
+    /// </summary>
+    static float Cross(Vector2 a, Vector2 b, Vector2 c)
+    {
+        return (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
     }
 
     /// <summary>
@@ -605,7 +647,15 @@ public class ShareMethods : MonoBehaviour
         // 墙的 A 面在墙方向的左侧，离墙中线半个墙厚
         Vector3 side = new Vector3(begin.z - end.z, 0, end.x - begin.x) * ((wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid ? 1 : -1) * Go3DScript.wallThickness / 2 / exceptNum / (end - begin).magnitude);
         Transform node = GetSubGameObjectBySubName(obj, "FurnitureDefault").transform;
-        node.gameObject.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { begin, end, end + up, begin + up }.Select(v => node.InverseTransformPoint(v + side)).ToArray() };
+        // 两个三角形朝向房间（A 面时 begin、end、end+up 从房间一侧看为顺时针），贴图铺满一次
+        Mesh mesh = new Mesh
+        {
+            vertices = new[] { begin, end, end + up, begin + up }.Select(v => node.InverseTransformPoint(v + side)).ToArray(),
+            triangles = wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid ? new[] { 0, 1, 2, 0, 2, 3 } : new[] { 0, 2, 1, 0, 3, 2 },
+            uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) },
+        };
+        mesh.RecalculateNormals();
+        node.gameObject.AddComponent<MeshFilter>().mesh = mesh;
     }
 
     public void setGuiZaoNiLayerByWallGUID(string wallGUID)

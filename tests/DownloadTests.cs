@@ -86,6 +86,19 @@ public class DownloadTests
     }
 
     [Fact]
+    public void DownloadsFailingAtOneMomentEachReportTheirDiagnosis()
+    {
+        using (var s = new Session())
+        {
+            var messages = Enumerable.Range(0, 20).Select(i => "failed " + i).ToArray();
+            foreach (string message in messages)
+                new PCExampleClass().UploadAppDiagnosisForError(message);
+            s.Settle();
+            Assert.Equal(messages.OrderBy(m => m), s.Server.Data["diagnoses"].Select(d => (string)d["Message"]).OrderBy(m => m));
+        }
+    }
+
+    [Fact]
     public void AWrongKeyGivesAFailedBox()
     {
         using (var s = Open(server =>

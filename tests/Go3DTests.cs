@@ -56,7 +56,7 @@ public class Go3DTests
             Assert.Equal("floor124396", s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom + "/Floor").GetComponent<Renderer>().material.name);
             Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D").transform.localPosition);
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
-            Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
+            Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3) uv (0, 0)..(1, 1) 2 triangles facing (-1, 0, 0))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
             Assert.Equal(new[] { 400, 400 }, s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000006_3D").GetComponentsInChildren<Renderer>().Select(r => r.material.mainTexture.width));
             Assert.All(((GameObject)ShareMethods.shareMethods.loaderObjectDic.Single(p => p.Key.EndsWith("11001.u3d")).Value).GetComponentsInChildren<Renderer>(), r => Assert.Null(r.sharedMaterial.mainTexture));
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
@@ -106,7 +106,7 @@ public class Go3DTests
 
     /// <summary>The world bounds of each piece of the wall, in order.</summary>
     static string[] Pieces(Session s, string wall) => s.Player.Find(Walls + wall).transform.Cast<Transform>().Where(t => t.name.StartsWith(wall + "_Wall"))
-        .Select(t => Engine.Describe(t.GetComponent<MeshFilter>())).Select(d => d.Substring(18, d.Length - 19)).ToArray();
+        .Select(t => Engine.Describe(t.GetComponent<MeshFilter>())).Select(d => d.Substring(18, d.IndexOf(" uv") - 18)).ToArray();
 
     [Fact]
     public void TheSurfacesShowTheirProductsAndEachWallIsBuiltAroundItsOpenings()
@@ -117,15 +117,19 @@ public class Go3DTests
             s.Run(Go3D);
             s.Run("wait 1");
             const string Floor = "DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/";
-            Material floor = s.Find<Renderer>(Floor + "Floor").material, border = s.Find<Renderer>(Floor + "BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000002").material;
-            Assert.Equal(new[] { 400f, 1.25f, 400f, 1.667f }, new[] { floor.mainTexture.width, floor.mainTextureScale.x, border.mainTexture.width, (float)System.Math.Round(border.mainTextureScale.y, 3) });
+            const string Segment = Floor + "BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000001";
+            Assert.Equal(new[] { 400, 400 }, new[] { Floor + "Floor", Segment }.Select(path => s.Find<Renderer>(path).material.mainTexture.width));
+            // Textures repeat by their size (800 and 600 mm) over the 4 x 3 m floor, the floor facing up, and along the 3.5 m segment
+            Assert.Equal("MeshFilter(bounds (0, 0, 0)..(4, 0, 3) uv (0, 0)..(5, 3.75) 2 triangles facing (0, 1, 0))", Engine.Describe(s.Find<MeshFilter>(Floor + "Floor")));
+            Assert.StartsWith("MeshFilter(bounds (0.25, -0.001, 0.25)..(3.75, 0.001, 0.35) uv (0.417, 0.417)..(6.25, 0.583)", Engine.Describe(s.Find<MeshFilter>(Segment)));
+            Assert.EndsWith("2 triangles facing (0, -1, 0))", Engine.Describe(s.Find<MeshFilter>("DesignScene/CeilingParent/Ceiling_" + DesignTests.LivingRoom + "/Ceiling")));
             const string Window = "c1000000-0000-4000-8000-000000000001", Hole = "c1000000-0000-4000-8000-000000000005";
             Assert.Equal(new[] { "(0, 0, -0.12)..(0.5, 2.8, 0.12)", "(0.5, 0, -0.12)..(2, 0.9, 0.12)", "(0.5, 2.4, -0.12)..(2, 2.8, 0.12)", "(2, 0, -0.12)..(4, 2.8, 0.12)" }, Pieces(s, Window));
             Assert.All(s.Player.Find(Walls + Window).GetComponentsInChildren<Renderer>().Where(r => r.name.Contains("_Wall")), r => Assert.Equal("102 400", r.material.name + " " + r.material.mainTexture.width));
             Assert.Equal(new[] { "(4, 0, -0.12)..(5.1, 2.8, 0.12)", "(5.1, 2, -0.12)..(5.9, 2.8, 0.12)", "(5.9, 0, -0.12)..(7, 2.8, 0.12)" }, Pieces(s, Hole));
             Assert.Null(s.Find<Renderer>(Walls + "c1000000-0000-4000-8000-000000000003/c1000000-0000-4000-8000-000000000003_Wall").material.mainTexture);
-            Assert.Equal("MeshFilter(bounds (0, 0, 2.87)..(4, 2.8, 2.88))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000002_3D/Model/浅灰墙纸")));
-            Assert.Equal("MeshFilter(bounds (0.12, 0, 0)..(0.135, 0.08, 3))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000003_3D/Model/实木踢脚线")));
+            Assert.StartsWith("MeshFilter(bounds (0, 0, 2.87)..(4, 2.8, 2.88)", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000002_3D/Model/浅灰墙纸")));
+            Assert.StartsWith("MeshFilter(bounds (0.12, 0, 0)..(0.135, 0.08, 3)", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000003_3D/Model/实木踢脚线")));
         }
     }
 
@@ -150,6 +154,33 @@ public class Go3DTests
             s.Run("click " + Walls + Door + "/d1000000-0000-4000-8000-000000000001_3D/deleteBtn");
             Assert.Equal(new[] { "(3.88, 0, 0)..(4.12, 2.8, 3)" }, Pieces(s, Door));
             Assert.Equal(1, ShareMethods.searchDoorFromData("d1000000-0000-4000-8000-000000000001", true).DeleteStatus);
+            // The failures of one moment each reported and ended their downloads: once the image is there, the floor fetches it again
+            Assert.DoesNotContain("IOException", s.Output);
+            s.Server.Uploads["images/missing.jpg"] = System.IO.File.ReadAllBytes(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data/files/images/room.jpg"));
+            s.Run(Go3D);
+            s.Run("wait 1");
+            Assert.Equal(400, s.Find<Renderer>("DesignScene/FloorParent/Floor_" + DesignTests.LivingRoom + "/Floor").material.mainTexture.width);
+        }
+    }
+
+    [Fact]
+    public void AnLShapedRoomsFloorAndCeilingAreTrianglesCoveringItsOutline()
+    {
+        using (var s = DesignTests.OpenSample())
+        {
+            // 4 x 3 m less its 2 x 1.5 m corner: 9 m²
+            var points = new[] { (0, 0), (4000, 0), (4000, 1500), (2000, 1500), (2000, 3000), (0, 3000) }.Select((p, i) => new RoomPointDto { gUID = "L" + i, x = p.Item1, y = p.Item2 }).ToDictionary(p => p.gUID);
+            CHouse3D.cHouse3D.Create3DCeilAndFloor(new RoomDto { gUID = "L", PointGUIDList = points.Keys.ToList() }, false, points);
+            foreach (var (path, up) in new[] { ("DesignScene/FloorParent/Floor_L/Floor", 1), ("DesignScene/CeilingParent/Ceiling_L/Ceiling", -1) })
+            {
+                Mesh mesh = s.Find<MeshFilter>(path).mesh;
+                var triangles = Enumerable.Range(0, mesh.triangles.Length / 3).Select(t => mesh.triangles.Skip(t * 3).Take(3).Select(i => mesh.vertices[i]).ToArray()).ToArray();
+                // Unity's facing: (b - a) x (c - a), up for the floor, down for the ceiling; its length is twice the area
+                float[] facings = triangles.Select(t => ((t[1].z - t[0].z) * (t[2].x - t[0].x) - (t[1].x - t[0].x) * (t[2].z - t[0].z)) * up).ToArray();
+                Assert.All(facings, f => Assert.True(f > 0));
+                Assert.Equal(9, facings.Sum() / 2, 3);
+                Assert.All(triangles.Select(t => (t[0] + t[1] + t[2]) / 3), c => Assert.True(c.x < 2 || c.z < 1.5f));
+            }
         }
     }
 

@@ -2,7 +2,7 @@
 // writes: {"name": NAME, "type": "GameObject" | "Texture2D", "size": "L_W_H"} (millimetres), with a
 // model's "parts" (names). A model gives a placeholder prefab shaped as an imported model: the root at
 // scale one, its first child the model node "Model", under it a part per name (one named after the model
-// when it has none), each with a renderer (its material named by the part) and a mesh, the box of the
+// when it has none), each with a renderer (its material named by the part) and a mesh, the box (faces of two triangles) of the
 // model's size in metres (centred on x and z, from the floor up); a texture bundle (a top view) gives a
 // blank texture of L/10 x W/10 pixels. Nothing is rendered. Data in another format gives no bundle
 // (assetBundle is null), as Unity gives for unreadable data.
@@ -33,14 +33,13 @@ namespace UnityEngine
                 var node = new GameObject("Model");
                 node.transform.SetParent(go.transform, false);
                 float x = size[0] / 2000, y = size[2] / 1000, z = size[1] / 2000;
-                var box = new[] { new Vector3(-x, 0, -z), new Vector3(x, 0, -z), new Vector3(x, 0, z), new Vector3(-x, 0, z), new Vector3(-x, y, -z), new Vector3(x, y, -z), new Vector3(x, y, z), new Vector3(-x, y, z) };
                 var parts = (bundle["parts"] ?? new JArray()).Select(p => (string)p).DefaultIfEmpty(name);
                 foreach (string part in parts)
                 {
                     var partObj = new GameObject(part);
                     partObj.transform.SetParent(node.transform, false);
                     partObj.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = part };
-                    partObj.AddComponent<MeshFilter>().mesh = new Mesh { vertices = box };
+                    partObj.AddComponent<MeshFilter>().mesh = Mesh.Box(new Vector3(-x, 0, -z), new Vector3(x, y, z));
                 }
                 return new AssetBundle { name = name, mainAsset = go };
             }

@@ -118,8 +118,9 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var cube = new GameObject(type.ToString());
-            var corners = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray();
-            cube.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString(), vertices = corners };
+            var mesh = Mesh.Box(Vector3.one * -0.5f, Vector3.one * 0.5f);
+            mesh.name = type.ToString();
+            cube.AddComponent<MeshFilter>().mesh = mesh;
             cube.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Default-Material" };
             cube.AddComponent<BoxCollider>();
             return cube;

@@ -25,7 +25,7 @@ namespace UnityEngine
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public Material(Material source)
         {
-            shader = source.shader; name = source.name; mainTexture = source.mainTexture; mainTextureScale = source.mainTextureScale;
+            shader = source.shader; name = source.name; mainTexture = source.mainTexture;
             floats = new Dictionary<string, float>(source.floats);
             colors = new Dictionary<string, Color>(source.colors);
         }
@@ -38,7 +38,6 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
         public bool HasProperty(string name) => floats.ContainsKey(name);
         public Texture mainTexture { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
     }
 
     public sealed class RenderTexture : Texture

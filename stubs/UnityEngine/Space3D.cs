@@ -116,8 +116,7 @@ namespace UnityEngine
             set => mat = value;
         }
         public Material sharedMaterial { get => mat; set => mat = value; }
-        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "")
-            + (mat.mainTextureScale.x != 1 || mat.mainTextureScale.y != 1 ? $" tiling {mat.mainTextureScale.x:0.###}x{mat.mainTextureScale.y:0.###}" : "");
+        internal override string State() => mat == null ? null : "material " + mat.name + (mat.mainTexture != null ? " texture " + (string.IsNullOrEmpty(mat.mainTexture.name) ? "" : mat.mainTexture.name + " ") + mat.mainTexture.width + "x" + mat.mainTexture.height : "");
     }
     public sealed class MeshRenderer : Renderer { }
 
@@ -126,18 +125,69 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
+        /// <summary>Three vertex indices a triangle; Unity draws a triangle from the side where its corners run clockwise.</summary>
         public int[] triangles { get; set; } = new int[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Vector3[] normals { get; private set; } = new Vector3[0];
+
+        /// <summary>Each vertex's normal: its triangles' facings added up, normalised.</summary>
+        public void RecalculateNormals()
+        {
+            var sums = new Vector3[vertices.Length];
+            for (int i = 0; i + 2 < triangles.Length; i += 3)
+                for (int k = 0; k < 3; k++)
+                    sums[triangles[i + k]] += Facing(vertices[triangles[i]], vertices[triangles[i + 1]], vertices[triangles[i + 2]]);
+            normals = sums.Select(n => n.normalized).ToArray();
+        }
+
+        /// <summary>The side a triangle faces (its corners clockwise as seen from there), not normalised.</summary>
+        internal static Vector3 Facing(Vector3 a, Vector3 b, Vector3 c) => Vector3.Cross(b - a, c - a);
+
+        /// <summary>A box as Unity's cube primitive and imported models hold it: 4 vertices and 2 triangles a face, facing out, each face's UVs 0..1.</summary>
+        internal static Mesh Box(Vector3 min, Vector3 max)
+        {
+            var mesh = new Mesh { vertices = new Vector3[24], uv = new Vector2[24], triangles = new int[36] };
+            float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+            Vector2[] square = { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) };
+            for (int face = 0; face < 6; face++)
+            {
+                int axis = face / 2, i = (axis + 1) % 3, j = (axis + 2) % 3;
+                for (int k = 0; k < 4; k++)
+                {   // on the low side the corners (i, j) 00, 01, 11, 10 run clockwise seen from outside; on the high side backwards
+                    Vector2 c = square[face % 2 == 0 ? k : 3 - k];
+                    var p = new float[3];
+                    p[axis] = face % 2 == 0 ? lo[axis] : hi[axis];
+                    p[i] = c.x == 0 ? lo[i] : hi[i];
+                    p[j] = c.y == 0 ? lo[j] : hi[j];
+                    mesh.vertices[face * 4 + k] = new Vector3(p[0], p[1], p[2]);
+                    mesh.uv[face * 4 + k] = c;
+                }
+                for (int n = 0; n < 6; n++)
+                    mesh.triangles[face * 6 + n] = face * 4 + new[] { 0, 1, 2, 0, 2, 3 }[n];
+            }
+            mesh.RecalculateNormals();
+            return mesh;
+        }
     }
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        /// <summary>The mesh's world bounds (its vertices through the transforms), for the player's tree.</summary>
+        /// <summary>The mesh's world bounds (its vertices through the transforms), its UV range, its triangle count and the side its first
+        /// triangle faces in the world (Unity turns the winding of a mirrored object), for the player's tree.</summary>
         internal override string State()
         {
             if (mesh == null || mesh.vertices.Length == 0) return null;
             var w = mesh.vertices.Select(transform.TransformPoint).ToArray();
             string P(System.Func<IEnumerable<float>, float> f) => $"({f(w.Select(v => v.x)):0.###}, {f(w.Select(v => v.y)):0.###}, {f(w.Select(v => v.z)):0.###})";
-            return "bounds " + P(Enumerable.Min) + ".." + P(Enumerable.Max);
+            string state = "bounds " + P(Enumerable.Min) + ".." + P(Enumerable.Max);
+            if (mesh.uv.Length > 0)
+                state += $" uv ({mesh.uv.Min(v => v.x):0.###}, {mesh.uv.Min(v => v.y):0.###})..({mesh.uv.Max(v => v.x):0.###}, {mesh.uv.Max(v => v.y):0.###})";
+            state += " " + mesh.triangles.Length / 3 + " triangles";
+            if (mesh.triangles.Length < 3) return state;
+            float mirror = 1;
+            for (var t = transform; t != null; t = t.parent) mirror *= System.Math.Sign(t.localScale.x * t.localScale.y * t.localScale.z);
+            Vector3 n = Mesh.Facing(w[mesh.triangles[0]], w[mesh.triangles[1]], w[mesh.triangles[2]]).normalized * mirror;
+            return state + $" facing ({n.x:0.##}, {n.y:0.##}, {n.z:0.##})";
         }
     }
 }
