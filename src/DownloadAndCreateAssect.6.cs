@@ -135,6 +135,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         GameObject box = Instantiate(CHouse2D.cHouse2D.ga2DBox, wallObj.transform);
         box.name = gUID + "_3D";
         box.GetComponent<Renderer>().material.name = proDto.ID;
+        box.GetComponent<LoadingBoxDto>().proID = proDto.ID;
         Create3DDoorWinHoleGobj.Set3DDoorWinHoleTransform(box, dto, kind, pointDic[wall.BeginPointGUID], pointDic[wall.EndPointGUID], proDto);
         loadingBoxs[gUID] = openingKinds[kind];
         _3DLoadingBoxDic[gUID] = box;

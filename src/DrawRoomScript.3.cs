@@ -88,15 +88,18 @@ public partial class DrawRoomScript : MonoBehaviour
     }
 
     /// <summary>
-    /// 2D 户型：每个房间一个节点（以 GUID 命名），点击选中
+    /// 2D 户型：每个房间一个节点（以 GUID 命名），其轮廓（地面的三角形，平面图坐标，与顶视图同）为碰撞体，NGUI 点击选中
     /// </summary>
     void Draw2DHouse()
     {
+        Dictionary<string, RoomPointDto> pointDic = ShareMethods.currentProgramData.getPointDic();
         foreach (RoomDto room in ShareMethods.currentProgramData.RoomList.Where(room => room != null && room.DeleteStatus != 1))
         {
             GameObject roomObj = new GameObject(room.gUID);
             roomObj.transform.SetParent(houseParent.transform, false);
-            roomObj.AddComponent<Button>().onClick.AddListener(() => TapSelectRoom(room));
+            Vector2[] outline = room.PointGUIDList.Where(pointDic.ContainsKey).Select(guid => pointDic[guid].MyV2()).ToArray();
+            roomObj.AddComponent<MeshCollider>().sharedMesh = new Mesh { vertices = outline.Select(point => (Vector3)point).ToArray(), triangles = ShareMethods.TriangulateOutline(outline) };
+            UIEventListener.Get(roomObj).onClick = go => TapSelectRoom(room);
         }
         //产品：缓存中有顶视图的直接显示，否则显示占位框并下载顶视图
         foreach (RoomProductDto product in ShareMethods.currentProgramData.RoomProductDtoList.Where(product => product != null && product.DeleteStatus != 1))

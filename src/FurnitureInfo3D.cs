@@ -1,12 +1,11 @@
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
-/// 场景中产品对象的信息（产品或波打线）；点击产品打开产品弹框
+/// 场景中产品对象的信息（产品或波打线）；点击产品（NGUI，Camera3D 的 UICamera）打开产品弹框
 /// </summary>
-public class FurnitureInfo3D : MonoBehaviour, IPointerClickHandler
+public class FurnitureInfo3D : MonoBehaviour
 {
     public int myType;
     public string myProGUID;
@@ -27,7 +26,10 @@ public class FurnitureInfo3D : MonoBehaviour, IPointerClickHandler
         return myProductDto;
     }
 
-    public void OnPointerClick(PointerEventData eventData)
+    /// <summary>
+    /// NGUI 点击；指针在界面上（面板盖住模型）时不响应
+    /// </summary>
+    void OnClick()
     {
         if (PanelManger.IsClickOnUGUI || GetMyProductDto() == null)
             return;

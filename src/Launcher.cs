@@ -18,6 +18,7 @@ namespace Launch
             CreateCanvases();
             GameObject eventSystem = new GameObject("EventSystem");
             eventSystem.AddComponent<EventSystem>();
+            eventSystem.AddComponent<StandaloneInputModule>();
             DontDestroyOnLoad(eventSystem);
 
             GameObject managers = new GameObject("Managers");
@@ -36,18 +37,21 @@ namespace Launch
         }
 
         /// <summary>
-        /// The canvas of the panels (MobileCanvas, in both scenes) and the overlay canvas.
+        /// The canvas of the panels (MobileCanvas, in both scenes) and the overlay canvas, each
+        /// with its GraphicRaycaster (the pointer reaches their controls).
         /// </summary>
         static void CreateCanvases()
         {
             GameObject root = new GameObject("MobileCanvas");
             root.AddComponent<Canvas>();
             root.AddComponent<CanvasScaler>();
+            root.AddComponent<GraphicRaycaster>();
             PanelManger.GetRoot();
             SceneData.ApplyHome(root.transform);
             GameObject canvas = new GameObject("Canvas");
             canvas.AddComponent<Canvas>();
             canvas.AddComponent<CanvasScaler>();
+            canvas.AddComponent<GraphicRaycaster>();
         }
 
         static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -56,7 +60,7 @@ namespace Launch
             UIManger.Instance.OpenPanel<LoadingPanel>();
             if (scene.buildIndex == 1)
             {
-                new GameObject("PCCanvas").AddComponent<Canvas>();
+                new GameObject("PCCanvas").AddComponent<Canvas>().gameObject.AddComponent<GraphicRaycaster>();
                 GameObject design = new GameObject("DesignScene");
                 design.AddComponent<ShareMethods>();
                 design.AddComponent<DrawRoomScript>();

@@ -6,21 +6,24 @@ using UnityEngine.UI;
 /// </summary>
 public class LoadingBoxButtons : MonoBehaviour
 {
-    public Button retryBtn;
-    public Button deleteBtn;
+    /// <summary>
+    /// 重下与删除：NGUI 按钮（各带碰撞体）
+    /// </summary>
+    public GameObject retryBtn;
+    public GameObject deleteBtn;
 
     private void Start()
     {
-        retryBtn.onClick.AddListener(() =>
+        UIEventListener.Get(retryBtn).onClick = go =>
         {
             OnClick();
             DownloadAndCreateAssect.downloadAndCreateAssect.ReDownloadLoadingBox(name);
-        });
-        deleteBtn.onClick.AddListener(() =>
+        };
+        UIEventListener.Get(deleteBtn).onClick = go =>
         {
             OnClick();
             DownloadAndCreateAssect.downloadAndCreateAssect.DeleteLoadingBox();
-        });
+        };
     }
 
     /// <summary>

@@ -13,9 +13,14 @@ public class PictureLibraryPanel : UIBase
     public string category;
 
     /// <summary>
-    /// 图片节点的父节点（每张图片一个节点，以图片 GUID 命名）
+    /// 图片节点的父节点（每张图片一个节点，由 itemPrefab 生成，以图片 GUID 命名）
     /// </summary>
     public Transform content;
+
+    /// <summary>
+    /// 图片节点的预制体
+    /// </summary>
+    public GameObject itemPrefab;
 
     public Button CloseBtn;
 
@@ -37,7 +42,13 @@ public class PictureLibraryPanel : UIBase
             node.gameObject.SetActive(false);
         foreach (SolutionTextureDto texture in ShareMethods.currentProgramData.solutionTextures.Where(t => string.IsNullOrEmpty(category) || ZFTools.ReturnImageType(t.Type) == category).OrderBy(t => t.Type))
         {
-            Transform node = content.Find(texture.gUID);
+            //节点在打开时按图片生成（场景中没有）
+            Transform node = content.Cast<Transform>().FirstOrDefault(child => child.name == texture.gUID);
+            if (node == null)
+            {
+                node = Instantiate(itemPrefab, content).transform;
+                node.name = texture.gUID;
+            }
             node.gameObject.SetActive(true);
             node.SetAsLastSibling();
             node.Find("TypeText").GetComponent<Text>().text = ZFTools.ReturnImageType(texture.Type);

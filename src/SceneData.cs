@@ -73,6 +73,14 @@ public static class SceneData
         camera2D.AddComponent<Camera>();
         camera2D.AddComponent<UICamera>();
         GlobalObject.lines.AddComponent<BoxCollider>().size = new Vector3(100000, 100000, 0);
+        // 3D 相机也以 NGUI 的 UICamera 接收指针（点选模型）；占位框的重下、删除按钮各带碰撞体
+        GlobalObject.camera3D.AddComponent<UICamera>();
+        LoadingBoxButtons box = CHouse2D.cHouse2D.ga2DBox.GetComponent<LoadingBoxButtons>();
+        box.retryBtn.AddComponent<BoxCollider>();
+        box.deleteBtn.AddComponent<BoxCollider>();
+        // 平板的材质面板在自己的画布上
+        HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<Canvas>();
+        HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<GraphicRaycaster>();
 
         // 产品弹框：微调与报价两个页签同一组，各显示自己的面板（报价选项行在报价面板里）
         HouseChick3DEventPanel pop = UIBaseManger.GetWindow<HouseChick3DEventPanel>();
@@ -91,10 +99,15 @@ public static class SceneData
     }
 
     /// <summary>
-    /// 预制件：修图界面的四个滑条范围 0 到 2（1 为原图）
+    /// 预制件：在根上生成的界面自带画布（与其射线检测）；修图界面的四个滑条范围 0 到 2（1 为原图）
     /// </summary>
     static void ApplyPrefab(string path, GameObject prefab)
     {
+        if (path == "PC/3D/ClickPhotoPanel" || path == "PC/3D/NoPermissionPanel" || path == "PC/3D/PayOrderPanel" || path == "PC/3D/ProductContactPanel")
+        {
+            prefab.AddComponent<Canvas>();
+            prefab.AddComponent<GraphicRaycaster>();
+        }
         if (path != "PC/3D/ChangePotoPanel")
             return;
         ChangePhotoPanel photo = prefab.GetComponent<ChangePhotoPanel>();

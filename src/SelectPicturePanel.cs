@@ -18,6 +18,8 @@ public class SelectPicturePanel : MonoBehaviour
             {
                 GameObject holder = new GameObject("SelectPicturePanel");
                 DontDestroyOnLoad(holder);
+                holder.AddComponent<Canvas>();
+                holder.AddComponent<GraphicRaycaster>();
                 instance = holder.AddComponent<SelectPicturePanel>();
             }
             return instance;

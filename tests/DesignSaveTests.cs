@@ -117,6 +117,7 @@ public class DesignSaveTests
             Assert.Equal(s.Server.Url + (string)image["ImageURL"], ShareMethods.currentProgramData.solutionTextures[0].downLoadUrl);
             s.Run("click " + Photo + "CloseBtn");
             Assert.NotNull(s.Player.Find(Library));
+            Assert.Equal(3, s.Player.Find(Library + "content").transform.childCount);
             Assert.Equal(s.Server.Url + (string)image["ImageURL"], ClickPhotoPanel.Instance.url);
 
             // a video is not an image: the photo editor reports it

@@ -40,6 +40,8 @@ public class DesignTests
         {
             s.Run("click " + Plan + Bedroom);
             Assert.Equal(Bedroom, ShareMethods.currentClickRoomGUID);
+            // The node takes NGUI's click through a collider of the room's outline, in the plan's millimetres
+            Assert.Equal("MeshCollider(bounds (4000.0, 0.0, 0.0)..(7000.0, 3000.0, 0.0) 2 triangles)", Engine.Describe(s.Find<MeshCollider>(Plan + Bedroom)));
         }
     }
 

@@ -92,6 +92,7 @@ namespace PlayerHost
         /// <summary>An exception in a handler is logged and the frame loop goes on, as Unity's event system does.</summary>
         string Act(string cmd, GameObject go, string arg)
         {
+            if (!go.activeInHierarchy) return "no active object at " + go.name + Environment.NewLine;
             EventSystem.pointerTarget = go;
             try { return Dispatch(cmd, go, arg); }
             catch (Exception ex) { Debug.LogException(ex); return ""; }
@@ -104,9 +105,10 @@ namespace PlayerHost
             switch (cmd)
             {
                 case "click":
-                    foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-                    if (go.GetComponent<Collider>() != null)
-                    {   // NGUI's UICamera: press, release and click on the object under the pointer
+                    if (EventSystem.Reaches(go))
+                        foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                    if (go.GetComponents<Collider>().Length > 0)
+                    {   // NGUI's UICamera: press, release and click on the object under the pointer (one with a collider of its own)
                         go.SendMessage("OnPress", true);
                         go.SendMessage("OnPress", false);
                         go.SendMessage("OnClick");
@@ -138,10 +140,14 @@ namespace PlayerHost
                 case "drag":
                     var d = arg.Split(' ');
                     data.delta = new Vector2(Float(d[0]), Float(d[1]));
-                    foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-                    foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
-                    foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
-                    if (go.GetComponent<Collider>() != null && go.GetComponents<IDragHandler>().Length == 0)
+                    bool ui = EventSystem.Reaches(go);
+                    if (ui)
+                    {
+                        foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+                        foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(data);
+                        foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                    }
+                    if (go.GetComponents<Collider>().Length > 0 && !(ui && go.GetComponents<IDragHandler>().Length > 0))
                     {   // NGUI's UICamera (an object that takes no UI drag): press with the pointer on it, move it by the delta, release
                         Vector3 at = go.transform.position;
                         Input.mousePosition = at;

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UICamera (asset-store UI event system): the camera that takes the pointer
-// (the one it is on), the current camera, and the raycast hit under the pointer.
+// (the first UICamera's, here the plan's Camera2D), the current camera, and the raycast hit under the pointer.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -19,6 +19,7 @@ public class UICamera : MonoBehaviour
 
     void Awake()
     {
-        mainCamera = currentCamera = GetComponent<Camera>();
+        if (mainCamera == null)
+            mainCamera = currentCamera = GetComponent<Camera>();
     }
 }

@@ -57,10 +57,68 @@ namespace UnityEngine
         public Vector3 max => center + size / 2;
     }
 
-    public class Collider : Component
+    /// <summary>As Unity's, a base class: GetComponent&lt;Collider&gt; finds one, it never adds one.</summary>
+    public abstract class Collider : Component
     {
         /// <summary>World bounds: the object's world position and its scale.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, transform.localScale);
+
+        /// <summary>Where the ray enters the bounds (slab test), as the distance along it.</summary>
+        internal virtual bool Hit(Ray ray, out float distance)
+        {
+            Bounds b = bounds;
+            float t0 = 0, t1 = float.MaxValue;
+            float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+            float[] lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
+            bool hit = true;
+            for (int i = 0; i < 3 && hit; i++)
+            {
+                if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
+                float a = (lo[i] - o[i]) / d[i], e = (hi[i] - o[i]) / d[i];
+                t0 = System.Math.Max(t0, System.Math.Min(a, e));
+                t1 = System.Math.Min(t1, System.Math.Max(a, e));
+                hit = t0 <= t1;
+            }
+            distance = t0;
+            return hit;
+        }
+    }
+
+    /// <summary>A collider of a mesh's triangles: a ray hits a triangle that faces it (Unity's raycasts miss back faces).</summary>
+    public sealed class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var w = sharedMesh.vertices.Select(transform.TransformPoint).ToArray();
+                Vector3 min = new Vector3(w.Min(v => v.x), w.Min(v => v.y), w.Min(v => v.z)), max = new Vector3(w.Max(v => v.x), w.Max(v => v.y), w.Max(v => v.z));
+                return new Bounds((min + max) / 2, max - min);
+            }
+        }
+
+        internal override bool Hit(Ray ray, out float distance)
+        {
+            distance = float.MaxValue;
+            var w = sharedMesh.vertices.Select(transform.TransformPoint).ToArray();
+            for (int i = 0; i + 2 < sharedMesh.triangles.Length; i += 3)
+            {
+                Vector3 a = w[sharedMesh.triangles[i]], b = w[sharedMesh.triangles[i + 1]], c = w[sharedMesh.triangles[i + 2]], n = Mesh.Facing(a, b, c);
+                float facing = Dot(n, ray.direction);
+                if (facing >= 0) continue;
+                float t = Dot(n, a - ray.origin) / facing;
+                Vector3 p = ray.origin + ray.direction * t;
+                if (t >= 0 && t < distance && Dot(Mesh.Facing(a, b, p), n) >= 0 && Dot(Mesh.Facing(b, c, p), n) >= 0 && Dot(Mesh.Facing(c, a, p), n) >= 0)
+                    distance = t;
+            }
+            return distance < float.MaxValue;
+        }
+
+        static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+
+        internal override string State() => sharedMesh == null || sharedMesh.vertices.Length == 0 ? null : $"bounds {bounds.min}..{bounds.max} {sharedMesh.triangles.Length / 3} triangles";
     }
     public sealed class BoxCollider : Collider
     {
@@ -71,32 +129,17 @@ namespace UnityEngine
 
     public static class Physics
     {
-        /// <summary>The nearest active collider whose bounds the ray enters (slab test).</summary>
+        /// <summary>The nearest active collider that the ray hits.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
             float best = float.MaxValue;
             foreach (var c in Engine.AllComponents().OfType<Collider>().Where(c => c.gameObject.activeInHierarchy))
-            {
-                Bounds b = c.bounds;
-                float t0 = 0, t1 = float.MaxValue;
-                float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
-                float[] lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
-                bool hit = true;
-                for (int i = 0; i < 3 && hit; i++)
+                if (c.Hit(ray, out float t) && t < best)
                 {
-                    if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
-                    float a = (lo[i] - o[i]) / d[i], e = (hi[i] - o[i]) / d[i];
-                    t0 = System.Math.Max(t0, System.Math.Min(a, e));
-                    t1 = System.Math.Min(t1, System.Math.Max(a, e));
-                    hit = t0 <= t1;
+                    best = t;
+                    hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * t };
                 }
-                if (hit && t0 < best)
-                {
-                    best = t0;
-                    hitInfo = new RaycastHit { collider = c, point = ray.origin + new Vector3(d[0] * t0, d[1] * t0, d[2] * t0) };
-                }
-            }
             return best < float.MaxValue;
         }
     }

@@ -82,11 +82,16 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get; set; }
         /// <summary>The object the host's pointer acts on (click, drag), while it acts.</summary>
         public static GameObject pointerTarget;
-        /// <summary>True while the pointer acts on an object under a Canvas.</summary>
-        public bool IsPointerOverGameObject()
+        /// <summary>True while the pointer acts on an object that uGUI reaches.</summary>
+        public bool IsPointerOverGameObject() => pointerTarget != null && Reaches(pointerTarget);
+
+        /// <summary>Whether uGUI delivers the pointer to the object: the current EventSystem has an input module,
+        /// and the object's canvas (the nearest above it) has a GraphicRaycaster.</summary>
+        internal static bool Reaches(GameObject go)
         {
-            for (var t = pointerTarget?.transform; t != null; t = t.parent)
-                if (t.gameObject.components.Exists(c => c is Canvas)) return true;
+            if (current == null || !current.gameObject.components.Exists(c => c is BaseInputModule)) return false;
+            for (var t = go.transform; t != null; t = t.parent)
+                if (t.gameObject.components.Exists(c => c is Canvas)) return t.gameObject.components.Exists(c => c is UI.GraphicRaycaster);
             return false;
         }
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -94,6 +99,10 @@ namespace UnityEngine.EventSystems
             if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = pointerTarget });
         }
     }
+
+    public abstract class BaseInputModule : UIBehaviour { }
+    /// <summary>The input module of a scene's EventSystem: with it the EventSystem processes the pointer.</summary>
+    public class StandaloneInputModule : BaseInputModule { }
 
     public struct RaycastResult
     {
@@ -156,6 +165,9 @@ namespace UnityEngine.UI
     }
 
     public class GridLayoutGroup : UIBehaviour { }
+
+    /// <summary>On a Canvas: lets the EventSystem's pointer reach the canvas's controls.</summary>
+    public class GraphicRaycaster : UIBehaviour { }
 
     public abstract class Graphic : UIBehaviour
     {
