@@ -92,12 +92,11 @@ public partial class DrawRoomScript : MonoBehaviour
     /// </summary>
     void Draw2DHouse()
     {
-        Dictionary<string, RoomPointDto> pointDic = ShareMethods.currentProgramData.getPointDic();
         foreach (RoomDto room in ShareMethods.currentProgramData.RoomList.Where(room => room != null && room.DeleteStatus != 1))
         {
             GameObject roomObj = new GameObject(room.gUID);
             roomObj.transform.SetParent(houseParent.transform, false);
-            Vector2[] outline = room.PointGUIDList.Where(pointDic.ContainsKey).Select(guid => pointDic[guid].MyV2()).ToArray();
+            Vector2[] outline = ShareMethods.ReturnRoomPointDto(room.PointGUIDList).ToArray();
             roomObj.AddComponent<MeshCollider>().sharedMesh = new Mesh { vertices = outline.Select(point => (Vector3)point).ToArray(), triangles = ShareMethods.TriangulateOutline(outline) };
             UIEventListener.Get(roomObj).onClick = go => TapSelectRoom(room);
         }

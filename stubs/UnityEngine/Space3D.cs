@@ -228,7 +228,7 @@ namespace UnityEngine
             state += " " + mesh.triangles.Length / 3 + " triangles";
             if (mesh.triangles.Length < 3) return state;
             float mirror = 1;
-            for (var t = transform; t != null; t = t.parent) mirror *= System.Math.Sign(t.localScale.x * t.localScale.y * t.localScale.z);
+            for (var t = transform; t != null; t = t.parent) if (t.localScale.x * t.localScale.y * t.localScale.z < 0) mirror = -mirror;
             Vector3 n = Mesh.Facing(w[mesh.triangles[0]], w[mesh.triangles[1]], w[mesh.triangles[2]]).normalized * mirror;
             return state + $" facing ({n.x:0.##}, {n.y:0.##}, {n.z:0.##})";
         }
