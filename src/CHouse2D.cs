@@ -17,8 +17,9 @@ public class CHouse2D : MonoBehaviour
     private void Awake()
     {
         cHouse2D = this;
-        //占位框：点击选中，重下与删除按钮
+        //占位框（平面图与 3D）：点击选中，重下与删除按钮
         ga2DBox.AddComponent<LoadingBoxButtons>();
+        gaLoadingBox.AddComponent<LoadingBoxButtons>();
     }
 
     /// <summary>

@@ -44,7 +44,7 @@ public class ChangeProduct : MonoBehaviour
     }
 
     /// <summary>
-    /// 房间产品用默认之外的模型或贴图：modelID 为产品的另一个模型时下载它（按模型序号），换掉已生成的模型节点（尺寸同其，即按房间产品的尺寸比该模型自身尺寸 originalSize）；
+    /// 房间产品用默认之外的模型或贴图：modelID 为产品的另一个模型时下载它（按模型序号；下载失败时产品换成失败的占位框），换掉已生成的模型节点（尺寸同其，即按房间产品的尺寸比该模型自身尺寸 originalSize）；
     /// 再下载该模型的贴图 makeupID 贴到各部件上
     /// </summary>
     public IEnumerator ChangeProductModelAndMakeUp(string modelID, string makeupID, int priceID, GameObject obj)
@@ -59,8 +59,16 @@ public class ChangeProduct : MonoBehaviour
             bool? isError = null;
             DownloadManage.downloadManage.downLoadProductDtoAsset(proDto, modelIndex, (pro, roomPro, error, waitingGUID) => isError = error, roomProDto, roomProDto.gUID);
             yield return new WaitUntil(() => isError != null);
-            if (isError == true || obj == null)
+            if (obj == null)
                 yield break;
+            if (isError == true)
+            {
+                // 模型下载失败：换成失败的占位框（重下、删除）
+                Destroy(obj);
+                DownloadAndCreateAssect.downloadAndCreateAssect.CreateProLoadingBoxIn3D(roomProDto, proDto, true, null, false);
+                DownloadAndCreateAssect.downloadAndCreateAssect.downloadAssetEnd(proDto, roomProDto, true, roomProDto.gUID);
+                yield break;
+            }
             Transform oldNode = obj.transform.GetChild(0);
             GameObject newModel = Instantiate((GameObject)ShareMethods.shareMethods.loaderObjectDic[proDto.ModelList[modelIndex].U3DFileUrl]);
             Transform newNode = newModel.transform.GetChild(0);

@@ -39,7 +39,7 @@ public class EditSculptureFurredCeiling : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥产品的 3D 对象上，图片已下载的每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）上，贴其图片
+    /// 硅藻泥产品的 3D 对象上，图片已下载的每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）之前，贴其图片
     /// </summary>
     public void create3DGObjSubTex(RoomProductDto roomProDto, GameObject obj, bool arg = true)
     {
@@ -50,7 +50,7 @@ public class EditSculptureFurredCeiling : MonoBehaviour
                 continue;
             GameObject pattern = new GameObject(subTex.gUID);
             pattern.transform.SetParent(face.transform, false);
-            pattern.AddComponent<MeshFilter>().mesh = face.GetComponent<MeshFilter>().mesh;
+            pattern.AddComponent<MeshFilter>().mesh = ShareMethods.shareMethods.GuiZaoNiFaceMesh(ShareMethods.GetWallDataByGUID(roomProDto.wallGUID), roomProDto, pattern.transform, ShareMethods.guiZaoNiFaceGap + ShareMethods.guiZaoNiPatternGap);
             pattern.AddComponent<MeshRenderer>().material.mainTexture = ShareMethods.searchDownLoadTexture(subTex.GuiZaoNiTuAnImageURL);
         }
     }

@@ -77,6 +77,7 @@ namespace Launch
                 design.AddComponent<CHouse2D>();
                 design.AddComponent<ChangeProduct>();
                 design.AddComponent<CHouse2D_UndoAndRedo>();
+                design.AddComponent<CHous3D_UndoAndRedo>();
                 design.AddComponent<EditSculptureFurredCeiling>();
                 design.AddComponent<HouseUIManger>();
                 design.AddComponent<MobileController>();

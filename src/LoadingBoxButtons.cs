@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 产品占位框：点击选中，重新下载与删除按钮
+/// 产品占位框：点击选中，重新下载与删除按钮（删除按钮只在 LoadingBoxDto.showDeleteBtn 时显示）
 /// </summary>
 public class LoadingBoxButtons : MonoBehaviour
 {
@@ -14,6 +14,7 @@ public class LoadingBoxButtons : MonoBehaviour
 
     private void Start()
     {
+        deleteBtn.SetActive(GetComponent<LoadingBoxDto>().showDeleteBtn);
         UIEventListener.Get(retryBtn).onClick = go =>
         {
             OnClick();

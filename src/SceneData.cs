@@ -72,12 +72,23 @@ public static class SceneData
         camera2D.transform.SetParent(design, false);
         camera2D.AddComponent<Camera>();
         camera2D.AddComponent<UICamera>();
-        GlobalObject.lines.AddComponent<BoxCollider>().size = new Vector3(100000, 100000, 0);
-        // 3D 相机也以 NGUI 的 UICamera 接收指针（点选模型）；占位框的重下、删除按钮各带碰撞体
+        // 背景在房间节点（z 0）之后
+        BoxCollider background = GlobalObject.lines.AddComponent<BoxCollider>();
+        background.size = new Vector3(100000, 100000, 0);
+        background.center = new Vector3(0, 0, 10);
+        // 3D 相机也以 NGUI 的 UICamera 接收指针（点选模型）
         GlobalObject.camera3D.AddComponent<UICamera>();
-        LoadingBoxButtons box = CHouse2D.cHouse2D.ga2DBox.GetComponent<LoadingBoxButtons>();
-        box.retryBtn.AddComponent<BoxCollider>();
-        box.deleteBtn.AddComponent<BoxCollider>();
+        // 占位框（平面图与门窗洞的、3D 产品的）：重下、删除按钮并排在框上，各带碰撞体，在框自身 y 向的两面凸出于框（平面图中朝向相机）
+        foreach (GameObject prefab in new[] { CHouse2D.cHouse2D.ga2DBox, CHouse2D.cHouse2D.gaLoadingBox })
+        {
+            LoadingBoxButtons box = prefab.GetComponent<LoadingBoxButtons>();
+            foreach (GameObject button in new[] { box.retryBtn, box.deleteBtn })
+            {
+                button.transform.localPosition = new Vector3(button == box.retryBtn ? -0.25f : 0.25f, 0, 0);
+                button.transform.localScale = new Vector3(0.4f, 1.2f, 0.4f);
+                button.AddComponent<BoxCollider>();
+            }
+        }
         // 平板的材质面板在自己的画布上
         HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<Canvas>();
         HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<GraphicRaycaster>();

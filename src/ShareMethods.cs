@@ -574,12 +574,20 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 给模型加碰撞盒
+    /// 给模型加碰撞盒：包住其各部件的网格（在模型自身的空间中）；还没有网格的（硅藻泥的面之后才生成）不加
     /// </summary>
     public static void ModificationObjCollider(GameObject obj, bool isMiniVersion)
     {
-        if (obj.GetComponent<BoxCollider>() == null)
-            obj.AddComponent<BoxCollider>();
+        Vector3[] points = obj.GetComponentsInChildren<MeshFilter>().Where(part => part.mesh != null && part.GetComponent<Renderer>() != null)
+            .SelectMany(part => part.mesh.vertices.Select(v => obj.transform.InverseTransformPoint(part.transform.TransformPoint(v)))).ToArray();
+        if (points.Length == 0)
+            return;
+        Vector3 min = new Vector3(points.Min(p => p.x), points.Min(p => p.y), points.Min(p => p.z)), max = new Vector3(points.Max(p => p.x), points.Max(p => p.y), points.Max(p => p.z));
+        BoxCollider box = obj.GetComponent<BoxCollider>();
+        if (box == null)
+            box = obj.AddComponent<BoxCollider>();
+        box.center = (min + max) / 2;
+        box.size = max - min;
     }
 
     /// <summary>
@@ -637,25 +645,40 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥产品的网格：铺满其墙在房间一侧的墙面（墙起点到终点、地面到层高）。顶点为世界坐标换算到 FurnitureDefault 之内（其尺寸缩放、对象的位置与朝向已含在内）
+    /// 硅藻泥面在其墙面之前（朝房间）、图案在硅藻泥面之前的距离（毫米），不与后面的面同一深度
+    /// </summary>
+    public const float guiZaoNiFaceGap = 2, guiZaoNiPatternGap = 1;
+
+    /// <summary>
+    /// 硅藻泥产品的网格在 FurnitureDefault 上；产品信息所在的 Furniture_XNT（尺寸缩放同其）带同一面的碰撞体，点选打开产品弹框
     /// </summary>
     public void createGuiZaoNiShangPinMesh(RoomWallDto wall, RoomProductDto roomProDto, GameObject obj, bool arg)
     {
+        Transform node = GetSubGameObjectBySubName(obj, "FurnitureDefault").transform, xnt = GetSubGameObjectBySubName(obj, "Furniture_XNT").transform;
+        node.gameObject.AddComponent<MeshFilter>().mesh = GuiZaoNiFaceMesh(wall, roomProDto, node, guiZaoNiFaceGap);
+        xnt.gameObject.AddComponent<MeshCollider>().sharedMesh = GuiZaoNiFaceMesh(wall, roomProDto, xnt, guiZaoNiFaceGap);
+    }
+
+    /// <summary>
+    /// 铺满墙在房间一侧的墙面（墙起点到终点、地面到层高），在墙面之前 gap 毫米的网格。顶点为世界坐标换算到 node 之内（其尺寸缩放、对象的位置与朝向已含在内）
+    /// </summary>
+    public Mesh GuiZaoNiFaceMesh(RoomWallDto wall, RoomProductDto roomProDto, Transform node, float gap)
+    {
         RoomPointDto a, b;
         GetWallBeginAndEndPoint(wall, out a, out b);
+        bool sideA = wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid;
         Vector3 begin = new Vector3((float)a.x, 0, (float)a.y) / exceptNum, end = new Vector3((float)b.x, 0, (float)b.y) / exceptNum, up = new Vector3(0, currentProgramData.houseHeight / exceptNum, 0);
         // 墙的 A 面在墙方向的左侧，离墙中线半个墙厚
-        Vector3 side = new Vector3(begin.z - end.z, 0, end.x - begin.x) * ((wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid ? 1 : -1) * Go3DScript.wallThickness / 2 / exceptNum / (end - begin).magnitude);
-        Transform node = GetSubGameObjectBySubName(obj, "FurnitureDefault").transform;
-        // 两个三角形朝向房间（A 面时 begin、end、end+up 从房间一侧看为顺时针），贴图铺满一次
+        Vector3 side = new Vector3(begin.z - end.z, 0, end.x - begin.x) * ((sideA ? 1 : -1) * (Go3DScript.wallThickness / 2 + gap) / exceptNum / (end - begin).magnitude);
+        // 两个三角形朝向房间（A 面时 begin、end、end+up 从房间一侧看为顺时针），贴图铺满一次：从房间看 u 向右、v 向上（A 面时起点在右侧）
         Mesh mesh = new Mesh
         {
             vertices = new[] { begin, end, end + up, begin + up }.Select(v => node.InverseTransformPoint(v + side)).ToArray(),
-            triangles = wall.WallmeshARoomGuid == roomProDto.RoomDtoGuid ? new[] { 0, 1, 2, 0, 2, 3 } : new[] { 0, 2, 1, 0, 3, 2 },
-            uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) },
+            triangles = sideA ? new[] { 0, 1, 2, 0, 2, 3 } : new[] { 0, 2, 1, 0, 3, 2 },
+            uv = sideA ? new[] { new Vector2(1, 0), new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1) } : new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) },
         };
         mesh.RecalculateNormals();
-        node.gameObject.AddComponent<MeshFilter>().mesh = mesh;
+        return mesh;
     }
 
     public void setGuiZaoNiLayerByWallGUID(string wallGUID)

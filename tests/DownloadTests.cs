@@ -63,6 +63,12 @@ public class DownloadTests
         {
             Assert.True(Box(s).isDownloadError);
             Assert.Equal(0.6f, Box(s).loadingfillGObj.GetComponent<Renderer>().material.color.a);
+            // The plan's camera sees the two buttons apart on the box (x 1900..2100, y 2155..2245) and in front of it, and the box around them
+            foreach (var (x, y, name) in new[] { (2050, 2200, "retryBtn"), (1950, 2200, "deleteBtn"), (1905, 2160, Sofa) })
+            {
+                Physics.Raycast(UICamera.mainCamera.ScreenPointToRay(new Vector3(x, y, 0)), out RaycastHit hit);
+                Assert.Equal(name, hit.collider.name);
+            }
             s.Server.ModelFiles[SofaTop] = file;
             s.Run("click " + DesignTests.Plan + Sofa + "/retryBtn");
             s.Run("wait 1");

@@ -56,7 +56,9 @@ public class Go3DTests
             Assert.Equal("floor124396", s.Player.Find("DesignScene/FloorParent/Floor_" + DesignTests.Bedroom + "/Floor").GetComponent<Renderer>().material.name);
             Assert.Equal(new Vector3(2, 0, 2.2f), s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000001_3D").transform.localPosition);
             Assert.Equal("c1000000-0000-4000-8000-000000000006", s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000005_3D").GetComponentInChildren<FurnitureInfo3D>().parentWall.name);
-            Assert.Equal("MeshFilter(bounds (6.88, 0, 0)..(6.88, 2.8, 3) uv (0, 0)..(1, 1) 2 triangles facing (-1, 0, 0))", Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
+            // The coating 2 mm before its wall's face (x 6.88); seen from the bedroom (looking +x, the right being -z) u grows to the right, v upward
+            Assert.Equal("MeshFilter(bounds (6.878, 0, 0)..(6.878, 2.8, 3) uv (0, 0)..(1, 1) 2 triangles facing (-1, 0, 0) corners (6.878, 0, 0) uv (1, 0), (6.878, 0, 3) uv (0, 0), (6.878, 2.8, 3) uv (0, 1), (6.878, 2.8, 0) uv (1, 1))",
+                Engine.Describe(s.Find<MeshFilter>(Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/FurnitureDefault")));
             Assert.Equal(new[] { 400, 400 }, s.Player.Find(Furniture + "a2000000-0000-4000-8000-000000000006_3D").GetComponentsInChildren<Renderer>().Select(r => r.material.mainTexture.width));
             Assert.All(((GameObject)ShareMethods.shareMethods.loaderObjectDic.Single(p => p.Key.EndsWith("11001.u3d")).Value).GetComponentsInChildren<Renderer>(), r => Assert.Null(r.sharedMaterial.mainTexture));
             Assert.Equal(4, s.Player.Find(Border).transform.childCount);
@@ -104,6 +106,79 @@ public class Go3DTests
         }
     }
 
+    /// <summary>The name of the object whose collider the ray hits first.</summary>
+    public static string Hit(Vector3 origin, Vector3 direction) => Physics.Raycast(new Ray(origin, direction), out RaycastHit hit) ? hit.collider.name : null;
+
+    [Fact]
+    public void TheCoatingLiesBeforeItsWallReadsTheSameFromItsRoomOnEitherSideAndTakesAClick()
+    {
+        const string Coating = Furniture + "a2000000-0000-4000-8000-000000000005_3D/Model/";
+        // the face's corners in the world (z, y) with their UVs
+        string[] Corners(Session s)
+        {
+            var face = s.Find<MeshFilter>(Coating + "FurnitureDefault");
+            return face.mesh.vertices.Select((v, i) => $"{face.transform.TransformPoint(v).z:0.#} {face.transform.TransformPoint(v).y:0.#} {face.mesh.uv[i].x} {face.mesh.uv[i].y}").OrderBy(c => c).ToArray();
+        }
+        string[] sideA;
+        using (var s = DesignTests.OpenSample())
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
+            s.Run(Go3D);
+            s.Run("wait 1");
+            sideA = Corners(s);
+            Assert.StartsWith("MeshFilter(bounds (6.877, 0, 0)..(6.877, 2.8, 3)", Engine.Describe(s.Find<MeshFilter>(Coating + "FurnitureDefault/b5000000-0000-4000-8000-000000000001")));
+            // Rays from the room at the face's corners (off the walls beside it) hit Furniture_XNT, which holds the product's info, and the click opens its pop-up
+            foreach (var (y, z) in new[] { (0.05f, 0.2f), (0.05f, 2.8f), (2.75f, 0.2f), (2.75f, 2.8f) })
+                Assert.Equal("Furniture_XNT", Hit(new Vector3(5, y, z), new Vector3(1, 0, 0)));
+            s.Run("click " + Coating + "Furniture_XNT");
+            Assert.Equal("105", s.Text("PCCanvas/HouseChick3DEventPanel/text"));
+        }
+        // The wall drawn the other way round: the bedroom on its B side
+        using (var s = DesignTests.OpenSample(before: server =>
+        {
+            var house = Newtonsoft.Json.Linq.JObject.Parse(server.HouseFiles["00000039-1111-4000-8000-000000000039"]);
+            var wall = house["WallList"].First(w => (string)w["gUID"] == "c1000000-0000-4000-8000-000000000006");
+            (wall["BeginPointGUID"], wall["EndPointGUID"], wall["WallmeshARoomGuid"], wall["WallmeshBRoomGuid"]) = (wall["EndPointGUID"], wall["BeginPointGUID"], "", DesignTests.Bedroom);
+            server.HouseFiles["00000039-1111-4000-8000-000000000039"] = house.ToString();
+        }))
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
+            s.Run(Go3D);
+            s.Run("wait 1");
+            Assert.Equal(sideA, Corners(s));
+            Assert.StartsWith("MeshFilter(bounds (6.878, 0, 0)..(6.878, 2.8, 3) uv (0, 0)..(1, 1) 2 triangles facing (-1, 0, 0)", Engine.Describe(s.Find<MeshFilter>(Coating + "FurnitureDefault")));
+        }
+    }
+
+    [Fact]
+    public void AProductBoxFailedOnEnteringThreeDHasRetryAndNoDeleteAndRetryBuildsTheProduct()
+    {
+        const string Table = "a2000000-0000-4000-8000-000000000006", Model = "models/design/11001.u3d";
+        byte[] file = null;
+        using (var s = DesignTests.OpenSample(before: server => { file = server.ModelFiles[Model]; server.ModelFiles.Remove(Model); }))
+        {
+            s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
+            s.Run(Go3D);
+            s.Run("wait 5");
+            Assert.True(s.Find<LoadingBoxDto>(Table + "_3D").isDownloadError);
+            Assert.Null(s.Player.Find(Table + "_3D/deleteBtn"));
+            // From above, the retry button stands before the box (x 1.3..2.7, z 0.6..1.4), which takes the rest
+            Assert.Equal("retryBtn", Hit(new Vector3(1.6f, 5, 1), new Vector3(0, -1, 0)));
+            Assert.Equal(Table + "_3D", Hit(new Vector3(2.6f, 5, 0.7f), new Vector3(0, -1, 0)));
+            s.Server.ModelFiles[Model] = file;
+            s.Run("click " + Table + "_3D/retryBtn");
+            s.Run("wait 1");
+            Assert.Null(s.Player.Find(Table + "_3D"));
+            Assert.Equal(new Vector3(1.4f, 0.75f, 0.8f), WorldSize(s.Player.Find(Furniture + Table + "_3D")));
+            // Rays from outside at the table top's corners hit the table's collider
+            foreach (var (x, z) in new[] { (1.31f, 0.61f), (2.69f, 1.39f) })
+            {
+                Assert.Equal(Table + "_3D", Hit(new Vector3(x, 5, z), new Vector3(0, -1, 0)));
+                Assert.Equal(Table + "_3D", Hit(new Vector3(x, 0.74f, 0.3f), new Vector3(0, 0, 1)));
+            }
+        }
+    }
+
     /// <summary>The world bounds of each piece of the wall, in order.</summary>
     static string[] Pieces(Session s, string wall) => s.Player.Find(Walls + wall).transform.Cast<Transform>().Where(t => t.name.StartsWith(wall + "_Wall"))
         .Select(t => Engine.Describe(t.GetComponent<MeshFilter>())).Select(d => d.Substring(18, d.IndexOf(" uv") - 18)).ToArray();
@@ -120,9 +195,9 @@ public class Go3DTests
             const string Segment = Floor + "BoDaXian_e1000000-0000-4000-8000-000000000001/e3000000-0000-4000-8000-000000000001";
             Assert.Equal(new[] { 400, 400 }, new[] { Floor + "Floor", Segment }.Select(path => s.Find<Renderer>(path).material.mainTexture.width));
             // Textures repeat by their size (800 and 600 mm) over the 4 x 3 m floor, the floor facing up, and along the 3.5 m segment
-            Assert.Equal("MeshFilter(bounds (0, 0, 0)..(4, 0, 3) uv (0, 0)..(5, 3.75) 2 triangles facing (0, 1, 0))", Engine.Describe(s.Find<MeshFilter>(Floor + "Floor")));
+            Assert.StartsWith("MeshFilter(bounds (0, 0, 0)..(4, 0, 3) uv (0, 0)..(5, 3.75) 2 triangles facing (0, 1, 0) ", Engine.Describe(s.Find<MeshFilter>(Floor + "Floor")));
             Assert.StartsWith("MeshFilter(bounds (0.25, -0.001, 0.25)..(3.75, 0.001, 0.35) uv (0.417, 0.417)..(6.25, 0.583)", Engine.Describe(s.Find<MeshFilter>(Segment)));
-            Assert.EndsWith("2 triangles facing (0, -1, 0))", Engine.Describe(s.Find<MeshFilter>("DesignScene/CeilingParent/Ceiling_" + DesignTests.LivingRoom + "/Ceiling")));
+            Assert.Contains("2 triangles facing (0, -1, 0) ", Engine.Describe(s.Find<MeshFilter>("DesignScene/CeilingParent/Ceiling_" + DesignTests.LivingRoom + "/Ceiling")));
             const string Window = "c1000000-0000-4000-8000-000000000001", Hole = "c1000000-0000-4000-8000-000000000005";
             Assert.Equal(new[] { "(0, 0, -0.12)..(0.5, 2.8, 0.12)", "(0.5, 0, -0.12)..(2, 0.9, 0.12)", "(0.5, 2.4, -0.12)..(2, 2.8, 0.12)", "(2, 0, -0.12)..(4, 2.8, 0.12)" }, Pieces(s, Window));
             Assert.All(s.Player.Find(Walls + Window).GetComponentsInChildren<Renderer>().Where(r => r.name.Contains("_Wall")), r => Assert.Equal("102 400", r.material.name + " " + r.material.mainTexture.width));

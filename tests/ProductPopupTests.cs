@@ -10,9 +10,9 @@ public class ProductPopupTests
     const string Pop = "PCCanvas/HouseChick3DEventPanel/", Prices = Pop + "orderPanel/priceParent/", Furniture = "DesignScene/FurniturePanel/", Sofa = "a2000000-0000-4000-8000-000000000001", Table = "a2000000-0000-4000-8000-000000000006";
 
     /// <summary>Opens the sample, selects the living room, enters 3D and clicks one of its products.</summary>
-    static Session OpenOn(string guid)
+    static Session OpenOn(string guid, System.Action<Server.BackEnd> before = null)
     {
-        var s = DesignTests.OpenSample();
+        var s = DesignTests.OpenSample(before: before);
         s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
         s.Run("click PCCanvas/TopOpratePanel/Go3DBtn");
         s.Run("wait 1");
@@ -39,6 +39,24 @@ public class ProductPopupTests
             s.Run("click " + Furniture + Table + "_3D");
             Assert.Equal("110", s.Text(Pop + "text"));
             Assert.True(pop.putChiarBtn.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void AColourWhoseModelFailsLeavesAFailedBoxThatDeleteRemoves()
+    {
+        using (var s = OpenOn(Table, server => server.ModelFiles.Remove("models/design/11002.u3d")))
+        {
+            s.Run("wait 1");
+            s.Run("toggle " + Pop + "orderTog");
+            s.Run("click " + Prices + "颜色Panel/岩板");
+            s.Run("wait 5");
+            Assert.Null(s.Player.Find(Furniture + Table + "_3D"));
+            Assert.True(s.Find<LoadingBoxDto>(Table + "_3D").isDownloadError);
+            s.Run("click " + Pop + "closeBtn");
+            s.Run("click " + Table + "_3D/deleteBtn");
+            Assert.Null(s.Player.Find(Table + "_3D"));
+            Assert.Equal(1, Dto(Table).DeleteStatus);
         }
     }
 

@@ -107,8 +107,8 @@ namespace PlayerHost
                 case "click":
                     if (EventSystem.Reaches(go))
                         foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
-                    if (go.GetComponents<Collider>().Length > 0)
-                    {   // NGUI's UICamera: press, release and click on the object under the pointer (one with a collider of its own)
+                    if (Reached(go))
+                    {   // NGUI's UICamera: press, release and click on the object under the pointer (the first collider its ray hits)
                         go.SendMessage("OnPress", true);
                         go.SendMessage("OnPress", false);
                         go.SendMessage("OnClick");
@@ -160,6 +160,25 @@ namespace PlayerHost
                 default:
                     return "unknown command " + cmd + Environment.NewLine;
             }
+        }
+
+        /// <summary>Whether NGUI's UICamera can deliver a click to the object: at some point of one of its colliders, a ray hits that
+        /// collider first. The plan's camera looks along +z from 1000 units off; the 3D camera orbits in the room, 1 unit (a metre) off along an axis.</summary>
+        static bool Reached(GameObject go)
+        {
+            var views = new[] { (0, 0, 1, 1000f), (0, 0, 1, 1), (0, 0, -1, 1), (1, 0, 0, 1), (-1, 0, 0, 1), (0, 1, 0, 1), (0, -1, 0, 1) };
+            foreach (var collider in go.GetComponents<Collider>())
+                foreach (var (x, y, z, distance) in views)
+                    for (int i = 1; i < 8; i++)
+                        for (int j = 1; j < 8; j++)
+                        {   // a point of the bounds' middle section across the direction
+                            float[] f = { i / 8f, j / 8f };
+                            int k = 0;
+                            Bounds b = collider.bounds;
+                            Vector3 direction = new Vector3(x, y, z), at = b.min + new Vector3(b.size.x * (x != 0 ? 0.5f : f[k++]), b.size.y * (y != 0 ? 0.5f : f[k++]), b.size.z * (z != 0 ? 0.5f : f[k++]));
+                            if (Physics.Raycast(new Ray(at - direction * distance, direction), out RaycastHit hit) && hit.collider == collider) return true;
+                        }
+            return false;
         }
 
         /// <summary>The active object at a scene path such as MobileCanvas/HomePanel/Bttom/LoginBtn; nothing is created.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for Unity's 3D types as far as the design scene's scripts use them: planes, rays,
 // raycast hits, quaternions, renderers, meshes and colliders. Nothing is rendered; values are held
-// and computed (Physics.Raycast tests colliders' bounds, rule 10).
+// and computed (Physics.Raycast tests colliders' shapes through their transforms, rule 10).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -60,27 +60,16 @@ namespace UnityEngine
     /// <summary>As Unity's, a base class: GetComponent&lt;Collider&gt; finds one, it never adds one.</summary>
     public abstract class Collider : Component
     {
-        /// <summary>World bounds: the object's world position and its scale.</summary>
-        public virtual Bounds bounds => new Bounds(transform.position, transform.localScale);
+        /// <summary>World bounds: the box around the collider's shape through the whole transform (the parents' position, rotation and scale).</summary>
+        public abstract Bounds bounds { get; }
 
-        /// <summary>Where the ray enters the bounds (slab test), as the distance along it.</summary>
-        internal virtual bool Hit(Ray ray, out float distance)
+        /// <summary>Where the ray first meets the collider's shape, as the distance along it.</summary>
+        internal abstract bool Hit(Ray ray, out float distance);
+
+        internal static Bounds Around(Vector3[] w)
         {
-            Bounds b = bounds;
-            float t0 = 0, t1 = float.MaxValue;
-            float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
-            float[] lo = { b.min.x, b.min.y, b.min.z }, hi = { b.max.x, b.max.y, b.max.z };
-            bool hit = true;
-            for (int i = 0; i < 3 && hit; i++)
-            {
-                if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
-                float a = (lo[i] - o[i]) / d[i], e = (hi[i] - o[i]) / d[i];
-                t0 = System.Math.Max(t0, System.Math.Min(a, e));
-                t1 = System.Math.Min(t1, System.Math.Max(a, e));
-                hit = t0 <= t1;
-            }
-            distance = t0;
-            return hit;
+            Vector3 min = new Vector3(w.Min(v => v.x), w.Min(v => v.y), w.Min(v => v.z)), max = new Vector3(w.Max(v => v.x), w.Max(v => v.y), w.Max(v => v.z));
+            return new Bounds((min + max) / 2, max - min);
         }
     }
 
@@ -91,12 +80,7 @@ namespace UnityEngine
 
         public override Bounds bounds
         {
-            get
-            {
-                var w = sharedMesh.vertices.Select(transform.TransformPoint).ToArray();
-                Vector3 min = new Vector3(w.Min(v => v.x), w.Min(v => v.y), w.Min(v => v.z)), max = new Vector3(w.Max(v => v.x), w.Max(v => v.y), w.Max(v => v.z));
-                return new Bounds((min + max) / 2, max - min);
-            }
+            get => Around(sharedMesh.vertices.Select(transform.TransformPoint).ToArray());
         }
 
         internal override bool Hit(Ray ray, out float distance)
@@ -120,11 +104,36 @@ namespace UnityEngine
 
         internal override string State() => sharedMesh == null || sharedMesh.vertices.Length == 0 ? null : $"bounds {bounds.min}..{bounds.max} {sharedMesh.triangles.Length / 3} triangles";
     }
+    /// <summary>A box in the object's own space (center, size), turned, scaled and moved with the object as Unity's.</summary>
     public sealed class BoxCollider : Collider
     {
+        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        /// <summary>World bounds: the object's world position, its scale times the box's size.</summary>
-        public override Bounds bounds => new Bounds(transform.position, new Vector3(transform.localScale.x * size.x, transform.localScale.y * size.y, transform.localScale.z * size.z));
+
+        public override Bounds bounds => Around(new[] { 0, 1, 2, 3, 4, 5, 6, 7 }.Select(i => transform.TransformPoint(center + new Vector3(
+            (i & 1) == 0 ? -size.x / 2 : size.x / 2, (i & 2) == 0 ? -size.y / 2 : size.y / 2, (i & 4) == 0 ? -size.z / 2 : size.z / 2))).ToArray());
+
+        /// <summary>The slab test in the object's own space, where the box is square to the axes (a point keeps its distance along the ray there).</summary>
+        internal override bool Hit(Ray ray, out float distance)
+        {
+            Vector3 origin = transform.InverseTransformPoint(ray.origin), direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+            float t0 = 0, t1 = float.MaxValue;
+            float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z };
+            float[] lo = { center.x - size.x / 2, center.y - size.y / 2, center.z - size.z / 2 }, hi = { center.x + size.x / 2, center.y + size.y / 2, center.z + size.z / 2 };
+            bool hit = true;
+            for (int i = 0; i < 3 && hit; i++)
+            {
+                if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
+                float a = (lo[i] - o[i]) / d[i], e = (hi[i] - o[i]) / d[i];
+                t0 = System.Math.Max(t0, System.Math.Min(a, e));
+                t1 = System.Math.Min(t1, System.Math.Max(a, e));
+                hit = t0 <= t1;
+            }
+            distance = t0;
+            return hit;
+        }
+
+        internal override string State() => $"bounds {bounds.min}..{bounds.max}";
     }
 
     public static class Physics
@@ -216,7 +225,7 @@ namespace UnityEngine
     {
         public Mesh mesh { get; set; }
         /// <summary>The mesh's world bounds (its vertices through the transforms), its UV range, its triangle count and the side its first
-        /// triangle faces in the world (Unity turns the winding of a mirrored object), for the player's tree.</summary>
+        /// triangle faces in the world (Unity turns the winding of a mirrored object), and a quad's corners with their UVs, for the player's tree.</summary>
         internal override string State()
         {
             if (mesh == null || mesh.vertices.Length == 0) return null;
@@ -230,7 +239,10 @@ namespace UnityEngine
             float mirror = 1;
             for (var t = transform; t != null; t = t.parent) if (t.localScale.x * t.localScale.y * t.localScale.z < 0) mirror = -mirror;
             Vector3 n = Mesh.Facing(w[mesh.triangles[0]], w[mesh.triangles[1]], w[mesh.triangles[2]]).normalized * mirror;
-            return state + $" facing ({n.x:0.##}, {n.y:0.##}, {n.z:0.##})";
+            state += $" facing ({n.x:0.##}, {n.y:0.##}, {n.z:0.##})";
+            if (mesh.vertices.Length > 4 || mesh.uv.Length != mesh.vertices.Length) return state;
+            // a quad's corners in the world with their UVs
+            return state + " corners" + string.Join(",", w.Select((v, i) => $" ({v.x:0.###}, {v.y:0.###}, {v.z:0.###}) uv ({mesh.uv[i].x:0.###}, {mesh.uv[i].y:0.###})"));
         }
     }
 }
