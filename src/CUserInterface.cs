@@ -200,7 +200,7 @@ public class CUserInterface : MonoBehaviour
 
     /// <summary>
     /// 按房间产品摆放物体：坐标与离地（米）、角度、尺寸与镜像；尺寸如生成时（createProductGObj3D）按 realSize 比模型自身尺寸 originalSize 缩放，
-    /// 墙上的产品缩放物体本身，其他的缩放其模型节点（第一个子物体）
+    /// 墙上的产品缩放物体本身，其他的缩放其模型节点（第一个子物体）；碰撞盒再包住模型
     /// </summary>
     void SetProductGObj(RoomProductDto product, GameObject obj)
     {
@@ -209,6 +209,7 @@ public class CUserInterface : MonoBehaviour
         bool onWall = !string.IsNullOrEmpty(product.wallGUID) && !product.wallGUID.Contains("_3DFloor");
         (onWall ? obj.transform : obj.transform.GetChild(0)).localScale = new Vector3(real[0] / own[0], real[2] / own[2], real[1] / own[1]);
         ChangeProduct.Instance.MirrorOverturn(product.FlipStatus, obj);
+        ShareMethods.ModificationObjCollider(obj, product.isMiniVersion);
     }
 
     /// <summary>

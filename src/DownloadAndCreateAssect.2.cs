@@ -30,9 +30,6 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             ///标记是组模型还是实体元素
             ShareMethods.setModeTag(newFurniture);
 
-            ///模型修正veiw碰撞体积
-            ShareMethods.ModificationObjCollider(newFurniture, proDto.isMiniVersion);
-
             //设置信息脚本
             FurnitureInfo3D _infoScript = newFurniture.GetComponentInChildren<FurnitureInfo3D>();
             string[] coors = _roomProDto.coordinate.Split('_');
@@ -103,6 +100,9 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 }
             }
 
+
+            ///模型修正veiw碰撞体积
+            ShareMethods.ModificationObjCollider(newFurniture, proDto.isMiniVersion);
 
             // This runs after the scale is set and before texturing and mirroring, so those steps
             // see the final placement.

@@ -76,6 +76,8 @@ public class ProductPopupTests
             s.Run("click " + Pop + "sureBtn");
             Assert.Equal("2400_1000_800", Dto(Sofa).realSize);
             Assert.Equal(10, Dto(Sofa).marginFloor);
+            // its collider fits the longer model: a ray from above at its end (x 0.8..3.2) hits it
+            Assert.Equal(Sofa + "_3D", Go3DTests.Hit(new Vector3(3.1f, 5, 2.2f), new Vector3(0, -1, 0)));
             Assert.Equal(new Vector3(2.4f, 0.8f, 1f), Go3DTests.WorldSize(Obj(s, Sofa).gameObject));
             Assert.Equal(0.01f, Obj(s, Sofa).localPosition.y, 3);
             Assert.False(pop.gameObject.activeSelf);
