@@ -168,16 +168,21 @@ namespace PlayerHost
         {
             var views = new[] { (0, 0, 1, 1000f), (0, 0, 1, 1), (0, 0, -1, 1), (1, 0, 0, 1), (-1, 0, 0, 1), (0, 1, 0, 1), (0, -1, 0, 1) };
             foreach (var collider in go.GetComponents<Collider>())
+            {
+                Bounds b = collider.bounds;
                 foreach (var (x, y, z, distance) in views)
+                {
+                    var direction = new Vector3(x, y, z);
                     for (int i = 1; i < 8; i++)
                         for (int j = 1; j < 8; j++)
                         {   // a point of the bounds' middle section across the direction
                             float[] f = { i / 8f, j / 8f };
                             int k = 0;
-                            Bounds b = collider.bounds;
-                            Vector3 direction = new Vector3(x, y, z), at = b.min + new Vector3(b.size.x * (x != 0 ? 0.5f : f[k++]), b.size.y * (y != 0 ? 0.5f : f[k++]), b.size.z * (z != 0 ? 0.5f : f[k++]));
+                            Vector3 at = b.min + new Vector3(b.size.x * (x != 0 ? 0.5f : f[k++]), b.size.y * (y != 0 ? 0.5f : f[k++]), b.size.z * (z != 0 ? 0.5f : f[k++]));
                             if (Physics.Raycast(new Ray(at - direction * distance, direction), out RaycastHit hit) && hit.collider == collider) return true;
                         }
+                }
+            }
             return false;
         }
 
