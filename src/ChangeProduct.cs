@@ -44,7 +44,7 @@ public class ChangeProduct : MonoBehaviour
     }
 
     /// <summary>
-    /// 房间产品用默认之外的模型或贴图：modelID 为产品的另一个模型时下载它（按模型序号；下载失败时产品换成失败的占位框），换掉已生成的模型节点（尺寸同其，即按房间产品的尺寸比该模型自身尺寸 originalSize）；
+    /// 房间产品用默认之外的模型或贴图：modelID 为产品的另一个模型时下载它（按模型序号；下载失败时产品换成失败的占位框、关闭其弹框），换掉已生成的模型节点（尺寸同其，即按房间产品的尺寸比该模型自身尺寸 originalSize）并重新包住碰撞盒；
     /// 再下载该模型的贴图 makeupID 贴到各部件上
     /// </summary>
     public IEnumerator ChangeProductModelAndMakeUp(string modelID, string makeupID, int priceID, GameObject obj)
@@ -63,7 +63,10 @@ public class ChangeProduct : MonoBehaviour
                 yield break;
             if (isError == true)
             {
-                // 模型下载失败：换成失败的占位框（重下、删除）
+                // 模型下载失败：换成失败的占位框（重下、删除），此产品的弹框关闭
+                HouseChick3DEventPanel panel = UIBaseManger.GetWindow<HouseChick3DEventPanel>();
+                if (panel.gameObject.activeSelf && CUserInterface.userInterface.curProductGUID == roomProDto.gUID)
+                    panel.Close();
                 Destroy(obj);
                 DownloadAndCreateAssect.downloadAndCreateAssect.CreateProLoadingBoxIn3D(roomProDto, proDto, true, null, false);
                 DownloadAndCreateAssect.downloadAndCreateAssect.downloadAssetEnd(proDto, roomProDto, true, roomProDto.gUID);
@@ -79,6 +82,7 @@ public class ChangeProduct : MonoBehaviour
             DestroyImmediate(oldNode.gameObject);
             DestroyImmediate(newModel);
             newNode.SetSiblingIndex(0);
+            ShareMethods.ModificationObjCollider(obj, roomProDto.isMiniVersion);
         }
         List<ProductModelTextures> makeups = proDto.ModelList[modelIndex].ModelMakeUPList;
         CHouse3D_DragObject.current.DownLoadMakeup(proDto, obj, tex => CHouse3D_DragObject.current.SetModelTexture(obj, tex, makeupID), makeups.Find(makeup => makeup.ID == makeupID) ?? makeups.FirstOrDefault());

@@ -39,18 +39,20 @@ public class EditSculptureFurredCeiling : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥产品的 3D 对象上，图片已下载的每个图案一个对象（以其 GUID 命名），铺在硅藻泥面（FurnitureDefault）之前，贴其图片
+    /// 硅藻泥产品的 3D 对象上，图片已下载的每个图案一个对象（以其 GUID 命名），按方案中的次序一个在一个之前，铺在硅藻泥面（FurnitureDefault）之前，贴其图片
     /// </summary>
     public void create3DGObjSubTex(RoomProductDto roomProDto, GameObject obj, bool arg = true)
     {
         GameObject face = ShareMethods.GetSubGameObjectBySubName(obj, "FurnitureDefault");
+        int order = 0;
         foreach (RoomProSubTexDto subTex in GetSubTexs(roomProDto))
         {
+            order++;
             if (ShareMethods.searchDownLoadTexture(subTex.GuiZaoNiTuAnImageURL) == null || ShareMethods.GetSubGameObjectBySubName(face, subTex.gUID) != null)
                 continue;
             GameObject pattern = new GameObject(subTex.gUID);
             pattern.transform.SetParent(face.transform, false);
-            pattern.AddComponent<MeshFilter>().mesh = ShareMethods.shareMethods.GuiZaoNiFaceMesh(ShareMethods.GetWallDataByGUID(roomProDto.wallGUID), roomProDto, pattern.transform, ShareMethods.guiZaoNiFaceGap + ShareMethods.guiZaoNiPatternGap);
+            pattern.AddComponent<MeshFilter>().mesh = ShareMethods.shareMethods.GuiZaoNiFaceMesh(ShareMethods.GetWallDataByGUID(roomProDto.wallGUID), roomProDto, pattern.transform, ShareMethods.guiZaoNiFaceGap + ShareMethods.guiZaoNiPatternGap * order);
             pattern.AddComponent<MeshRenderer>().material.mainTexture = ShareMethods.searchDownLoadTexture(subTex.GuiZaoNiTuAnImageURL);
         }
     }

@@ -574,12 +574,17 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 给模型加碰撞盒：包住其各部件的网格（在模型自身的空间中）；还没有网格的（硅藻泥的面之后才生成）不加
+    /// 给模型加碰撞盒：包住其各部件网格的包围盒（各角经部件与模型的变换，在模型自身的空间中）；还没有网格的（硅藻泥的面之后才生成）不加
     /// </summary>
     public static void ModificationObjCollider(GameObject obj, bool isMiniVersion)
     {
-        Vector3[] points = obj.GetComponentsInChildren<MeshFilter>().Where(part => part.mesh != null && part.GetComponent<Renderer>() != null)
-            .SelectMany(part => part.mesh.vertices.Select(v => obj.transform.InverseTransformPoint(part.transform.TransformPoint(v)))).ToArray();
+        Vector3[] points = obj.GetComponentsInChildren<MeshFilter>().Where(part => part.sharedMesh != null && part.GetComponent<Renderer>() != null)
+            .SelectMany(part =>
+            {
+                Bounds b = part.sharedMesh.bounds;
+                return Enumerable.Range(0, 8).Select(i => obj.transform.InverseTransformPoint(part.transform.TransformPoint(
+                    new Vector3((i & 1) == 0 ? b.min.x : b.max.x, (i & 2) == 0 ? b.min.y : b.max.y, (i & 4) == 0 ? b.min.z : b.max.z))));
+            }).ToArray();
         if (points.Length == 0)
             return;
         Vector3 min = new Vector3(points.Min(p => p.x), points.Min(p => p.y), points.Min(p => p.z)), max = new Vector3(points.Max(p => p.x), points.Max(p => p.y), points.Max(p => p.z));
@@ -645,7 +650,7 @@ public class ShareMethods : MonoBehaviour
     }
 
     /// <summary>
-    /// 硅藻泥面在其墙面之前（朝房间）、图案在硅藻泥面之前的距离（毫米），不与后面的面同一深度
+    /// 硅藻泥面在其墙面之前（朝房间）、每个图案在前一个（第一个在硅藻泥面）之前的距离（毫米），不与后面的面同一深度
     /// </summary>
     public const float guiZaoNiFaceGap = 2, guiZaoNiPatternGap = 1;
 

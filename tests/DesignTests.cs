@@ -41,7 +41,7 @@ public class DesignTests
             s.Run("click " + Plan + Bedroom);
             Assert.Equal(Bedroom, ShareMethods.currentClickRoomGUID);
             // The node takes NGUI's click through a collider of the room's outline, in the plan's millimetres
-            Assert.Equal("MeshCollider(bounds (4000.0, 0.0, 0.0)..(7000.0, 3000.0, 0.0) 2 triangles)", Engine.Describe(s.Find<MeshCollider>(Plan + Bedroom)));
+            Assert.Equal("MeshCollider(bounds (4000, 0, 0)..(7000, 3000, 0) 2 triangles)", Engine.Describe(s.Find<MeshCollider>(Plan + Bedroom)));
             // in front of the plan's background: the plan's camera at a point of each room hits its node
             foreach (var (x, y, room) in new[] { (1000, 500, LivingRoom), (6000, 1000, Bedroom) })
             {

@@ -139,6 +139,7 @@ public class Go3DTests
             var house = Newtonsoft.Json.Linq.JObject.Parse(server.HouseFiles["00000039-1111-4000-8000-000000000039"]);
             var wall = house["WallList"].First(w => (string)w["gUID"] == "c1000000-0000-4000-8000-000000000006");
             (wall["BeginPointGUID"], wall["EndPointGUID"], wall["WallmeshARoomGuid"], wall["WallmeshBRoomGuid"]) = (wall["EndPointGUID"], wall["BeginPointGUID"], "", DesignTests.Bedroom);
+            house["roomProSubTexs"][1]["DeleteStatus"] = 0; // and a second live pattern
             server.HouseFiles["00000039-1111-4000-8000-000000000039"] = house.ToString();
         }))
         {
@@ -147,6 +148,8 @@ public class Go3DTests
             s.Run("wait 1");
             Assert.Equal(sideA, Corners(s));
             Assert.StartsWith("MeshFilter(bounds (6.878, 0, 0)..(6.878, 2.8, 3) uv (0, 0)..(1, 1) 2 triangles facing (-1, 0, 0)", Engine.Describe(s.Find<MeshFilter>(Coating + "FurnitureDefault")));
+            // the second pattern 1 mm before the first (6.877)
+            Assert.StartsWith("MeshFilter(bounds (6.876, 0, 0)..(6.876, 2.8, 3)", Engine.Describe(s.Find<MeshFilter>(Coating + "FurnitureDefault/b5000000-0000-4000-8000-000000000002")));
         }
     }
 

@@ -43,7 +43,7 @@ public class ProductPopupTests
     }
 
     [Fact]
-    public void AColourWhoseModelFailsLeavesAFailedBoxThatDeleteRemoves()
+    public void AColourWhoseModelFailsClosesThePopUpAndLeavesAFailedBoxThatDeleteRemoves()
     {
         using (var s = OpenOn(Table, server => server.ModelFiles.Remove("models/design/11002.u3d")))
         {
@@ -53,7 +53,7 @@ public class ProductPopupTests
             s.Run("wait 5");
             Assert.Null(s.Player.Find(Furniture + Table + "_3D"));
             Assert.True(s.Find<LoadingBoxDto>(Table + "_3D").isDownloadError);
-            s.Run("click " + Pop + "closeBtn");
+            Assert.Null(s.Player.Find(Pop));
             s.Run("click " + Table + "_3D/deleteBtn");
             Assert.Null(s.Player.Find(Table + "_3D"));
             Assert.Equal(1, Dto(Table).DeleteStatus);
@@ -223,6 +223,9 @@ public class ProductPopupTests
             s.Run("wait 1");
             Assert.Equal("岩板桌面 240 金属桌腿 240", Parts());
             Assert.Equal(new Vector3(1.4f, 0.75f, 0.8f), Go3DTests.WorldSize(Obj(s, Table).gameObject));
+            // the collider fits the new model (x 1.3..2.7, z 0.6..1.4): rays from above at its ends and long edges hit it
+            foreach (var (x, z) in new[] { (1.32f, 1f), (2.68f, 1f), (2f, 0.62f), (2f, 1.38f) })
+                Assert.Equal(Table + "_3D", Go3DTests.Hit(new Vector3(x, 5, z), new Vector3(0, -1, 0)));
             Assert.Equal(new[] { "11002", "1100201", "1103" }, new[] { Dto(Table).ModelID, Dto(Table).MakeupID, Dto(Table).productPriceID });
             s.Run("click " + Pop + "closeBtn");
             s.Run("click PCCanvas/TopOpratePanel/QuotationBtn");

@@ -162,24 +162,29 @@ namespace PlayerHost
             }
         }
 
-        /// <summary>Whether NGUI's UICamera can deliver a click to the object: at some point of one of its colliders, a ray hits that
-        /// collider first. The plan's camera looks along +z from 1000 units off; the 3D camera orbits in the room, 1 unit (a metre) off along an axis.</summary>
+        /// <summary>Whether NGUI's UICamera can deliver a click to the object: at some point of one of its colliders, a ray from outside
+        /// the collider's bounds hits that collider first. Only the plan's camera sees the plan (DesignScene's houseParent and Lines), looking
+        /// along +z from 1000 units off; the 3D camera orbits in the room, 1 unit (a metre) off along an axis.</summary>
         static bool Reached(GameObject go)
         {
-            var views = new[] { (0, 0, 1, 1000f), (0, 0, 1, 1), (0, 0, -1, 1), (1, 0, 0, 1), (-1, 0, 0, 1), (0, 1, 0, 1), (0, -1, 0, 1) };
+            bool plan = false;
+            for (var t = go.transform; t.parent != null; t = t.parent)
+                plan |= (t.name == "houseParent" || t.name == "Lines") && t.parent.name == "DesignScene";
+            var views = plan ? new[] { (0, 0, 1, 1000f) } : new[] { (0, 0, 1, 1f), (0, 0, -1, 1), (1, 0, 0, 1), (-1, 0, 0, 1), (0, 1, 0, 1), (0, -1, 0, 1) };
             foreach (var collider in go.GetComponents<Collider>())
             {
                 Bounds b = collider.bounds;
                 foreach (var (x, y, z, distance) in views)
                 {
                     var direction = new Vector3(x, y, z);
+                    float back = distance + System.Math.Abs(b.size.x * x + b.size.y * y + b.size.z * z) / 2;
                     for (int i = 1; i < 8; i++)
                         for (int j = 1; j < 8; j++)
-                        {   // a point of the bounds' middle section across the direction
+                        {   // a point of the bounds' middle section across the direction, the ray starting that far off its face
                             float[] f = { i / 8f, j / 8f };
                             int k = 0;
                             Vector3 at = b.min + new Vector3(b.size.x * (x != 0 ? 0.5f : f[k++]), b.size.y * (y != 0 ? 0.5f : f[k++]), b.size.z * (z != 0 ? 0.5f : f[k++]));
-                            if (Physics.Raycast(new Ray(at - direction * distance, direction), out RaycastHit hit) && hit.collider == collider) return true;
+                            if (Physics.Raycast(new Ray(at - direction * back, direction), out RaycastHit hit) && hit.collider == collider) return true;
                         }
                 }
             }

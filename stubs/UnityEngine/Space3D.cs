@@ -66,6 +66,13 @@ namespace UnityEngine
         /// <summary>Where the ray first meets the collider's shape, as the distance along it.</summary>
         internal abstract bool Hit(Ray ray, out float distance);
 
+        /// <summary>The world bounds for the player's tree, to the millimetre.</summary>
+        internal string Span()
+        {
+            Bounds b = bounds;
+            return $"bounds ({b.min.x:0.###}, {b.min.y:0.###}, {b.min.z:0.###})..({b.max.x:0.###}, {b.max.y:0.###}, {b.max.z:0.###})";
+        }
+
         internal static Bounds Around(Vector3[] w)
         {
             Vector3 min = new Vector3(w.Min(v => v.x), w.Min(v => v.y), w.Min(v => v.z)), max = new Vector3(w.Max(v => v.x), w.Max(v => v.y), w.Max(v => v.z));
@@ -102,7 +109,7 @@ namespace UnityEngine
 
         static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
-        internal override string State() => sharedMesh == null || sharedMesh.vertices.Length == 0 ? null : $"bounds {bounds.min}..{bounds.max} {sharedMesh.triangles.Length / 3} triangles";
+        internal override string State() => sharedMesh == null || sharedMesh.vertices.Length == 0 ? null : $"{Span()} {sharedMesh.triangles.Length / 3} triangles";
     }
     /// <summary>A box in the object's own space (center, size), turned, scaled and moved with the object as Unity's.</summary>
     public sealed class BoxCollider : Collider
@@ -120,7 +127,7 @@ namespace UnityEngine
             float t0 = 0, t1 = float.MaxValue;
             float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z };
             float[] lo = { center.x - size.x / 2, center.y - size.y / 2, center.z - size.z / 2 }, hi = { center.x + size.x / 2, center.y + size.y / 2, center.z + size.z / 2 };
-            bool hit = true;
+            bool hit = !Enumerable.Range(0, 3).All(i => o[i] > lo[i] && o[i] < hi[i]); // as Unity's, a ray from inside the box misses it
             for (int i = 0; i < 3 && hit; i++)
             {
                 if (System.Math.Abs(d[i]) < 1e-9f) { hit = o[i] >= lo[i] && o[i] <= hi[i]; continue; }
@@ -133,7 +140,7 @@ namespace UnityEngine
             return hit;
         }
 
-        internal override string State() => $"bounds {bounds.min}..{bounds.max}";
+        internal override string State() => Span();
     }
 
     public static class Physics
@@ -181,6 +188,8 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; private set; } = new Vector3[0];
+        /// <summary>The box around the vertices in the mesh's own space (empty for a mesh without them).</summary>
+        public Bounds bounds => vertices.Length == 0 ? new Bounds() : Collider.Around(vertices);
 
         /// <summary>Each vertex's normal: its triangles' facings added up, normalised.</summary>
         public void RecalculateNormals()
@@ -224,6 +233,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
+        public Mesh sharedMesh { get => mesh; set => mesh = value; }
         /// <summary>The mesh's world bounds (its vertices through the transforms), its UV range, its triangle count and the side its first
         /// triangle faces in the world (Unity turns the winding of a mirrored object), and a quad's corners with their UVs, for the player's tree.</summary>
         internal override string State()
