@@ -70,7 +70,7 @@ namespace UnityEngine
         internal string Span()
         {
             Bounds b = bounds;
-            return $"bounds ({b.min.x:0.###}, {b.min.y:0.###}, {b.min.z:0.###})..({b.max.x:0.###}, {b.max.y:0.###}, {b.max.z:0.###})";
+            return $"bounds {Mesh.Mm(b.min)}..{Mesh.Mm(b.max)}";
         }
 
         internal static Bounds Around(Vector3[] w)
@@ -204,6 +204,9 @@ namespace UnityEngine
         /// <summary>The side a triangle faces (its corners clockwise as seen from there), not normalised.</summary>
         internal static Vector3 Facing(Vector3 a, Vector3 b, Vector3 c) => Vector3.Cross(b - a, c - a);
 
+        /// <summary>A point to the millimetre, as the player's tree shows it.</summary>
+        internal static string Mm(Vector3 v) => $"({v.x:0.###}, {v.y:0.###}, {v.z:0.###})";
+
         /// <summary>A box as Unity's cube primitive and imported models hold it: 4 vertices and 2 triangles a face, facing out, each face's UVs 0..1.</summary>
         internal static Mesh Box(Vector3 min, Vector3 max)
         {
@@ -240,7 +243,7 @@ namespace UnityEngine
         {
             if (mesh == null || mesh.vertices.Length == 0) return null;
             var w = mesh.vertices.Select(transform.TransformPoint).ToArray();
-            string P(System.Func<IEnumerable<float>, float> f) => $"({f(w.Select(v => v.x)):0.###}, {f(w.Select(v => v.y)):0.###}, {f(w.Select(v => v.z)):0.###})";
+            string P(System.Func<IEnumerable<float>, float> f) => Mesh.Mm(new Vector3(f(w.Select(v => v.x)), f(w.Select(v => v.y)), f(w.Select(v => v.z))));
             string state = "bounds " + P(Enumerable.Min) + ".." + P(Enumerable.Max);
             if (mesh.uv.Length > 0)
                 state += $" uv ({mesh.uv.Min(v => v.x):0.###}, {mesh.uv.Min(v => v.y):0.###})..({mesh.uv.Max(v => v.x):0.###}, {mesh.uv.Max(v => v.y):0.###})";
@@ -252,7 +255,7 @@ namespace UnityEngine
             state += $" facing ({n.x:0.##}, {n.y:0.##}, {n.z:0.##})";
             if (mesh.vertices.Length > 4 || mesh.uv.Length != mesh.vertices.Length) return state;
             // a quad's corners in the world with their UVs
-            return state + " corners" + string.Join(",", w.Select((v, i) => $" ({v.x:0.###}, {v.y:0.###}, {v.z:0.###}) uv ({mesh.uv[i].x:0.###}, {mesh.uv[i].y:0.###})"));
+            return state + " corners" + string.Join(",", w.Select((v, i) => $" {Mesh.Mm(v)} uv ({mesh.uv[i].x:0.###}, {mesh.uv[i].y:0.###})"));
         }
     }
 }
