@@ -207,7 +207,7 @@ public class DeleteSeriesProductPanel : UIView
     /// <returns></returns>
     private IEnumerator LoadTexture(string url, Image img)
     {
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
 
         yield return request.SendWebRequest();
 

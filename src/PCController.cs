@@ -206,8 +206,7 @@ public partial class PCController : MonoBehaviour
 		if (DrawRoomScript.drawRoomScript != null &&  DrawRoomScript.drawRoomScript.isSaveAsFacHard )
 		{
             DrawRoomScript.drawRoomScript.isDisplayFacHard = false;
-            // This reads TopOpratePanel without a null check, unlike the check further up.
-            if (UIBaseManger.GetWindow<TopOpratePanel>().facHardTip.activeSelf)
+            if (UIBaseManger.GetWindow<TopOpratePanel>() != null && UIBaseManger.GetWindow<TopOpratePanel>().facHardTip.activeSelf)
             {
                 StartCoroutine(UIBaseManger.GetWindow<TopOpratePanel>().closeFacHardTip(5));
             }

@@ -34,9 +34,8 @@ public class PanelManger
             canvas = root.AddComponent<Canvas>();
         }
 		//获取适配组件
-		if(canvas!=null)
-			scaler = canvas.GetComponent<CanvasScaler>();
-		else
+		scaler = canvas.GetComponent<CanvasScaler>();
+		if(scaler==null)
 			scaler = canvas.transform.gameObject.AddComponent<CanvasScaler>();
 
 		//设置根据屏幕大小缩放模式

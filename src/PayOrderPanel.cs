@@ -463,6 +463,11 @@ public class PayOrderPanel:MonoBehaviour
         // run twice.
         CloseCallBack = null;
         QcGame.SetActive(false);
+        if (ShowImage.sprite != null)
+        {
+            Destroy(ShowImage.sprite.texture);
+            Destroy(ShowImage.sprite);
+        }
         ShowImage.sprite = null;
         gameObject.SetActive(false);
     }

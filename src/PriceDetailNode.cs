@@ -113,7 +113,7 @@ public class PriceDetailNode : MonoBehaviour
         // Child 0 is kept because it is the hidden txtPrefab template.
         for (int i = detailParent.childCount - 1; i >= 1; i--)
         {
-            DestroyObject(detailParent.GetChild(i).gameObject);
+            Destroy(detailParent.GetChild(i).gameObject);
         }
     }
 }

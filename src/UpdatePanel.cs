@@ -242,7 +242,9 @@ public class UpdatePanel : UIView
         IntPtr pathPtr;
         if (SHGetKnownFolderPath(downloadFolderGuid, 0x00004000, new IntPtr(0), out pathPtr) >= 0)
         {
-            return Marshal.PtrToStringUni(pathPtr);
+            string path = Marshal.PtrToStringUni(pathPtr);
+            Marshal.FreeCoTaskMem(pathPtr);
+            return path;
         }
         else
         {
