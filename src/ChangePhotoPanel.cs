@@ -203,8 +203,11 @@ public class ChangePhotoPanel : MonoBehaviour
         ZFTools.FileWrite(PicPaths[0], BigImageBytes);
         // The thumbnail is 608 pixels wide and keeps the aspect ratio. For example, a 1920x1080
         // image becomes 608x342. The integer cast truncates the height.
-        byte[] smallImageBytes = ZFTools.ScaleTexture(_photoTexture, 608, (int)(_photoTexture.height * 608f / _photoTexture.width), true).EncodeToJPG(100);
+        Texture2D smallTexture = ZFTools.ScaleTexture(_photoTexture, 608, (int)(_photoTexture.height * 608f / _photoTexture.width), true);
+        byte[] smallImageBytes = smallTexture.EncodeToJPG(100);
         ZFTools.FileWrite(PicPaths[1], smallImageBytes);
+        Destroy(_photoTexture);
+        Destroy(smallTexture);
         LoadingPanel.loadingPanel.openLoading(MultilingualController.GetLocalizationStringByKey("正在保存..."));
         PCController.pcController.personUpdateImageWithFilter(PicNode.HouseGUID, PicNode.imageID, PicNode.imageID + ".jpg", PicNode.imageID + "_s.jpg", PicPaths, UpdateImageCallback);
     }
@@ -333,6 +336,9 @@ public class ChangePhotoPanel : MonoBehaviour
         }
         else
         {
+            // A failed save consumes the share and download requests too.
+            IsShareBtn = false;
+            IsDowloadBtn = false;
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("保存失败"), 2.5f);
         }
         // The temporary JPG files are deleted whether the save succeeded or failed.
@@ -668,6 +674,7 @@ public class ChangePhotoPanel : MonoBehaviour
                 str = str + " UnityWebRequest error: " + request.error;
                 excep.UploadAppDiagnosisForError(str);
             }
+            request.Dispose();
         }
         else
         {
@@ -724,6 +731,7 @@ public class ChangePhotoPanel : MonoBehaviour
             str = str + " UnityWebRequest error: " + request.error;
             excep.UploadAppDiagnosisForError(str);
         }
+        request.Dispose();
     }
 
 
@@ -737,6 +745,9 @@ public class ChangePhotoPanel : MonoBehaviour
         transform.GetComponent<PanelMoveXEvent>().CloseWithAnmi();
         // The caller is given the latest URLs before they are set to null below.
         ClickPhotoPanel.Instance.RefreshImage(smallurl,url);
+        // The sliders are reset first: moving them renders into RTs and marks the photo edited,
+        // and both are cleared below.
+        ResetPhotoValue();
         for (int i = 0; i < RTs.Count; i++)
         {
             RenderTexture.ReleaseTemporary(RTs[i]);
@@ -751,7 +762,10 @@ public class ChangePhotoPanel : MonoBehaviour
         smallurl = null;
         PicNode = null;
         Solutionid = 0;
-        ResetPhotoValue();
+        for (int i = 0; i < RTpic.Count; i++)
+        {
+            RenderTexture.ReleaseTemporary(RTpic[i]);
+        }
         RTpic.Clear();
         RTs.Clear();
     }

@@ -45,7 +45,7 @@ public class HouseAuditPanel : UIView
         }
     }
     /// <summary>
-    /// Solution ID of the last clicked item, read when the detail reply arrives.
+    /// Solution ID of the last clicked item; each detail reply sets its own before reading it.
     /// </summary>
     int id;
 
@@ -149,8 +149,8 @@ public class HouseAuditPanel : UIView
                 SolutionStoreItem.clickBtn.onClick.AddListener(() =>
                 {
                     UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Open();
-                    PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), item.SolutionGUID, GetSolutionLayoutDetialCallBack);
-                    // id is set after the request call, which assumes the reply comes back later.
+                    PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), item.SolutionGUID, (n, detail) => { id = item.SolutionID; GetSolutionLayoutDetialCallBack(n, detail); });
+                    // id is set after the request call, and again by the reply, so each reply gets its own solution's ID.
                     id = item.SolutionID;
                 });
             }
@@ -168,6 +168,7 @@ public class HouseAuditPanel : UIView
                 if (data.Result == null)
                 {
                     AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("没有正确加载到样板间"), 2f);
+                    ZFTools.CloseLoadingPanel();
                     return;
                 }
                 if (UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>() != null)

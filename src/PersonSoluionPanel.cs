@@ -86,6 +86,13 @@ public class PersonSoluionPanel : MonoBehaviour
             CreateSolutionPool(10);
         }
 
+        // Thumbnail downloads of the previous list are stopped first, so they can't write into the
+        // slots reset below.
+        foreach (Coroutine c in _coroutines)
+        {
+            StopCoroutine(c);
+        }
+        _coroutines.Clear();
         foreach (var item in solutionButonPool)
         {
             item.ImageShow.sprite = PicLoad;
@@ -99,10 +106,10 @@ public class PersonSoluionPanel : MonoBehaviour
         // previous page never show while the new page loads.
         PCController.pcController.personGetHouseLayoutSolutions(res, "PERSON", (bool n, GetHouseLayoutSolutionResponseResultData data) =>
         {
-            loadingObj.gameObject.SetActive(false);
             // The callback can arrive after the panel was destroyed; Unity's overloaded null check
             // catches that before any field is touched.
             if (this == null || this.gameObject == null) { return; }
+            loadingObj.gameObject.SetActive(false);
             if (n && data.IsOperationSuccess)
             {
                 // When the panel was hidden before the reply came, only the solution count is
@@ -365,10 +372,11 @@ public class PersonSoluionPanel : MonoBehaviour
         }
         var a1 = UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>();
         a1.Open();
-        PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), houseLayoutMutiDataItems[index].SolutionGUID, GetCallBack);
+        var solution = houseLayoutMutiDataItems[index];
+        PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), houseLayoutMutiDataItems[index].SolutionGUID, (n, detail) => { id = solution.SolutionID; GetCallBack(n, detail); });
 
         // The ID is kept so GetCallBack can pass it to the details panel once the asynchronous
-        // reply comes back.
+        // reply comes back; each reply sets it to its own solution's ID first.
         id = houseLayoutMutiDataItems[index].SolutionID;
     }
 

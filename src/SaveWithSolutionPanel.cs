@@ -23,6 +23,7 @@ public class SaveWithSolutionPanel : UIView
     private string recorGUID = string.Empty;
 
     public List<IEnumerator> Coroutines = new List<IEnumerator>();
+    private List<UnityEngine.Object> loadedImages = new List<UnityEngine.Object>();
     public GetHouseLayoutSolutionDetailReponseData Result { get; set; }
 
     public override void Init()
@@ -179,13 +180,16 @@ public class SaveWithSolutionPanel : UIView
                     {
                         Sprite spr = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0.5f, 0.5f));
                         image.sprite = spr;
+                        loadedImages.Add(text);
+                        loadedImages.Add(spr);
 
                         Vector2 pic = new Vector2(243, 154);//设置大小
                         Vector2 size;
 
-                        // The wider side is scaled to the box and the other side keeps the ratio.
-                        // For example, 800x400 gives 243x121.5 and 300x600 gives 77x154.
-                        if (text.width > text.height)
+                        // The side that is wider than the box's ratio is scaled to the box and the
+                        // other side keeps the ratio. For example, 800x400 gives 243x121.5, 800x600
+                        // gives 205.3x154 and 300x600 gives 77x154.
+                        if (text.width * pic.y > text.height * pic.x)
                         {
                             size = new Vector2(pic.x, pic.x / text.width * text.height);
                         }
@@ -265,6 +269,8 @@ public class SaveWithSolutionPanel : UIView
         foreach(var item in Coroutines)
         {
             StopCoroutine(item);
+            // A stopped iterator is disposed, so its request's using block disposes the request.
+            (item as IDisposable)?.Dispose();
         }
         Coroutines.Clear();
         ClearPoolImage();
@@ -280,5 +286,11 @@ public class SaveWithSolutionPanel : UIView
         {
             node.image.sprite = PicLoad;
         }
+        // The downloaded previews and their sprites are no longer shown.
+        foreach (var loaded in loadedImages)
+        {
+            Destroy(loaded);
+        }
+        loadedImages.Clear();
     }
 }

@@ -247,8 +247,8 @@ public class SolutionStorePanel : UIView
         requestData.PageSize = 15;
         requestData.PageIndex = 1;
         Index = 1;
-        // The mask and tip stay visible until a successful reply arrives. While the tip is
-        // visible, FixedUpdate raises the slow-load alerts.
+        // The mask and tip stay visible until the request succeeds or the server refuses it. While
+        // the tip is visible, FixedUpdate raises the slow-load alerts.
         MaskBG.SetActive(true);
         tipImage.gameObject.SetActive(true);
 
@@ -362,16 +362,24 @@ public class SolutionStorePanel : UIView
                     PCController.pcController.personGetHouseLayoutSolutionDetails(
                         ZFTools.GetCustomerID(),
                         Solution.SolutionGUID,
-                        GetSolutionLayoutDetialCallBack
+                        (n, detail) => { id = Solution.SolutionID; GetSolutionLayoutDetialCallBack(n, detail); }
                     );
 
                     UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Open();
                     // id is read by GetSolutionLayoutDetialCallBack and passed to Initialize with
-                    // the returned details.
+                    // the returned details; each reply sets it to its own solution's ID first.
                     id = Solution.SolutionID;
                 }
                    );
             }
+        }
+        else if (state)
+        {
+            // The server answered unsuccessfully: the mask and tip close and its error is shown. A
+            // failed request keeps them, and FixedUpdate's alerts ask to check the network.
+            MaskBG.GetComponent<UiappearAnmiEvent>().CloseWithAnmi();
+            tipImage.gameObject.SetActive(false);
+            AlertGlobalTipPanel.Instance.ShowTipsMessgae(data.ErrorMessage, 3f);
         }
     }
     private int id;
@@ -387,6 +395,7 @@ public class SolutionStorePanel : UIView
                 if (data.Result == null)
                 {
                     AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("没有正确加载到样板间"), 2f);
+                    ZFTools.CloseLoadingPanel();
                     return;
                 }
                 bool state1 = false;
@@ -465,12 +474,13 @@ public class SolutionStorePanel : UIView
         }
         else
         {
-            // Hiding the tip resets the alert count, so the next slow load starts again with the
-            // waiting message. passedTime is not reset here.
+            // Hiding the tip resets the alert count and the elapsed time, so the next slow load
+            // starts again with the waiting message, 10 seconds after it begins.
             if (alertCount > 0)
             {
                 alertCount = 0;
             }
+            passedTime = 0;
         }
     }
 }

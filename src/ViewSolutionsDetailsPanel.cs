@@ -313,7 +313,8 @@ public class ViewSolutionsDetailsPanel : UIView
                     favrioutnBtn.GetComponentInChildren<Text>().text = MultilingualController.GetLocalizationStringByKey("收藏"); //收藏
                     LayoutRebuilder.ForceRebuildLayoutImmediate(favrioutnBtn.GetComponent<RectTransform>());
                 }
-
+                else
+                    favrioutSate = !value;
             });
             favrioutSate = value;
         }
@@ -599,7 +600,7 @@ public class ViewSolutionsDetailsPanel : UIView
             imagesList.Clear();
             foreach (var item in Result.Images)
             {
-                if (!string.IsNullOrEmpty(item.ImageURL) && !string.IsNullOrEmpty(item.ImageURL))
+                if (!string.IsNullOrEmpty(item.ImageURL) && !string.IsNullOrEmpty(item.SmallImageURL))
                 {
                     imagesList.Add(item);
 
@@ -796,7 +797,7 @@ public class ViewSolutionsDetailsPanel : UIView
                     }
                     else if(!string.IsNullOrEmpty(Result.Products[i].Product.BrandName))
                     {
-                        _nodeList[i].infoText.text = string.Format(Result.Products[i].Product.BrandName);
+                        _nodeList[i].infoText.text = Result.Products[i].Product.BrandName;
                     }
                     else
                     {
@@ -817,6 +818,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         _nodeList[i].PriceText.text = null;
 
                     var proId = Result.Products[i].Product.ID.ToString();
+                    _nodeList[i].DetailBtn.onClick.RemoveAllListeners();
                     _nodeList[i].DetailBtn.onClick.AddListener(() =>
                     {
                         var panel = UIManger.Instance.OpenPanel<SingleDetailItem>();

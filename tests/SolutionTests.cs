@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -90,6 +91,22 @@ public class SolutionTests
     }
 
     [Fact]
+    public void ANewSearchStopsTheThumbnailsOfThePreviousOne()
+    {
+        using (var s = SignedIn())
+        {
+            s.Server.Table("solutions").Single(x => (string)x["Name"] == "我的方案2")["SmallImage"] = "files/images/missing.jpg";
+            // A search whose list is in while its thumbnails still load (the player's commands wait for them), then another.
+            var input = s.Find<InputField>(Mine + "mInput");
+            input.text = "我的方案1";
+            input.onEndEdit.Invoke(input.text);
+            Engine.Step();
+            s.Run("type " + Mine + "mInput 我的方案2");
+            Assert.Same(s.Find<PersonSoluionPanel>(Mine).PicLoad, MyItems(s).Single(n => n.gameObject.activeSelf).ImageShow.sprite);
+        }
+    }
+
+    [Fact]
     public void AuditListFiltersAndOpensSaveAsOnly()
     {
         using (var s = SignedIn())
@@ -144,6 +161,27 @@ public class SolutionTests
 
             var cached = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Panorama"), "*", SearchOption.AllDirectories);
             Assert.Equal(new[] { "room.jpg", "tall.png" }, cached.Select(Path.GetFileName).OrderBy(n => n).ToArray());
+        }
+    }
+
+    [Fact]
+    public void AnImageWithoutThumbnailIsLeftOutAndACardOpensOnlyItsOwnProduct()
+    {
+        using (var s = SignedIn())
+        {
+            var images = new JArray(s.Server.Data["config"]["SolutionDefaults"]["Images"].Select((image, k) => new JObject((JObject)image) { ["GUID"] = "image" + k }));
+            ((JObject)images[2]).Remove("SmallImageURL");
+            s.Server.Table("solutions").Single(x => (string)x["Name"] == "我的方案2")["Images"] = images;
+            var details = OpenMine(s, "我的方案2");
+            Assert.Equal(2, details.PageCount);
+            Assert.Equal("1/云朵沙发", details.parent.GetChild(0).Find("TitleText").GetComponent<Text>().text);
+
+            s.Run("click " + Details + "closeBtn");
+            s.Server.Table("products").Single(p => (int)p["ID"] == 1).Remove();
+            OpenMine(s, "我的方案3");
+            s.Player.Do("click", details.parent.GetChild(0).gameObject);
+            Assert.Equal("北欧吊灯", s.Text("MobileCanvas/SingleDetailItem/NameText"));
+            Assert.DoesNotContain("产品信息获取失败", s.Output);
         }
     }
 

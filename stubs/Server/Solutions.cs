@@ -101,7 +101,7 @@ namespace Server
                 {
                     GUID = (string)i["GUID"],
                     ImageURL = Url + (string)i["ImageURL"],
-                    SmallImageURL = Url + (string)i["SmallImageURL"],
+                    SmallImageURL = i["SmallImageURL"] == null ? null : Url + (string)i["SmallImageURL"],
                     Type = (int)i["Type"],
                     IsMainImage = (bool)i["IsMainImage"],
                     RenderLightPackage = (int)i["RenderLightPackage"],
