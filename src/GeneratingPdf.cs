@@ -185,10 +185,15 @@ public class GeneratingPdf
                     AddCell(_Modes[k].Name, pdfPTable, false, 200);
                     AddCell(_Modes[k].Size, pdfPTable, false, 200);
 
-                    // The picture column gets a cell only when a texture is set.
+                    // The picture column gets the picture when a texture is set, else an empty
+                    // cell, so that every row keeps its nine cells.
                     if (_Modes[k].texture != null)
                     {
                         AddImageToCell(_Modes[k].texture, _Modes[k].LogoTexture, cell, pdfPTable);
+                    }
+                    else
+                    {
+                        AddCell("", pdfPTable, false, 200);
                     }
 
                     AddCell(_Modes[k].Unit, pdfPTable, false, 200);
@@ -388,8 +393,12 @@ public class GeneratingPdf
 
     Image MakeImage(Texture2D texture)
     {
-        // PNG bytes give iTextSharp an image format it can load.
-        return Image.GetInstance(DeCompress(texture).EncodeToPNG());
+        // PNG bytes give iTextSharp an image format it can load; the readable copy is then
+        // destroyed.
+        Texture2D readable = DeCompress(texture);
+        Image image = Image.GetInstance(readable.EncodeToPNG());
+        UnityEngine.Object.Destroy(readable);
+        return image;
     }
 
     [ContextMenu("send email")]

@@ -179,6 +179,13 @@ public class HouseChick3DEventPanel : UIBase
 
     private Vector3 showimageVec = new Vector3(-330, -97, 0);
 
+    /// <summary>
+    /// The edit-material button's own position and size, taken at Init. It moves into the chair
+    /// button's place while that is hidden, and back here while it is shown.
+    /// </summary>
+    private Vector3 editMatBtnPosition;
+    private Vector2 editMatBtnSize;
+
     public Image ChangeFavrioutSprite
     {
         get
@@ -356,6 +363,8 @@ public class HouseChick3DEventPanel : UIBase
             UIBaseManger.GetWindow<PutTheChairPanel>().Open("");
         });
         //编辑材质
+        editMatBtnPosition = editMatBtn.transform.localPosition;
+        editMatBtnSize = editMatBtn.transform.GetComponent<RectTransform>().sizeDelta;
         editMatBtn.onClick.AddListener(() =>
         {
             CUserInterface.userInterface.fnEditMiniModelMaterial();
@@ -760,11 +769,16 @@ public class HouseChick3DEventPanel : UIBase
         }
 
         // When the chair button is hidden, the edit-material button takes its position and size so
-        // no gap is left.
+        // no gap is left; when it is shown, the edit-material button is back in its own place.
         if (!putChiarBtn.gameObject.activeSelf)
         {
             editMatBtn.transform.localPosition = putChiarBtn.transform.localPosition;
             editMatBtn.transform.GetComponent<RectTransform>().sizeDelta = putChiarBtn.transform.GetComponent<RectTransform>().sizeDelta;
+        }
+        else
+        {
+            editMatBtn.transform.localPosition = editMatBtnPosition;
+            editMatBtn.transform.GetComponent<RectTransform>().sizeDelta = editMatBtnSize;
         }
         editMatBtn.gameObject.SetActive(DCPType.RoomProduct.isMiniVersion);
         ApplySameBtn.gameObject.SetActive(DCPType.RoomProduct.ShowMatSameAs);
@@ -833,11 +847,11 @@ public class HouseChick3DEventPanel : UIBase
         }
         else
         {
-            // Reached when state is false or data is not successful. With data null, reading
-            // ErrorMessage throws.
-            PCController.pcController.showAlertMessage(data.ErrorMessage, 3);
+            // Reached when state is false or data is not successful. With data null, the alert
+            // and the diagnostic go out without a message.
+            PCController.pcController.showAlertMessage(data != null ? data.ErrorMessage : "", 3);
             PCExampleClass tmp = new PCExampleClass();
-            tmp.UploadAppDiagnosisForError("HouseChick3DEventPanel - ProductCallBack ErrorMessage: " + data.ErrorMessage);
+            tmp.UploadAppDiagnosisForError("HouseChick3DEventPanel - ProductCallBack ErrorMessage: " + (data != null ? data.ErrorMessage : ""));
         }
     }
 
@@ -996,8 +1010,7 @@ public class HouseChick3DEventPanel : UIBase
                     ctype.paramsAry.ModelID = modelID;
                     ctype.paramsAry.MakeupID = textureId;
                     ctype.paramsAry.PriceID = priceID;
-                    // Here curProductID is set to a model ID, not a product ID.
-                    this.curProductID = ctype.paramsAry.ModelID.ToString();
+                    // Only the model and makeup change here: curProductID keeps the product's ID.
                     CombineMethod("ChangeModel", ctype, exterion);
                     return;
                 }
@@ -1558,9 +1571,14 @@ public class HouseChick3DEventPanel : UIBase
     /// </summary>
     private void DestroyChild()
     {
+        // The sprite loads were started by enumerator, so they are stopped by theirs, as in Close.
+        foreach (IEnumerator tmpCo in Coroutines)
+        {
+            StopCoroutine(tmpCo);
+        }
+        Coroutines.Clear();
         // Children are removed from last to first with DestroyImmediate, so childCount drops
         // straight away and the indices stay valid.
-        StopCoroutine("LoadSprite");
         if (priceParent.childCount > 0)
         {
             for (int i = priceParent.childCount - 1; i >= 0; i--)
@@ -1592,6 +1610,7 @@ public class HouseChick3DEventPanel : UIBase
                 image.sprite = spr;
             }
         }
+        request.Dispose();
     }
    
     public override void Close()

@@ -79,6 +79,12 @@ public class ProductContactPanel : MonoBehaviour
 
     public void ConfirmContact()
     {
+        // A phone number that fails the check is not submitted; the check's tip is shown again.
+        if (!Validateion)
+        {
+            OnCheckPhoneNumber(PhoneNumberField.text);
+            return;
+        }
         ZFTools.OpenLoadingPanel(MultilingualController.GetLocalizationStringByKey("正在提交,请稍候..."));
 
         // Fields are joined with '#' in the order phone, ID, product name, brand; a '#' inside any
@@ -201,6 +207,8 @@ public class ProductContactPanel : MonoBehaviour
                     yield break;
                 }
                 Texture2D newTexture = ZFTools.SetTextureUseMipMap(texture);
+                // The sprite uses the mipmapped copy, so the downloaded texture is destroyed.
+                Destroy(texture);
                 if (newTexture != null)
                 {
                     Sprite sprite = Sprite.Create(newTexture, new Rect(0, 0, newTexture.width, newTexture.height), new Vector2(0.5f, 0.5f));

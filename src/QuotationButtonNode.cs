@@ -308,7 +308,8 @@ public class QuotationButtonNode : MonoBehaviour
     {
         //如果存在产品是同款
         bool isFindSameProduct = false;
-        // Entries are matched by room GUID first, and then by product ID within that room.
+        // Entries are matched by room GUID first, and then by product ID and price ID within
+        // that room.
         if (orderData.info.Count > 0)
         {
             for (int i = 0; i < orderData.info.Count; i++)
@@ -321,9 +322,9 @@ public class QuotationButtonNode : MonoBehaviour
                    {
                        orderData.info[i].RoomName = ShareMethods.currentProgramData.name +"_"+this.RoomName;
                    }
-                    // Only the first matching product in the room is merged: its quantity is added
-                    // to and its other fields are overwritten. Later duplicates are not touched.
-                    if (!isFindSameProduct && orderData.info[i].ID == productID.ToString())
+                    // Only the first matching product and price in the room is merged: its quantity is
+                    // added to and its other fields are overwritten. Later duplicates are not touched.
+                    if (!isFindSameProduct && orderData.info[i].ID == productID.ToString() && orderData.info[i].PriceID == priceID)
                     {
                         orderData.info[i].Name = nameInput.text;
                         orderData.info[i].GuiGe = sizeInput.text;
@@ -411,6 +412,7 @@ public class QuotationButtonNode : MonoBehaviour
         {
             Debug.Log(request.error);
         }
+        request.Dispose();
     }
 
 }

@@ -314,6 +314,10 @@ public class QuotationProductNode : MonoBehaviour
                 CoroutinesCount++;
             }
 
+            // A reused row drops the logo of the product it held before, from the view and the
+            // export; only a logo found below is shown.
+            node[i].Logoimage.texture = null;
+            node[i].Logoimage.gameObject.SetActive(false);
             // Rows without a company ID never show the contact button.
             if (data[i].CompanyID != 0)
             {
@@ -367,10 +371,13 @@ public class QuotationProductNode : MonoBehaviour
                     {
                     // The values are copied into locals before the lambda captures them. Each
                     // button then opens the panel for its own row's company and product, not the
-                    // values left when the loop ends.
+                    // values left when the loop ends. A reused row is shown again and loses the
+                    // handler of the product it held before.
                     string companyname = data[i].CompanyName;
                     string name = data[i].ID;
                     int proID = int.Parse(data[i].ID);
+                    node[i].ContactButton.gameObject.SetActive(true);
+                    node[i].ContactButton.onClick.RemoveAllListeners();
                     node[i].ContactButton.onClick.AddListener(() => {
                         ProductContactPanel.Instance.OpenPanel(companyname, name, proID);
                     });
@@ -432,8 +439,9 @@ public class QuotationProductNode : MonoBehaviour
             else
             {
                 // With order data present, the description is taken from the order line that
-                // matches both the product and the price ID, or is empty when none matches.
-                node[i].describInput.text = GetDescription(int.Parse(data[i].ID), int.Parse(data[i].PriceID));
+                // matches both the product and the price ID (an empty price ID as 0, as the export
+                // reads it), or is empty when none matches.
+                node[i].describInput.text = GetDescription(int.Parse(data[i].ID), string.IsNullOrEmpty(data[i].PriceID) ? 0 : int.Parse(data[i].PriceID));
             }
 
             node[i].AmountCallBack -= CountBack;
@@ -451,9 +459,11 @@ public class QuotationProductNode : MonoBehaviour
             if (!QuotationOrderPanel.Instance.MineState)
             {
                 // The row is copied to a local so the click handler sets ChangeImageNode to this
-                // row, not to whatever node[i] refers to when the click happens.
+                // row, not to whatever node[i] refers to when the click happens. A reused row
+                // keeps one handler.
                 QuotationButtonNode nodesave = node[i];
                 node[i].parentNode = this;
+                node[i].ImageBtn.onClick.RemoveAllListeners();
                 node[i].ImageBtn.onClick.AddListener(() =>
                 {
                     // The upload is blocked until edit mode is on. The chosen row is remembered so
@@ -520,6 +530,7 @@ public class QuotationProductNode : MonoBehaviour
                                     //下载图片并设上去
                                     Coroutines.Add(QuotationProductNodeLoadSprite(imagePath, node[i].image, node[i].productID.ToString()));
                                     StartCoroutine(Coroutines[Coroutines.Count - 1]);
+                                    CoroutinesCount++;
                                     node[i].imageUrl = imagePath;
                                 }
                                 break;
@@ -797,9 +808,9 @@ public class QuotationProductNode : MonoBehaviour
             {
                 return null;
             }
-            // The row list and sortData must be the same length here, or the index pairing below
-            // would be off. Any mismatch returns null instead of partial data.
-            if (node == null || SortData.Count == 0 || SortData.Count != node.Count)
+            // The pool only grows, so it may hold more rows than sortData; the index pairing below
+            // needs at least one row for each entry. Fewer rows return null instead of partial data.
+            if (node == null || SortData.Count == 0 || SortData.Count > node.Count)
             {
                 return null;
             }

@@ -93,8 +93,11 @@ public static class SceneData
         HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<Canvas>();
         HouseUIManger.Instance.MiniMatNodePanel.gameObject.AddComponent<GraphicRaycaster>();
 
-        // 产品弹框：微调与报价两个页签同一组，各显示自己的面板（报价选项行在报价面板里）
-        HouseChick3DEventPanel pop = UIBaseManger.GetWindow<HouseChick3DEventPanel>();
+        // 产品弹框：按钮栏里编辑材质在摆椅子之下（弹框初始化前摆好）；微调与报价两个页签同一组，各显示自己的面板（报价选项行在报价面板里）
+        HouseChick3DEventPanel pop = GameObject.Find("PCCanvas").transform.Find("HouseChick3DEventPanel").GetComponent<HouseChick3DEventPanel>();
+        pop.putChiarBtn.transform.localPosition = new Vector3(0, -60, 0);
+        pop.editMatBtn.transform.localPosition = new Vector3(0, -120, 0);
+        UIBaseManger.GetWindow<HouseChick3DEventPanel>();
         pop.gameObject.SetActive(false);
         pop.fineTog.group = pop.orderTog.group = pop.GetComponent<ToggleGroup>();
         pop.priceParent.SetParent(pop.orderPanel.transform, false);

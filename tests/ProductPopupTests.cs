@@ -39,6 +39,8 @@ public class ProductPopupTests
             s.Run("click " + Furniture + Table + "_3D");
             Assert.Equal("110", s.Text(Pop + "text"));
             Assert.True(pop.putChiarBtn.gameObject.activeSelf);
+            // the edit-material button, in the hidden chair button's place for the sofa, is back in its own
+            Assert.Equal(new Vector3(0, -120, 0), pop.editMatBtn.transform.localPosition);
         }
     }
 
@@ -219,6 +221,9 @@ public class ProductPopupTests
             s.Run("click " + Prices + "颜色Panel/胡桃色");
             s.Run("wait 1");
             Assert.Equal("桌面 300 桌腿 300", Parts());
+            // the pop-up still acts on the table
+            s.Run("click " + Pop + "favroiteBtn");
+            Assert.Equal(new[] { ZFTools.GetCustomerID() }, s.Server.Table("products").Single(p => (int)p["ID"] == 110)["FavouriteBy"].Values<int>());
             s.Run("click " + Prices + "颜色Panel/岩板");
             s.Run("wait 1");
             Assert.Equal("岩板桌面 240 金属桌腿 240", Parts());

@@ -130,6 +130,7 @@ public class ProductTests
                 Assert.Equal("13800000000", contact.PhoneNumberField.text);
                 s.Player.Do("type", contact.PhoneNumberField.gameObject, "123");
                 Assert.Contains("Tip: 请输入正确的手机号", s.Output);
+                s.Player.Do("click", contact.ConfirmBtn.gameObject);
                 s.Player.Do("type", contact.PhoneNumberField.gameObject, "13600000006");
                 s.Player.Do("click", contact.ConfirmBtn.gameObject);
                 Assert.Equal("13600000006#1#云朵沙发#云栖家居", (string)s.Server.Data["feedbacks"].Single()["Content"]);

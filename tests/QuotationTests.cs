@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -14,9 +15,9 @@ public class QuotationTests
     const string Q = "PCCanvas/QuotationOrderPanel/";
     const string Living = Q + "sectionParent/" + DesignTests.LivingRoom + "/", Sofa = Living + "productParent/103/";
 
-    static Session Open()
+    static Session Open(Action<Server.BackEnd> before = null)
     {
-        var s = DesignTests.OpenSample();
+        var s = DesignTests.OpenSample(before: before);
         s.Run("click PCCanvas/TopOpratePanel/QuotationBtn");
         return s;
     }
@@ -83,6 +84,38 @@ public class QuotationTests
     }
 
     [Fact]
+    public void ARefilledSectionShowsItsNewRowsWithTheirOwnLogoContactAndTotal()
+    {
+        using (var s = Open())
+        {
+            var section = s.Find<QuotationProductNode>(Living.TrimEnd('/'));
+            var rows = section.SortData;
+            var first = section.node[0];
+            string logo = ZFTools.GetLogoPath("50");
+            Directory.CreateDirectory(Path.GetDirectoryName(logo));
+            File.WriteAllBytes(logo, new Texture2D(40, 20).EncodeToPNG());
+            PCController.DisplayLogoOnQuotation = true;
+            try
+            {
+                section.SortData = rows;
+                Assert.Equal(40, first.Logoimage.texture.width);
+                // an order's row without a company and without a price ID, in the pool of four
+                section.tempOrders = new OrdersData();
+                section.SortData = new List<PrintDataproductlist> { new PrintDataproductlist { ID = "110", Name = "实木餐桌", price = 1599, count = 1, PriceID = "" } };
+                Assert.False(first.Logoimage.gameObject.activeSelf || first.ContactButton.gameObject.activeSelf);
+                Assert.Null(first.Logoimage.texture);
+                Assert.Equal(1599, section.TotalCount);
+                Assert.Equal("实木餐桌", section.WriteData.Single().Name);
+                section.tempOrders = null;
+                section.SortData = rows;
+                Assert.True(first.ContactButton.gameObject.activeSelf);
+                Assert.Equal(5031, section.TotalCount);
+            }
+            finally { PCController.DisplayLogoOnQuotation = false; }
+        }
+    }
+
+    [Fact]
     public void TickedRowsGoToTheCartWhereTheSameProductOfARoomMerges()
     {
         using (var s = Open())
@@ -99,7 +132,8 @@ public class QuotationTests
     [Fact]
     public void ExportWritesAPdfWithTheCompanyTheRoomTablesAndTheTotals()
     {
-        using (var s = Open())
+        // the skirting's picture is missing: its row keeps its nine cells, so the room's subtotal keeps its width
+        using (var s = Open(server => server.Table("products").Single(p => (int)p["ID"] == 106)["ImageURL"] = "files/images/none.jpg"))
         {
             s.Run("click " + Q + "ExportBtn");
             var reader = new PdfReader(Path.Combine(Application.persistentDataPath, "设计示例.pdf"));
@@ -110,7 +144,7 @@ public class QuotationTests
             var glyphs = fonts.Keys.Cast<PdfName>().Select(k => ((PdfDictionary)PdfReader.GetPdfObject(fonts.Get(k))).Get(new PdfName("ToUnicode"))).Where(m => m != null)
                 .SelectMany(m => Regex.Matches(Latin1(PdfReader.GetStreamBytes((PrStream)PdfReader.GetPdfObject(m))), "<(\\w{4})><\\w{4}><(\\w{4})>").Cast<Match>())
                 .ToDictionary(m => (char)Convert.ToInt32(m.Groups[2].Value, 16), m => Convert.ToInt32(m.Groups[1].Value, 16));
-            foreach (string text in new[] { "测试公司", "客厅", "简约布艺沙发", "2000*900*800", "3299", "小计", "卧室吊灯", "订单总价", "5888.00" })
+            foreach (string text in new[] { "测试公司", "客厅", "简约布艺沙发", "2000*900*800", "3299", "小计", "5031", "卧室吊灯", "订单总价", "5888.00" })
                 Assert.Contains(Latin1(PdfContentByte.EscapeString(text.SelectMany(c => new[] { (byte)(glyphs[c] >> 8), (byte)glyphs[c] }).ToArray())).Trim('(', ')'), content);
         }
     }
