@@ -1010,7 +1010,8 @@ public class HouseChick3DEventPanel : UIBase
                     ctype.paramsAry.ModelID = modelID;
                     ctype.paramsAry.MakeupID = textureId;
                     ctype.paramsAry.PriceID = priceID;
-                    // Only the model and makeup change here: curProductID keeps the product's ID.
+                    // Only the model and makeup change here: curProductID stays the option's product.
+                    this.curProductID = ProducProductPriceOptionDetailtPrice.ProductID.ToString();
                     CombineMethod("ChangeModel", ctype, exterion);
                     return;
                 }
