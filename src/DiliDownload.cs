@@ -46,8 +46,8 @@ public class DiliDownload : MonoBehaviour
     public delegate void DownloadByDownloadDicEndCallBack(Dictionary<string, object> downloadDic, bool isSuccess);
 
     /// <summary>
-    /// Every path ends by invoking callBack exactly once with the same downloadDic, except when the
-    /// file is missing at localURL after a successful download, where no callback fires.
+    /// Every path ends by invoking callBack exactly once with the same downloadDic; a file missing
+    /// at localURL after a successful download is reported as a failure.
     /// </summary>
     public IEnumerator downloadByDownloadDic(Dictionary<string, object> downloadDic, DownloadByDownloadDicEndCallBack callBack)
     {
@@ -113,12 +113,12 @@ public class DiliDownload : MonoBehaviour
                 DateTime _beginTimer = DateTime.Now;
                 string localURL = getLocalPath(functionType, url, userInfoDic);
 
-                yield return _downloadWithTryCount(url, localURL, tryCount, timerSecond, (ulong)resourceSize, downloadResult);
+                yield return _downloadWithTryCount(url, localURL, tryCount, timerSecond, resourceSize > 0 ? (ulong)resourceSize : 0, downloadResult);
 
                 TimeSpan _timeSpan = DateTime.Now - _beginTimer;
-                // Ticks are 100 ns units, so dividing by 1e8 gives tens of seconds rather than
-                // seconds; for example 25 s is 250,000,000 ticks and is logged as 2.5.
-                downloadTimerSecond += " resourceSize=" + (resourceSize / (1024.00f * 1024.00f)).ToString() + "M " + (_timeSpan.Ticks / 100000000.00).ToString() + " \r\n";
+                // Ticks are 100 ns units, so dividing by 1e7 gives seconds; for example 25 s is
+                // 250,000,000 ticks and is logged as 25.
+                downloadTimerSecond += " resourceSize=" + (resourceSize / (1024.00f * 1024.00f)).ToString() + "M " + (_timeSpan.Ticks / 10000000.00).ToString() + " \r\n";
                 if (downloadResult.Status == DownloadStatus.Successed)
                 {
                     if (functionType == "downloadButtonImageUrl")
@@ -160,9 +160,12 @@ public class DiliDownload : MonoBehaviour
                                     Directory.CreateDirectory(directoryPath);
                                 }catch(Exception ex){ }
                             }
-                            // File.Copy throws if the source is missing; a failure of
-                            // CreateDirectory is swallowed and then surfaces here.
-                            File.Copy(url, localURL.Replace("file://", ""));
+                            // File.Copy throws if the source is missing or CreateDirectory
+                            // failed; the file is then missing and failure is reported below.
+                            try
+                            {
+                                File.Copy(url, localURL.Replace("file://", ""));
+                            }catch(Exception ex){ }
                         }
 
                         if (File.Exists(localURL.Replace("file://", "")))
@@ -214,6 +217,10 @@ public class DiliDownload : MonoBehaviour
                                 callBack(downloadDic, false);
                             }
                         }
+                        else
+                        {
+                            callBack(downloadDic, false);
+                        }
                     }
 
                 }
@@ -263,9 +270,12 @@ public class DiliDownload : MonoBehaviour
                     try
                     {
                         AssetBundle bundle = request.assetBundle;
-                        // Add throws if another coroutine cached the key during the awaits above;
-                        // the catch then leaves isSuccess false.
-                        ShareMethods.shareMethods.loaderObjectDic.Add(keyUrl, bundle.mainAsset);
+                        // The key is checked again because the awaits above let another
+                        // download of the same key finish first.
+                        if (!ShareMethods.shareMethods.loaderObjectDic.ContainsKey(keyUrl))
+                        {
+                            ShareMethods.shareMethods.loaderObjectDic.Add(keyUrl, bundle.mainAsset);
+                        }
                         // Unload(false) frees the bundle but keeps the main asset just cached.
                         bundle.Unload(false);
                         isSuccess = true;
@@ -336,7 +346,9 @@ public class DiliDownload : MonoBehaviour
                                 if (subTexture.isPuMan || url.ToLower().Contains("_ping")) {
                                     // Tiled ("isPuMan") or "_ping" textures are resampled to
                                     // 512x512.
+                                    Texture2D original = texture;
                                     texture = scaleTexture(texture, 512, 512, texture.format);
+                                    Destroy(original);
                                 }
                             }
                         }
@@ -675,10 +687,10 @@ public class DiliDownload : MonoBehaviour
                     {
                         partialHandler.MyDispose();
                         File.Delete(tempPath);
-                        // The restart runs as a separate coroutine that is not awaited, so the
-                        // retry loop sees this attempt's status as it was and may start another
-                        // attempt alongside it.
-                        StartCoroutine(_download_unityWebRequest_withPartial(url, localURL, timeoutSeconds, resourceSize, downloadResult));
+                        // The restart is awaited, so the retry loop sees its status; the new
+                        // request takes this url's place for cancelling.
+                        curWebRequestDic.Remove(url);
+                        yield return _download_unityWebRequest_withPartial(url, localURL, timeoutSeconds, resourceSize, downloadResult);
                         yield break;
                     }
                 }

@@ -732,14 +732,14 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             string textureName = null;
             // Here the texture choice depends on the product's sort, not on
             // CheckRoomProductIsPinHua. A room product counts as PinHua here only when its product
-            // sort is defaultPinHua.
+            // sort is defaultPinHua. A product with no model has no top view cached.
             if (procDto.proSort == ProduceSortList.defaultPinHua)
             {
                 textureName = _roomProDto.ProductDtoTextureURL;
             }
             else
             {
-                textureName = procDto.ModelList[0].PlanformUrl;
+                textureName = procDto.ModelList != null && procDto.ModelList.Count > 0 ? procDto.ModelList[0].PlanformUrl : "";
             }
 
             // textureAssetDic is the download cache. A miss means the image is built later by
@@ -791,9 +791,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().height = (int)(high_realSize);
 
                 
-                // A reused object still has its earlier components, so each call adds one more
-                // BoxCollider and FurnitureInfo3D.
-                proObjBely.AddComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
+                // A reused object keeps its BoxCollider and FurnitureInfo3D, which are set again.
+                if (proObjBely.GetComponent<BoxCollider>() == null)
+                    proObjBely.AddComponent<BoxCollider>();
+                proObjBely.GetComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
 
 
                 if (procDto.proSort == ProduceSortList.defaultPinHua)
@@ -840,14 +841,16 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 proObjBely.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, _roomProDto.angle));
 
 				ChangeProduct.Instance.MirrorOverturn(_roomProDto.FlipStatus, proObjBely, false, false);
-                FurnitureInfo3D _roomProDtoComponent = proObjBely.AddComponent<FurnitureInfo3D>();
+                FurnitureInfo3D _roomProDtoComponent = proObjBely.GetComponent<FurnitureInfo3D>();
+                if (_roomProDtoComponent == null)
+                    _roomProDtoComponent = proObjBely.AddComponent<FurnitureInfo3D>();
                 _roomProDtoComponent.myType = (int)Model3DLayer.GameObjectType._2DModel;
                 _roomProDtoComponent.myProGUID = _roomProDto.gUID;
                 _roomProDtoComponent.myProSort = procDto.proSort;
                 _roomProDtoComponent.furniture = null;
                 _roomProDtoComponent.dtoParms = procDto;
 
-                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, proObjBely, DrawRoomScript.drawRoomScript.IsLengthShow);
+                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, proObjBely, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
 
             }
             else

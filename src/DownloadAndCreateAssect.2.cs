@@ -217,7 +217,6 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 ShareMethods.shareMethods.AddDiagnosisLogStrMessage("CreateProLoadingBoxIn3D 3");
 
                 // Products for which CheckRoomProductIsPinHua is true get a fixed 1 x 1 x 0.1 box.
-                // Its scale is never assigned, so the prefab's own scale is what shows.
                 if (ShareMethods.shareMethods.CheckRoomProductIsPinHua(cProductDto))
                 {
                     if (CHouse2D.cHouse2D.gaLoadingBox)
@@ -238,6 +237,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             loadingBox.showDeleteBtn = showLoadingBoxDeleteBtn;
                         }
 
+                        boxObj.transform.localScale = boxRealSize;
                         boxGObj = boxObj;
                     }
                 }

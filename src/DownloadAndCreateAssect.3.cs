@@ -475,7 +475,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             RoomWallDto wallData = ShareMethods.GetWallDataByGUID(currentGuid);
                             if (wallData != null)
                             {
-                                wallData.WallmeshATextureID = "";
+                                wallData.WallmeshBTextureID = "";
                             }
                         }
                         break;
@@ -769,11 +769,12 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 }
                 if (isFromGroup)
                 {
-                    string groupGUID = "";
+                    string groupGUID = firstProID;
                     //字典表先备份
                     Dictionary<string, string> tempDic = new Dictionary<string, string>(downloadAndCreateAssect.waitingLoadDic);
                     // Finds the group GUID that was queued under this placeholder key. If the key
-                    // is not present, groupGUID stays empty and is still sent.
+                    // is not present (the download error cleared it), groupGUID stays the box's
+                    // group ID.
                     foreach (string key in tempDic.Keys)
                     {
                         if (key == currentGuid)

@@ -432,11 +432,11 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             {
                 // Products that CheckRoomProductIsPinHua accepts are sized from realSize. Others
                 // use the first model's length and weight, truncated to int, or 100 by 100 when no
-                // texture is downloaded.
+                // texture is downloaded or the product has no model.
                 w = float.Parse(_proDto.realSize.Split('_')[0])  / ShareMethods.furnitureScale;
                 h = float.Parse(_proDto.realSize.Split('_')[1]) / ShareMethods.furnitureScale;
             }
-            else if(isDownloadTex)
+            else if(isDownloadTex && proDto.ModelList != null && proDto.ModelList.Count > 0)
             {
                 w = (int) (proDto.ModelList[0].Length/ ShareMethods.furnitureScale);
                 h = (int) (proDto.ModelList[0].Weight / ShareMethods.furnitureScale);

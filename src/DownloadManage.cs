@@ -46,10 +46,16 @@ public class DownloadManage : MonoBehaviour
     }
 
     /// <summary>
-    /// 下载产品的模型（AB 包），完成后回调
+    /// 下载产品的模型（AB 包），完成后回调；产品没有这个模型时下载失败
     /// </summary>
     public void downLoadProductDtoAsset(Products proDto, int modelIndex, downLoadProductDtoAssetCallback callback, RoomProductDto roomProDto, string waitingGUID)
     {
+        if (proDto.ModelList == null || modelIndex >= proDto.ModelList.Count)
+        {
+            callback(proDto, roomProDto, true, waitingGUID);
+            productLoadEnd(proDto, waitingGUID);
+            return;
+        }
         ProductModels model = proDto.ModelList[modelIndex];
         download(model.U3DFileUrl, "1", model.U3DFileSize, "downLoadProductDtoAsset", proDto, isSuccess =>
         {

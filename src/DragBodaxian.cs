@@ -68,8 +68,7 @@ public class DragBodaxian: MonoBehaviour {
             return;
         }
 
-        // If the ray misses, contactPoint stays at the origin and the segment snaps to 0 on its
-        // moving axis.
+        // If the ray misses, there is no contact point and the segment stays where it is.
         Vector3 contactPoint = new Vector3();
         Ray ray = ShareMethods.DiliScreenPointToRay(UnityEngine.Input.mousePosition, UICamera.mainCamera);
         RaycastHit hitInfo;
@@ -78,6 +77,10 @@ public class DragBodaxian: MonoBehaviour {
             contactPoint = GlobalObject.lines.transform.InverseTransformPoint(hitInfo.point);
 
             DrawRoomScript.drawRoomScript.followMouseGObj.transform.position = hitInfo.point;
+        }
+        else
+        {
+            return;
         }
 
         //下面开始在修改的内存中，重绘线条的尺寸

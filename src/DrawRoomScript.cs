@@ -250,7 +250,7 @@ public partial class DrawRoomScript : MonoBehaviour
 
             if (!li_totalProduct.Contains(oneRpDto.productID))
             {
-                li_totalProduct.Add(oneRpDto.gUID);
+                li_totalProduct.Add(oneRpDto.productID);
             }
         }
 
@@ -516,7 +516,7 @@ public partial class DrawRoomScript : MonoBehaviour
                     else
                     {
                         //规格代码保持一致   需要判断 贴图代码是否发生了改变
-                        if (oneProDto.ModelList[0].ModelMakeUPList.Count > 0 && oneProDto.ModelList[0].ModelMakeUPList[0].ID != oneRP.MakeupID && oneRP.MakeupID != "0" && proModelTextures.ContainsKey(oneRP.MakeupID))
+                        if (oneProDto.ModelList[0].ModelMakeUPList.Count > 0 && oneProDto.ModelList[0].ModelMakeUPList[0].ID != oneRP.MakeupID && !string.IsNullOrEmpty(oneRP.MakeupID) && oneRP.MakeupID != "0" && proModelTextures.ContainsKey(oneRP.MakeupID))
                         {
                             oneProDto.ModelList[0].ModelMakeUPList.Clear();
                             oneProDto.ModelList[0].ModelMakeUPList.Add(proModelTextures[oneRP.MakeupID]);

@@ -247,12 +247,11 @@ public partial class RenderLight : MonoBehaviour
                                 if (windowDto != null && windowDto.DeleteStatus != 1)
                                 {
                                     string[] realSizeArr = windowDto.realSize.Split('_');
-                                    // Unlike the earlier scan, this parse throws on a bad size,
-                                    // and the catch in the caller then drops every remaining
-                                    // window light.
-                                    float width = float.Parse(realSizeArr[0]);
-                                    float width2 = float.Parse(realSizeArr[1]);
-                                    float height = float.Parse(realSizeArr[2]);
+                                    // As in the earlier scan, a window whose size is not three
+                                    // numbers is left out.
+                                    float width, width2, height;
+                                    if (realSizeArr.Length != 3 || !float.TryParse(realSizeArr[0], out width) || !float.TryParse(realSizeArr[1], out width2) || !float.TryParse(realSizeArr[2], out height))
+                                        continue;
                                     Vector2 pointV2 = DrawRoomScript.drawRoomScript.shareMathD.GetPointByMarginSegmentBeginPointTo2D(beginCode.MyV2(), endCode.MyV2(), (float)windowDto.distanceFromStart);
                                     float widthPoint = width2 / 10;
                                     // The inward offset is a tenth of the depth, but at least 10
@@ -612,10 +611,9 @@ public partial class RenderLight : MonoBehaviour
                                         bool isOk = true;
                                         foreach (var item in dot4)
                                         {
-                                            // Comparing by normalized direction also drops any
-                                            // crossing on the same ray from the origin as a
-                                            // corner, not only the corner itself.
-                                            if (item.normalized == vector2Find.normalized)
+                                            // A crossing at one of the cell's corners is
+                                            // dropped.
+                                            if (item == vector2Find)
                                             {
                                                 isOk = false;
                                             }
@@ -735,11 +733,10 @@ public partial class RenderLight : MonoBehaviour
                             widthFF,
                             SetBrightness(roomWindowPer, lengthFF * widthFF / 10000, RoomArea, lightPackage),
                             E, RoomArea, height_, orderDots, lightPackage,allRoomProDic,diaoDingGObjDic);
-                        // j is removed before i so that removing the first one does not shift the
-                        // other index when j is greater than i. After that, i-- runs the scan
-                        // again from the same slot.
-                        regions.RemoveAt(j);
-                        regions.RemoveAt(i);
+                        // The greater index is removed first so that removing it does not shift
+                        // the other one. After that, i-- runs the scan again from the same slot.
+                        regions.RemoveAt(Math.Max(i, j));
+                        regions.RemoveAt(Math.Min(i, j));
                         regions.Add(regionDtoRMM);
                         i--;
                         break;

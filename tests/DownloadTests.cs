@@ -22,11 +22,12 @@ public class DownloadTests
     public void OpeningShowsEachFloorProductsTopView()
     {
         using (var s = Open(server =>
-        {   // a second sofa: its top view is the same file, fetched once
+        {   // a second sofa: its top view is the same file, fetched once; first, a sofa of a product with no model, which shows nothing
             var house = JObject.Parse(server.HouseFiles[Sample]);
             var copy = house["RoomProductDtoList"].First(p => (string)p["gUID"] == Sofa).DeepClone();
             copy["gUID"] = Sofa2;
             ((JArray)house["RoomProductDtoList"]).Add(copy);
+            ((JArray)house["RoomProductDtoList"]).Insert(0, new JObject((JObject)copy) { ["gUID"] = "a2000000-0000-4000-8000-000000000010", ["productID"] = "1" });
             server.HouseFiles[Sample] = house.ToString();
         }))
         {
@@ -70,9 +71,25 @@ public class DownloadTests
                 Assert.Equal(name, hit.collider.name);
             }
             s.Server.ModelFiles[SofaTop] = file;
+            CSencesController.Instance.fnGetProducts("103").ModelList[0].PlanformSize = -1; // no size to check
             s.Run("click " + DesignTests.Plan + Sofa + "/retryBtn");
             s.Run("wait 1");
             Assert.Null(Box(s));
+            Assert.Equal("简约布艺沙发", s.Find<UITexture>(DesignTests.Plan + Sofa).mainTexture.name);
+        }
+    }
+
+    [Fact]
+    public void AnUnfinishedDownloadWhoseRangeTheServerIgnoresIsFetchedWhole()
+    {
+        using (var s = DesignTests.OpenSample(before: server =>
+        {   // 100 bytes of the sofa's top view from an earlier download; the server answers the whole file (200)
+            string tmp = Path.Combine(Application.persistentDataPath, "Cache", "103", Path.GetFileName(SofaTop) + ".tmp");
+            Directory.CreateDirectory(Path.GetDirectoryName(tmp));
+            File.WriteAllBytes(tmp, new byte[100]);
+        }))
+        {
+            s.Run("wait 1");
             Assert.Equal("简约布艺沙发", s.Find<UITexture>(DesignTests.Plan + Sofa).mainTexture.name);
         }
     }

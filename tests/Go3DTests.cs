@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,8 +39,8 @@ public class Go3DTests
 
     [Fact]
     public void ThreeDBuildsTheSelectedRoomAndItsNeighbour()
-    {
-        using (var s = DesignTests.OpenSample())
+    {   // the table's makeup left unset: its model's first
+        using (var s = DesignTests.OpenSample(before: server => server.HouseFiles["00000039-1111-4000-8000-000000000039"] = server.HouseFiles["00000039-1111-4000-8000-000000000039"].Replace("\"MakeupID\":\"1100101\"", "\"MakeupID\":null")))
         {
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);
@@ -93,7 +94,23 @@ public class Go3DTests
     [Fact]
     public void TheCoatingShowsItsMakeupAndItsPatternsAndTheOpeningsTheirMakeup()
     {
-        using (var s = DesignTests.OpenSample())
+        using (var s = DesignTests.OpenSample(before: server =>
+        {   // a second coating, of a product with no model, and a lamp of another (product 1 has none): their downloads fail
+            var product = (JObject)server.Table("products").First(p => (int)p["ID"] == 105).DeepClone();
+            product["ID"] = 111;
+            product.Remove("ModelID");
+            server.Table("products").Add(product);
+            var house = JObject.Parse(server.HouseFiles["00000039-1111-4000-8000-000000000039"]);
+            var coating = house["RoomProductDtoList"].First(p => (string)p["productID"] == "105").DeepClone();
+            coating["gUID"] = "a2000000-0000-4000-8000-000000000011";
+            coating["productID"] = "111";
+            var lamp = house["RoomProductDtoList"].First(p => (string)p["productID"] == "104").DeepClone();
+            lamp["gUID"] = "a2000000-0000-4000-8000-000000000010";
+            lamp["productID"] = "1";
+            ((JArray)house["RoomProductDtoList"]).Add(coating);
+            ((JArray)house["RoomProductDtoList"]).Add(lamp);
+            server.HouseFiles["00000039-1111-4000-8000-000000000039"] = house.ToString();
+        }))
         {
             s.Run("click " + DesignTests.Plan + DesignTests.Bedroom);
             s.Run(Go3D);
@@ -103,6 +120,8 @@ public class Go3DTests
             Assert.Equal(new[] { "b5000000-0000-4000-8000-000000000001" }, s.Player.Find(Face).transform.Cast<Transform>().Select(t => t.name));
             Assert.Equal(200, s.Find<Renderer>(Face + "/b5000000-0000-4000-8000-000000000001").material.mainTexture.width);
             Assert.All(s.Player.Find(Walls + "c1000000-0000-4000-8000-000000000002/d1000000-0000-4000-8000-000000000001_door").GetComponentsInChildren<Renderer>(), r => Assert.Equal(400, r.material.mainTexture.width));
+            Assert.True(DownloadAndCreateAssect.downloadAndCreateAssect._3DLoadingBoxDic["a2000000-0000-4000-8000-000000000010"].GetComponent<LoadingBoxDto>().isDownloadError);
+            Assert.False(DownloadAndCreateAssect.downloadAndCreateAssect._3DLoadingBoxDic.ContainsKey("a2000000-0000-4000-8000-000000000011"));
         }
     }
 
@@ -270,6 +289,7 @@ public class Go3DTests
             s.Run("click " + DesignTests.Plan + DesignTests.LivingRoom);
             s.Run(Go3D);
             s.Run("drag " + Border + "e3000000-0000-4000-8000-000000000001 0 200");
+            s.Run("drag " + Border + "e3000000-0000-4000-8000-000000000001 0 200000"); // off the plan: the ray meets nothing and the segment stays
             Assert.All(ShareMethods.GetRoomDtoDataByGUID(DesignTests.LivingRoom).BoDaXianList[0].BoDaXianPointList.Take(2), p => Assert.Equal(500, p.Y));
             Assert.Equal(new Vector3(2000, 500, 0), s.Player.Find(Border + "e3000000-0000-4000-8000-000000000001").transform.localPosition);
             Assert.Equal(1600, s.Player.Find(Border + "e3000000-0000-4000-8000-000000000002").transform.localPosition.y);

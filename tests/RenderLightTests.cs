@@ -61,6 +61,25 @@ public class RenderLightTests
     }
 
     [Fact]
+    public void ARoomOfManyCellsMergesEachRegionOnce()
+    {
+        // the bedroom becomes a room of 20 corners on a grid of 2 x 2 m cells from (4000, 0); a region merged late meets an earlier one
+        var corners = new[] { (0, 0), (7, 0), (7, 1), (5, 1), (5, 2), (7, 2), (7, 6), (4, 6), (4, 5), (6, 5), (6, 3), (5, 3), (5, 4), (3, 4), (3, 6), (2, 6), (2, 5), (1, 5), (1, 6), (0, 6) };
+        var (s, room) = DefaultLights(DesignTests.Bedroom, 0, h =>
+        {
+            h.PointList.AddRange(corners.Select((c, k) => new RoomPointDto { gUID = "q" + k, x = 4000 + c.Item1 * 2000, y = c.Item2 * 2000 }));
+            h.WallList.AddRange(corners.Select((c, k) => new RoomWallDto { gUID = "v" + k, BeginPointGUID = "q" + k, EndPointGUID = "q" + (k + 1) % corners.Length, WallmeshARoomGuid = DesignTests.Bedroom }));
+            h.RoomList[1].PointGUIDList = corners.Select((c, k) => "q" + k).ToList();
+            h.RoomList[1].WallGUIDList = corners.Select((c, k) => "v" + k).ToList();
+        });
+        using (s)
+        {
+            // the cells 6000..10000 × 0..10000 are one region, lit along its middle
+            Assert.Equal(Enumerable.Range(0, 9).Select(k => "8000_" + (9250 - k * 1000)), room.addLightList.Select(l => l.coordinate).Where(c => c.StartsWith("8000_")));
+        }
+    }
+
+    [Fact]
     public void Gamma22PackageWithLargeWindowsHalvesTheWindowBrightness()
     {
         var (s, room) = DefaultLights(DesignTests.LivingRoom, (int)RenderLightPackage.CVRenderNormalGamma22, h => h.WallList[0].WallWindowList[0].realSize = "4000_240_2000");
