@@ -475,7 +475,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             RoomWallDto wallData = ShareMethods.GetWallDataByGUID(currentGuid);
                             if (wallData != null)
                             {
-                                wallData.WallmeshBTextureID = "";
+                                wallData.WallmeshATextureID = "";
                             }
                         }
                         break;

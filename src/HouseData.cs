@@ -14,7 +14,6 @@ public class RoomWallDto
     public string WallmeshARoomGuid;
     public string WallmeshBRoomGuid;
     public string WallmeshATextureID;
-    public string WallmeshBTextureID;
     public List<RoomWallDoorDto> WallDoorList = new List<RoomWallDoorDto>();
     public List<RoomWallWindowDto> WallWindowList = new List<RoomWallWindowDto>();
     public List<RoomWallHoleDto> WallHoleList = new List<RoomWallHoleDto>();
