@@ -49,6 +49,9 @@ public class ProductContactPanel : MonoBehaviour
     public Text phoneViewSeriesNameText;
     public Text phoneViewPhoneNameText;
     public Image phoneViewProImage;
+    // The sprite made from the last downloaded picture; it and its texture are destroyed when the
+    // next picture replaces it.
+    Sprite loadedSprite;
     #endregion
 
     #region Pc Controller Event
@@ -216,7 +219,13 @@ public class ProductContactPanel : MonoBehaviour
                     // the download was running.
                     if (phoneViewProImage != null)
                     {
+                        if (loadedSprite != null)
+                        {
+                            Destroy(loadedSprite.texture);
+                            Destroy(loadedSprite);
+                        }
                         phoneViewProImage.sprite = sprite;
+                        loadedSprite = sprite;
                     }
                 }
             }
