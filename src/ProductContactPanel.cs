@@ -169,6 +169,8 @@ public class ProductContactPanel : MonoBehaviour
             phoneViewProductNameText.text = pData.Name;
             phoneViewSeriesNameText.text = pData.SeriesName;
             phoneViewPhoneNameText.text = pData.CompanyAccountManagePhone;
+            // A product whose category is unknown shows none, not the previous product's.
+            phoneViewCategoryNameText.text = "";
 
             if (pData.CategoryID > 0)
             {

@@ -122,6 +122,10 @@ public class ProductTests
             Assert.Equal("13500000001", contact.phoneViewPhoneNameText.text);
             s.Player.Do("click", contact.CopyBtn.gameObject);
             Assert.Equal("13500000001", GUIUtility.systemCopyBuffer);
+            contact.OpenPanel("喜云建材", "实木餐桌", 110);
+            s.Settle();
+            Assert.Equal("实木餐桌", contact.phoneViewProductNameText.text);
+            Assert.Equal("", contact.phoneViewCategoryNameText.text);
 
             CSencesController.curLanguageStr = "en";
             try
