@@ -153,7 +153,7 @@ public class SolutionStorePanel : UIView
     }
 
     List<Coroutine> _coroutines = new List<Coroutine>();
-    private void SelecCallBack(ClientsResponseData data)
+    private void SelectCallBack(ClientsResponseData data)
     {
         customNameTxt.text = data.Name;
         saveCurClientDataJson(data);
@@ -326,49 +326,49 @@ public class SolutionStorePanel : UIView
             // This stops every coroutine on this panel, including image loads started for the
             // previous result set, before new nodes are built.
             StopAllCoroutines();
-            foreach (var Solution in data.Result.Solutions)
+            foreach (var solution in data.Result.Solutions)
             {
-                var NodeT = Instantiate(SolutionPrefab, SolutionsParent).transform.GetComponent<SolutionStoreItemNode>();
+                var node = Instantiate(SolutionPrefab, SolutionsParent).transform.GetComponent<SolutionStoreItemNode>();
                 if (facHardTog.isOn)
-                    NodeT.name.text = Solution.FactorySolutionName;///硬装方案的名称
+                    node.name.text = solution.FactorySolutionName;///硬装方案的名称
                 else
-                    NodeT.name.text = Solution.SolutionName;
+                    node.name.text = solution.SolutionName;
 
                 /// 加载套图库下载图片,切换至其他页面,其他页面加载完毕后, 会关闭套图库,将会出现关闭后colme值未能回归,使滑动框无法滑动问题
-                if (!string.IsNullOrEmpty(Solution.SmallImageFullName) && this != null && gameObject != null && gameObject.activeInHierarchy && gameObject.transform.parent != null && gameObject.transform.parent.gameObject != null && gameObject.transform.parent.gameObject.activeInHierarchy && ZFTools.IsCurrentScene(MainScenceType.HouseType))
-                    _coroutines.Add(StartCoroutine(SolutionStorePanelLoadTexture(Solution.SmallImageFullName, NodeT.image, NodeT.LoadingObj, Solution.SolutionID.ToString())));
-                NodeT.DePrice.text = "";
-                NodeT.Price.text = "";
-                if (Solution.FurnitureAmount !=null)
+                if (!string.IsNullOrEmpty(solution.SmallImageFullName) && this != null && gameObject != null && gameObject.activeInHierarchy && gameObject.transform.parent != null && gameObject.transform.parent.gameObject != null && gameObject.transform.parent.gameObject.activeInHierarchy && ZFTools.IsCurrentScene(MainScenceType.HouseType))
+                    _coroutines.Add(StartCoroutine(SolutionStorePanelLoadTexture(solution.SmallImageFullName, node.image, node.LoadingObj, solution.SolutionID.ToString())));
+                node.DePrice.text = "";
+                node.Price.text = "";
+                if (solution.FurnitureAmount !=null)
                 {
                     // A zero amount leaves the text empty instead of showing "¥ 0".
-                    if(Solution.FurnitureAmount.Value!=0.00)
+                    if(solution.FurnitureAmount.Value!=0.00)
                     {
-                        NodeT.DePrice.text ="¥ " + (Solution.FurnitureAmount.Value).ToString();
+                        node.DePrice.text ="¥ " + (solution.FurnitureAmount.Value).ToString();
                     }
                 }
-                if(Solution.CorssedFurnitureAmount != null)
+                if(solution.CorssedFurnitureAmount != null)
                 {
-                    if (Solution.CorssedFurnitureAmount.Value != 0.00)
+                    if (solution.CorssedFurnitureAmount.Value != 0.00)
                     {
-                        NodeT.Price.text = "¥ " + (Solution.CorssedFurnitureAmount.Value).ToString();
+                        node.Price.text = "¥ " + (solution.CorssedFurnitureAmount.Value).ToString();
                     }
                 }
-                NodeT.Price.gameObject.SetActive(true);
+                node.Price.gameObject.SetActive(true);
                 // The foreach variable is captured per iteration, so each button requests the
                 // details of its own solution.
-                NodeT.clickBtn.onClick.AddListener(() =>
+                node.clickBtn.onClick.AddListener(() =>
                 {
                     PCController.pcController.personGetHouseLayoutSolutionDetails(
                         ZFTools.GetCustomerID(),
-                        Solution.SolutionGUID,
-                        (n, detail) => { id = Solution.SolutionID; GetSolutionLayoutDetialCallBack(n, detail); }
+                        solution.SolutionGUID,
+                        (n, detail) => { id = solution.SolutionID; GetSolutionLayoutDetailCallBack(n, detail); }
                     );
 
                     UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Open();
-                    // id is read by GetSolutionLayoutDetialCallBack and passed to Initialize with
+                    // id is read by GetSolutionLayoutDetailCallBack and passed to Initialize with
                     // the returned details; each reply sets it to its own solution's ID first.
-                    id = Solution.SolutionID;
+                    id = solution.SolutionID;
                 }
                    );
             }
@@ -386,7 +386,7 @@ public class SolutionStorePanel : UIView
     /// <summary>
     /// 查看样板间方案
     /// </summary>
-    private void GetSolutionLayoutDetialCallBack(bool state, GetHouseLayoutSolutionDetailReponseResultData data)
+    private void GetSolutionLayoutDetailCallBack(bool state, GetHouseLayoutSolutionDetailReponseResultData data)
     {
         if (ZFTools.IsCurrentScene(MainScenceType.HouseType))
         {
@@ -398,10 +398,8 @@ public class SolutionStorePanel : UIView
                     ZFTools.CloseLoadingPanel();
                     return;
                 }
-                bool state1 = false;
-                
                 if(UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>() != null)
-                    UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Initialize(data.Result, id, false,  state1, false);
+                    UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Initialize(data.Result, id, false,  false, false);
             }
             else
             {
