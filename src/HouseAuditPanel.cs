@@ -77,7 +77,7 @@ public class HouseAuditPanel : UIView
     {
         if (this == null || gameObject == null || !gameObject.activeSelf)
             return;
-        if (!ZFTools.IsCurrentScene(0))
+        if (!ZFTools.IsCurrentScene(MainScenceType.HouseType))
             return;
         if (data.IsOperationSuccess)
         {
@@ -128,7 +128,7 @@ public class HouseAuditPanel : UIView
 
                 if (!string.IsNullOrEmpty(item.SmallImageFullName) && this != null && gameObject != null && gameObject.activeSelf)
                 {
-                    _coroutines.Add(StartCoroutine(SolutionStorePanelLoadTexture(item.SmallImageFullName, item.SolutionID, SolutionStoreItem.image, SolutionStoreItem.LoadingObj)));
+                    _coroutines.Add(StartCoroutine(HouseAuditPanelLoadTexture(item.SmallImageFullName, item.SolutionID, SolutionStoreItem.image, SolutionStoreItem.LoadingObj)));
                 }
 
                 // Both prices start blank; a missing or zero amount leaves its label empty.
@@ -149,7 +149,7 @@ public class HouseAuditPanel : UIView
                 SolutionStoreItem.clickBtn.onClick.AddListener(() =>
                 {
                     UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Open();
-                    PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), item.SolutionGUID, (n, detail) => { id = item.SolutionID; GetSolutionLayoutDetialCallBack(n, detail); });
+                    PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), item.SolutionGUID, (n, detail) => { id = item.SolutionID; GetSolutionLayoutDetailCallBack(n, detail); });
                     // id is set after the request call, and again by the reply, so each reply gets its own solution's ID.
                     id = item.SolutionID;
                 });
@@ -159,9 +159,9 @@ public class HouseAuditPanel : UIView
     /// <summary>
     /// The loading panel is closed even when the scene check or the request fails.
     /// </summary>
-    private void GetSolutionLayoutDetialCallBack(bool state, GetHouseLayoutSolutionDetailReponseResultData data)
+    private void GetSolutionLayoutDetailCallBack(bool state, GetHouseLayoutSolutionDetailReponseResultData data)
     {
-        if (ZFTools.IsCurrentScene(0))
+        if (ZFTools.IsCurrentScene(MainScenceType.HouseType))
         {
             if (data.IsOperationSuccess)
             {
@@ -182,7 +182,7 @@ public class HouseAuditPanel : UIView
 
         ZFTools.CloseLoadingPanel();
     }
-    IEnumerator SolutionStorePanelLoadTexture(string url, int solutionID, RawImage rawImage, GameObject LoadingObj)
+    IEnumerator HouseAuditPanelLoadTexture(string url, int solutionID, RawImage rawImage, GameObject LoadingObj)
     {
         yield return PCController.pcController.downloadImageURLSetSprite(url, null, rawImage, solutionID.ToString(), true, 315, 195, false, true);
         if (LoadingObj != null)
