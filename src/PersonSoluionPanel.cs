@@ -53,8 +53,7 @@ public class PersonSoluionPanel : MonoBehaviour
 
         NewSolutionBtn.onClick.AddListener(() =>
         {
-            var a = UIManger.Instance.OpenPanel<PersonHomePanel>();
-            a.designBtn.isOn = true;
+            UIManger.Instance.OpenPanel<PersonHomePanel>().designBtn.isOn = true;
         });
     }
 
@@ -76,10 +75,10 @@ public class PersonSoluionPanel : MonoBehaviour
     {
         // Each read builds a new request, so setting the search key and page here never leaks into
         // another call.
-        var res = ShowSolutionLayout;
+        var request = ShowSolutionLayout;
 
-        res.SolutionName = key;
-        res.PageIndex = index;
+        request.SolutionName = key;
+        request.PageIndex = index;
 
         if (solutionButonPool.Count == 0)
         {
@@ -104,7 +103,7 @@ public class PersonSoluionPanel : MonoBehaviour
 
         // Every slot is reset to the placeholder sprite before the request, so thumbnails from the
         // previous page never show while the new page loads.
-        PCController.pcController.personGetHouseLayoutSolutions(res, "PERSON", (bool n, GetHouseLayoutSolutionResponseResultData data) =>
+        PCController.pcController.personGetHouseLayoutSolutions(request, "PERSON", (bool n, GetHouseLayoutSolutionResponseResultData data) =>
         {
             // The callback can arrive after the panel was destroyed; Unity's overloaded null check
             // catches that before any field is touched.
@@ -148,9 +147,9 @@ public class PersonSoluionPanel : MonoBehaviour
 
                                 // Thumbnail downloads from the old page are stopped first, so they
                                 // can't write into slots the new page is reusing.
-                                foreach (Coroutine n in _coroutines)
+                                foreach (Coroutine c in _coroutines)
                                 {
-                                    StopCoroutine(n);
+                                    StopCoroutine(c);
                                 }
                                 _coroutines.Clear();
 
@@ -265,7 +264,7 @@ public class PersonSoluionPanel : MonoBehaviour
             IsFirstLoad = false;
         }
 
-        if (ZFTools.IsCurrentScene(0))
+        if (ZFTools.IsCurrentScene(MainScenceType.HouseType))
         {
             houseLayoutMutiDataItems = data;
 
@@ -370,8 +369,7 @@ public class PersonSoluionPanel : MonoBehaviour
             });
             return;
         }
-        var a1 = UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>();
-        a1.Open();
+        UIManger.Instance.OpenPanel<ViewSolutionsDetailsPanel>().Open();
         var solution = houseLayoutMutiDataItems[index];
         PCController.pcController.personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), houseLayoutMutiDataItems[index].SolutionGUID, (n, detail) => { id = solution.SolutionID; GetCallBack(n, detail); });
 
@@ -387,9 +385,9 @@ public class PersonSoluionPanel : MonoBehaviour
         {
             Close();
 
-            var a = UIManger.Instance.OpenPanel<PersonHomePanel>();
-            a.Open();
-            a.ClickBaic();
+            var homePanel = UIManger.Instance.OpenPanel<PersonHomePanel>();
+            homePanel.Open();
+            homePanel.ClickBaic();
         }
     }
 
@@ -441,20 +439,20 @@ public class PersonSoluionPanel : MonoBehaviour
         ZFTools.CloseLoadingPanel();
     }
 
-    private bool selctionState;
+    private bool selectionState;
     public bool SelectionState
     {
         get
         {
-            return selctionState;
+            return selectionState;
         }
         set
         {
-            if (selctionState == value)
+            if (selectionState == value)
             {
                 return;
             }
-            selctionState = value;
+            selectionState = value;
             for (int i = 0; i < solutionButonPool.Count; i++)
             {
                 solutionButonPool[i].SelectImageState(value);
@@ -462,7 +460,7 @@ public class PersonSoluionPanel : MonoBehaviour
         }
     }
 
-    private void ClickDelect()
+    private void ClickDelete()
     {
         // Toggles the checkbox mode; deletions are sent for whatever indices were selected before
         // the toggle.
@@ -521,10 +519,10 @@ public class PersonSoluionPanel : MonoBehaviour
     /// <summary>
     /// Gets the sprite.
     /// </summary>
-    IEnumerator GetSprite(string str, Image image, GameObject loading, string solutionID)
+    IEnumerator GetSprite(string url, Image image, GameObject loading, string solutionID)
     {
         // Waits for the download helper to finish before hiding the slot's loading indicator.
-        yield return PCController.pcController.downloadImageURLSetSprite(str, image, null, solutionID, true,285f,215.65f);
+        yield return PCController.pcController.downloadImageURLSetSprite(url, image, null, solutionID, true,285f,215.65f);
         if (loading != null)
         {
             loading.SetActive(false);
