@@ -20,7 +20,7 @@ public class SaveWithSolutionPanel : UIView
     public GameObject imagePrefab;
     public Sprite PicLoad;
 
-    private string recorGUID = string.Empty;
+    private string mainImageGUID = string.Empty;
 
     public List<IEnumerator> Coroutines = new List<IEnumerator>();
     private List<UnityEngine.Object> loadedImages = new List<UnityEngine.Object>();
@@ -73,11 +73,10 @@ public class SaveWithSolutionPanel : UIView
             for (int i = 0; i < Result.Images.Count; i++)
             {
                 _imagePool[i].item.SetActive(true);
-                string typename = ZFTools.ReturnImageType(Result.Images[i].Type);
-                _imagePool[i].TypeText.text = typename;
+                _imagePool[i].TypeText.text = ZFTools.ReturnImageType(Result.Images[i].Type);
                 if (Result.Images[i].IsMainImage)
                 {
-                    recorGUID = Result.Images[i].GUID;
+                    mainImageGUID = Result.Images[i].GUID;
                     _imagePool[i].mask.SetActive(true);
                 }
                 else
@@ -103,10 +102,10 @@ public class SaveWithSolutionPanel : UIView
         int index;
         if(int.TryParse(go.name, out index))
         {
-            recorGUID = _imagePool[index].guid;
+            mainImageGUID = _imagePool[index].guid;
             foreach (MainImageNode node in _imagePool)
             {
-                if (node.guid == recorGUID)
+                if (node.guid == mainImageGUID)
                 {
                     node.mask.SetActive(true);
                 }
@@ -146,12 +145,12 @@ public class SaveWithSolutionPanel : UIView
             g.transform.SetParent(content);
             g.transform.localEulerAngles = Vector3.zero;
             g.transform.localScale = Vector3.one;
-            MainImageNode temp = new MainImageNode();
-            temp.item = g;
-            temp.image = g.transform.Find("BGMask").GetChild(0).GetComponent<Image>();
-            temp.mask = g.transform.Find("select").transform.gameObject;
-            temp.TypeText = g.transform.Find("BGMask").GetComponentInChildren<Text>();
-            _imagePool.Add(temp);
+            MainImageNode node = new MainImageNode();
+            node.item = g;
+            node.image = g.transform.Find("BGMask").GetChild(0).GetComponent<Image>();
+            node.mask = g.transform.Find("select").transform.gameObject;
+            node.TypeText = g.transform.Find("BGMask").GetComponentInChildren<Text>();
+            _imagePool.Add(node);
         }
         for (int i = 0; i < _imagePool.Count; i++)
         {
@@ -175,27 +174,27 @@ public class SaveWithSolutionPanel : UIView
                 // the PicLoad placeholder after a Close.
                 if (request.result == UnityWebRequest.Result.Success)
                 {
-                    Texture2D text = DownloadHandlerTexture.GetContent(request);
-                    if (text != null)
+                    Texture2D texture = DownloadHandlerTexture.GetContent(request);
+                    if (texture != null)
                     {
-                        Sprite spr = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0.5f, 0.5f));
-                        image.sprite = spr;
-                        loadedImages.Add(text);
-                        loadedImages.Add(spr);
+                        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                        image.sprite = sprite;
+                        loadedImages.Add(texture);
+                        loadedImages.Add(sprite);
 
-                        Vector2 pic = new Vector2(243, 154);//设置大小
+                        Vector2 box = new Vector2(243, 154);//设置大小
                         Vector2 size;
 
                         // The side that is wider than the box's ratio is scaled to the box and the
                         // other side keeps the ratio. For example, 800x400 gives 243x121.5, 800x600
                         // gives 205.3x154 and 300x600 gives 77x154.
-                        if (text.width * pic.y > text.height * pic.x)
+                        if (texture.width * box.y > texture.height * box.x)
                         {
-                            size = new Vector2(pic.x, pic.x / text.width * text.height);
+                            size = new Vector2(box.x, box.x / texture.width * texture.height);
                         }
                         else
                         {
-                            size = new Vector2(pic.y / text.height * text.width, pic.y);
+                            size = new Vector2(box.y / texture.height * texture.width, box.y);
                         }
                         image.rectTransform.sizeDelta = size;
                         yield break;
@@ -236,11 +235,11 @@ public class SaveWithSolutionPanel : UIView
             data.name = NameField.text;
             // If no main image was picked, the isMainPhoto flags from the downloaded JSON stay as
             // they are.
-            if (!string.IsNullOrEmpty(recorGUID))
+            if (!string.IsNullOrEmpty(mainImageGUID))
             {
                 for (int i = 0; i < data.solutionTextures.Count; i++)
                 {
-                    if (data.solutionTextures[i].gUID == recorGUID)
+                    if (data.solutionTextures[i].gUID == mainImageGUID)
                     {
                         data.solutionTextures[i].isMainPhoto = true;
                     }
@@ -274,7 +273,7 @@ public class SaveWithSolutionPanel : UIView
         }
         Coroutines.Clear();
         ClearPoolImage();
-        recorGUID = string.Empty;
+        mainImageGUID = string.Empty;
 
         Result = null;
         this.GetComponent<UiappearAnmiEvent>().CloseWithAnmi();
