@@ -13,7 +13,7 @@ public class ViewSolutionsDetailsPanel : UIView
 {
     public List<BuildingImages> imagesList = new List<BuildingImages>();
     private Dictionary<string, Texture2D> insetsTextureList = new Dictionary<string, Texture2D>();
-    private int timeRemaing = 10;
+    private int timeRemaining = 10;
 
     public Button closeBtn;
     public Button favrioutnBtn;
@@ -210,7 +210,6 @@ public class ViewSolutionsDetailsPanel : UIView
                         var rect = solutionImage.transform.GetComponent<RectTransform>();
                         if (solutionImage.texture != null)
                         {
-                            var t = rect.rect.height;
                             if (solutionImage.texture.width > solutionImage.texture.height)
                             {
                                 rect.sizeDelta = new Vector2(maxVec.x, solutionImage.texture.height * (maxVec.x / solutionImage.texture.width));
@@ -560,13 +559,13 @@ public class ViewSolutionsDetailsPanel : UIView
             if (ZFTools.IsVip == false && ZFTools.PersonIdentity != CustomerIdentity.YeZhu)
             {
                 TimeRemaingTip.gameObject.SetActive(true);
-                timeRemaing = result.TimeRemaining;
-                if (timeRemaing > 0)
+                timeRemaining = result.TimeRemaining;
+                if (timeRemaining > 0)
                 {
                     if (CSencesController.curLanguageStr == "en") //体验剩余   天，到期后将无法操作该方案，请尽快升级→
-                        TimeRemaingText.text = timeRemaing.ToString() + MultilingualController.GetLocalizationStringByKey("体验剩余") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
+                        TimeRemaingText.text = timeRemaining.ToString() + MultilingualController.GetLocalizationStringByKey("体验剩余") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
                     else
-                        TimeRemaingText.text = MultilingualController.GetLocalizationStringByKey("体验剩余") + " " + timeRemaing.ToString() + " " + MultilingualController.GetLocalizationStringByKey("天") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
+                        TimeRemaingText.text = MultilingualController.GetLocalizationStringByKey("体验剩余") + " " + timeRemaining.ToString() + " " + MultilingualController.GetLocalizationStringByKey("天") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
                 }
                 else
                 {
@@ -650,28 +649,28 @@ public class ViewSolutionsDetailsPanel : UIView
     /// </summary>
     /// <param name="str"></param>
     /// <returns></returns>
-    IEnumerator GetSmallTextrue(string str)
+    IEnumerator GetSmallTexture(string url)
     {
         //缩略图为空的时候
         //使用 afterSavePath
         //如果选择不成功使用远端
-        string afterSavePath = ShareMethods.ReturnPanoramaChoosePath(str, solutionID.ToString());
+        string afterSavePath = ShareMethods.ReturnPanoramaChoosePath(url, solutionID.ToString());
 
-        string UseUrl = str;
+        string useUrl = url;
 
         bool isNeedSave = false;
 
         // 3DAssets/ChoosePicture/SolutionGUID/Panoramagram/12341234.png
-        if (new System.IO.FileInfo(afterSavePath.Replace("file://", "")).Exists && str.ToLower().Contains("_auto.") == false)
+        if (new System.IO.FileInfo(afterSavePath.Replace("file://", "")).Exists && url.ToLower().Contains("_auto.") == false)
         {
-            UseUrl = afterSavePath;
+            useUrl = afterSavePath;
         }
         else
         {
             isNeedSave = true;
         }
 
-        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(UseUrl))
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(useUrl))
         {
             yield return www.SendWebRequest();
 
@@ -679,12 +678,12 @@ public class ViewSolutionsDetailsPanel : UIView
                 Debug.Log(www.error);
             else
             {
-                Texture2D t = DownloadHandlerTexture.GetContent(www);
-                var newSizeTexture = ZFTools.SetTextureUseMipMap(t);
+                Texture2D texture = DownloadHandlerTexture.GetContent(www);
+                var newSizeTexture = ZFTools.SetTextureUseMipMap(texture);
 
-                if (insetsTextureList.ContainsKey(str) && insetsTextureList[str] == null)
+                if (insetsTextureList.ContainsKey(url) && insetsTextureList[url] == null)
                 {
-                    insetsTextureList[str] = newSizeTexture;
+                    insetsTextureList[url] = newSizeTexture;
                 }
 
                 if ((insetsTextureList.ContainsKey(imagesList[PageIndex].ImageURL) && insetsTextureList[imagesList[PageIndex].ImageURL] != null && TempIndex == PageIndex)
@@ -695,17 +694,17 @@ public class ViewSolutionsDetailsPanel : UIView
                 if (isNeedSave)
                 {
                     byte[] bytes;
-                    if (str.ToLower().EndsWith(".png"))
+                    if (url.ToLower().EndsWith(".png"))
                     {
-                        bytes = t.EncodeToPNG();
+                        bytes = texture.EncodeToPNG();
                     }
-                    else if (str.ToLower().EndsWith(".tga"))
+                    else if (url.ToLower().EndsWith(".tga"))
                     {
-                        bytes = t.EncodeToTGA();
+                        bytes = texture.EncodeToTGA();
                     }
                     else
                     {
-                        bytes = t.EncodeToJPG(100);
+                        bytes = texture.EncodeToJPG(100);
                     }
                     try
                     {
@@ -751,19 +750,19 @@ public class ViewSolutionsDetailsPanel : UIView
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].SmallImageURL))
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].SmallImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].SmallImageURL));
                 }
                 else if (imagesList[i].Type == 7 || imagesList[i].Type == 8 || imagesList[i].Type == 9)
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].SmallImageURL))
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].SmallImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].SmallImageURL));
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].ImageURL)){
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].ImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].ImageURL));
                     }
                 }
                     
@@ -807,8 +806,7 @@ public class ViewSolutionsDetailsPanel : UIView
                     if (Result.Products[i].Product.DefaultFinallyPrice > 0)
                     {
                         var currency_symbol = MultilingualController.GetLocalizationStringByKey("¥");
-                        double d = Result.Products[i].Product.DefaultFinallyPrice;
-                        var priceStr = d.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                        var priceStr = Result.Products[i].Product.DefaultFinallyPrice.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
                         int dotIndex = priceStr.IndexOf(".");
                         var intPart = priceStr.Substring(0, dotIndex);
                         var decimalPart = priceStr.Substring(dotIndex);
@@ -995,21 +993,21 @@ public class ViewSolutionsDetailsPanel : UIView
 
         for (int i = _nodeList.Count; i < count; i++)
         {
-            var Fur = Instantiate(furPrefab);
+            var furItem = Instantiate(furPrefab);
 
-            Fur.name = i.ToString();
-            Fur.transform.SetParent(parent);
-            Fur.transform.localEulerAngles = Vector3.zero;
-            Fur.transform.localScale = Vector3.one;
-            var fur = new ProductNode();
-            fur.item = Fur;
-            fur.DetailBtn = Fur.transform.GetComponent<Button>();
-            fur.topText = Fur.transform.Find("TitleText").GetComponent<Text>();
-            fur.infoText = Fur.transform.Find("BrandText").GetComponent<Text>();
-            fur.PriceText = Fur.transform.Find("PriceText").GetComponent<Text>();
-            fur.image = Fur.transform.Find("Mask").GetChild(0).GetComponent<Image>();
+            furItem.name = i.ToString();
+            furItem.transform.SetParent(parent);
+            furItem.transform.localEulerAngles = Vector3.zero;
+            furItem.transform.localScale = Vector3.one;
+            var node = new ProductNode();
+            node.item = furItem;
+            node.DetailBtn = furItem.transform.GetComponent<Button>();
+            node.topText = furItem.transform.Find("TitleText").GetComponent<Text>();
+            node.infoText = furItem.transform.Find("BrandText").GetComponent<Text>();
+            node.PriceText = furItem.transform.Find("PriceText").GetComponent<Text>();
+            node.image = furItem.transform.Find("Mask").GetChild(0).GetComponent<Image>();
 
-            _nodeList.Add(fur);
+            _nodeList.Add(node);
         }
 
         for (int i = 0; i < _nodeList.Count; i++)
