@@ -19,7 +19,7 @@ public class ChangePhotoPanel : MonoBehaviour
             {
                 // The panel is created on demand under the canvas that belongs to the current
                 // scene. If that canvas is missing, Instance stays null.
-                if (ZFTools.IsCurrentScene(1))
+                if (ZFTools.IsCurrentScene(MainScenceType.Design))
                 {
                     if (GameObject.Find("PCCanvas") != null)
                         instance = Instantiate(Resources.Load<GameObject>("PC/3D/ChangePotoPanel"), GameObject.Find("PCCanvas").transform).GetComponent<ChangePhotoPanel>();
@@ -53,18 +53,18 @@ public class ChangePhotoPanel : MonoBehaviour
 
     private string smallurl;
     private int Solutionid;
-    private bool IsChanged, IsShareBtn,IsDowloadBtn,IsIn3d;
+    private bool IsChanged, IsShareBtn,IsDownloadBtn,IsIn3d;
 
     private Material ChangeMat
     {
         get
         {
-            Processmat = CheckShaderAndCreateMaterial(ProcessShader, Processmat);
-            return Processmat;
+            processMaterial = CheckShaderAndCreateMaterial(ProcessShader, processMaterial);
+            return processMaterial;
         }
     }
 
-    private Material Processmat;
+    private Material processMaterial;
 
     private Vector2 maxVec = new Vector2(1268, 858);
 
@@ -239,7 +239,7 @@ public class ChangePhotoPanel : MonoBehaviour
         }
         // When the image has been edited, the download waits until the save finishes. The flag is
         // consumed in LoadPictureTexture after the saved image has been reloaded from the server.
-        IsDowloadBtn = true;
+        IsDownloadBtn = true;
         ConfirmBtn.onClick.Invoke();
     }
 
@@ -338,7 +338,7 @@ public class ChangePhotoPanel : MonoBehaviour
         {
             // A failed save consumes the share and download requests too.
             IsShareBtn = false;
-            IsDowloadBtn = false;
+            IsDownloadBtn = false;
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("保存失败"), 2.5f);
         }
         // The temporary JPG files are deleted whether the save succeeded or failed.
@@ -520,7 +520,7 @@ public class ChangePhotoPanel : MonoBehaviour
         {
             // Each processed result goes through the ChangeMat material and then replaces the
             // displayed texture, so Photo shows the processed image rather than the original.
-            RenderTexture rt = RenderTexture.GetTemporary(RTpic[0].width, RTpic[0].height, (int)(24));
+            RenderTexture rt = RenderTexture.GetTemporary(RTpic[0].width, RTpic[0].height, 24);
             Graphics.Blit(RTpic[0], rt, ChangeMat);
             RTs.Add(rt);
             Photo.texture = rt;
@@ -658,9 +658,9 @@ public class ChangePhotoPanel : MonoBehaviour
                 SaturabilitySlider.enabled = true;
                 GradationSlider.enabled = true;
                 DownloadBtn.enabled = true;
-                if (IsDowloadBtn)
+                if (IsDownloadBtn)
                 {
-                    IsDowloadBtn = false;
+                    IsDownloadBtn = false;
                     SelectPicturePanel.Instance.SaveProject(PhotoTexture as Texture2D);
                 }
                 ZFTools.CloseLoadingPanel();
@@ -669,10 +669,10 @@ public class ChangePhotoPanel : MonoBehaviour
             {
                 string str = "图片加载失败,请重试";
                 PCController.pcController.showAlertMessage(str, 3);
-                PCExampleClass excep = new PCExampleClass();
+                PCExampleClass example = new PCExampleClass();
                 str = str + " ChangePhotoPanel - LoadPictureTexture - url: " + url;
                 str = str + " UnityWebRequest error: " + request.error;
-                excep.UploadAppDiagnosisForError(str);
+                example.UploadAppDiagnosisForError(str);
             }
             request.Dispose();
         }
@@ -682,9 +682,9 @@ public class ChangePhotoPanel : MonoBehaviour
             yield return null;
             string str = "图片加载失败,请重试";      
             PCController.pcController.showAlertMessage(str, 3);
-            PCExampleClass excep = new PCExampleClass();
+            PCExampleClass example = new PCExampleClass();
             str = str + " PC ERROR - ChangePhotoPanel - LoadPictureTexture - url: " + url;
-            excep.UploadAppDiagnosisForError(str);
+            example.UploadAppDiagnosisForError(str);
         }
     }
 
@@ -726,10 +726,10 @@ public class ChangePhotoPanel : MonoBehaviour
         {
             string str = "图片加载失败,请重试";
             PCController.pcController.showAlertMessage(str, 3);
-            PCExampleClass excep = new PCExampleClass();
+            PCExampleClass example = new PCExampleClass();
             str = str + " ChangePhotoPanel - LoadResetPictureTexture - url: " + url;
             str = str + " UnityWebRequest error: " + request.error;
-            excep.UploadAppDiagnosisForError(str);
+            example.UploadAppDiagnosisForError(str);
         }
         request.Dispose();
     }
