@@ -229,7 +229,7 @@ public class ChangePhotoPanel : MonoBehaviour
         {
             if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WebGLPlayer)
             {
-                SelectPicturePanel.Instance.SaveProject(PhotoTexture as Texture2D);
+                SelectPicturePanel.Instance.SavePicture(PhotoTexture as Texture2D);
             }
             else
             {
@@ -661,7 +661,7 @@ public class ChangePhotoPanel : MonoBehaviour
                 if (IsDownloadBtn)
                 {
                     IsDownloadBtn = false;
-                    SelectPicturePanel.Instance.SaveProject(PhotoTexture as Texture2D);
+                    SelectPicturePanel.Instance.SavePicture(PhotoTexture as Texture2D);
                 }
                 ZFTools.CloseLoadingPanel();
             }

@@ -29,7 +29,7 @@ public class SelectPicturePanel : MonoBehaviour
     /// <summary>
     /// 把图片存为 JPG，返回保存的路径
     /// </summary>
-    public string SaveProject(Texture2D texture)
+    public string SavePicture(Texture2D texture)
     {
         string folder = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
         if (string.IsNullOrEmpty(folder))
