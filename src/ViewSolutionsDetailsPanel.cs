@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public class ViewSolutionsDetailsPanel : UIView
 {
     public List<BuildingImages> imagesList = new List<BuildingImages>();
-    private Dictionary<string, Texture2D> insetsTextureList = new Dictionary<string, Texture2D>();
+    private Dictionary<string, Texture2D> imageTextures = new Dictionary<string, Texture2D>();
     private int timeRemaining = 10;
 
     public Button closeBtn;
@@ -99,8 +99,8 @@ public class ViewSolutionsDetailsPanel : UIView
 
                 if (imagesList.Count > 0)
                 {
-                    if (imagesList.Count > value && (insetsTextureList.ContainsKey(imagesList[value].ImageURL)
-                        || insetsTextureList.ContainsKey(imagesList[value].SmallImageURL)))
+                    if (imagesList.Count > value && (imageTextures.ContainsKey(imagesList[value].ImageURL)
+                        || imageTextures.ContainsKey(imagesList[value].SmallImageURL)))
                     {
                         if(!string.IsNullOrEmpty(ShareMethods.returnLightPackageStringByID(imagesList[value].RenderLightPackage)))
                         {
@@ -117,7 +117,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         typeText.text = typestr;
                         if (imagesList[value].Type == 3 || imagesList[value].Type == 5)
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && insetsTextureList[imagesList[value].SmallImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && imageTextures[imagesList[value].SmallImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -128,7 +128,7 @@ public class ViewSolutionsDetailsPanel : UIView
 
                             if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL))
                             {
-                                solutionImage.texture = insetsTextureList[imagesList[value].SmallImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].SmallImageURL];
                                 ShowPanoBtn.onClick.RemoveAllListeners();
                                 ShowPanoBtn.gameObject.SetActive(false);
                                 ShowPannoText.text = "";
@@ -162,7 +162,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         }
                         else if (imagesList[value].Type == 7 || imagesList[value].Type == 8 || imagesList[value].Type == 9)
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && insetsTextureList[imagesList[value].SmallImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && imageTextures[imagesList[value].SmallImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -174,7 +174,7 @@ public class ViewSolutionsDetailsPanel : UIView
                             if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL))
                             {
                                 ShowPanoBtn.onClick.RemoveAllListeners();
-                                solutionImage.texture = insetsTextureList[imagesList[value].SmallImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].SmallImageURL];
                                 ShowPanoBtn.gameObject.SetActive(true);
                                 ShowPanoImage.sprite = videoBtnSprite;
                                 ShowPannoText.text = "";
@@ -187,7 +187,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].ImageURL) && insetsTextureList[imagesList[value].ImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].ImageURL) && imageTextures[imagesList[value].ImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -197,7 +197,7 @@ public class ViewSolutionsDetailsPanel : UIView
                             }
                             if (!string.IsNullOrEmpty(imagesList[value].ImageURL))
                             {
-                                solutionImage.texture = insetsTextureList[imagesList[value].ImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].ImageURL];
                                 ShowPanoBtn.onClick.RemoveAllListeners();
                                 ShowPanoBtn.gameObject.SetActive(false);
                                 ShowPannoText.text = "";
@@ -411,7 +411,7 @@ public class ViewSolutionsDetailsPanel : UIView
         {
             if (pageIndex <= imagesList.Count - 1)
             {
-                if (insetsTextureList[imagesList[pageIndex].ImageURL] != null)
+                if (imageTextures[imagesList[pageIndex].ImageURL] != null)
                 {
                     ChangePhotoBigShowPanel.Instance.ShowImage(null, imagesList[pageIndex].Type, imagesList[pageIndex].ImageURL, solutionID.ToString());
                 }
@@ -424,7 +424,7 @@ public class ViewSolutionsDetailsPanel : UIView
         {
             if (pageIndex <= imagesList.Count - 1)
             {
-                if (insetsTextureList[imagesList[pageIndex].ImageURL] != null)
+                if (imageTextures[imagesList[pageIndex].ImageURL] != null)
                 {
                     ChangePhotoBigShowPanel.Instance.ShowImage(null, imagesList[pageIndex].Type, imagesList[pageIndex].ImageURL, solutionID.ToString());
                 }
@@ -604,10 +604,10 @@ public class ViewSolutionsDetailsPanel : UIView
                     imagesList.Add(item);
 
                     //添加placeholder
-                    if (!insetsTextureList.ContainsKey(item.SmallImageURL))
-                        insetsTextureList.Add(item.SmallImageURL, null);
-                    if (!insetsTextureList.ContainsKey(item.ImageURL))
-                        insetsTextureList.Add(item.ImageURL, null); //预览大图
+                    if (!imageTextures.ContainsKey(item.SmallImageURL))
+                        imageTextures.Add(item.SmallImageURL, null);
+                    if (!imageTextures.ContainsKey(item.ImageURL))
+                        imageTextures.Add(item.ImageURL, null); //预览大图
                 }
             }
             PageCount = imagesList.Count;
@@ -681,13 +681,13 @@ public class ViewSolutionsDetailsPanel : UIView
                 Texture2D texture = DownloadHandlerTexture.GetContent(www);
                 var newSizeTexture = ZFTools.SetTextureUseMipMap(texture);
 
-                if (insetsTextureList.ContainsKey(url) && insetsTextureList[url] == null)
+                if (imageTextures.ContainsKey(url) && imageTextures[url] == null)
                 {
-                    insetsTextureList[url] = newSizeTexture;
+                    imageTextures[url] = newSizeTexture;
                 }
 
-                if ((insetsTextureList.ContainsKey(imagesList[PageIndex].ImageURL) && insetsTextureList[imagesList[PageIndex].ImageURL] != null && TempIndex == PageIndex)
-                    || (insetsTextureList.ContainsKey(imagesList[PageIndex].SmallImageURL) && insetsTextureList[imagesList[PageIndex].SmallImageURL] != null && TempIndex == PageIndex))
+                if ((imageTextures.ContainsKey(imagesList[PageIndex].ImageURL) && imageTextures[imagesList[PageIndex].ImageURL] != null && TempIndex == PageIndex)
+                    || (imageTextures.ContainsKey(imagesList[PageIndex].SmallImageURL) && imageTextures[imagesList[PageIndex].SmallImageURL] != null && TempIndex == PageIndex))
                     PageIndex = TempIndex;
 
                 //储存为文档
@@ -950,9 +950,9 @@ public class ViewSolutionsDetailsPanel : UIView
 
     public void CloseWithActive()
     {
-        if (insetsTextureList.Count > 0 && insetsTextureList != null)
+        if (imageTextures.Count > 0 && imageTextures != null)
         {
-            insetsTextureList.Clear();
+            imageTextures.Clear();
         }
 
         if (loadedSmallImage.Count > 0)
