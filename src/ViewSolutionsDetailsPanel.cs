@@ -12,8 +12,8 @@ using UnityEngine.UI;
 public class ViewSolutionsDetailsPanel : UIView
 {
     public List<BuildingImages> imagesList = new List<BuildingImages>();
-    private Dictionary<string, Texture2D> insetsTextureList = new Dictionary<string, Texture2D>();
-    private int timeRemaing = 10;
+    private Dictionary<string, Texture2D> imageTextures = new Dictionary<string, Texture2D>();
+    private int timeRemaining = 10;
 
     public Button closeBtn;
     public Button favrioutnBtn;
@@ -99,8 +99,8 @@ public class ViewSolutionsDetailsPanel : UIView
 
                 if (imagesList.Count > 0)
                 {
-                    if (imagesList.Count > value && (insetsTextureList.ContainsKey(imagesList[value].ImageURL)
-                        || insetsTextureList.ContainsKey(imagesList[value].SmallImageURL)))
+                    if (imagesList.Count > value && (imageTextures.ContainsKey(imagesList[value].ImageURL)
+                        || imageTextures.ContainsKey(imagesList[value].SmallImageURL)))
                     {
                         if(!string.IsNullOrEmpty(ShareMethods.returnLightPackageStringByID(imagesList[value].RenderLightPackage)))
                         {
@@ -117,7 +117,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         typeText.text = typestr;
                         if (imagesList[value].Type == 3 || imagesList[value].Type == 5)
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && insetsTextureList[imagesList[value].SmallImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && imageTextures[imagesList[value].SmallImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -128,7 +128,7 @@ public class ViewSolutionsDetailsPanel : UIView
 
                             if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL))
                             {
-                                solutionImage.texture = insetsTextureList[imagesList[value].SmallImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].SmallImageURL];
                                 ShowPanoBtn.onClick.RemoveAllListeners();
                                 ShowPanoBtn.gameObject.SetActive(false);
                                 ShowPannoText.text = "";
@@ -162,7 +162,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         }
                         else if (imagesList[value].Type == 7 || imagesList[value].Type == 8 || imagesList[value].Type == 9)
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && insetsTextureList[imagesList[value].SmallImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL) && imageTextures[imagesList[value].SmallImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -174,7 +174,7 @@ public class ViewSolutionsDetailsPanel : UIView
                             if (!string.IsNullOrEmpty(imagesList[value].SmallImageURL))
                             {
                                 ShowPanoBtn.onClick.RemoveAllListeners();
-                                solutionImage.texture = insetsTextureList[imagesList[value].SmallImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].SmallImageURL];
                                 ShowPanoBtn.gameObject.SetActive(true);
                                 ShowPanoImage.sprite = videoBtnSprite;
                                 ShowPannoText.text = "";
@@ -187,7 +187,7 @@ public class ViewSolutionsDetailsPanel : UIView
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(imagesList[value].ImageURL) && insetsTextureList[imagesList[value].ImageURL] == null)
+                            if (!string.IsNullOrEmpty(imagesList[value].ImageURL) && imageTextures[imagesList[value].ImageURL] == null)
                             {
                                 mask.SetActive(true);
                             }
@@ -197,7 +197,7 @@ public class ViewSolutionsDetailsPanel : UIView
                             }
                             if (!string.IsNullOrEmpty(imagesList[value].ImageURL))
                             {
-                                solutionImage.texture = insetsTextureList[imagesList[value].ImageURL];
+                                solutionImage.texture = imageTextures[imagesList[value].ImageURL];
                                 ShowPanoBtn.onClick.RemoveAllListeners();
                                 ShowPanoBtn.gameObject.SetActive(false);
                                 ShowPannoText.text = "";
@@ -210,7 +210,6 @@ public class ViewSolutionsDetailsPanel : UIView
                         var rect = solutionImage.transform.GetComponent<RectTransform>();
                         if (solutionImage.texture != null)
                         {
-                            var t = rect.rect.height;
                             if (solutionImage.texture.width > solutionImage.texture.height)
                             {
                                 rect.sizeDelta = new Vector2(maxVec.x, solutionImage.texture.height * (maxVec.x / solutionImage.texture.width));
@@ -412,7 +411,7 @@ public class ViewSolutionsDetailsPanel : UIView
         {
             if (pageIndex <= imagesList.Count - 1)
             {
-                if (insetsTextureList[imagesList[pageIndex].ImageURL] != null)
+                if (imageTextures[imagesList[pageIndex].ImageURL] != null)
                 {
                     ChangePhotoBigShowPanel.Instance.ShowImage(null, imagesList[pageIndex].Type, imagesList[pageIndex].ImageURL, solutionID.ToString());
                 }
@@ -425,7 +424,7 @@ public class ViewSolutionsDetailsPanel : UIView
         {
             if (pageIndex <= imagesList.Count - 1)
             {
-                if (insetsTextureList[imagesList[pageIndex].ImageURL] != null)
+                if (imageTextures[imagesList[pageIndex].ImageURL] != null)
                 {
                     ChangePhotoBigShowPanel.Instance.ShowImage(null, imagesList[pageIndex].Type, imagesList[pageIndex].ImageURL, solutionID.ToString());
                 }
@@ -560,13 +559,13 @@ public class ViewSolutionsDetailsPanel : UIView
             if (ZFTools.IsVip == false && ZFTools.PersonIdentity != CustomerIdentity.YeZhu)
             {
                 TimeRemaingTip.gameObject.SetActive(true);
-                timeRemaing = result.TimeRemaining;
-                if (timeRemaing > 0)
+                timeRemaining = result.TimeRemaining;
+                if (timeRemaining > 0)
                 {
                     if (CSencesController.curLanguageStr == "en") //体验剩余   天，到期后将无法操作该方案，请尽快升级→
-                        TimeRemaingText.text = timeRemaing.ToString() + MultilingualController.GetLocalizationStringByKey("体验剩余") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
+                        TimeRemaingText.text = timeRemaining.ToString() + MultilingualController.GetLocalizationStringByKey("体验剩余") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
                     else
-                        TimeRemaingText.text = MultilingualController.GetLocalizationStringByKey("体验剩余") + " " + timeRemaing.ToString() + " " + MultilingualController.GetLocalizationStringByKey("天") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
+                        TimeRemaingText.text = MultilingualController.GetLocalizationStringByKey("体验剩余") + " " + timeRemaining.ToString() + " " + MultilingualController.GetLocalizationStringByKey("天") + "，" + MultilingualController.GetLocalizationStringByKey("到期后将无法操作该方案，请尽快升级→");
                 }
                 else
                 {
@@ -605,10 +604,10 @@ public class ViewSolutionsDetailsPanel : UIView
                     imagesList.Add(item);
 
                     //添加placeholder
-                    if (!insetsTextureList.ContainsKey(item.SmallImageURL))
-                        insetsTextureList.Add(item.SmallImageURL, null);
-                    if (!insetsTextureList.ContainsKey(item.ImageURL))
-                        insetsTextureList.Add(item.ImageURL, null); //预览大图
+                    if (!imageTextures.ContainsKey(item.SmallImageURL))
+                        imageTextures.Add(item.SmallImageURL, null);
+                    if (!imageTextures.ContainsKey(item.ImageURL))
+                        imageTextures.Add(item.ImageURL, null); //预览大图
                 }
             }
             PageCount = imagesList.Count;
@@ -650,28 +649,28 @@ public class ViewSolutionsDetailsPanel : UIView
     /// </summary>
     /// <param name="str"></param>
     /// <returns></returns>
-    IEnumerator GetSmallTextrue(string str)
+    IEnumerator GetSmallTexture(string url)
     {
         //缩略图为空的时候
         //使用 afterSavePath
         //如果选择不成功使用远端
-        string afterSavePath = ShareMethods.ReturnPanoramaChoosePath(str, solutionID.ToString());
+        string afterSavePath = ShareMethods.ReturnPanoramaChoosePath(url, solutionID.ToString());
 
-        string UseUrl = str;
+        string useUrl = url;
 
         bool isNeedSave = false;
 
         // 3DAssets/ChoosePicture/SolutionGUID/Panoramagram/12341234.png
-        if (new System.IO.FileInfo(afterSavePath.Replace("file://", "")).Exists && str.ToLower().Contains("_auto.") == false)
+        if (new System.IO.FileInfo(afterSavePath.Replace("file://", "")).Exists && url.ToLower().Contains("_auto.") == false)
         {
-            UseUrl = afterSavePath;
+            useUrl = afterSavePath;
         }
         else
         {
             isNeedSave = true;
         }
 
-        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(UseUrl))
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(useUrl))
         {
             yield return www.SendWebRequest();
 
@@ -679,33 +678,33 @@ public class ViewSolutionsDetailsPanel : UIView
                 Debug.Log(www.error);
             else
             {
-                Texture2D t = DownloadHandlerTexture.GetContent(www);
-                var newSizeTexture = ZFTools.SetTextureUseMipMap(t);
+                Texture2D texture = DownloadHandlerTexture.GetContent(www);
+                var newSizeTexture = ZFTools.SetTextureUseMipMap(texture);
 
-                if (insetsTextureList.ContainsKey(str) && insetsTextureList[str] == null)
+                if (imageTextures.ContainsKey(url) && imageTextures[url] == null)
                 {
-                    insetsTextureList[str] = newSizeTexture;
+                    imageTextures[url] = newSizeTexture;
                 }
 
-                if ((insetsTextureList.ContainsKey(imagesList[PageIndex].ImageURL) && insetsTextureList[imagesList[PageIndex].ImageURL] != null && TempIndex == PageIndex)
-                    || (insetsTextureList.ContainsKey(imagesList[PageIndex].SmallImageURL) && insetsTextureList[imagesList[PageIndex].SmallImageURL] != null && TempIndex == PageIndex))
+                if ((imageTextures.ContainsKey(imagesList[PageIndex].ImageURL) && imageTextures[imagesList[PageIndex].ImageURL] != null && TempIndex == PageIndex)
+                    || (imageTextures.ContainsKey(imagesList[PageIndex].SmallImageURL) && imageTextures[imagesList[PageIndex].SmallImageURL] != null && TempIndex == PageIndex))
                     PageIndex = TempIndex;
 
                 //储存为文档
                 if (isNeedSave)
                 {
                     byte[] bytes;
-                    if (str.ToLower().EndsWith(".png"))
+                    if (url.ToLower().EndsWith(".png"))
                     {
-                        bytes = t.EncodeToPNG();
+                        bytes = texture.EncodeToPNG();
                     }
-                    else if (str.ToLower().EndsWith(".tga"))
+                    else if (url.ToLower().EndsWith(".tga"))
                     {
-                        bytes = t.EncodeToTGA();
+                        bytes = texture.EncodeToTGA();
                     }
                     else
                     {
-                        bytes = t.EncodeToJPG(100);
+                        bytes = texture.EncodeToJPG(100);
                     }
                     try
                     {
@@ -751,19 +750,19 @@ public class ViewSolutionsDetailsPanel : UIView
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].SmallImageURL))
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].SmallImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].SmallImageURL));
                 }
                 else if (imagesList[i].Type == 7 || imagesList[i].Type == 8 || imagesList[i].Type == 9)
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].SmallImageURL))
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].SmallImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].SmallImageURL));
                 }
                 else
                 {
                     if (!string.IsNullOrEmpty(imagesList[i].ImageURL)){
                         if (gameObject.activeSelf)
-                            StartCoroutine(GetSmallTextrue(imagesList[i].ImageURL));
+                            StartCoroutine(GetSmallTexture(imagesList[i].ImageURL));
                     }
                 }
                     
@@ -807,8 +806,7 @@ public class ViewSolutionsDetailsPanel : UIView
                     if (Result.Products[i].Product.DefaultFinallyPrice > 0)
                     {
                         var currency_symbol = MultilingualController.GetLocalizationStringByKey("¥");
-                        double d = Result.Products[i].Product.DefaultFinallyPrice;
-                        var priceStr = d.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
+                        var priceStr = Result.Products[i].Product.DefaultFinallyPrice.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
                         int dotIndex = priceStr.IndexOf(".");
                         var intPart = priceStr.Substring(0, dotIndex);
                         var decimalPart = priceStr.Substring(dotIndex);
@@ -952,9 +950,9 @@ public class ViewSolutionsDetailsPanel : UIView
 
     public void CloseWithActive()
     {
-        if (insetsTextureList.Count > 0 && insetsTextureList != null)
+        if (imageTextures.Count > 0 && imageTextures != null)
         {
-            insetsTextureList.Clear();
+            imageTextures.Clear();
         }
 
         if (loadedSmallImage.Count > 0)
@@ -995,21 +993,21 @@ public class ViewSolutionsDetailsPanel : UIView
 
         for (int i = _nodeList.Count; i < count; i++)
         {
-            var Fur = Instantiate(furPrefab);
+            var furItem = Instantiate(furPrefab);
 
-            Fur.name = i.ToString();
-            Fur.transform.SetParent(parent);
-            Fur.transform.localEulerAngles = Vector3.zero;
-            Fur.transform.localScale = Vector3.one;
-            var fur = new ProductNode();
-            fur.item = Fur;
-            fur.DetailBtn = Fur.transform.GetComponent<Button>();
-            fur.topText = Fur.transform.Find("TitleText").GetComponent<Text>();
-            fur.infoText = Fur.transform.Find("BrandText").GetComponent<Text>();
-            fur.PriceText = Fur.transform.Find("PriceText").GetComponent<Text>();
-            fur.image = Fur.transform.Find("Mask").GetChild(0).GetComponent<Image>();
+            furItem.name = i.ToString();
+            furItem.transform.SetParent(parent);
+            furItem.transform.localEulerAngles = Vector3.zero;
+            furItem.transform.localScale = Vector3.one;
+            var node = new ProductNode();
+            node.item = furItem;
+            node.DetailBtn = furItem.transform.GetComponent<Button>();
+            node.topText = furItem.transform.Find("TitleText").GetComponent<Text>();
+            node.infoText = furItem.transform.Find("BrandText").GetComponent<Text>();
+            node.PriceText = furItem.transform.Find("PriceText").GetComponent<Text>();
+            node.image = furItem.transform.Find("Mask").GetChild(0).GetComponent<Image>();
 
-            _nodeList.Add(fur);
+            _nodeList.Add(node);
         }
 
         for (int i = 0; i < _nodeList.Count; i++)
