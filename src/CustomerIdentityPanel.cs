@@ -79,10 +79,10 @@ public class CustomerIdentityPanel : UIView
 
             // Runs after the server replies, when the panel may already be closed or destroyed,
             // hence the null and activeSelf checks below.
-            void CallBackPersonHandle(bool n, defaultAddData data)
+            void CallBackPersonHandle(bool isSuccess, defaultAddData data)
             {
                 ZFTools.CloseLoadingPanel();
-                if (n && data.IsOperationSuccess)
+                if (isSuccess && data.IsOperationSuccess)
                 {
                     if (this != null && this.gameObject != null && this.gameObject.activeSelf)
                     {

@@ -71,9 +71,9 @@ public class DeleteSeriesProductPanel : UIView
             // isSeries is true only when ShowProducts received product data, meaning a single
             // series is being cleared.
             string alertMessage = isSeries ? MultilingualController.GetLocalizationStringByKey("清空后将无法恢复，您确定要清空该系列下的所有产品？") : MultilingualController.GetLocalizationStringByKey("清空后将无法恢复，您确定要清空该品牌下的所有系列和产品？"); ;
-            GlobalAlterPanel.Instance.Open(alertMessage, MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("确定"), MultilingualController.GetLocalizationStringByKey("全部清空"), (bool n) =>
+            GlobalAlterPanel.Instance.Open(alertMessage, MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("确定"), MultilingualController.GetLocalizationStringByKey("全部清空"), (bool isConfirm) =>
             {
-                if (n)
+                if (isConfirm)
                 {
                     List<int> serieIDList = new List<int>();
                     // Keys must be boxed ints; any other key type makes the foreach cast throw.
@@ -93,12 +93,12 @@ public class DeleteSeriesProductPanel : UIView
     /// <summary>
     /// 清除产品回调
     /// </summary>
-    /// <param name="isSuceess"></param>
+    /// <param name="isSuccess"></param>
     /// <param name="data"></param>
-    public void ClearProductCallback(bool isSuceess, defaultData data)
+    public void ClearProductCallback(bool isSuccess, defaultData data)
     {
         ZFTools.CloseLoadingPanel();
-        if (isSuceess && data.IsOperationSuccess)
+        if (isSuccess && data.IsOperationSuccess)
         {
             ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("删除成功"));
             // The callback runs before Close, because Close sets it to null.
@@ -139,24 +139,24 @@ public class DeleteSeriesProductPanel : UIView
             {
                 serieIDList.Add(SeriesId);
             }
-            PCController.pcController.personGetAllCustomerProduceBySeriesIDs(ZFTools.GetCustomerID(), serieIDList, getProuctsCallback);
+            PCController.pcController.personGetAllCustomerProduceBySeriesIDs(ZFTools.GetCustomerID(), serieIDList, getProductsCallback);
         }
         else
         {
             isSeries = true;
-            getProuctsCallback(true, data);
+            getProductsCallback(true, data);
         }
     }
 
     /// <summary>
     /// 获取产品回调
     /// </summary>
-    /// <param name="isSuceess"></param>
+    /// <param name="isSuccess"></param>
     /// <param name="data"></param>
-    private void getProuctsCallback(bool isSuceess, ProductSummariesReponseData data)
+    private void getProductsCallback(bool isSuccess, ProductSummariesReponseData data)
     {
         ZFTools.CloseLoadingPanel();
-        if (isSuceess && data.IsOperationSuccess && data.Result != null)
+        if (isSuccess && data.IsOperationSuccess && data.Result != null)
         {
             // One series block is made per key, even when none of its products match, so empty
             // series still show their title.
@@ -173,15 +173,15 @@ public class DeleteSeriesProductPanel : UIView
                 {
                     // If the prefab has no GridLayoutGroup, GetComponentInChildren returns null
                     // and .transform throws before the null check.
-                    Transform sContent = item.GetComponentInChildren<GridLayoutGroup>().transform;
-                    if (sContent != null)
+                    Transform productContent = item.GetComponentInChildren<GridLayoutGroup>().transform;
+                    if (productContent != null)
                     {
                         foreach (ProductSummariesData product in data.Result.Products)
                         {
                             if (product.SeriesID == SeriesID)
                             {
-                                GameObject gameobj = GameObject.Instantiate(ProductPrefab, sContent);
-                                Image img = gameobj.GetComponentInChildren<Image>();
+                                GameObject productNode = GameObject.Instantiate(ProductPrefab, productContent);
+                                Image img = productNode.GetComponentInChildren<Image>();
 
                                 // Each image loads in its own coroutine; Close stops them all so
                                 // none writes to a destroyed Image.
@@ -213,22 +213,22 @@ public class DeleteSeriesProductPanel : UIView
 
         if (request.result == UnityWebRequest.Result.Success)
         {
-            Texture2D t = DownloadHandlerTexture.GetContent(request);
+            Texture2D texture = DownloadHandlerTexture.GetContent(request);
 
             if (img != null)
             {
                 // The sprite covers the whole texture with a centred pivot.
-                img.sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+                img.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 RectTransform rect = img.transform.GetComponent<RectTransform>();
                 // The image is fitted into maxVec (200x150) keeping aspect; a 400x100 texture
                 // becomes 200x50, a 100x300 one becomes 50x150.
-                if (t.width > t.height)
+                if (texture.width > texture.height)
                 {
-                    rect.sizeDelta = new Vector2(maxVec.x, t.height * maxVec.x / t.width);
+                    rect.sizeDelta = new Vector2(maxVec.x, texture.height * maxVec.x / texture.width);
                 }
                 else
                 {
-                    rect.sizeDelta = new Vector2(t.width * maxVec.y / t.height, maxVec.y);
+                    rect.sizeDelta = new Vector2(texture.width * maxVec.y / texture.height, maxVec.y);
                 }
             }
         }

@@ -108,7 +108,7 @@ public class DeviceManagePanel : UIView
             string.Format(MultilingualController.getMultilingualByKey("2.手机可绑定{0}台设备; iPad可绑定{1}台设备;电脑端可绑定{2}台设备;web端可绑定{3}台设备"), PhoneBindDeviceMaxNum, PadBindDeviceMaxNum, PCBindDeviceMaxNum, WebBindDeviceMaxNum) + "\n"
             + string.Format(MultilingualController.getMultilingualByKey("3.每年支持最多解绑{0}次，次年1月1日起重新计算"), UnbindingMaxNum) + "\n"
             + string.Format(MultilingualController.getMultilingualByKey("设备登录规则详细4"));
-            GlobalAlterPanel.Instance.Open(alertStr, "", MultilingualController.getMultilingualByKey("确定"), MultilingualController.getMultilingualByKey("设备登录规则"), (bool n) =>
+            GlobalAlterPanel.Instance.Open(alertStr, "", MultilingualController.getMultilingualByKey("确定"), MultilingualController.getMultilingualByKey("设备登录规则"), (bool isConfirm) =>
             {
 
             });
@@ -145,11 +145,11 @@ public class DeviceManagePanel : UIView
     /// <summary>
     /// 设备列表回调
     /// </summary>
-    /// <param name="isSuceess"></param>
+    /// <param name="isSuccess"></param>
     /// <param name="data"></param>
-    private void DeviceListCallback(bool isSuceess, GetAllBindDeviceListReponseData data)
+    private void DeviceListCallback(bool isSuccess, GetAllBindDeviceListReponseData data)
     {
-        if (isSuceess && data.IsOperationSuccess && data.Result != null)
+        if (isSuccess && data.IsOperationSuccess && data.Result != null)
         {
             WebBindDeviceMaxNum = data.Result.WebBindDeviceMaxNum;
             PCBindDeviceMaxNum = data.Result.PCBindDeviceMaxNum;
@@ -222,9 +222,9 @@ public class DeviceManagePanel : UIView
                                     // calling the unbind request.
                                     if (ZFTools.GetDeviceID() == node_data.DeviceID)
                                     {
-                                        GlobalAlterPanel.Instance.Open(MultilingualController.getMultilingualByKey("移除本机后，本账号将自动下线，本次移除操作，将消耗一次解绑次数"), MultilingualController.getMultilingualByKey("取消"), MultilingualController.getMultilingualByKey("解绑本机"), MultilingualController.getMultilingualByKey("移除本机"), (bool n) =>
+                                        GlobalAlterPanel.Instance.Open(MultilingualController.getMultilingualByKey("移除本机后，本账号将自动下线，本次移除操作，将消耗一次解绑次数"), MultilingualController.getMultilingualByKey("取消"), MultilingualController.getMultilingualByKey("解绑本机"), MultilingualController.getMultilingualByKey("移除本机"), (bool isConfirm) =>
                                         {
-                                            if (n)
+                                            if (isConfirm)
                                             {
                                                 PCController.pcController.PersonNewDeviceLogoff(AppIDType.YZAapp, NewDeviceLogoffCallback);
                                             }
@@ -232,9 +232,9 @@ public class DeviceManagePanel : UIView
                                     }
                                     else
                                     {
-                                        GlobalAlterPanel.Instance.Open(MultilingualController.getMultilingualByKey("移除设备后，该设备将无法继续使用喜云软件本次移除操作，将消耗一次解绑次数"), MultilingualController.getMultilingualByKey("取消"), MultilingualController.getMultilingualByKey("确定解绑"), MultilingualController.getMultilingualByKey("移除设备"), (bool n) =>
+                                        GlobalAlterPanel.Instance.Open(MultilingualController.getMultilingualByKey("移除设备后，该设备将无法继续使用喜云软件本次移除操作，将消耗一次解绑次数"), MultilingualController.getMultilingualByKey("取消"), MultilingualController.getMultilingualByKey("确定解绑"), MultilingualController.getMultilingualByKey("移除设备"), (bool isConfirm) =>
                                         {
-                                            if (n)
+                                            if (isConfirm)
                                             {
                                                 PCController.pcController.personUnbindingDevice(node_data.DeviceID, Unbindcallback);
                                             }
@@ -272,11 +272,11 @@ public class DeviceManagePanel : UIView
     /// <summary>
     /// 在线设备登出回调
     /// </summary>
-    /// <param name="isSuceess"></param>
+    /// <param name="isSuccess"></param>
     /// <param name="data"></param>
-    private void NewDeviceLogoffCallback(bool isSuceess, defaultAddData data)
+    private void NewDeviceLogoffCallback(bool isSuccess, defaultAddData data)
     {
-        if (isSuceess && data.IsOperationSuccess)
+        if (isSuccess && data.IsOperationSuccess)
         {
             // 当前设备登出
             ZFTools.DeleteCurSelectClientData();

@@ -42,7 +42,7 @@ public class GetPermissionCtl : MonoBehaviour, IBeginDragHandler, IDragHandler, 
     /// <summary>
     /// Gap position as a percentage of the slidable width, regenerated on every SetValue.
     /// </summary>
-    int SameValue = 50;
+    int widthRate = 50;
 
     public System.Action<bool> CompleteAction;
 
@@ -51,34 +51,34 @@ public class GetPermissionCtl : MonoBehaviour, IBeginDragHandler, IDragHandler, 
     /// empty, because Next(0, 0) returns 0 and images[0] is out of range.
     /// </summary>
     public void SetValue() {
-        System.Random ro = new System.Random();
+        System.Random random = new System.Random();
         //底图滑动条初始化
         this.DragSlider.value = 0;
         //初始化图片的坐标
-        int imageIndex = ro.Next(0, images.Count);
+        int imageIndex = random.Next(0, images.Count);
         PhotoTrans.GetComponent<Image>().sprite = images[imageIndex];
         MaskPhotoTrans.GetComponent<Image>().sprite = images[imageIndex];
 
         //生成30%-100%的空位
-        this.SameValue = ro.Next(30, 100);
+        this.widthRate = random.Next(30, 100);
         //空位纵坐标随机生成
-        int heightRate = ro.Next(0, 100);
-        // Example: SameValue 50 and heightRate 0 give x = 330 * 0.5 - 215 = -50 and y = 0 - 135 =
+        int heightRate = random.Next(0, 100);
+        // Example: widthRate 50 and heightRate 0 give x = 330 * 0.5 - 215 = -50 and y = 0 - 135 =
         // -135, so the gap stays inside the 430 x 270 image.
-        var num = new Vector3((ImageSize.x - SquareSize) * (this.SameValue / 100.0f), (ImageSize.y - SquareSize) * (heightRate / 100.0f), 0) - ImageSize / 2;
+        var gapPosition = new Vector3((ImageSize.x - SquareSize) * (this.widthRate / 100.0f), (ImageSize.y - SquareSize) * (heightRate / 100.0f), 0) - ImageSize / 2;
         //实际的空位生成
-        this.PhotoSquare.localPosition = num;
+        this.PhotoSquare.localPosition = gapPosition;
         //初始化遮罩
         this.MaskPhotoTrans.SetParent(this.MaskParent);
         // The photo copy is zeroed while it sits under MaskParent, so it lines up with the base
         // image.
         this.MaskPhotoTrans.localPosition = Vector3.zero;
-        this.MaskTrans.localPosition = num;
+        this.MaskTrans.localPosition = gapPosition;
         // Reparenting keeps the world position, so moving MaskTrans later carries the photo inside
         // the square window with it.
         this.MaskPhotoTrans.SetParent(this.MaskSquareTrans);
         // Only y is kept from the gap; the piece starts at the left edge, x = -215.
-        this.MaskTrans.localPosition = new Vector3(-ImageSize.x / 2, num.y, num.z);
+        this.MaskTrans.localPosition = new Vector3(-ImageSize.x / 2, gapPosition.y, gapPosition.z);
     }
 
     public void OnBeginDrag(PointerEventData eventData) {

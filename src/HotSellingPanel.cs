@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Paged list of hot-sale products, pageNum items per page, with a single-item layout when a page
+/// Paged list of hot-sale products, pageSize items per page, with a single-item layout when a page
 /// holds exactly one product.
 /// </summary>
 public class HotSellingPanel : UIView
@@ -23,7 +23,7 @@ public class HotSellingPanel : UIView
     /// Page size for every request and for pageCount; the first request and
     /// CreateGetProductsRequestData must use the same value.
     /// </summary>
-    private int pageNum=4;
+    private int pageSize=4;
     private int pageCount;
     
     public override void Init()
@@ -42,7 +42,7 @@ public class HotSellingPanel : UIView
             IsProductPortal = false,
             PurposeType = 1,
             PageIndex = 1,
-            PageSize = pageNum,
+            PageSize = pageSize,
             OrderByType = 2,
             isShowIn3D = false,
             IsOnlyPendingProductModelTest = false,
@@ -82,20 +82,20 @@ public class HotSellingPanel : UIView
         {
             if (resultData?.Result?.Products != null && resultData.Result.Products.Count > 0)
             {
-                // Example: RecordCount 9 with pageNum 4 gives ceil(2.25) = 3 pages.
-                pageCount = Mathf.CeilToInt(resultData.Result.RecordCount / (float)pageNum);
+                // Example: RecordCount 9 with pageSize 4 gives ceil(2.25) = 3 pages.
+                pageCount = Mathf.CeilToInt(resultData.Result.RecordCount / (float)pageSize);
                 // The pager and its page callback are set up only on page 1; later pages just
                 // refresh the pager's state.
                 if (Index==1)
                 {
                     pageController.ResetPageControllerState();
-                    pageController.RefreshPageState(pageCount, (int n) =>
+                    pageController.RefreshPageState(pageCount, (int pageIndex) =>
                     {
                         // Image loads from the previous page are stopped so they cannot write into
                         // items about to be destroyed.
                         StopAllLoadingCoroutines();
-                        Index = n;
-                        GetProductsRequestData requestData = CreateGetProductsRequestData(n);
+                        Index = pageIndex;
+                        GetProductsRequestData requestData = CreateGetProductsRequestData(pageIndex);
                         if (LoadingMask != null && !LoadingMask.activeSelf)
                         {
                             LoadingMask.SetActive(true);
@@ -141,7 +141,7 @@ public class HotSellingPanel : UIView
             IsProductPortal = false,
             PurposeType = 1,
             PageIndex =pageIndex,
-            PageSize = pageNum,
+            PageSize = pageSize,
             OrderByType = 2,
             isShowIn3D = false,
             IsOnlyPendingProductModelTest = false,

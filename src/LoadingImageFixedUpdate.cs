@@ -20,11 +20,11 @@ public class LoadingImageFixedUpdate : MonoBehaviour
 			time += Time.deltaTime;
 			// Elapsed time picks the frame. At 30 fps, 0.5 s gives frame 15, and the index wraps
 			// by the sprite count.
-			int ind = (int)(time * fps) % sprite.Length;
+			int frameIndex = (int)(time * fps) % sprite.Length;
 			
 			//修改贴图
 			if(tipImage != null)
-				tipImage.sprite = sprite[ind];
+				tipImage.sprite = sprite[frameIndex];
 		}
     }
 }

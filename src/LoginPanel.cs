@@ -47,7 +47,7 @@ public class LoginPanel : UIView
         veriCodeBtn.onClick.AddListener(() =>
         {
             // No code is sent until the phone number passes validation.
-            if (Validateion)
+            if (IsPhoneValid)
             {
                 // 先通过滑块验证，成功后才发送验证码
                 UIManger.Instance.OpenPanel<GetPermissionPanel>().CheckOpen(success =>
@@ -141,7 +141,7 @@ public class LoginPanel : UIView
             ResetInfo();
         }
     }
-    private void getCategoryConfigCallback(bool isSuceess, CategoryConfigResponseData data)
+    private void getCategoryConfigCallback(bool isSuccess, CategoryConfigResponseData data)
     {
         if (data.ActionResult.Result == "Success")
         {
@@ -189,7 +189,7 @@ public class LoginPanel : UIView
 
 
 
-    bool Validateion
+    bool IsPhoneValid
     {
         get
         {
@@ -205,7 +205,7 @@ public class LoginPanel : UIView
 
     void OnCheckPhoneNumber(string value)
     {
-        if (!Validateion)
+        if (!IsPhoneValid)
         {
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("请输入正确的手机号"), 1.5f);
         }

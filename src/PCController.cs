@@ -100,7 +100,7 @@ public partial class PCController : MonoBehaviour
                 pcController.PersonNewDeviceLogoff(AppIDType.YZAapp, NewDeviceLogoffCallback);
                 //提示框
                 GlobalAlterPanel.Instance.Open(@MultilingualController.getMultilingualByKey("您的账户在另一个电脑登录") + "\n<color=#FF0000><size=18>" + @MultilingualController.getMultilingualByKey("请勿把账号借于他人使用，避免系统判定为盗号，导致账号冻结") + "</size></color>",
-                    null, MultilingualController.GetLocalizationStringByKey("我知道了"), "", (bool n) =>
+                    null, MultilingualController.GetLocalizationStringByKey("我知道了"), "", (bool isConfirm) =>
                     {
                         showUnBindCurDeviceAlert = false;
                         backExitDesign = true;
@@ -217,9 +217,9 @@ public partial class PCController : MonoBehaviour
     /// On success, every locally stored login and client selection is cleared. On failure, only the
     /// server message is shown.
     /// </summary>
-    private void NewDeviceLogoffCallback(bool isSuceess, defaultAddData data)
+    private void NewDeviceLogoffCallback(bool isSuccess, defaultAddData data)
     {
-        if (isSuceess && data.IsOperationSuccess)
+        if (isSuccess && data.IsOperationSuccess)
         {
             ZFTools.DeleteCurSelectClientData();
             ZFTools.SetCusotmerID(0);

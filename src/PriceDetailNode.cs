@@ -40,19 +40,19 @@ public class PriceDetailNode : MonoBehaviour
         if (data == null) { return; }
 
         // 将产品的特性做分行处理，加入到界面上
-        string[] mdescription = data.Description.Split(' ');
+        string[] descriptionParts = data.Description.Split(' ');
         // The last space-separated piece is skipped, and each remaining piece is shown with
         // everything up to its first colon removed, e.g. "Color:Red" becomes "Red".
-        for (int i = 0; i < mdescription.Length - 1; i++)
+        for (int i = 0; i < descriptionParts.Length - 1; i++)
         {
-            int idx = mdescription[i].IndexOf(":");
-            string str = mdescription[i].Remove(0, idx + 1);
+            int colonIndex = descriptionParts[i].IndexOf(":");
+            string optionValue = descriptionParts[i].Remove(0, colonIndex + 1);
 
             GameObject go = Instantiate(txtPrefab);
             go.transform.SetParent(detailParent, true);
             go.gameObject.SetActive(true);
             go.transform.localScale = Vector3.one;
-            go.GetComponent<Text>().text = string.Format(" {0}", str);
+            go.GetComponent<Text>().text = string.Format(" {0}", optionValue);
             go.GetComponent<Text>().fontStyle = FontStyle.Bold;
         }
 
@@ -80,9 +80,9 @@ public class PriceDetailNode : MonoBehaviour
         set
         {
             mMaterialDesTxt.text = string.Format("{0}", value.MaterialDescription);
-            string[] tmpStr = mMaterialDesTxt.text.Split("\n"[0]);
+            string[] descriptionLines = mMaterialDesTxt.text.Split("\n"[0]);
             int allLength = 0;
-            foreach (var item in tmpStr)
+            foreach (var item in descriptionLines)
             {
                 // Each line is counted as ceil(length / 23) rows, so a 50-character line takes 3
                 // rows.

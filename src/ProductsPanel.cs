@@ -80,9 +80,9 @@ public class ProductShow3DPanel : UIView
     /// The reply may arrive after the panel has been closed or destroyed. Nothing is loaded unless
     /// the panel is still active.
     /// </summary>
-    private void DetailsCallBack(bool isSuceess, GetProductDetailsResponseData data) {
+    private void DetailsCallBack(bool isSuccess, GetProductDetailsResponseData data) {
         if (this != null && gameObject!=null && gameObject.activeSelf) {
-            if (isSuceess) {
+            if (isSuccess) {
                 if (data != null) {
                     if (data.Result != null) {
                         if (data.Result.Products != null) {
@@ -168,7 +168,7 @@ public class ProductsPanel : UIView
     public override void Init()
     {
         base.Init();
-        SingleItemTog.onValueChanged.AddListener((a) =>
+        SingleItemTog.onValueChanged.AddListener((isOn) =>
         {
             // The toggle's image and text share one color, so they always show the same selected
             // or unselected state.
@@ -176,7 +176,7 @@ public class ProductsPanel : UIView
             SingleItemTogText.color = SingleItemTog.isOn ? selectColor : unselectColor;
             if (SingleItemTog.isOn)
             {
-                HomeAnimiOpen(SingleItemPanel);
+                HomeAnimOpen(SingleItemPanel);
             }
             else
             {
@@ -184,14 +184,14 @@ public class ProductsPanel : UIView
             }
 
         });
-        HotSellingTog.onValueChanged.AddListener((a) =>
+        HotSellingTog.onValueChanged.AddListener((isOn) =>
         {
             HotSellingTogImg.color = HotSellingTog.isOn ? selectColor : unselectColor;
             HotSellingTogText.color = HotSellingTog.isOn ? selectColor : unselectColor;
 
             if (HotSellingTog.isOn)
             {
-                HomeAnimiOpen(HotSellingPanel);
+                HomeAnimOpen(HotSellingPanel);
             }
             else
             {
@@ -240,7 +240,7 @@ public class ProductsPanel : UIView
             SingleItemTog.transform.parent.gameObject.SetActive(false);
             // The single-item view is animated in explicitly here, so it appears even when its
             // toggle was already on and raised no change event.
-            HomeAnimiOpen(SingleItemPanel);
+            HomeAnimOpen(SingleItemPanel);
             SingleItemPanel.SetActive(true);
         }
     }
@@ -259,7 +259,7 @@ public class ProductsPanel : UIView
         }
     }
 
-    private void HomeAnimiOpen(GameObject obj)
+    private void HomeAnimOpen(GameObject obj)
     {
         if (!obj.activeSelf)
         {

@@ -14,7 +14,7 @@ public class ShowSingleProduct : UIView
     public Text RecordText;
     public Button ClearBtn;
 
-    private int pageNum = 10;
+    private int pageSize = 10;
     private readonly List<Coroutine> _coroutines = new List<Coroutine>();
     /// <summary>
     /// 列表中产品的系列（ID 与名称）与品牌，清除产品时用
@@ -44,7 +44,7 @@ public class ShowSingleProduct : UIView
             IsProductPortal = false,
             PurposeType = 1,
             PageIndex = pageIndex,
-            PageSize = pageNum,
+            PageSize = pageSize,
             OrderByType = 2,
             IsDescending = true,
             IsHotSale = false,
@@ -65,7 +65,7 @@ public class ShowSingleProduct : UIView
         if (pageIndex == 1)
         {
             pageController.ResetPageControllerState();
-            pageController.RefreshPageState(Mathf.CeilToInt(data.Result.RecordCount / (float)pageNum), GetProducts);
+            pageController.RefreshPageState(Mathf.CeilToInt(data.Result.RecordCount / (float)pageSize), GetProducts);
         }
         else
         {

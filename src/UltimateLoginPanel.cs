@@ -21,7 +21,7 @@ public class UltimateLoginPanel : UIView
         phoneInput.onEndEdit.AddListener(OnCheckPhoneNumber);
         veriCodeBtn.onClick.AddListener(() =>
         {
-            if (!Validateion)
+            if (!IsPhoneValid)
                 return;
             UIManger.Instance.OpenPanel<GetPermissionPanel>().CheckOpen(success =>
             {
@@ -73,7 +73,7 @@ public class UltimateLoginPanel : UIView
         }
     }
 
-    void getCategoryConfigCallback(bool isSuceess, CategoryConfigResponseData data)
+    void getCategoryConfigCallback(bool isSuccess, CategoryConfigResponseData data)
     {
         if (data.ActionResult != null && data.ActionResult.Result == "Success")
         {
@@ -108,13 +108,13 @@ public class UltimateLoginPanel : UIView
 
     void OnCheckPhoneNumber(string value)
     {
-        if (!Validateion)
+        if (!IsPhoneValid)
         {
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("手机号码格式不对，请重新输入"), 2.5F);
         }
     }
 
-    bool Validateion
+    bool IsPhoneValid
     {
         get
         {

@@ -21,9 +21,9 @@ public class UpdatePanel : UIView
     bool isForce;
 
     /// <summary>
-    /// 文件大小  字节
+    /// 文件大小（MB）
     /// </summary>
-    double M;
+    double totalMB;
 
     /// <summary> 正在下載</summary>
     public bool IsLoading;
@@ -169,8 +169,8 @@ public class UpdatePanel : UIView
 
     void TotalAction(int length)
     {
-        M = (length / 1000000.0f);
-        TotalText.text = "Total:" + string.Format("{0:N2}", M) + "Mb";
+        totalMB = (length / 1000000.0f);
+        TotalText.text = "Total:" + string.Format("{0:N2}", totalMB) + "Mb";
     }
 
     void ProgressAction(float progress)
@@ -185,20 +185,20 @@ public class UpdatePanel : UIView
         IsLoading = false;
         try
         {
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
-            p.StartInfo.FileName = path;
-            p.Start();
+            System.Diagnostics.Process installer = new System.Diagnostics.Process();
+            installer.StartInfo.FileName = path;
+            installer.Start();
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
         catch (Exception e)
         {
             string errorMsg = "自动安装更新失败";
-            PCExampleClass pcCastDeleteWeiduSynServerExample = new PCExampleClass();
+            PCExampleClass diagnosis = new PCExampleClass();
             if (!string.IsNullOrEmpty(e.Message))
             {
                 errorMsg = errorMsg + " error : " + e.Message;
             }
-            pcCastDeleteWeiduSynServerExample.UploadAppDiagnosisForError(errorMsg);
+            diagnosis.UploadAppDiagnosisForError(errorMsg);
 
             ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("自动安装更新失败,请尝试手动下载更新"));
         }
@@ -213,8 +213,8 @@ public class UpdatePanel : UIView
             if (passedTime >= fpsByDeltatime)
             {
                 passedTime = 0f;
-                double realMB = ((Curprogress - lastprogress) * 0.01) * M * 1000;
-                SpeedText.text = ((int)realMB).ToString() + "kb/s";
+                double speedKB = ((Curprogress - lastprogress) * 0.01) * totalMB * 1000;
+                SpeedText.text = ((int)speedKB).ToString() + "kb/s";
                 lastprogress = Curprogress;
             }
         }
