@@ -61,7 +61,7 @@ public partial class PCController : MonoBehaviour
     personReadReminderCallback mypersonReadReminderCallback;
     checkVersionCallback myCheckVersionCallback;
     personOMCustomerEnquiryCallback mypersonOMCustomerEnquiryCallback;
-    personGetAllBindDeviceListCallback myppersonGetAllBindDeviceListCallback;
+    personGetAllBindDeviceListCallback mypersonGetAllBindDeviceListCallback;
     personUnbindingDeviceCallback mypersonUnbindingDeviceCallback;
     persontCategoryMetaCallback mypersontCategoryMetaCallback;
     personUpdateRangeTypeCallback mypersonUpdateRangeTypeCallback;

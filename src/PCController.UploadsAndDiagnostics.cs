@@ -316,7 +316,7 @@ public partial class PCController : MonoBehaviour
 
         path = path + "RawDownload.exe";
 
-        string lastName = Path.GetExtension(localURL);
+        string extension = Path.GetExtension(localURL);
 
         string appPath = null;
 
@@ -334,7 +334,7 @@ public partial class PCController : MonoBehaviour
 
         // For archives whose extension contains "rar", the current executable name is added as a
         // second argument after a space.
-        if (lastName.Contains("rar"))
+        if (extension.Contains("rar"))
         {
             localURL = localURL + " " + Path.GetFileName(appPath);
         }
@@ -404,10 +404,10 @@ public partial class PCController : MonoBehaviour
     {
         LoadingPanel.loadingPanel.openLoading(MultilingualController.GetLocalizationStringByKey("获取账号配置,请稍候"));
         mycallAPIGetIsLogEnabledCallback = callBack;
-        UnityToService.unityToService.GetIsLogEnabled(callAPISendLogSuccessCallback, callAPISendLogFailCallback);
+        UnityToService.unityToService.GetIsLogEnabled(callAPIGetIsLogEnabledSuccessCallback, callAPIGetIsLogEnabledFailCallback);
     }
 
-    private void callAPISendLogSuccessCallback(string callBackStr, string userInfoStr = "")
+    private void callAPIGetIsLogEnabledSuccessCallback(string callBackStr, string userInfoStr = "")
     {
         // The log flag is updated only when the reply is not empty and reports success. The
         // loading panel is always closed and the caller always called back, on failure too, so the
@@ -428,7 +428,7 @@ public partial class PCController : MonoBehaviour
         }
     }
 
-    private void callAPISendLogFailCallback(string callBackStr, string userInfoStr = "")
+    private void callAPIGetIsLogEnabledFailCallback(string callBackStr, string userInfoStr = "")
     {
         LoadingPanel.loadingPanel.closeLoading();
 
@@ -588,10 +588,10 @@ public partial class PCController : MonoBehaviour
         return str;
     }
 
-    private void alertMessageCallback(bool isTrue)
+    private void alertMessageCallback(bool isConfirm)
     {
         //退出程序
-        if (isTrue == true)
+        if (isConfirm == true)
         {
             //强制关闭自动保存，准备退回登录界面
             PCController.saveStatus = 0;
@@ -689,19 +689,19 @@ public partial class PCController : MonoBehaviour
                 else
                 {
                     Texture2D texture2D = DownloadHandlerTexture.GetContent(unityWebrequest);
-                    Texture2D tempTexture2D = ZFTools.SetTextureUseMipMap(texture2D);
-                    tempTexture2D.filterMode = FilterMode.Trilinear;
+                    Texture2D mipTexture = ZFTools.SetTextureUseMipMap(texture2D);
+                    mipTexture.filterMode = FilterMode.Trilinear;
                     //没有就取消显示
                     if (image != null && image.gameObject != null && image.gameObject.activeInHierarchy)
                     {
-                        Sprite sprite = Sprite.Create(tempTexture2D, new Rect(0, 0, tempTexture2D.width, tempTexture2D.height),
+                        Sprite sprite = Sprite.Create(mipTexture, new Rect(0, 0, mipTexture.width, mipTexture.height),
                             new Vector2(0.5f, 0.5f));
                         image.sprite = sprite;
                     }
 
                     if (rawImage != null && rawImage.gameObject != null && rawImage.gameObject.activeInHierarchy)
                     {
-                        rawImage.texture = tempTexture2D;
+                        rawImage.texture = mipTexture;
                     }
 
                     //判断是否需要设置图片大小为指定大小
@@ -713,10 +713,10 @@ public partial class PCController : MonoBehaviour
                         // Landscape images keep the requested width and scale the height: for a
                         // 400x200 texture and a requested width of 100, the height becomes 100 /
                         // 400 * 200 = 50.
-                        if (tempTexture2D.width > tempTexture2D.height)
+                        if (mipTexture.width > mipTexture.height)
                         {
                             widthDelta = sizeDeltaWidth;
-                            heightDelta = sizeDeltaWidth / tempTexture2D.width * tempTexture2D.height;
+                            heightDelta = sizeDeltaWidth / mipTexture.width * mipTexture.height;
 
                             // Setting the size here is repeated after the branch, so the landscape
                             // case sets the same sizeDelta twice.
@@ -734,7 +734,7 @@ public partial class PCController : MonoBehaviour
                             // Square or portrait images keep the requested height and scale the
                             // width: for a 200x400 texture and a requested height of 100, the
                             // width becomes 100 / 400 * 200 = 50.
-                            widthDelta = sizeDeltaHeight / tempTexture2D.height * tempTexture2D.width;
+                            widthDelta = sizeDeltaHeight / mipTexture.height * mipTexture.width;
 
                             heightDelta = sizeDeltaHeight;
                         }

@@ -123,7 +123,7 @@ public partial class PCController : MonoBehaviour
 			{
 				if (item == null)
 					continue;
-				var gUID = item.gUID + "_s";
+				var thumbnailKey = item.gUID + "_s";
 				foreach (var uploadTexture in data.Result.UploadedFileUrls)
 				{
 					if (uploadTexture.Key == item.gUID && !string.IsNullOrEmpty(uploadTexture.Url))
@@ -131,7 +131,7 @@ public partial class PCController : MonoBehaviour
 						item.downLoadUrl = uploadTexture.Url;
 						item.downLoadAllUrl = uploadTexture.Url;
 					}
-					else if (uploadTexture.Key == gUID && !string.IsNullOrEmpty(uploadTexture.Url))
+					else if (uploadTexture.Key == thumbnailKey && !string.IsNullOrEmpty(uploadTexture.Url))
 					{
 						item.SmallImageUrl = uploadTexture.Url;
 					}
@@ -266,12 +266,12 @@ public partial class PCController : MonoBehaviour
 		saveHouseSolutionRequestData.Images = new List<SaveRoomRequesImagesData>();
 
 		bool hasMainPhoto = false;
-		List<string> roomGUID = new List<string>();
+		List<string> liveRoomGUIDs = new List<string>();
 		foreach (var mRoom in dto.RoomList)
 		{
 			if (mRoom != null && mRoom.DeleteStatus != 1)
 			{
-				roomGUID.Add(mRoom.gUID);
+				liveRoomGUIDs.Add(mRoom.gUID);
 			}
 		}
 		// A texture tied to a live room (not DeleteStatus 1) is skipped here because it is added
@@ -279,7 +279,7 @@ public partial class PCController : MonoBehaviour
 		// down does not mark a second main image.
 		for (int i = 0; i < dto.solutionTextures.Count; i++)
 		{
-			if (!string.IsNullOrEmpty(dto.solutionTextures[i].RoomGUID) && roomGUID.Contains(dto.solutionTextures[i].RoomGUID))
+			if (!string.IsNullOrEmpty(dto.solutionTextures[i].RoomGUID) && liveRoomGUIDs.Contains(dto.solutionTextures[i].RoomGUID))
 			{
 				if (dto.solutionTextures[i].isMainPhoto)
 				{
@@ -322,9 +322,9 @@ public partial class PCController : MonoBehaviour
 			}
 			if (!string.IsNullOrEmpty(dto.solutionTextures[i].SmallImageUrl))
 			{
-				int downLoadUrlIsNet = dto.solutionTextures[i].SmallImageUrl.ToLower().IndexOf("http");
+				int smallUrlHttpIndex = dto.solutionTextures[i].SmallImageUrl.ToLower().IndexOf("http");
 				saveRoomRequesImagesData.SmallImageFileKey = "";
-				if (downLoadUrlIsNet != 0 && !string.IsNullOrEmpty(dto.solutionTextures[i].SmallImageUrl))
+				if (smallUrlHttpIndex != 0 && !string.IsNullOrEmpty(dto.solutionTextures[i].SmallImageUrl))
 				{
 					// The thumbnail key is the gUID plus "_s". SaveSolutionCallBack looks for this
 					// same suffix to assign SmallImageUrl, so both sides must change together.
@@ -422,9 +422,9 @@ public partial class PCController : MonoBehaviour
 					}
 					if (!string.IsNullOrEmpty(itemImage.SmallImageUrl))
 					{
-						int downLoadUrlIsNet = itemImage.SmallImageUrl.ToLower().IndexOf("http");
+						int smallUrlHttpIndex = itemImage.SmallImageUrl.ToLower().IndexOf("http");
 						saveRoomRequesImagesData.SmallImageFileKey = "";
-						if (downLoadUrlIsNet != 0 && !string.IsNullOrEmpty(itemImage.SmallImageUrl))
+						if (smallUrlHttpIndex != 0 && !string.IsNullOrEmpty(itemImage.SmallImageUrl))
 						{
 							saveRoomRequesImagesData.SmallImageFileKey = itemImage.gUID + "_s";
 							saveRoomRequesImagesData.SmallImageUrl = "";
@@ -595,8 +595,8 @@ public partial class PCController : MonoBehaviour
 	{
 		if (mypersonGetIntroductionCallback != null)
 		{
-			GetIntroductionReponseData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetIntroductionReponseData>(str);
-			mypersonGetIntroductionCallback(true, personalRegisterReponseData);
+			GetIntroductionReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetIntroductionReponseData>(str);
+			mypersonGetIntroductionCallback(true, data);
 		}
 	}
 	/// <summary>
@@ -607,8 +607,8 @@ public partial class PCController : MonoBehaviour
 	{
 		if (mypersonGetIntroductionCallback != null)
 		{
-			GetIntroductionReponseData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetIntroductionReponseData>(str);
-			mypersonGetIntroductionCallback(false, personalRegisterReponseData);
+			GetIntroductionReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetIntroductionReponseData>(str);
+			mypersonGetIntroductionCallback(false, data);
 		}
 	}
 
@@ -651,9 +651,9 @@ public partial class PCController : MonoBehaviour
 	public void checkVersion(checkVersionCallback callback)
 	{
 		myCheckVersionCallback = callback;
-		UnityToService.unityToService.checkVersionService(checkVersionrSuccessCallback, checkVersionFailCallback);
+		UnityToService.unityToService.checkVersionService(checkVersionSuccessCallback, checkVersionFailCallback);
 	}
-	void checkVersionrSuccessCallback(string str, string userInfoStr = "")
+	void checkVersionSuccessCallback(string str, string userInfoStr = "")
 	{
 		if (myCheckVersionCallback != null)
 		{
@@ -683,16 +683,16 @@ public partial class PCController : MonoBehaviour
 	{
 		if (mypersonOMCustomerEnquiryCallback != null)
 		{
-			defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-			mypersonOMCustomerEnquiryCallback(true, personalRegisterReponseData);
+			defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+			mypersonOMCustomerEnquiryCallback(true, data);
 		}
 	}
 	void personOMCustomerEnquiryFailCallback(string str, string userInfoStr = "")
 	{
 		if (mypersonOMCustomerEnquiryCallback != null)
 		{
-			defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-			mypersonOMCustomerEnquiryCallback(false, personalRegisterReponseData);
+			defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+			mypersonOMCustomerEnquiryCallback(false, data);
 		}
 	}
 
@@ -701,23 +701,23 @@ public partial class PCController : MonoBehaviour
     /// </summary>
     public void personGetAllBindDeviceList(personGetAllBindDeviceListCallback callback)
     {
-        myppersonGetAllBindDeviceListCallback = callback;
+        mypersonGetAllBindDeviceListCallback = callback;
         UnityToService.unityToService.GetAllBindDeviceListService(personGetAllBindDeviceListSuccessCallback, personGetAllBindDeviceListFailCallback);
     }
     void personGetAllBindDeviceListSuccessCallback(string str, string userInfoStr = "")
     {
-        if (myppersonGetAllBindDeviceListCallback != null)
+        if (mypersonGetAllBindDeviceListCallback != null)
         {
-            GetAllBindDeviceListReponseData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllBindDeviceListReponseData>(str);
-            myppersonGetAllBindDeviceListCallback(true, personalRegisterReponseData);
+            GetAllBindDeviceListReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllBindDeviceListReponseData>(str);
+            mypersonGetAllBindDeviceListCallback(true, data);
         }
     }
     void personGetAllBindDeviceListFailCallback(string str, string userInfoStr = "")
     {
-        if (myppersonGetAllBindDeviceListCallback != null)
+        if (mypersonGetAllBindDeviceListCallback != null)
         {
-            GetAllBindDeviceListReponseData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllBindDeviceListReponseData>(str);
-            myppersonGetAllBindDeviceListCallback(false, personalRegisterReponseData);
+            GetAllBindDeviceListReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetAllBindDeviceListReponseData>(str);
+            mypersonGetAllBindDeviceListCallback(false, data);
         }
     }
 
@@ -734,16 +734,16 @@ public partial class PCController : MonoBehaviour
     {
         if (mypersonUnbindingDeviceCallback != null)
         {
-            defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUnbindingDeviceCallback(true, personalRegisterReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUnbindingDeviceCallback(true, data);
         }
     }
     void personUnbindingDeviceFailCallback(string str, string userInfoStr = "")
     {
         if (mypersonUnbindingDeviceCallback != null)
         {
-            defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUnbindingDeviceCallback(false, personalRegisterReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUnbindingDeviceCallback(false, data);
         }
     }
 
@@ -758,38 +758,38 @@ public partial class PCController : MonoBehaviour
     {
         if (mypersontCategoryMetaCallback != null)
         {
-            CategoryMetaReponseData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<CategoryMetaReponseData>(str);
-            mypersontCategoryMetaCallback(true, personalUpdateReponseData);
+            CategoryMetaReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<CategoryMetaReponseData>(str);
+            mypersontCategoryMetaCallback(true, data);
         }
     }
     void PersonalCategoryMetaFailCallback(string str, string userInfoStr = "")
     {
         if (mypersontCategoryMetaCallback != null)
         {
-            CategoryMetaReponseData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<CategoryMetaReponseData>(str);
-            mypersontCategoryMetaCallback(false, personalUpdateReponseData);
+            CategoryMetaReponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<CategoryMetaReponseData>(str);
+            mypersontCategoryMetaCallback(false, data);
         }
     }
     //更新资料喜好分类偏好
     public void personUpdateRangeType(int rangeType, personUpdateRangeTypeCallback callback)
     {
         mypersonUpdateRangeTypeCallback = callback;
-        UnityToService.unityToService.UpdateRangeTypeSerivece(rangeType, PersonaUpdateRangeTypeSuccessCallback, PersonalUpdateRangeTypeFailCallback);
+        UnityToService.unityToService.UpdateRangeTypeSerivece(rangeType, PersonalUpdateRangeTypeSuccessCallback, PersonalUpdateRangeTypeFailCallback);
     }
-    void PersonaUpdateRangeTypeSuccessCallback(string str, string userInfoStr = "")
+    void PersonalUpdateRangeTypeSuccessCallback(string str, string userInfoStr = "")
     {
         if (mypersonUpdateRangeTypeCallback != null)
         {
-            defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUpdateRangeTypeCallback(true, personalRegisterReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUpdateRangeTypeCallback(true, data);
         }
     }
     void PersonalUpdateRangeTypeFailCallback(string str, string userInfoStr = "")
     {
         if (mypersonUpdateRangeTypeCallback != null)
         {
-            defaultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUpdateRangeTypeCallback(false, personalRegisterReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUpdateRangeTypeCallback(false, data);
         }
     }
     //实时更新设计中心设置
@@ -797,22 +797,22 @@ public partial class PCController : MonoBehaviour
     public void personUpdateCustomerPreference(int DisplayLogoOnBrochure, int DisplayLogoOnDesign, int DisplayLogoOnQuotation, int dontDisplayProductPrice,personUpdateCustomerPreferenceCallback callback)
     {
         mypersonUpdateCustomerPreferenceCallback = callback;
-        UnityToService.unityToService.UpdateCustomerPreference(DisplayLogoOnBrochure, DisplayLogoOnDesign, DisplayLogoOnQuotation, dontDisplayProductPrice, PersonaUpdateCustomerPreferenceSuccessCallback, PersonalUpdateCustomerPreferenceFailCallback);
+        UnityToService.unityToService.UpdateCustomerPreference(DisplayLogoOnBrochure, DisplayLogoOnDesign, DisplayLogoOnQuotation, dontDisplayProductPrice, PersonalUpdateCustomerPreferenceSuccessCallback, PersonalUpdateCustomerPreferenceFailCallback);
     }
-    void PersonaUpdateCustomerPreferenceSuccessCallback(string str, string userInfoStr = "")
+    void PersonalUpdateCustomerPreferenceSuccessCallback(string str, string userInfoStr = "")
     {
         if (mypersonUpdateCustomerPreferenceCallback != null)
         {
-            defaultData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUpdateCustomerPreferenceCallback(true, personalUpdateReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUpdateCustomerPreferenceCallback(true, data);
         }
     }
     void PersonalUpdateCustomerPreferenceFailCallback(string str, string userInfoStr = "")
     {
         if (mypersonUpdateCustomerPreferenceCallback != null)
         {
-            defaultData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
-            mypersonUpdateCustomerPreferenceCallback(false, personalUpdateReponseData);
+            defaultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<defaultData>(str);
+            mypersonUpdateCustomerPreferenceCallback(false, data);
         }
     }
 
@@ -821,22 +821,22 @@ public partial class PCController : MonoBehaviour
     public void personGetCustomerPreference(personGetCustomerPreferenceCallback callback)
     {
         mypersonGetCustomerPreferenceCallback = callback;
-        UnityToService.unityToService.GetCustomerPreference(PersonaGetCustomerPreferenceSuccessCallback, PersonalGetCustomerPreferenceFailCallback);
+        UnityToService.unityToService.GetCustomerPreference(PersonalGetCustomerPreferenceSuccessCallback, PersonalGetCustomerPreferenceFailCallback);
     }
-    void PersonaGetCustomerPreferenceSuccessCallback(string str, string userInfoStr = "")
+    void PersonalGetCustomerPreferenceSuccessCallback(string str, string userInfoStr = "")
     {
         if (mypersonGetCustomerPreferenceCallback != null)
         {
-            GetCustomerPreferenceResponseData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetCustomerPreferenceResponseData>(str);
-            mypersonGetCustomerPreferenceCallback(true, personalUpdateReponseData);
+            GetCustomerPreferenceResponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetCustomerPreferenceResponseData>(str);
+            mypersonGetCustomerPreferenceCallback(true, data);
         }
     }
     void PersonalGetCustomerPreferenceFailCallback(string str, string userInfoStr = "")
     {
         if (mypersonGetCustomerPreferenceCallback != null)
         {
-            GetCustomerPreferenceResponseData personalUpdateReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<GetCustomerPreferenceResponseData>(str);
-            mypersonGetCustomerPreferenceCallback(false, personalUpdateReponseData);
+            GetCustomerPreferenceResponseData data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetCustomerPreferenceResponseData>(str);
+            mypersonGetCustomerPreferenceCallback(false, data);
         }
     }
 
@@ -852,16 +852,16 @@ public partial class PCController : MonoBehaviour
     {
         if (mypersonGetAIRoomTypesCallback != null)
         {
-            AIRoomTypeReponseResultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<AIRoomTypeReponseResultData>(str);
-            mypersonGetAIRoomTypesCallback(true, personalRegisterReponseData);
+            AIRoomTypeReponseResultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<AIRoomTypeReponseResultData>(str);
+            mypersonGetAIRoomTypesCallback(true, data);
         }
     }
     void PersonalGetAIRoomTypesFailCallback(string str, string userInfoStr = "")
     {
         if (mypersonGetAIRoomTypesCallback != null)
         {
-            AIRoomTypeReponseResultData personalRegisterReponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<AIRoomTypeReponseResultData>(str);
-            mypersonGetAIRoomTypesCallback(false, personalRegisterReponseData);
+            AIRoomTypeReponseResultData data = Newtonsoft.Json.JsonConvert.DeserializeObject<AIRoomTypeReponseResultData>(str);
+            mypersonGetAIRoomTypesCallback(false, data);
         }
     }
 }
