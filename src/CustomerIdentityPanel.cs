@@ -25,7 +25,7 @@ public class CustomerIdentityPanel : UIView
     /// </summary>
     private int index = 0;
     /// <summary>
-    /// Set by SetLogingState after Open, since Open resets it to 0; a value of 4 skips the
+    /// Set by SetLoginState after Open, since Open resets it to 0; a value of 4 skips the
     /// civil/office choice on the home screen.
     /// </summary>
     private int loginValue = 0;
@@ -89,7 +89,7 @@ public class CustomerIdentityPanel : UIView
                         // The panel closes before the home screen opens; the identity is saved
                         // even though this panel is no longer shown.
                         Close();
-                        ZFTools.SetCutomerIdentity(index); 
+                        ZFTools.SetCustomerIdentity(index); 
                         CustomerIdentity identityType = (CustomerIdentity)index;
                         UIManger.Instance.OpenPanel<PersonHomePanel>().Open();
                         // Identities YeZhu and Home map to 0, every other identity to 1.
@@ -124,7 +124,7 @@ public class CustomerIdentityPanel : UIView
         }
     }
 
-    public void SetLogingState(int loginValue)
+    public void SetLoginState(int loginValue)
     {
         this.loginValue = loginValue;
     }

@@ -30,7 +30,7 @@ public class LoginPanel : UIView
     public override void Init()
     {
         oldText = MultilingualController.GetLocalizationStringByKey("获取验证码");
-        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云  ") + ZFTools.Verison;
+        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云  ") + ZFTools.Version;
         closeBtn = transform.Find("Top/CloseBtn").GetComponent<Button>();
         closeBtn.onClick.AddListener(() =>
         {
@@ -101,13 +101,13 @@ public class LoginPanel : UIView
         // Users with no identity type are sent to the identity panel first; the last argument of
         // openXiyunGiftPack differs between the two paths.
         if (!LoginData.IdentityType.HasValue) {
-            UIManger.Instance.OpenPanel<CustomerIdentityPanel>().SetLogingState(1);
+            UIManger.Instance.OpenPanel<CustomerIdentityPanel>().SetLoginState(1);
             UIManger.Instance.OpenPanel<CustomerIdentityPanel>().Open();
             UIManger.Instance.openXiyunGiftPack(!LoginData.IsReadRegisterXiyunGiftPack, LoginData.RegisterfromSource, 0);
 
         } else {
             UIManger.Instance.openXiyunGiftPack(!LoginData.IsReadRegisterXiyunGiftPack, LoginData.RegisterfromSource, 2);
-            ZFTools.SetCutomerIdentity(LoginData.IdentityType);
+            ZFTools.SetCustomerIdentity(LoginData.IdentityType);
             UIManger.Instance.OpenPanel<PersonHomePanel>().Open();
         }
     }
@@ -123,7 +123,7 @@ public class LoginPanel : UIView
             if (resultData.IsOperationSuccess)
             {
 
-                ZFTools.SetCusotmerID(resultData.Result.ID);
+                ZFTools.SetCustomerID(resultData.Result.ID);
                 ZFTools.SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(resultData.Result));
                 PCController.SetCurrentRangeType(resultData.Result);
                 PCController.pcController.callAPIGetIsLogEnabled(myCallAPIGetIsLogEnabledCallback);

@@ -222,7 +222,7 @@ public partial class PCController : MonoBehaviour
         if (isSuccess && data.IsOperationSuccess)
         {
             ZFTools.DeleteCurSelectClientData();
-            ZFTools.SetCusotmerID(0);
+            ZFTools.SetCustomerID(0);
             ZFTools.SetCurSelectClientDataJsonStr(null);
             ZFTools.SetLoginD3UserDataJsonStr("");
             ZFTools.SetLoginGUID("");

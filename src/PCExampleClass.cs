@@ -34,7 +34,7 @@ public class PCExampleClass
         {
             CustomerID = ZFTools.GetCustomerID(),
             DeviceID = ZFTools.GetDeviceID(),
-            AppVersion = ZFTools.Verison,
+            AppVersion = ZFTools.Version,
             Message = message,
         };
         PCController.pcController.uploadAppDiagnosis(request, zipPath, (isSuccess, data) => File.Delete(zipPath));

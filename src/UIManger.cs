@@ -43,20 +43,20 @@ public class UIManger : MonoBehaviour
         Version current;
         Version latest;
         if (isSuccess && data != null && data.IsOperationSuccess && data.Result != null
-            && Version.TryParse(data.Result.Version, out latest) && Version.TryParse(ZFTools.Verison, out current) && latest > current)
+            && Version.TryParse(data.Result.Version, out latest) && Version.TryParse(ZFTools.Version, out current) && latest > current)
         {
             OpenPanel<UpdatePanel>().OpenCheckVersion(data.Result.UpdateNotes, data.Result.DownloadUrl, data.Result.IsForceUpdate);
         }
         else
         {
-            checkTemporary();
+            OpenStartPanel();
         }
     }
 
     /// <summary>
     /// 继续启动：打开当前版本的第一个界面（设计师版首页，工厂版登录）
     /// </summary>
-    public void checkTemporary()
+    public void OpenStartPanel()
     {
         if (ZFTools.GetSetting("App") == "ZXB")
             OpenPanel<UltimateLoginPanel>().Open();

@@ -34,7 +34,7 @@ public class UltimateLoginPanel : UIView
         {
             PCController.pcController.personMultiDeviceAutoLogin(1, phoneInput.text, checkInput.text, AppIDType.ZXB, inviteInput.text, LoginNewCallBack);
         });
-        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云工厂版  ") + ZFTools.Verison;
+        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云工厂版  ") + ZFTools.Version;
     }
 
     public override void Open()
@@ -61,7 +61,7 @@ public class UltimateLoginPanel : UIView
     {
         if (isSuccess && resultData.IsOperationSuccess)
         {
-            ZFTools.SetCusotmerID(resultData.Result.ID);
+            ZFTools.SetCustomerID(resultData.Result.ID);
             ZFTools.SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(resultData.Result));
             PCController.SetCurrentRangeType(resultData.Result);
             PCController.pcController.callAPIGetIsLogEnabled(myCallAPIGetIsLogEnabledCallback);

@@ -43,7 +43,7 @@ public class UpdatePanel : UIView
         CancelBtn.onClick.AddListener(() =>
         {
             Close();
-            UIManger.Instance.checkTemporary();
+            UIManger.Instance.OpenStartPanel();
         });
         HandleBtn.onClick.AddListener(() =>
         {

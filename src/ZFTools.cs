@@ -19,7 +19,7 @@ public static class ZFTools
     /// <summary>
     /// 程序版本（settings.json 的 Version）
     /// </summary>
-    public static string Verison => GetSetting("Version");
+    public static string Version => GetSetting("Version");
 
     /// <summary>
     /// StreamingAssets/settings.json 中的设置项
@@ -110,7 +110,7 @@ public static class ZFTools
         return PlayerPrefs.GetInt("CustomerID", 0);
     }
 
-    public static void SetCusotmerID(int customerID)
+    public static void SetCustomerID(int customerID)
     {
         PlayerPrefs.SetInt("CustomerID", customerID);
     }
@@ -135,7 +135,7 @@ public static class ZFTools
         PlayerPrefs.SetString("LoginGUID", guid);
     }
 
-    public static void SetCutomerIdentity(int? identity)
+    public static void SetCustomerIdentity(int? identity)
     {
         PlayerPrefs.SetInt("CustomerIdentity", identity ?? 0);
         // 从设计返回时首页按保存的登录数据显示身份：记入选定的身份
