@@ -199,7 +199,7 @@ public class LoginPanel : UIView
                 return false;
             }
 
-            return ZFTools.ValidateionPhone(phoneInput.text);
+            return ZFTools.IsValidPhone(phoneInput.text);
         }
     }
 

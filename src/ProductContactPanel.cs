@@ -243,7 +243,7 @@ public class ProductContactPanel : MonoBehaviour
             {
                 return false;
             }
-            return ZFTools.ValidateionPhone(PhoneNumberField.text);
+            return ZFTools.IsValidPhone(PhoneNumberField.text);
         }
     }
 

@@ -121,7 +121,7 @@ public class UltimateLoginPanel : UIView
             if (phoneInput.text.Length < 2)
                 return false;
             else
-                return ZFTools.ValidateionPhone(phoneInput.text);
+                return ZFTools.IsValidPhone(phoneInput.text);
         }
     }
 

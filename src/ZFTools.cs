@@ -173,7 +173,7 @@ public static class ZFTools
     /// <summary>
     /// 手机号：1 开头的 11 位数字
     /// </summary>
-    public static bool ValidateionPhone(string phone)
+    public static bool IsValidPhone(string phone)
     {
         return Regex.IsMatch(phone, @"^1[3-9]\d{9}$");
     }
