@@ -403,7 +403,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
             var logopath = ZFTools.GetLogoPath(matData.CompanyID + "");
             if (matitem.LogoImage != null && matitem.LogoImage.gameObject != null)
             {
-                if (!string.IsNullOrEmpty(logopath) && ZFTools.isExit(logopath))
+                if (!string.IsNullOrEmpty(logopath) && ZFTools.FileExists(logopath))
                 {
                     matitem.LogoImage.gameObject.SetActive(true);
                     matitem.LogoImage.sprite = ZFTools.DisplaySprite(logopath);

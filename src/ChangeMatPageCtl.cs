@@ -289,7 +289,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
                 ShareMethods.shareMethods.AddLogStrMessage("CreateMaterials 33 ", false);
 
                 string iconLogo_path = ZFTools.GetLogoPath(matData.CompanyID.ToString());
-                if(!string.IsNullOrEmpty(iconLogo_path) && ZFTools.isExit(iconLogo_path)) {
+                if(!string.IsNullOrEmpty(iconLogo_path) && ZFTools.FileExists(iconLogo_path)) {
                     matitem.LogoImage.gameObject.SetActive(true);
                     matitem.LogoImage.sprite = ZFTools.DisplaySprite(iconLogo_path);
                     int with = matitem.LogoImage.sprite.texture.width;

@@ -328,7 +328,7 @@ public class QuotationProductNode : MonoBehaviour
                 else
                 {
                     string logoPath = ZFTools.GetLogoPath(data[i].CompanyID.ToString());
-                    if (!string.IsNullOrEmpty(logoPath) && ZFTools.isExit(logoPath))
+                    if (!string.IsNullOrEmpty(logoPath) && ZFTools.FileExists(logoPath))
                     {
                         node[i].Logoimage.gameObject.SetActive(true);
                         Texture2D tx = ZFTools.ReadTexture(logoPath);

@@ -267,7 +267,7 @@ public static class ZFTools
         return Path.Combine(Application.persistentDataPath, "Logo", companyId + ".png");
     }
 
-    public static bool isExit(string path)
+    public static bool FileExists(string path)
     {
         return File.Exists(path);
     }
