@@ -10,7 +10,7 @@ public class MySlider : Slider, IBeginDragHandler, IEndDragHandler
 	/// <summary>
 	/// 拖拽开始的事件
 	/// </summary>
-	public System.Action beiginDrag { get; set; }
+	public System.Action beginDrag { get; set; }
 	/// <summary>
 	/// 拖拽结束的事件
 	/// </summary>
@@ -20,7 +20,7 @@ public class MySlider : Slider, IBeginDragHandler, IEndDragHandler
 	public void OnBeginDrag(PointerEventData eventData)
 	{
         // Either action may be unset; the null-conditional call then does nothing.
-        beiginDrag?.Invoke();
+        beginDrag?.Invoke();
     }
 	// 结束拖动
 	public void OnEndDrag(PointerEventData eventData)

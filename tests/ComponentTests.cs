@@ -53,7 +53,7 @@ public class ComponentTests
         var slider = Under<MySlider>("Slider");
         player.Run("drag MobileCanvas/Slider 5 0");
         var seen = new List<string>();
-        slider.beiginDrag = () => seen.Add("begin");
+        slider.beginDrag = () => seen.Add("begin");
         slider.endDrag = () => seen.Add("end");
         player.Run("drag MobileCanvas/Slider 5 0");
         Assert.Equal(new[] { "begin", "end" }, seen);
