@@ -23,7 +23,7 @@ public class CustomerIdentityPanel : UIView
     /// <summary>
     /// 当前选中ID
     /// </summary>
-    private int index = 0;
+    private int selectedIdentity = 0;
     /// <summary>
     /// Set by SetLoginState after Open, since Open resets it to 0; a value of 4 skips the
     /// civil/office choice on the home screen.
@@ -64,9 +64,9 @@ public class CustomerIdentityPanel : UIView
         tips.SetActive(false);
         completeBtn.onClick.AddListener(() =>
         {
-            // Open resets index to 0 and OnClickGame only stores parsed names, so this branch runs
+            // Open resets selectedIdentity to 0 and OnClickGame only stores parsed names, so this branch runs
             // only if a node name is negative.
-            if (index < 0)
+            if (selectedIdentity < 0)
             {
                 ContentFirst.SetActive(false);
                 ContentSecond.SetActive(true);
@@ -74,7 +74,7 @@ public class CustomerIdentityPanel : UIView
             else
             {
                 ZFTools.OpenLoadingPanel("");
-                PCController.pcController.personIdentityType(index, CallBackPersonHandle);
+                PCController.pcController.personIdentityType(selectedIdentity, CallBackPersonHandle);
             }
 
             // Runs after the server replies, when the panel may already be closed or destroyed,
@@ -89,8 +89,8 @@ public class CustomerIdentityPanel : UIView
                         // The panel closes before the home screen opens; the identity is saved
                         // even though this panel is no longer shown.
                         Close();
-                        ZFTools.SetCustomerIdentity(index); 
-                        CustomerIdentity identityType = (CustomerIdentity)index;
+                        ZFTools.SetCustomerIdentity(selectedIdentity); 
+                        CustomerIdentity identityType = (CustomerIdentity)selectedIdentity;
                         UIManger.Instance.OpenPanel<PersonHomePanel>().Open();
                         // Identities YeZhu and Home map to 0, every other identity to 1.
                         if (loginValue != 4)
@@ -149,11 +149,11 @@ public class CustomerIdentityPanel : UIView
             {
                 // Clicking the already selected node does nothing, so its mask stays on and
                 // completeBtn keeps its state.
-                if (index != newId)
+                if (selectedIdentity != newId)
                 {
                     item.mask.SetActive(true);
                     completeBtn.interactable = true;
-                    index = newId;
+                    selectedIdentity = newId;
                 }
             }
             else
@@ -171,7 +171,7 @@ public class CustomerIdentityPanel : UIView
         base.Open();
         // The button stays disabled until a node is clicked, so an ID of 0 is never sent unless a
         // node is named "0".
-        index = 0;
+        selectedIdentity = 0;
         loginValue = 0;
         for (int i = 0; i < node.Count; i++)
         {

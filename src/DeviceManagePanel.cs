@@ -236,7 +236,7 @@ public class DeviceManagePanel : UIView
                                         {
                                             if (isConfirm)
                                             {
-                                                PCController.pcController.personUnbindingDevice(node_data.DeviceID, Unbindcallback);
+                                                PCController.pcController.personUnbindingDevice(node_data.DeviceID, UnbindCallback);
                                             }
                                         });
                                     }
@@ -253,7 +253,7 @@ public class DeviceManagePanel : UIView
     /// 解绑回调
     /// </summary>
     /// <param name="data"></param>
-    private void Unbindcallback(bool isSuccess, defaultData data)
+    private void UnbindCallback(bool isSuccess, defaultData data)
     {
         if (isSuccess && data.IsOperationSuccess)
         {
