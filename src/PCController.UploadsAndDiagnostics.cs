@@ -494,7 +494,7 @@ public partial class PCController : MonoBehaviour
     //ToServerErrorAlert
     public string toServerErrorAlert(defaultData data, string apiName, bool showQuitApp = false)
     {
-        string str = "";
+        string errorCode = "";
         string errorStr = "";
         try
         {
@@ -502,13 +502,13 @@ public partial class PCController : MonoBehaviour
             //A3005	前方拥挤，请稍候重试
             if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("前方拥挤"))
             {
-                str = data.ErrorMessage;//长连接tips提示
+                errorCode = data.ErrorMessage;//长连接tips提示
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E01:" + data.ErrorMessage, 3);
             }
             else if (!string.IsNullOrEmpty(data.ErrorMessage) &&
                      (data.ErrorMessage.Contains("与另一个进程被死锁在") || data.ErrorMessage.Contains("已经被其他用户更改了")))
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E02:" + data.ErrorMessage, 3);
             }
             //B5002 切割旧CAD文件出错
@@ -516,7 +516,7 @@ public partial class PCController : MonoBehaviour
             else if (!string.IsNullOrEmpty(data.ErrorMessage) &&
                      (data.ErrorMessage.Contains("B5002") || data.ErrorMessage.Contains("B5003")))
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E03:" + data.ErrorMessage, 3);
             }
             else if (showQuitApp == true)//实际程序逻辑出错，弹出退出应用提示
@@ -526,7 +526,7 @@ public partial class PCController : MonoBehaviour
                 // HTTP 404 in the server's localized text) or C5600.
                 if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("LocalCatchError : "))
                 {
-                    str = "A5100";
+                    errorCode = "A5100";
                     GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("A5001ErrorTip"),
                            MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                 }
@@ -537,27 +537,27 @@ public partial class PCController : MonoBehaviour
                     //C5603	无法连接服务器
                     if (apiName == "GetFilterData")
                     {
-                        str = "C5601";
+                        errorCode = "C5601";
                     }
                     else if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("响应状态代码不指示成功: 404 (Not Found)。"))
                     {
-                        str = "C5603";
+                        errorCode = "C5603";
                     }
                     else
                     {
-                        str = "C5600";
+                        errorCode = "C5600";
                     }
 
                     //C5603弹出两个按钮
-                    if (str == "C5603")
+                    if (errorCode == "C5603")
                     {
-                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (str) + "]\r\n" +
+                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (errorCode) + "]\r\n" +
                                                         MultilingualController.GetLocalizationStringByKey("C560xErrorTip2"),
                             MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                     }
                     else
                     {
-                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (str) + "]\r\n" +
+                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (errorCode) + "]\r\n" +
                                                         MultilingualController.GetLocalizationStringByKey("C560xErrorTip3"),
                             MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                     }
@@ -565,7 +565,7 @@ public partial class PCController : MonoBehaviour
             }
             else
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(data.ErrorMessage, 3);
             }
         }
@@ -573,19 +573,19 @@ public partial class PCController : MonoBehaviour
         {
             // If data is null or showing the alert throws, the returned string holds the exception
             // text instead of an error code.
-            str = "ex = " + ex;
+            errorCode = "ex = " + ex;
         }
 
         // Every error path, including the exception path, uploads a diagnosis made of the result
         // string followed by the raw server message.
-        string uploadMess = str;
+        string uploadMess = errorCode;
 
         //上传牛角尖问题app端的报错
         PCExampleClass uploadClass = new PCExampleClass();
         uploadMess = uploadMess + "牛角尖类问题 errorStr: " + errorStr;
         uploadClass.UploadAppDiagnosisForError(uploadMess);
 
-        return str;
+        return errorCode;
     }
 
     private void alertMessageCallback(bool isConfirm)
