@@ -23,9 +23,9 @@ public class CustomerIdentityPanel : UIView
     /// <summary>
     /// 当前选中ID
     /// </summary>
-    private int index = 0;
+    private int selectedIdentity = 0;
     /// <summary>
-    /// Set by SetLogingState after Open, since Open resets it to 0; a value of 4 skips the
+    /// Set by SetLoginState after Open, since Open resets it to 0; a value of 4 skips the
     /// civil/office choice on the home screen.
     /// </summary>
     private int loginValue = 0;
@@ -64,9 +64,9 @@ public class CustomerIdentityPanel : UIView
         tips.SetActive(false);
         completeBtn.onClick.AddListener(() =>
         {
-            // Open resets index to 0 and OnClickGame only stores parsed names, so this branch runs
+            // Open resets selectedIdentity to 0 and OnClickGame only stores parsed names, so this branch runs
             // only if a node name is negative.
-            if (index < 0)
+            if (selectedIdentity < 0)
             {
                 ContentFirst.SetActive(false);
                 ContentSecond.SetActive(true);
@@ -74,23 +74,23 @@ public class CustomerIdentityPanel : UIView
             else
             {
                 ZFTools.OpenLoadingPanel("");
-                PCController.pcController.personIdentityType(index, CallBackPersonHandle);
+                PCController.pcController.personIdentityType(selectedIdentity, CallBackPersonHandle);
             }
 
             // Runs after the server replies, when the panel may already be closed or destroyed,
             // hence the null and activeSelf checks below.
-            void CallBackPersonHandle(bool n, defaultAddData data)
+            void CallBackPersonHandle(bool isSuccess, defaultAddData data)
             {
                 ZFTools.CloseLoadingPanel();
-                if (n && data.IsOperationSuccess)
+                if (isSuccess && data.IsOperationSuccess)
                 {
                     if (this != null && this.gameObject != null && this.gameObject.activeSelf)
                     {
                         // The panel closes before the home screen opens; the identity is saved
                         // even though this panel is no longer shown.
                         Close();
-                        ZFTools.SetCutomerIdentity(index); 
-                        CustomerIdentity identityType = (CustomerIdentity)index;
+                        ZFTools.SetCustomerIdentity(selectedIdentity); 
+                        CustomerIdentity identityType = (CustomerIdentity)selectedIdentity;
                         UIManger.Instance.OpenPanel<PersonHomePanel>().Open();
                         // Identities YeZhu and Home map to 0, every other identity to 1.
                         if (loginValue != 4)
@@ -124,7 +124,7 @@ public class CustomerIdentityPanel : UIView
         }
     }
 
-    public void SetLogingState(int loginValue)
+    public void SetLoginState(int loginValue)
     {
         this.loginValue = loginValue;
     }
@@ -149,11 +149,11 @@ public class CustomerIdentityPanel : UIView
             {
                 // Clicking the already selected node does nothing, so its mask stays on and
                 // completeBtn keeps its state.
-                if (index != newId)
+                if (selectedIdentity != newId)
                 {
                     item.mask.SetActive(true);
                     completeBtn.interactable = true;
-                    index = newId;
+                    selectedIdentity = newId;
                 }
             }
             else
@@ -171,7 +171,7 @@ public class CustomerIdentityPanel : UIView
         base.Open();
         // The button stays disabled until a node is clicked, so an ID of 0 is never sent unless a
         // node is named "0".
-        index = 0;
+        selectedIdentity = 0;
         loginValue = 0;
         for (int i = 0; i < node.Count; i++)
         {

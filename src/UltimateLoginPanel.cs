@@ -21,7 +21,7 @@ public class UltimateLoginPanel : UIView
         phoneInput.onEndEdit.AddListener(OnCheckPhoneNumber);
         veriCodeBtn.onClick.AddListener(() =>
         {
-            if (!Validateion)
+            if (!IsPhoneValid)
                 return;
             UIManger.Instance.OpenPanel<GetPermissionPanel>().CheckOpen(success =>
             {
@@ -34,7 +34,7 @@ public class UltimateLoginPanel : UIView
         {
             PCController.pcController.personMultiDeviceAutoLogin(1, phoneInput.text, checkInput.text, AppIDType.ZXB, inviteInput.text, LoginNewCallBack);
         });
-        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云工厂版  ") + ZFTools.Verison;
+        versionText.text = MultilingualController.GetLocalizationStringByKey("喜云工厂版  ") + ZFTools.Version;
     }
 
     public override void Open()
@@ -61,7 +61,7 @@ public class UltimateLoginPanel : UIView
     {
         if (isSuccess && resultData.IsOperationSuccess)
         {
-            ZFTools.SetCusotmerID(resultData.Result.ID);
+            ZFTools.SetCustomerID(resultData.Result.ID);
             ZFTools.SetLoginD3UserDataJsonStr(JsonConvert.SerializeObject(resultData.Result));
             PCController.SetCurrentRangeType(resultData.Result);
             PCController.pcController.callAPIGetIsLogEnabled(myCallAPIGetIsLogEnabledCallback);
@@ -73,7 +73,7 @@ public class UltimateLoginPanel : UIView
         }
     }
 
-    void getCategoryConfigCallback(bool isSuceess, CategoryConfigResponseData data)
+    void getCategoryConfigCallback(bool isSuccess, CategoryConfigResponseData data)
     {
         if (data.ActionResult != null && data.ActionResult.Result == "Success")
         {
@@ -108,20 +108,20 @@ public class UltimateLoginPanel : UIView
 
     void OnCheckPhoneNumber(string value)
     {
-        if (!Validateion)
+        if (!IsPhoneValid)
         {
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("手机号码格式不对，请重新输入"), 2.5F);
         }
     }
 
-    bool Validateion
+    bool IsPhoneValid
     {
         get
         {
             if (phoneInput.text.Length < 2)
                 return false;
             else
-                return ZFTools.ValidateionPhone(phoneInput.text);
+                return ZFTools.IsValidPhone(phoneInput.text);
         }
     }
 

@@ -316,7 +316,7 @@ public partial class PCController : MonoBehaviour
 
         path = path + "RawDownload.exe";
 
-        string lastName = Path.GetExtension(localURL);
+        string extension = Path.GetExtension(localURL);
 
         string appPath = null;
 
@@ -334,7 +334,7 @@ public partial class PCController : MonoBehaviour
 
         // For archives whose extension contains "rar", the current executable name is added as a
         // second argument after a space.
-        if (lastName.Contains("rar"))
+        if (extension.Contains("rar"))
         {
             localURL = localURL + " " + Path.GetFileName(appPath);
         }
@@ -404,10 +404,10 @@ public partial class PCController : MonoBehaviour
     {
         LoadingPanel.loadingPanel.openLoading(MultilingualController.GetLocalizationStringByKey("获取账号配置,请稍候"));
         mycallAPIGetIsLogEnabledCallback = callBack;
-        UnityToService.unityToService.GetIsLogEnabled(callAPISendLogSuccessCallback, callAPISendLogFailCallback);
+        UnityToService.unityToService.GetIsLogEnabled(callAPIGetIsLogEnabledSuccessCallback, callAPIGetIsLogEnabledFailCallback);
     }
 
-    private void callAPISendLogSuccessCallback(string callBackStr, string userInfoStr = "")
+    private void callAPIGetIsLogEnabledSuccessCallback(string callBackStr, string userInfoStr = "")
     {
         // The log flag is updated only when the reply is not empty and reports success. The
         // loading panel is always closed and the caller always called back, on failure too, so the
@@ -428,7 +428,7 @@ public partial class PCController : MonoBehaviour
         }
     }
 
-    private void callAPISendLogFailCallback(string callBackStr, string userInfoStr = "")
+    private void callAPIGetIsLogEnabledFailCallback(string callBackStr, string userInfoStr = "")
     {
         LoadingPanel.loadingPanel.closeLoading();
 
@@ -494,7 +494,7 @@ public partial class PCController : MonoBehaviour
     //ToServerErrorAlert
     public string toServerErrorAlert(defaultData data, string apiName, bool showQuitApp = false)
     {
-        string str = "";
+        string errorCode = "";
         string errorStr = "";
         try
         {
@@ -502,13 +502,13 @@ public partial class PCController : MonoBehaviour
             //A3005	前方拥挤，请稍候重试
             if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("前方拥挤"))
             {
-                str = data.ErrorMessage;//长连接tips提示
+                errorCode = data.ErrorMessage;//长连接tips提示
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E01:" + data.ErrorMessage, 3);
             }
             else if (!string.IsNullOrEmpty(data.ErrorMessage) &&
                      (data.ErrorMessage.Contains("与另一个进程被死锁在") || data.ErrorMessage.Contains("已经被其他用户更改了")))
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E02:" + data.ErrorMessage, 3);
             }
             //B5002 切割旧CAD文件出错
@@ -516,7 +516,7 @@ public partial class PCController : MonoBehaviour
             else if (!string.IsNullOrEmpty(data.ErrorMessage) &&
                      (data.ErrorMessage.Contains("B5002") || data.ErrorMessage.Contains("B5003")))
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(MultilingualController.GetLocalizationStringByKey("保存失败") + "!E03:" + data.ErrorMessage, 3);
             }
             else if (showQuitApp == true)//实际程序逻辑出错，弹出退出应用提示
@@ -526,7 +526,7 @@ public partial class PCController : MonoBehaviour
                 // HTTP 404 in the server's localized text) or C5600.
                 if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("LocalCatchError : "))
                 {
-                    str = "A5100";
+                    errorCode = "A5100";
                     GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("A5001ErrorTip"),
                            MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                 }
@@ -537,27 +537,27 @@ public partial class PCController : MonoBehaviour
                     //C5603	无法连接服务器
                     if (apiName == "GetFilterData")
                     {
-                        str = "C5601";
+                        errorCode = "C5601";
                     }
                     else if (!string.IsNullOrEmpty(data.ErrorMessage) && data.ErrorMessage.Contains("响应状态代码不指示成功: 404 (Not Found)。"))
                     {
-                        str = "C5603";
+                        errorCode = "C5603";
                     }
                     else
                     {
-                        str = "C5600";
+                        errorCode = "C5600";
                     }
 
                     //C5603弹出两个按钮
-                    if (str == "C5603")
+                    if (errorCode == "C5603")
                     {
-                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (str) + "]\r\n" +
+                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (errorCode) + "]\r\n" +
                                                         MultilingualController.GetLocalizationStringByKey("C560xErrorTip2"),
                             MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                     }
                     else
                     {
-                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (str) + "]\r\n" +
+                        GlobalAlterPanel.Instance.Open(MultilingualController.GetLocalizationStringByKey("C560xErrorTip1") + "[" + (errorCode) + "]\r\n" +
                                                         MultilingualController.GetLocalizationStringByKey("C560xErrorTip3"),
                             MultilingualController.GetLocalizationStringByKey("取消"), MultilingualController.GetLocalizationStringByKey("退出方案"), null, alertMessageCallback, false);
                     }
@@ -565,7 +565,7 @@ public partial class PCController : MonoBehaviour
             }
             else
             {
-                str = data.ErrorMessage;
+                errorCode = data.ErrorMessage;
                 showAlertMessage(data.ErrorMessage, 3);
             }
         }
@@ -573,25 +573,25 @@ public partial class PCController : MonoBehaviour
         {
             // If data is null or showing the alert throws, the returned string holds the exception
             // text instead of an error code.
-            str = "ex = " + ex;
+            errorCode = "ex = " + ex;
         }
 
         // Every error path, including the exception path, uploads a diagnosis made of the result
         // string followed by the raw server message.
-        string uploadMess = str;
+        string uploadMess = errorCode;
 
         //上传牛角尖问题app端的报错
         PCExampleClass uploadClass = new PCExampleClass();
         uploadMess = uploadMess + "牛角尖类问题 errorStr: " + errorStr;
         uploadClass.UploadAppDiagnosisForError(uploadMess);
 
-        return str;
+        return errorCode;
     }
 
-    private void alertMessageCallback(bool isTrue)
+    private void alertMessageCallback(bool isConfirm)
     {
         //退出程序
-        if (isTrue == true)
+        if (isConfirm == true)
         {
             //强制关闭自动保存，准备退回登录界面
             PCController.saveStatus = 0;
@@ -689,19 +689,19 @@ public partial class PCController : MonoBehaviour
                 else
                 {
                     Texture2D texture2D = DownloadHandlerTexture.GetContent(unityWebrequest);
-                    Texture2D tempTexture2D = ZFTools.SetTextureUseMipMap(texture2D);
-                    tempTexture2D.filterMode = FilterMode.Trilinear;
+                    Texture2D mipTexture = ZFTools.SetTextureUseMipMap(texture2D);
+                    mipTexture.filterMode = FilterMode.Trilinear;
                     //没有就取消显示
                     if (image != null && image.gameObject != null && image.gameObject.activeInHierarchy)
                     {
-                        Sprite sprite = Sprite.Create(tempTexture2D, new Rect(0, 0, tempTexture2D.width, tempTexture2D.height),
+                        Sprite sprite = Sprite.Create(mipTexture, new Rect(0, 0, mipTexture.width, mipTexture.height),
                             new Vector2(0.5f, 0.5f));
                         image.sprite = sprite;
                     }
 
                     if (rawImage != null && rawImage.gameObject != null && rawImage.gameObject.activeInHierarchy)
                     {
-                        rawImage.texture = tempTexture2D;
+                        rawImage.texture = mipTexture;
                     }
 
                     //判断是否需要设置图片大小为指定大小
@@ -713,10 +713,10 @@ public partial class PCController : MonoBehaviour
                         // Landscape images keep the requested width and scale the height: for a
                         // 400x200 texture and a requested width of 100, the height becomes 100 /
                         // 400 * 200 = 50.
-                        if (tempTexture2D.width > tempTexture2D.height)
+                        if (mipTexture.width > mipTexture.height)
                         {
                             widthDelta = sizeDeltaWidth;
-                            heightDelta = sizeDeltaWidth / tempTexture2D.width * tempTexture2D.height;
+                            heightDelta = sizeDeltaWidth / mipTexture.width * mipTexture.height;
 
                             // Setting the size here is repeated after the branch, so the landscape
                             // case sets the same sizeDelta twice.
@@ -734,7 +734,7 @@ public partial class PCController : MonoBehaviour
                             // Square or portrait images keep the requested height and scale the
                             // width: for a 200x400 texture and a requested height of 100, the
                             // width becomes 100 / 400 * 200 = 50.
-                            widthDelta = sizeDeltaHeight / tempTexture2D.height * tempTexture2D.width;
+                            widthDelta = sizeDeltaHeight / mipTexture.height * mipTexture.width;
 
                             heightDelta = sizeDeltaHeight;
                         }
