@@ -163,19 +163,19 @@ public class HouseChick3DEventPanel : UIBase
     /// </summary>
     public List<IEnumerator> Coroutines = new List<IEnumerator>();
    
-    private Coroutine returnDetial;
-    private Coroutine returnGetProductParent;
+    private Coroutine detailCoroutine;
+    private Coroutine productParentCoroutine;
 
     private RoomProductDto product;
     /// <summary>
     /// Suffix added to every command name sent through CombineMethod. "delete" becomes
     /// "delete_3DProduct".
     /// </summary>
-    private const string exterion = "_3DProduct";
+    private const string commandSuffix = "_3DProduct";
 
     //收藏
-    private Image favSprtie;
-    private bool favrioutSate = false;
+    private Image favSprite;
+    private bool favrioutState = false;
 
     private Vector3 showimageVec = new Vector3(-330, -97, 0);
 
@@ -186,14 +186,14 @@ public class HouseChick3DEventPanel : UIBase
     private Vector3 editMatBtnPosition;
     private Vector2 editMatBtnSize;
 
-    public Image ChangeFavrioutSprite
+    public Image FavrioutIcon
     {
         get
         {
             if (favroiteBtn == null)
                 return null;
-            if (favSprtie == null) favSprtie = favroiteBtn.transform.Find("Image").GetComponent<Image>();
-            return favSprtie;
+            if (favSprite == null) favSprite = favroiteBtn.transform.Find("Image").GetComponent<Image>();
+            return favSprite;
 
         }
     }
@@ -205,24 +205,24 @@ public class HouseChick3DEventPanel : UIBase
     {
         get
         {
-            return favrioutSate;
+            return favrioutState;
         }
         private set
         {
             // Return early when the value is unchanged, so no request goes out.
-            if (value == favrioutSate) return;
+            if (value == favrioutState) return;
             ZFTools.SetFavrioutState(int.Parse(DCPType.RoomProduct.productID), value,
                 (n =>
                 {
                     if (n)
                     {
-                        if (ChangeFavrioutSprite != null)
+                        if (FavrioutIcon != null)
                         {
-                            ChangeFavrioutSprite.sprite = value ? favrioutSprite : unFavrioutSprite;
+                            FavrioutIcon.sprite = value ? favrioutSprite : unFavrioutSprite;
                         }
                     }
                 }));
-            favrioutSate = value;
+            favrioutState = value;
 
         }
     }
@@ -308,19 +308,19 @@ public class HouseChick3DEventPanel : UIBase
         //方式上下左右 清空顺序（包含位置）
         upBtn.onClick.AddListener(() =>
         {
-            FineTurning("up");
+            FineTune("up");
         });
         downBtn.onClick.AddListener(() =>
         {
-            FineTurning("down");
+            FineTune("down");
         });
         leftBtn.onClick.AddListener(() =>
         {
-            FineTurning("left");
+            FineTune("left");
         });
         rightBtn.onClick.AddListener(() =>
         {
-            FineTurning("right");
+            FineTune("right");
         });
 
         //拖拽组件事件
@@ -331,13 +331,13 @@ public class HouseChick3DEventPanel : UIBase
         //删除
         delBtn.onClick.AddListener(() =>
          {
-             CombineMethod("delete", new ChangeType(), exterion);
+             CombineMethod("delete", new ChangeType(), commandSuffix);
              this.Close();
          });
         //复制
         copyBtn.onClick.AddListener(() =>
         {
-            CombineMethod("copy", new ChangeType(), exterion);
+            CombineMethod("copy", new ChangeType(), commandSuffix);
         });
         //镜像
         mirrorBtn.onClick.AddListener(() =>
@@ -519,11 +519,11 @@ public class HouseChick3DEventPanel : UIBase
         orderTog.onValueChanged.AddListener((n) =>
         {
             // Selecting the order/price tab rebuilds the price options from scratch via
-            // ChangeColor. The three "unselect" objects act as the tab highlight, so exactly one
-            // is hidden.
+            // RefreshPriceOptions. The three "unselect" objects act as the tab highlight, so exactly
+            // one is hidden.
             if (n)
             {
-                ChangeColor(true);
+                RefreshPriceOptions(true);
                 orderUnselectGObj.SetActive(false);
                 assortUnselectGObj.SetActive(true);
                 moveUnselectGObj.SetActive(true);
@@ -557,24 +557,24 @@ public class HouseChick3DEventPanel : UIBase
     /// Only true does anything. It clears the old option buttons, cancels any pending detail or
     /// parent request, and asks for the product's parent. The price view is built in the callback.
     /// </summary>
-    private void ChangeColor(bool state)
+    private void RefreshPriceOptions(bool state)
     {
         if (state == true)
         {
             DestroyChild();
-            if (returnDetial != null)
-                StopCoroutine(returnDetial);
-            if (returnGetProductParent != null)
-                StopCoroutine(returnGetProductParent);
+            if (detailCoroutine != null)
+                StopCoroutine(detailCoroutine);
+            if (productParentCoroutine != null)
+                StopCoroutine(productParentCoroutine);
             // Only the latest parent request is tracked. Stopping the earlier ones first keeps two
             // answers from building the view twice.
-            returnGetProductParent = PCController.pcController.GetProductParentController(long.Parse(DCPType.RoomProduct.productID), myPersonGetProductParentCallback);
+            productParentCoroutine = PCController.pcController.GetProductParentController(long.Parse(DCPType.RoomProduct.productID), ProductParentCallback);
         }
     }
 
-    private void myPersonGetProductParentCallback(bool isSuceess, GetProductParentResponseData data)
+    private void ProductParentCallback(bool isSuccess, GetProductParentResponseData data)
     {
-        if (isSuceess && data.IsOperationSuccess)
+        if (isSuccess && data.IsOperationSuccess)
         {
             // The answer can arrive after the panel is closed or destroyed. Building buttons then
             // would put them under an inactive or missing parent.
@@ -582,14 +582,14 @@ public class HouseChick3DEventPanel : UIBase
                 return;
             List<string> productIDs = new List<string>();
             productIDs.Add(data.Result.ParentProductID.ToString());
-            if (returnDetial != null)
-                StopCoroutine(returnDetial);
+            if (detailCoroutine != null)
+                StopCoroutine(detailCoroutine);
             // Details are fetched online when the parent is a different product or this product is
             // not in the local cache. Otherwise the price data is built from the PCDatabase
             // dictionaries.
             if (data.Result.ParentProductID != long.Parse(DCPType.RoomProduct.productID) || !PCDatabase.allProductsDataDic.ContainsKey(DCPType.RoomProduct.productID))
             {
-                returnDetial = PCController.pcController.GetProductDetailOnlineController(productIDs, false, ProductCallBack);
+                detailCoroutine = PCController.pcController.GetProductDetailOnlineController(productIDs, false, ProductCallBack);
             }
             else
             {
@@ -685,13 +685,13 @@ public class HouseChick3DEventPanel : UIBase
     /// 微调
     /// </summary>
     /// <param name="dir"></param>
-    private void FineTurning(string dir)
+    private void FineTune(string dir)
     {
         var ctype = new ChangeType();
         //changeTypes
         ctype.paramsAry.changeType = dir;
 
-        CombineMethod("finetuning", ctype, exterion);
+        CombineMethod("finetuning", ctype, commandSuffix);
     }
 
     /// <summary>
@@ -702,7 +702,7 @@ public class HouseChick3DEventPanel : UIBase
     {
         var ctype = new ChangeType();
         ctype.paramsAry.MirrorValue = value;
-        CombineMethod("mirror", ctype, exterion);
+        CombineMethod("mirror", ctype, commandSuffix);
     }
 
     /// <summary>
@@ -718,10 +718,10 @@ public class HouseChick3DEventPanel : UIBase
         //记录上传
         curChoosePriceSize = DCPType.RoomProduct.lastSetSize;
         curSelectOptionTitle = "";
-        // The favourite lookup is stored in returnDetial, so a later detail or parent answer
+        // The favourite lookup is stored in detailCoroutine, so a later detail or parent answer
         // stopping that handle can cancel it. Code 0 means favourite, 1 means not, and 2 leaves
         // the icon and state unchanged.
-        returnDetial= ZFTools.GetProductFavrioutState(DCPType.RoomProduct.productID, (n) =>
+        detailCoroutine= ZFTools.GetProductFavrioutState(DCPType.RoomProduct.productID, (n) =>
          {
              bool value = false;
 
@@ -736,14 +736,14 @@ public class HouseChick3DEventPanel : UIBase
                  case 2:
                      return;
              }
-             if (ChangeFavrioutSprite != null)
+             if (FavrioutIcon != null)
              {
-                 ChangeFavrioutSprite.sprite = value ? favrioutSprite : unFavrioutSprite;
+                 FavrioutIcon.sprite = value ? favrioutSprite : unFavrioutSprite;
              }
 
              // The backing field is written directly so the setter does not send the same state
              // back to the server.
-             favrioutSate = value;
+             favrioutState = value;
          });
         //开启微调
         finePanel.SetActive(true);
@@ -788,12 +788,12 @@ public class HouseChick3DEventPanel : UIBase
         AssortNewTip.SetActive(false);
         List<int> productIDs = new List<int>();
         productIDs.Add(int.Parse(DCPType.RoomProduct.productID));
-        List<ServiceResponseProductData> productWithNotExtraReturn = PCDatabase.pcDatabase.GetProduct(productIDs);
-        if (productWithNotExtraReturn != null && productWithNotExtraReturn.Count >= 1)
+        List<ServiceResponseProductData> products = PCDatabase.pcDatabase.GetProduct(productIDs);
+        if (products != null && products.Count >= 1)
         {
             // The "new" tip is shown only when the product's company is in the customer's
             // extra-company list.
-            if (DrawRoomScript.drawRoomScript.CustomerExtraCompanyIDs.Contains(productWithNotExtraReturn[0].ProductCompanyID))
+            if (DrawRoomScript.drawRoomScript.CustomerExtraCompanyIDs.Contains(products[0].ProductCompanyID))
             {
                 AssortNewTip.SetActive(true);
             }
@@ -861,7 +861,7 @@ public class HouseChick3DEventPanel : UIBase
     /// texture. Mirror, angle, size and floor margin come from the current placement, so they carry
     /// over.
     /// </summary>
-    private void toU3dEngine(ServiceResponseProductPriceOptionDetailData ProducProductPriceOptionDetailtPrice)
+    private void toU3dEngine(ServiceResponseProductPriceOptionDetailData clickedDetail)
     {
 
         var ctype = new ChangeType();
@@ -886,9 +886,9 @@ public class HouseChick3DEventPanel : UIBase
         // For a child-product option, the child is taken from the first detail of the current
         // price that has a ChildProductID. The clicked detail's own child is used only as the
         // starting value.
-        if (ProducProductPriceOptionDetailtPrice.ChildProductID != null && ProducProductPriceOptionDetailtPrice.ChildProductID > 0)
+        if (clickedDetail.ChildProductID != null && clickedDetail.ChildProductID > 0)
         {
-            int cProductId = (int)ProducProductPriceOptionDetailtPrice.ChildProductID;
+            int cProductId = (int)clickedDetail.ChildProductID;
             int cPriceId = 0;
             List<ServiceResponseProductPriceDetailData> curSelectPriceDetails = new List<ServiceResponseProductPriceDetailData>(mPriceDetails.Where(d => d.PriceID == curChoosedPrice.ID));
             bool hasFind = false;
@@ -944,14 +944,14 @@ public class HouseChick3DEventPanel : UIBase
             // curProductID follows the swapped-in child, so later requests, favourites and the
             // default price choice use it.
             this.curProductID = ctype.paramsAry.ChildProductID.ToString();
-            CombineMethod("ChangeModel", ctype, exterion);
+            CombineMethod("ChangeModel", ctype, commandSuffix);
             return;
         }
-        else if (ProducProductPriceOptionDetailtPrice.BindType == ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoSpecification)
+        else if (clickedDetail.BindType == ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoSpecification)
         {
             // Specification titles are expected as "length*width*height", for example
             // "1200*600*750". Any other shape shows a data-error alert and reports a diagnostic.
-            string[] titleArr = ProducProductPriceOptionDetailtPrice.Title.Split('*');
+            string[] titleArr = clickedDetail.Title.Split('*');
             if (titleArr.Length == 3)
             {
                 ctype.paramsAry.length = double.Parse(titleArr[0]);
@@ -966,15 +966,15 @@ public class HouseChick3DEventPanel : UIBase
                 PCController.pcController.showAlertMessage(tipsStr, 3);
                 PCExampleClass tmp = new PCExampleClass();
                 tipsStr+= "HouseChick3DEventPanel toU3dEngine: ";
-                tipsStr += string.Format(" ProducProductPriceOptionDetailtPrice.ProductID: {0} ", ProducProductPriceOptionDetailtPrice.ProductID);
+                tipsStr += string.Format(" ProducProductPriceOptionDetailtPrice.ProductID: {0} ", clickedDetail.ProductID);
                 tmp.UploadAppDiagnosisForError(tipsStr);
             }
         }
-        else if (ProducProductPriceOptionDetailtPrice.BindType != ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoSpecification)
+        else if (clickedDetail.BindType != ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoSpecification)
         {
             // Model-bound options, and the case of no chosen price, send nothing. Only other
             // bindings look for a texture.
-            if (ProducProductPriceOptionDetailtPrice.BindType != ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoProductModel && curChoosedPrice != null)
+            if (clickedDetail.BindType != ProductPriceOptionDetailDtoBindType.ProductPriceOptionDetailDtoProductModel && curChoosedPrice != null)
             {
                 int priceID = curChoosedPrice.ID;
                 int textureId = 0;
@@ -1011,8 +1011,8 @@ public class HouseChick3DEventPanel : UIBase
                     ctype.paramsAry.MakeupID = textureId;
                     ctype.paramsAry.PriceID = priceID;
                     // Only the model and makeup change here: curProductID stays the option's product.
-                    this.curProductID = ProducProductPriceOptionDetailtPrice.ProductID.ToString();
-                    CombineMethod("ChangeModel", ctype, exterion);
+                    this.curProductID = clickedDetail.ProductID.ToString();
+                    CombineMethod("ChangeModel", ctype, commandSuffix);
                     return;
                 }
 
@@ -1022,7 +1022,7 @@ public class HouseChick3DEventPanel : UIBase
 
     /// <summary>
     /// Builds one title and one button row per price option. Relationships are rebuilt first
-    /// because CanChoosed and isChoosed read them while the buttons are being created.
+    /// because IsSelectable and IsSelected read them while the buttons are being created.
     /// </summary>
     private void initPriceView(List<ServiceResponseProductPriceOptionData> PriceOptions
         , List<ServiceResponseProductPriceOptionDetailData> PriceOptionDetails
@@ -1074,12 +1074,12 @@ public class HouseChick3DEventPanel : UIBase
             // Default price: the first price whose detail set contains every option detail that
             // points at curProductID. If there is none, or nothing points at it, the first price
             // is used.
-            foreach (ServiceResponseProductPriceOptionDetailData teo in mPriceOptionDetails)
+            foreach (ServiceResponseProductPriceOptionDetailData optionDetail in mPriceOptionDetails)
             {
-                if (teo.ChildProductID != null && teo.ChildProductID.ToString() == this.curProductID)
+                if (optionDetail.ChildProductID != null && optionDetail.ChildProductID.ToString() == this.curProductID)
                 {
-                    curSelectPriceOptionDetailIDs.Add(teo.ID);
-                    curSelectPriceOptionDetailDatas.Add(teo);
+                    curSelectPriceOptionDetailIDs.Add(optionDetail.ID);
+                    curSelectPriceOptionDetailDatas.Add(optionDetail);
                 }
             }
             if (curSelectPriceOptionDetailDatas.Count > 0)
@@ -1089,9 +1089,9 @@ public class HouseChick3DEventPanel : UIBase
                 {
                     List<int> priceOptionDetailIDs = this.allPriceRelationship[priceID];
                     find = true;
-                    foreach (ServiceResponseProductPriceOptionDetailData tdaa in curSelectPriceOptionDetailDatas)
+                    foreach (ServiceResponseProductPriceOptionDetailData chosenDetail in curSelectPriceOptionDetailDatas)
                     {
-                        if (!priceOptionDetailIDs.Contains(tdaa.ID))
+                        if (!priceOptionDetailIDs.Contains(chosenDetail.ID))
                         {
                             find = false;
                             break;
@@ -1191,11 +1191,11 @@ public class HouseChick3DEventPanel : UIBase
 
                         // Options that belong to no price are greyed, but their button is still
                         // created and can be clicked.
-                        if (!CanChoosed(pBtnNode.priceOptionDetailData))
+                        if (!IsSelectable(pBtnNode.priceOptionDetailData))
                         {
                             pBtnNode.GetComponentInChildren<Text>().color = Color.gray;
                         }
-                        pBtnNode.SelectState = isChoosed(pBtnNode.priceOptionDetailData);
+                        pBtnNode.SelectState = IsSelected(pBtnNode.priceOptionDetailData);
                         if (tPriceOptionDetail.DisplayType == 0)
                         {
                             pBtnNode.ContextTitle = tPriceOptionDetail.Title;
@@ -1240,10 +1240,10 @@ public class HouseChick3DEventPanel : UIBase
                 {
                     if (allButtonList[i].priceOptionDetailData != null)
                     {
-                        allButtonList[i].SelectState = isChoosed(allButtonList[i].priceOptionDetailData);
+                        allButtonList[i].SelectState = IsSelected(allButtonList[i].priceOptionDetailData);
                         if (allButtonList[i].GetComponentInChildren<Text>() != null)
                         {
-                            if (!CanChoosed(allButtonList[i].priceOptionDetailData))
+                            if (!IsSelectable(allButtonList[i].priceOptionDetailData))
                             {
                                 allButtonList[i].GetComponentInChildren<Text>().color = Color.gray;
                             }
@@ -1252,7 +1252,7 @@ public class HouseChick3DEventPanel : UIBase
                                 // Colour for selectable options: RGB 50,50,50.
                                 allButtonList[i].GetComponentInChildren<Text>().color = new Color(50f / 255, 50f / 255, 50f / 255);
                             }
-                            bool choosedState = isChoosed(allButtonList[i].priceOptionDetailData);
+                            bool choosedState = IsSelected(allButtonList[i].priceOptionDetailData);
                             allButtonList[i].SelectState = choosedState;
                             if (choosedState)
                             {
@@ -1279,7 +1279,7 @@ public class HouseChick3DEventPanel : UIBase
     //点击选项按钮之后。选择定价
     private void setCurChoosedPriceByPriceOptionDetailData(ServiceResponseProductPriceOptionDetailData priceOptionDetailData)
     {
-        if (CanChoosed(priceOptionDetailData))
+        if (IsSelectable(priceOptionDetailData))
         {
 
             if (priceOptionDetailData != null)
@@ -1298,14 +1298,14 @@ public class HouseChick3DEventPanel : UIBase
                                 // looks for a price that contains that whole combination.
                                 List<ServiceResponseProductPriceOptionDetailData> allPriceOptions = new List<ServiceResponseProductPriceOptionDetailData>();
                                 List<int> tCurChoosedPriceOptionDetailIDs = new List<int>();
-                                foreach (ServiceResponseProductPriceOptionDetailData teo in this.mPriceOptionDetails)
+                                foreach (ServiceResponseProductPriceOptionDetailData optionDetail in this.mPriceOptionDetails)
                                 {
-                                    if (curChoosedPriceOptionDetailIDs.Contains(teo.ID) && !tCurChoosedPriceOptionDetailIDs.Contains(teo.ID))
+                                    if (curChoosedPriceOptionDetailIDs.Contains(optionDetail.ID) && !tCurChoosedPriceOptionDetailIDs.Contains(optionDetail.ID))
                                     {
-                                        if (teo.PriceOptionID != priceOptionDetailData.PriceOptionID)
+                                        if (optionDetail.PriceOptionID != priceOptionDetailData.PriceOptionID)
                                         {
-                                            tCurChoosedPriceOptionDetailIDs.Add(teo.ID);
-                                            allPriceOptions.Add(teo);
+                                            tCurChoosedPriceOptionDetailIDs.Add(optionDetail.ID);
+                                            allPriceOptions.Add(optionDetail);
                                         }
                                     }
                                 }
@@ -1317,9 +1317,9 @@ public class HouseChick3DEventPanel : UIBase
                                     {
                                         List<int> priceOptionDetailIDs = this.allPriceRelationship[priceID];
                                         find = true;
-                                        foreach (ServiceResponseProductPriceOptionDetailData tdaa in allPriceOptions)
+                                        foreach (ServiceResponseProductPriceOptionDetailData chosenDetail in allPriceOptions)
                                         {
-                                            if (!priceOptionDetailIDs.Contains(tdaa.ID))
+                                            if (!priceOptionDetailIDs.Contains(chosenDetail.ID))
                                             {
                                                 find = false;
                                                 break;
@@ -1381,7 +1381,7 @@ public class HouseChick3DEventPanel : UIBase
     /// <param name="BtnPriceOptionDetail"></param>
     /// <returns></returns>
 
-    private bool CanChoosed(ServiceResponseProductPriceOptionDetailData BtnPriceOptionDetail)
+    private bool IsSelectable(ServiceResponseProductPriceOptionDetailData BtnPriceOptionDetail)
     {
         // True when any price uses this option detail. All prices are scanned even after a match
         // is found.
@@ -1401,7 +1401,7 @@ public class HouseChick3DEventPanel : UIBase
     /// </summary>
     /// <param name="BtnPriceOptionDetail"></param>
     /// <returns></returns>
-    private bool isChoosed(ServiceResponseProductPriceOptionDetailData BtnPriceOptionDetail)
+    private bool IsSelected(ServiceResponseProductPriceOptionDetailData BtnPriceOptionDetail)
     {
         // True only when the chosen price's detail set contains this option detail. It is false
         // whenever no price is chosen.
@@ -1495,8 +1495,8 @@ public class HouseChick3DEventPanel : UIBase
         var obj = JsonConvert.DeserializeObject<DoubleClickProduct>(JsonValue);
         if (obj.RoomProduct == null)
         {
-            var stuff = JsonConvert.DeserializeObject<RoomProductDto>(JsonValue);
-            obj.RoomProduct = stuff;
+            var roomProduct = JsonConvert.DeserializeObject<RoomProductDto>(JsonValue);
+            obj.RoomProduct = roomProduct;
         }
         if (obj.RoomProduct != null)
         {
@@ -1529,16 +1529,16 @@ public class HouseChick3DEventPanel : UIBase
         //changeTypes
         ctype.paramsAry.angle = angle;
 
-        CombineMethod("rotation", ctype, exterion);
+        CombineMethod("rotation", ctype, commandSuffix);
     }
 
     /// <summary>
     /// The command name is method plus suffix, for example "rotation" with "_3DProduct" gives
     /// "rotation_3DProduct". The whole ChangeType is sent as JSON.
     /// </summary>
-    private void CombineMethod(string method, ChangeType ctype, string exterions = "_3DProduct")
+    private void CombineMethod(string method, ChangeType ctype, string suffix = commandSuffix)
     {
-        ctype.methodType = string.Format("{0}{1}", method, exterions);
+        ctype.methodType = string.Format("{0}{1}", method, suffix);
         string json = JsonConvert.SerializeObject(ctype);
         CUserInterface.userInterface.fnModifyProduce3D(json);
     }
@@ -1555,8 +1555,8 @@ public class HouseChick3DEventPanel : UIBase
             var obj = JsonConvert.DeserializeObject<DoubleClickProduct>(JsonValue);
             if (obj.RoomProduct == null)
             {
-                var stuff = JsonConvert.DeserializeObject<RoomProductDto>(JsonValue);
-                obj.RoomProduct = stuff;
+                var roomProduct = JsonConvert.DeserializeObject<RoomProductDto>(JsonValue);
+                obj.RoomProduct = roomProduct;
             }
             if (obj.RoomProduct != null)
             {
@@ -1626,10 +1626,10 @@ public class HouseChick3DEventPanel : UIBase
             StopCoroutine(tmpCo);
         }
         Coroutines.Clear();
-        if (returnDetial != null)
-            StopCoroutine(returnDetial);
-        if (returnGetProductParent != null)
-            StopCoroutine(returnGetProductParent);
+        if (detailCoroutine != null)
+            StopCoroutine(detailCoroutine);
+        if (productParentCoroutine != null)
+            StopCoroutine(productParentCoroutine);
         this.assortPanelCtl.Close();
         base.Close();
     }
