@@ -87,7 +87,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
     /// <summary>
     /// 前一个滑动的数据
     /// </summary>
-    private float LatSliderValue;
+    private float LastSliderValue;
 
 
     /// <summary>
@@ -101,7 +101,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
             // The setter reloads on every assignment, even when the value is unchanged. Setting
             // PageIndex to 1 in SetPageState is what starts the first load.
             pageindex = value;
-            LoadMaterails();
+            LoadMaterials();
         }
     }
 
@@ -122,7 +122,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
             pageindex < PageCount)
         {
             isClear = false;
-            // Incrementing through the property, not the field, starts LoadMaterails for the new
+            // Incrementing through the property, not the field, starts LoadMaterials for the new
             // page. New items are appended below the existing ones because isClear is false and
             // nothing is destroyed here.
             PageIndex++;
@@ -138,7 +138,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
         {
             // Scrolling counts as ended only after the content's y position stays the same for
             // SliderAllTime seconds (0.5 by default). Any movement resets the timer.
-            if (LatSliderValue.Equals(ContentTrans.localPosition.y))
+            if (LastSliderValue.Equals(ContentTrans.localPosition.y))
             {
                 SliderCurTime += Time.deltaTime;
                 if (SliderCurTime >= SliderAllTime)
@@ -150,7 +150,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
             else
             {
                 SliderCurTime = 0;
-                LatSliderValue = ContentTrans.localPosition.y;
+                LastSliderValue = ContentTrans.localPosition.y;
             }
         }
     }
@@ -180,7 +180,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
     /// <summary>
     /// 加载材质的接口
     /// </summary>
-    private void LoadMaterails()
+    private void LoadMaterials()
     {
         // When online, the page comes from the server. When offline, only the iPad reads the local
         // library; other devices load nothing.
@@ -448,7 +448,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
             // 创建后 加载额外的图片
             if (transform.GetComponent<PanelMoveXEvent>() != null && transform.GetComponent<PanelMoveXEvent>().IsOpen)
             {
-                IEnumerator coroutine = ChangeMatPanellLoadImage();
+                IEnumerator coroutine = LoadThumbnails();
                 StartCoroutine(coroutine);
                 // The coroutine is kept so CloseResetPageCtl can stop it.
                 loadingCoroutine.Add(coroutine);
@@ -458,7 +458,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
     }
 
 
-    IEnumerator ChangeMatPanellLoadImage()
+    IEnumerator LoadThumbnails()
     {
         if (this != null && gameObject != null && gameObject.activeSelf && gameObject.activeInHierarchy)
         {
@@ -480,7 +480,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
                 var data = waitLoading[0];
                 var url = data["url"].ToString();
                 var image = data["image"] as Image;
-                var name = data["name"].ToString();
+                var materialID = data["name"].ToString();
                 using (UnityWebRequest request = UnityWebRequestTexture.GetTexture(url))
                 {
                     yield return request.SendWebRequest();
@@ -495,7 +495,7 @@ public class ChangeMatPadPageCtl : MonoBehaviour
                                 // The raw downloaded bytes are written to the same path that
                                 // CreateMaterials checks, so later loads read the thumbnail from
                                 // disk.
-                                ShareMethods.CreateAssetsFile(ShareMethods.materialsPath(name, filename),
+                                ShareMethods.CreateAssetsFile(ShareMethods.materialsPath(materialID, filename),
                                     request.downloadHandler.data,
                                     request.downloadHandler.data.Length);
                                 Sprite sp = Sprite.Create(t2, new Rect(0, 0, t2.width, t2.height),

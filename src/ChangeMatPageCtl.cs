@@ -48,7 +48,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
 
             // Every assignment, even of the same value, clears the grid and requests the page
             // again, so callers should assign only when a reload is wanted.
-            LoadMaterails();
+            LoadMaterials();
         }
     }
 
@@ -98,7 +98,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
     }
 
     //页码改变之后加载模型
-    private void LoadMaterails(){
+    private void LoadMaterials(){
         // Removing children in reverse order keeps the remaining indexes valid while the child
         // count shrinks.
         DestroyTransPrefab();
@@ -116,7 +116,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
           && ZFTools.IsCurrentScene(1)) {
             // waitLoading was just cleared, so this run finds an empty queue. The thumbnails are
             // loaded by the run started after CreateMaterials fills the queue.
-            var loading = ChangeMatPanellLoadImage();
+            var loading = LoadThumbnails();
             StartCoroutine(loading);
             loadingCoroutine.Add(loading);
 
@@ -158,7 +158,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
 
         if(Logo != null) {
             bigshowLogoImage.gameObject.SetActive(true);
-            int with = Logo.texture.width;
+            int width = Logo.texture.width;
             int height = Logo.texture.height;
             float MaxWidth = 168;
             float MaxHeight = 45;
@@ -166,11 +166,11 @@ public class ChangeMatPageCtl: MonoBehaviour {
             // logo scaled to width 168 is 42 high, which fits, so it becomes 168 by 42. A 200 by
             // 100 logo would be 84 high, so it is fitted to height 45 instead and becomes 90 by
             // 45.
-            if(MaxWidth / with * height > MaxHeight) {
-                bigshowLogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxHeight / height * with, MaxHeight);
+            if(MaxWidth / width * height > MaxHeight) {
+                bigshowLogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxHeight / height * width, MaxHeight);
 
             } else {
-                bigshowLogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxWidth, MaxWidth / with * height);
+                bigshowLogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxWidth, MaxWidth / width * height);
 
             }
 
@@ -264,15 +264,15 @@ public class ChangeMatPageCtl: MonoBehaviour {
                 dicStr["name"] = matData.ID;
 
                 bool isHasImage = false;
-                string name = Path.GetFileName(matData.DisplayImageUrl);
+                string fileName = Path.GetFileName(matData.DisplayImageUrl);
                 // The cache path is built from the material ID and the URL's file name.
-                // ChangeMatPanellLoadImage saves under the same pair, taking ID from
+                // LoadThumbnails saves under the same pair, taking ID from
                 // dicStr["name"], so the two must stay in step or cached thumbnails are never
                 // found.
-                string sceneName = ShareMethods.materialsPath(matData.ID.ToString(), name);
-                if(DisplaySprite(sceneName) != null) {
+                string cachePath = ShareMethods.materialsPath(matData.ID.ToString(), fileName);
+                if(DisplaySprite(cachePath) != null) {
 
-                    matitem.Image.sprite = DisplaySprite(sceneName);
+                    matitem.Image.sprite = DisplaySprite(cachePath);
                     matitem.Image.rectTransform.sizeDelta = new Vector2(92f, 92f);
                     isHasImage = true;
                 }
@@ -292,17 +292,17 @@ public class ChangeMatPageCtl: MonoBehaviour {
                 if(!string.IsNullOrEmpty(iconLogo_path) && ZFTools.isExit(iconLogo_path)) {
                     matitem.LogoImage.gameObject.SetActive(true);
                     matitem.LogoImage.sprite = ZFTools.DisplaySprite(iconLogo_path);
-                    int with = matitem.LogoImage.sprite.texture.width;
+                    int width = matitem.LogoImage.sprite.texture.width;
                     int height = matitem.LogoImage.sprite.texture.height;
                     float MaxWidth = 55;
                     float MaxHeight = 15;
                     // This uses the same aspect fit as the large preview, in a 55 by 15 box. A 110
                     // by 20 logo becomes 55 by 10, and a 30 by 30 logo becomes 15 by 15.
-                    if(MaxWidth / with * height > MaxHeight) {
-                        matitem.LogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxHeight / height * with, MaxHeight);
+                    if(MaxWidth / width * height > MaxHeight) {
+                        matitem.LogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxHeight / height * width, MaxHeight);
 
                     } else {
-                        matitem.LogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxWidth, MaxWidth / with * height);
+                        matitem.LogoImage.GetComponent<RectTransform>().sizeDelta = new Vector2(MaxWidth, MaxWidth / width * height);
 
                     }
                 } else {
@@ -325,14 +325,14 @@ public class ChangeMatPageCtl: MonoBehaviour {
          && this.transform.parent.GetComponent<PanelMoveXEvent>().IsOpen
          && ZFTools.IsCurrentScene(1)) {
             ShareMethods.shareMethods.AddLogStrMessage("CreateMaterials 55 ", false);
-            var loading = ChangeMatPanellLoadImage();
+            var loading = LoadThumbnails();
             StartCoroutine(loading);
             loadingCoroutine.Add(loading);
         }
     }
 
     //修改材质界面异步加载图片
-    private IEnumerator ChangeMatPanellLoadImage() {
+    private IEnumerator LoadThumbnails() {
         if(this == null || this.gameObject == null || !this.gameObject.activeSelf || !this.gameObject.activeInHierarchy) { yield break; }
 
         if(!this.enabled) {
@@ -351,18 +351,18 @@ public class ChangeMatPageCtl: MonoBehaviour {
             string url = dicStr["url"] == null ? "" : dicStr["url"].ToString();
             Image image = dicStr["image"] as Image;
 
-            string name = dicStr["name"] == null ? "" : dicStr["name"].ToString();
+            string materialID = dicStr["name"] == null ? "" : dicStr["name"].ToString();
 
-            if(!string.IsNullOrEmpty(url) && image != null && !string.IsNullOrEmpty(name)) {
+            if(!string.IsNullOrEmpty(url) && image != null && !string.IsNullOrEmpty(materialID)) {
                 using(UnityWebRequest request = UnityWebRequestTexture.GetTexture(url)) {
                     yield return request.SendWebRequest();
                     if(request.result == UnityWebRequest.Result.Success) {
                         Texture2D t = DownloadHandlerTexture.GetContent(request);
                         if(t != null) {
-                            string fileNameScensc = Path.GetFileName(url);
+                            string fileName = Path.GetFileName(url);
                             // The raw downloaded bytes are written to the cache, so later pages
                             // can load them through ReadTexture without a request.
-                            ShareMethods.CreateAssetsFile(ShareMethods.materialsPath(name, fileNameScensc), request.downloadHandler.data, request.downloadHandler.data.Length);
+                            ShareMethods.CreateAssetsFile(ShareMethods.materialsPath(materialID, fileName), request.downloadHandler.data, request.downloadHandler.data.Length);
 
                             Sprite sp = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
 
@@ -376,7 +376,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
                     }
                 }
 
-                // CloseRestPageCtl or a page change can clear the queue during the yield, so the
+                // CloseResetPageCtl or a page change can clear the queue during the yield, so the
                 // count is checked before RemoveAt.
                 if(waitLoading.Count > 0) {
                     waitLoading.RemoveAt(0);
@@ -392,7 +392,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
     }
 
     //清除等待加载的任务并停止加载协程
-    public void CloseRestPageCtl() {
+    public void CloseResetPageCtl() {
         waitLoading.Clear();
         // StopCoroutine gets the same IEnumerator instances that were passed to StartCoroutine,
         // which is why they are kept in loadingCoroutine.
