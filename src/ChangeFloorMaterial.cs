@@ -107,10 +107,10 @@ public class ChangeFloorMaterial
             }
             else if (DrawRoomScript.drawRoomScript.UserCompanyRange == "民用")
             {
-                int c = 0;
+                int code = 0;
                 // A missing or non-numeric type code parses to 0 and takes the default case.
-                int.TryParse(_room.romeTypeCode, out c);
-                switch (c)
+                int.TryParse(_room.romeTypeCode, out code);
+                switch (code)
                 {
                     // These room types get the tile material and tile size; all others get the
                     // plain floor material and defFloorSize.
@@ -133,7 +133,7 @@ public class ChangeFloorMaterial
             if (_boDaXian != null)
             {
                 //--------------------->检测是否有自定义图层使用，没有则可以设置该数据
-                bool is_canSetTexSize = true;
+                bool canSetTexSize = true;
                 // A border zone covered by an active custom image that is not centred keeps its
                 // current TexSize, so the default size does not replace the one that image relies
                 // on.
@@ -142,11 +142,11 @@ public class ChangeFloorMaterial
                     if (customItem != null && customItem.State != 1 && customItem.BelongCategory.ToLower() == "bodaxianfenqu" && customItem.WallGUID.Contains(_boDaXian.GUID)
                         && customItem.ShowType != CustomImageType.JuZhong)
                     {
-                        is_canSetTexSize = false;
+                        canSetTexSize = false;
                         break;
                     }
                 }
-                if (is_canSetTexSize)
+                if (canSetTexSize)
                 {
                     _boDaXian.FloorTex.TexSize = texSize;
                 }
@@ -179,18 +179,18 @@ public class ChangeFloorMaterial
             if (_boDaXian != null)
             {
                 //--------------------->检测是否有自定义图层使用，没有则可以设置该数据
-                bool is_canSetTexSize = true;
+                bool canSetTexSize = true;
                 // Same custom-image check as the sector branch above.
                 foreach (var customItem in ShareMethods.currentProgramData.HouseUsedCustomImage)
                 {
                     if (customItem != null && customItem.State != 1 && customItem.BelongCategory.ToLower() == "bodaxianfenqu" && customItem.WallGUID.Contains(_boDaXian.GUID)
                         && customItem.ShowType != CustomImageType.JuZhong)
                     {
-                        is_canSetTexSize = false;
+                        canSetTexSize = false;
                         break;
                     }
                 }
-                if (is_canSetTexSize)
+                if (canSetTexSize)
                 {
                     _boDaXian.FloorTex.TexSize = texSize;
                 }
