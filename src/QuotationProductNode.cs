@@ -51,9 +51,9 @@ public class QuotationProductNode : MonoBehaviour
         set
         {
             //移除之前的协程数据
-            foreach (var item in Coroutines)
+            foreach (var coroutine in Coroutines)
             {
-                StopCoroutine(item);
+                StopCoroutine(coroutine);
             }
             Coroutines.Clear();
             CoroutinesCount = 0;
@@ -300,11 +300,11 @@ public class QuotationProductNode : MonoBehaviour
 
             node[i].priceID = data[i].PriceID;
             DetailsInfo info = GetReadInfo(data[i].RoomGUID, data[i].ID, data[i].PriceID, data[i].GuiGe);
-            // flag is true when there is no saved edit for this row, so the name and count come
-            // from the order data.
-            bool flag = (info == null || string.IsNullOrEmpty(info.ID)) ? true : false;
+            // noSavedEdit is true when there is no saved edit for this row, so the name and count
+            // come from the order data.
+            bool noSavedEdit = info == null || string.IsNullOrEmpty(info.ID);
 
-            node[i].nameInput.text = flag ? data[i].Name : info.Name;
+            node[i].nameInput.text = noSavedEdit ? data[i].Name : info.Name;
             node[i].sizeInput.text = data[i].GuiGe;
 
             if (!string.IsNullOrEmpty(data[i].imageurl))
@@ -341,27 +341,27 @@ public class QuotationProductNode : MonoBehaviour
                             // Logos fit a 50-unit box on their long side, or 25 units when the
                             // shape is near square. For example, 200×100 gives 50×25 and 100×90
                             // gives 25×22.5. A square logo is 25×25.
-                            float oldheight = 50;
+                            float boxSize = 50;
                             if (width == height)
                             {
-                                oldheight = 25;
-                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(oldheight, oldheight);
+                                boxSize = 25;
+                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(boxSize, boxSize);
                             }
                             else if (width > height)
                             {
                                 if ((float)height / width > 0.8f)
                                 {
-                                    oldheight = 25;
+                                    boxSize = 25;
                                 }
-                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(oldheight, oldheight / width * height);
+                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(boxSize, boxSize / width * height);
                             }
                             else
                             {
                                 if ((float)width / height > 0.8f)
                                 {
-                                    oldheight = 25;
+                                    boxSize = 25;
                                 }
-                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(oldheight / height * width, oldheight);
+                                node[i].Logoimage.GetComponent<RectTransform>().sizeDelta = new Vector2(boxSize / height * width, boxSize);
                             }
                         }
                     }
@@ -374,12 +374,12 @@ public class QuotationProductNode : MonoBehaviour
                     // values left when the loop ends. A reused row is shown again and loses the
                     // handler of the product it held before.
                     string companyname = data[i].CompanyName;
-                    string name = data[i].ID;
+                    string productIDText = data[i].ID;
                     int proID = int.Parse(data[i].ID);
                     node[i].ContactButton.gameObject.SetActive(true);
                     node[i].ContactButton.onClick.RemoveAllListeners();
                     node[i].ContactButton.onClick.AddListener(() => {
-                        ProductContactPanel.Instance.OpenPanel(companyname, name, proID);
+                        ProductContactPanel.Instance.OpenPanel(companyname, productIDText, proID);
                     });
                 }
                 else
@@ -397,19 +397,19 @@ public class QuotationProductNode : MonoBehaviour
                 // The size and unit columns add up to 246 wide in both branches (240+6 and
                 // 180+66). The row width stays the same whether or not the unit column is shown.
                 node[i].sizeInput.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(240, 44);
-                ((RectTransform)node[i].sizeInput.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(240, 44);
+                node[i].sizeInput.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(240, 44);
                 node[i].unitText.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(6, 44);
-                ((RectTransform)node[i].unitText.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(6, 44);
+                node[i].unitText.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(6, 44);
             }
             else
             {
                 node[i].unitText.text = data[i].unit;
                 node[i].sizeInput.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(180, 44);
-                ((RectTransform)node[i].sizeInput.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(180, 44);
+                node[i].sizeInput.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(180, 44);
                 node[i].unitText.transform.parent.GetComponent<RectTransform>().sizeDelta = new Vector2(66, 44);
-                ((RectTransform)node[i].unitText.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(66, 44);
+                node[i].unitText.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(66, 44);
             }
-            node[i].numberInput.text = flag ? data[i].count.ToString() : info.count.ToString();
+            node[i].numberInput.text = noSavedEdit ? data[i].count.ToString() : info.count.ToString();
             node[i].priceInput.text = data[i].price.ToString("F2");
             node[i].amountText.text = (data[i].price * data[i].count).ToString("F2");
             // This writes to the backing field directly, so CallBack does not fire while rows are
@@ -425,7 +425,7 @@ public class QuotationProductNode : MonoBehaviour
                     // database, and then the saved edit. The saved edit is used only when one
                     // exists.
                     string priceDescription = string.IsNullOrEmpty(data[i].MaterialDescription) ? PCDatabase.pcDatabase.GetPriceDescription(priceID) : data[i].MaterialDescription;
-                    if (string.IsNullOrEmpty(priceDescription) && !flag)
+                    if (string.IsNullOrEmpty(priceDescription) && !noSavedEdit)
                     {
                         priceDescription = info.Description;
                     }
@@ -461,7 +461,7 @@ public class QuotationProductNode : MonoBehaviour
                 // The row is copied to a local so the click handler sets ChangeImageNode to this
                 // row, not to whatever node[i] refers to when the click happens. A reused row
                 // keeps one handler.
-                QuotationButtonNode nodesave = node[i];
+                QuotationButtonNode rowNode = node[i];
                 node[i].parentNode = this;
                 node[i].ImageBtn.onClick.RemoveAllListeners();
                 node[i].ImageBtn.onClick.AddListener(() =>
@@ -473,7 +473,7 @@ public class QuotationProductNode : MonoBehaviour
                         ZFTools.AlertTips(MultilingualController.GetLocalizationStringByKey("请先进入编辑状态"), 1f);
                         return;
                     }
-                    ChangeImageNode = nodesave;
+                    ChangeImageNode = rowNode;
                     SelectPicturePanel.Instance.OpenDiaogBack(UploadImageCallback);
                 });
             }
@@ -614,9 +614,9 @@ public class QuotationProductNode : MonoBehaviour
     public void Close()
     {
         //移除之前的协程数据
-        foreach (var item in Coroutines)
+        foreach (var coroutine in Coroutines)
         {
-            StopCoroutine(item);
+            StopCoroutine(coroutine);
         }
         // Handlers are detached and rows hidden so the pool can be reused. The total is reset
         // without calling CallBack.
@@ -636,7 +636,7 @@ public class QuotationProductNode : MonoBehaviour
         totalCount = 0;
     }
 
-    public void DeleteAmmountCallback()
+    public void DeleteAmountCallback()
     {
         for (int i = 0; i < node.Count; i++)
         {
@@ -872,9 +872,9 @@ public class QuotationProductNode : MonoBehaviour
     private void OnDestroy()
     {
         // Pending image downloads are stopped so they do not write to destroyed images.
-        foreach (var item in Coroutines)
+        foreach (var coroutine in Coroutines)
         {
-            StopCoroutine(item);
+            StopCoroutine(coroutine);
         }
         Coroutines.Clear();
         CoroutinesCount = 0;
