@@ -168,10 +168,10 @@ public class QuotationButtonNode : MonoBehaviour
     {
         get
         {
-            int a;
-            if (int.TryParse(numberInput.text,out a))
+            int count;
+            if (int.TryParse(numberInput.text,out count))
             {
-                return a;
+                return count;
             }
             else
             {
@@ -184,10 +184,10 @@ public class QuotationButtonNode : MonoBehaviour
     {
         get
         {
-            double a;
-            if (double.TryParse(priceInput.text, out a))
+            double price;
+            if (double.TryParse(priceInput.text, out price))
             {
-                return a;
+                return price;
             }
             else
             {
@@ -218,11 +218,11 @@ public class QuotationButtonNode : MonoBehaviour
         {
             amount = value;
             amountText.text = value.ToString("F2");
-            double a = value - totalCount; //求出改变值
+            double change = value - totalCount; //求出改变值
             totalCount = value;
             if (AmountCallBack != null)
             {
-                AmountCallBack(a);
+                AmountCallBack(change);
             }
         }
     }
@@ -244,28 +244,28 @@ public class QuotationButtonNode : MonoBehaviour
         numberInput.onEndEdit.AddListener((n) =>
         {
             ChangedCallback(true);
-            int a;
+            int count;
             // A quantity that cannot be parsed is reset to "0" in the field. The price text,
             // however, is parsed directly.
-            if (!int.TryParse(n, out a))
+            if (!int.TryParse(n, out count))
             {
                 numberInput.text = "0";
-                a = 0;
+                count = 0;
             }
             // Example: quantity 3 × price 12.5 gives an Amount of 37.50.
-            Amount = a * double.Parse(priceInput.text);
+            Amount = count * double.Parse(priceInput.text);
         });
 
         priceInput.onEndEdit.AddListener((n) =>
         {
             ChangedCallback(true);
-            double a;
-            if (!double.TryParse(n, out a))
+            double price;
+            if (!double.TryParse(n, out price))
             {
                 priceInput.text = "0";
-                a = 0;
+                price = 0;
             }
-                Amount = a * int.Parse(numberInput.text);
+                Amount = price * int.Parse(numberInput.text);
         });
         describInput.onEndEdit.AddListener((a) =>
         {
@@ -295,8 +295,8 @@ public class QuotationButtonNode : MonoBehaviour
         {
             // The delete key is "productID_priceID", so the same product with a different price is
             // a different line.
-            string index = string.Format("{0}_{1}", productID, priceID);
-            deleteCallBack(index);
+            string deleteKey = string.Format("{0}_{1}", productID, priceID);
+            deleteCallBack(deleteKey);
         }
     }
 
@@ -377,7 +377,7 @@ public class QuotationButtonNode : MonoBehaviour
        
     }
 
-    private void CallBack(Texture2D texutre, string path, bool state)
+    private void CallBack(Texture2D texture, string path, bool state)
     {
 
     }
