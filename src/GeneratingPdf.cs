@@ -29,9 +29,9 @@ public class GeneratingPdf
     PdfWriter writer;
     Font titlefont = null;//标题字体
     Font cellFont = null;//内容字体
-    Font cellCeneerFont = null;//内容居中字体
+    Font cellCenterFont = null;//内容居中字体
     public Texture2D iconTexture;
-    List<string> list;
+    List<string> headerLabels;
     public static GeneratingPdf Instance
     {
         get
@@ -50,7 +50,7 @@ public class GeneratingPdf
     /// </summary>
     GeneratingPdf()
     {
-        list = new List<string>()
+        headerLabels = new List<string>()
         {
             MultilingualController.GetLocalizationStringByKey("序号"),
             MultilingualController.GetLocalizationStringByKey("名称"),
@@ -82,7 +82,7 @@ public class GeneratingPdf
     /// Writes the whole quotation to path, overwriting any existing file. The page is 2280 x 3308
     /// points, which is why the font sizes (30 to 70) and indents are so large.
     /// </summary>
-    public void Open(ExportData ExprotDataSource, string path)
+    public void Open(ExportData exportData, string path)
     {
         BaseFont baseFont = BaseFont.CreateFont("C:/Windows/Fonts/simhei.ttf", "Identity-H", false);
         Rectangle rectPageSize = new Rectangle(2280, 3308);
@@ -90,7 +90,7 @@ public class GeneratingPdf
         writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
         titlefont = new iTextSharp.text.Font(baseFont, 20);//标题字体
         cellFont = new Font(baseFont, 30);//内容字体
-        cellCeneerFont = new Font(baseFont, 30);//内容字体
+        cellCenterFont = new Font(baseFont, 30);//内容字体
 
         document.Open();
         // The icon is drawn only when a texture exists and curCompanyIsSolriTia_PC() returns
@@ -102,7 +102,7 @@ public class GeneratingPdf
                 SetTitleIcon();
             }
         }
-        Paragraph title = new Paragraph(ExprotDataSource.companyName + "\n\n", new Font(baseFont, 70, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black));
+        Paragraph title = new Paragraph(exportData.companyName + "\n\n", new Font(baseFont, 70, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black));
         title.Alignment = Element.ALIGN_CENTER;
         document.Add(title);
         PdfPCell cell = null;
@@ -121,8 +121,8 @@ public class GeneratingPdf
         cell.BorderColor = new BaseColor(255, 255, 255);
         pdfPTablePeople.AddCell(cell);
 
-        string customerManagerInfo = string.Format("\n" + MultilingualController.GetLocalizationStringByKey("公司名称：") + "{0}\n" + MultilingualController.GetLocalizationStringByKey("联系人：") + "{1}   " + MultilingualController.GetLocalizationStringByKey("联系方式：") + "{2}", ExprotDataSource.companyName, ExprotDataSource.userName, ExprotDataSource.userPhone);
-        string clientInfo = string.Format("\n" + MultilingualController.GetLocalizationStringByKey("客户名称") + "：{0}\n" + MultilingualController.GetLocalizationStringByKey("联系人：") + "{1}   " + MultilingualController.GetLocalizationStringByKey("联系方式：") + "{2}", ExprotDataSource.clientName, ExprotDataSource.clientContanctName, ExprotDataSource.clientPhone);
+        string customerManagerInfo = string.Format("\n" + MultilingualController.GetLocalizationStringByKey("公司名称：") + "{0}\n" + MultilingualController.GetLocalizationStringByKey("联系人：") + "{1}   " + MultilingualController.GetLocalizationStringByKey("联系方式：") + "{2}", exportData.companyName, exportData.userName, exportData.userPhone);
+        string clientInfo = string.Format("\n" + MultilingualController.GetLocalizationStringByKey("客户名称") + "：{0}\n" + MultilingualController.GetLocalizationStringByKey("联系人：") + "{1}   " + MultilingualController.GetLocalizationStringByKey("联系方式：") + "{2}", exportData.clientName, exportData.clientContanctName, exportData.clientPhone);
         cell = new PdfPCell(new Paragraph(customerManagerInfo, cellFont));
         cell.BorderColor = new BaseColor(255, 255, 255);
         pdfPTablePeople.AddCell(cell);
@@ -137,19 +137,19 @@ public class GeneratingPdf
         Paragraph paragraph = new Paragraph("\n");
         document.Add(paragraph);
 
-        PdfPTable pdfPTable = new PdfPTable(list.Count);
+        PdfPTable pdfPTable = new PdfPTable(headerLabels.Count);
         pdfPTable.DefaultCell.PaddingTop = 10f;					//设置表格顶部到表格第一行的间距为 10		
-        // One width per header label; these must match list.Count, or the table's widths no longer
-        // line up with its columns.
+        // One width per header label; these must match headerLabels.Count, or the table's widths
+        // no longer line up with its columns.
         var widthsTable = new float[] { 100f, 250, 250, 250, 100, 100, 250f, 250f, 500 };
         pdfPTable.SetWidthPercentage(widthsTable, rectPageSize);
 
-        if (ExprotDataSource != null)
+        if (exportData != null)
         {
             List<string> listKey = new List<string>();
             // Keys are copied into a list so each group can be indexed. Groups appear in the
             // dictionary's enumeration order.
-            foreach (var item in ExprotDataSource.dicProducts.Keys)
+            foreach (var item in exportData.dicProducts.Keys)
             {
                 listKey.Add(item);
             }
@@ -161,7 +161,7 @@ public class GeneratingPdf
                 cell.BorderColor = new BaseColor(255, 255, 255);
                 // The heading drops the key's last character, for example "ABC" becomes "AB". An
                 // empty key throws here.
-                Paragraph p = new Paragraph(listKey[i].Remove(listKey[i].Length - 1), cellCeneerFont);
+                Paragraph p = new Paragraph(listKey[i].Remove(listKey[i].Length - 1), cellCenterFont);
                 p.Alignment = PdfPCell.ALIGN_LEFT;
                 cell.AddElement(p);
                 cell.AddElement(new Paragraph("\n", new Font(baseFont, 20, iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.Black)));
@@ -169,41 +169,41 @@ public class GeneratingPdf
                 pdfPTable.AddCell(cell);
                 // The header row is repeated under every group heading. Its nonzero leading gives
                 // it the grey background.
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < headerLabels.Count; j++)
                 {
-                    AddCell(list[j], pdfPTable, false, 50, 35);
+                    AddCell(headerLabels[j], pdfPTable, false, 50, 35);
                 }
-                List<TempNode> _Modes = ExprotDataSource.dicProducts[listKey[i]];
+                List<TempNode> rows = exportData.dicProducts[listKey[i]];
 
                 // The subtotal is the sum of Price × Number, for example "12.5" × "4" = 50.
                 // double.Parse throws on text that is not a number and follows the current
                 // culture.
-                double dPrice = 0;//小计
-                for (int k = 0; k < _Modes.Count; k++)
+                double subtotal = 0;//小计
+                for (int k = 0; k < rows.Count; k++)
                 {
-                    AddCell(_Modes[k].ID, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Name, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Size, pdfPTable, false, 200);
+                    AddCell(rows[k].ID, pdfPTable, false, 200);
+                    AddCell(rows[k].Name, pdfPTable, false, 200);
+                    AddCell(rows[k].Size, pdfPTable, false, 200);
 
                     // The picture column gets the picture when a texture is set, else an empty
                     // cell, so that every row keeps its nine cells.
-                    if (_Modes[k].texture != null)
+                    if (rows[k].texture != null)
                     {
-                        AddImageToCell(_Modes[k].texture, _Modes[k].LogoTexture, cell, pdfPTable);
+                        AddImageToCell(rows[k].texture, rows[k].LogoTexture, cell, pdfPTable);
                     }
                     else
                     {
                         AddCell("", pdfPTable, false, 200);
                     }
 
-                    AddCell(_Modes[k].Unit, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Number, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Price, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Count, pdfPTable, false, 200);
-                    AddCell(_Modes[k].Description, pdfPTable, false, 200);
+                    AddCell(rows[k].Unit, pdfPTable, false, 200);
+                    AddCell(rows[k].Number, pdfPTable, false, 200);
+                    AddCell(rows[k].Price, pdfPTable, false, 200);
+                    AddCell(rows[k].Count, pdfPTable, false, 200);
+                    AddCell(rows[k].Description, pdfPTable, false, 200);
 
                     //小计加值
-                    dPrice += double.Parse(_Modes[k].Price) * double.Parse(_Modes[k].Number);
+                    subtotal += double.Parse(rows[k].Price) * double.Parse(rows[k].Number);
                 }
 
                 //创建小计行单元格
@@ -211,7 +211,7 @@ public class GeneratingPdf
                 cell.Colspan = 9;
                 // The subtotal uses default double formatting. The 1380 indent pushes it toward
                 // the right edge.
-                Paragraph textp = new Paragraph(string.Format(MultilingualController.GetLocalizationStringByKey("小计:") + "￥{0}\n ", dPrice), cellCeneerFont);
+                Paragraph textp = new Paragraph(string.Format(MultilingualController.GetLocalizationStringByKey("小计:") + "￥{0}\n ", subtotal), cellCenterFont);
                 textp.IndentationLeft = 1380;
                 textp.Alignment = PdfPCell.ALIGN_LEFT;
                 cell.AddElement(textp);
@@ -222,26 +222,26 @@ public class GeneratingPdf
             // cell after it, the closing row fills all 9 columns.
             cell = new PdfPCell();
             cell.Colspan = 7;
-            if (ExprotDataSource.Notes != null && ExprotDataSource.Notes.Count > 0)
+            if (exportData.Notes != null && exportData.Notes.Count > 0)
             {
                 string str = MultilingualController.GetLocalizationStringByKey("备注") + "：\n";
                 int nCount = 0;
-                foreach (var Note in ExprotDataSource.Notes)
+                foreach (var Note in exportData.Notes)
                 {
                     // Notes are numbered from 1.
                     nCount += 1;
                     str += string.Format("{0}.{1}\n", nCount, Note);
                 }
                 str += "\n";
-                Paragraph infop = new Paragraph(str, cellCeneerFont);
+                Paragraph infop = new Paragraph(str, cellCenterFont);
                 infop.IndentationLeft = 10;
                 infop.Alignment = PdfPCell.ALIGN_LEFT;
                 cell.AddElement(infop);
             }
-            if (ExprotDataSource.Banks != null && ExprotDataSource.Banks.Count > 0)
+            if (exportData.Banks != null && exportData.Banks.Count > 0)
             {
                 string str = MultilingualController.GetLocalizationStringByKey("汇款账号") + "：\n";
-                foreach (var Bank in ExprotDataSource.Banks)
+                foreach (var Bank in exportData.Banks)
                 {
                     str += MultilingualController.GetLocalizationStringByKey("户名") + "：" + Bank.CustomerName + "\n";
                     str += MultilingualController.GetLocalizationStringByKey("开户行") + "：" + Bank.BankBranchName + "\n";
@@ -252,7 +252,7 @@ public class GeneratingPdf
                         str += string.Format("{0}：{1}", Bank.BankName, Bank.BankAccountNumber);
                     str += "\n\n";
                 }
-                Paragraph infop = new Paragraph(str, cellCeneerFont);
+                Paragraph infop = new Paragraph(str, cellCenterFont);
                 infop.IndentationLeft = 10;
                 infop.Alignment = PdfPCell.ALIGN_LEFT;
                 cell.AddElement(infop);
@@ -260,10 +260,10 @@ public class GeneratingPdf
             pdfPTable.AddCell(cell);
             // Only the balance percent is derived here, as 100 - DepositPercent (a deposit of 30
             // gives 70). All the amounts are printed exactly as supplied.
-            string total_string = string.Format(MultilingualController.GetLocalizationStringByKey("订单总价：") + "{0}:     ￥{1}\n" + MultilingualController.GetLocalizationStringByKey("定金") + "：{2}%:       ￥{3}\n" + MultilingualController.GetLocalizationStringByKey("尾款") + "{4}%:       ￥{5}\n ", ExprotDataSource.dis, ExprotDataSource.totalCount, ExprotDataSource.DepositPercent, ExprotDataSource.disCount, 100 - ExprotDataSource.DepositPercent, ExprotDataSource.remindCount);
+            string total_string = string.Format(MultilingualController.GetLocalizationStringByKey("订单总价：") + "{0}:     ￥{1}\n" + MultilingualController.GetLocalizationStringByKey("定金") + "：{2}%:       ￥{3}\n" + MultilingualController.GetLocalizationStringByKey("尾款") + "{4}%:       ￥{5}\n ", exportData.dis, exportData.totalCount, exportData.DepositPercent, exportData.disCount, 100 - exportData.DepositPercent, exportData.remindCount);
             cell = new PdfPCell();
             cell.Colspan = 2;
-            Paragraph totalp = new Paragraph(total_string, cellCeneerFont);
+            Paragraph totalp = new Paragraph(total_string, cellCenterFont);
             totalp.IndentationLeft = 120;
             totalp.Alignment = PdfPCell.ALIGN_LEFT;
             cell.AddElement(totalp);
@@ -281,7 +281,7 @@ public class GeneratingPdf
     /// </summary>
     void SetBottomInfo(string info)
     {
-        Paragraph infop = new Paragraph(info, cellCeneerFont);
+        Paragraph infop = new Paragraph(info, cellCenterFont);
         infop.IndentationLeft = 1500;
         infop.Alignment = PdfPCell.ALIGN_LEFT;
         document.Add(infop);
@@ -296,7 +296,7 @@ public class GeneratingPdf
     {
         PdfPCell cell = new PdfPCell();
         cell.MinimumHeight = minHeight;
-        Paragraph p = new Paragraph(value, cellCeneerFont);
+        Paragraph p = new Paragraph(value, cellCenterFont);
         if (state)
         {
             cell.PaddingLeft = cell.PaddingRight = cell.PaddingTop = cell.Padding = 0f;
@@ -382,13 +382,13 @@ public class GeneratingPdf
         Graphics.Blit(source, renderTex);
         RenderTexture previous = RenderTexture.active;
         RenderTexture.active = renderTex;
-        Texture2D readableText = new Texture2D(source.width, source.height);
+        Texture2D readableTexture = new Texture2D(source.width, source.height);
 
-        readableText.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
-        readableText.Apply();
+        readableTexture.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
+        readableTexture.Apply();
         RenderTexture.active = previous;
         RenderTexture.ReleaseTemporary(renderTex);
-        return readableText;
+        return readableTexture;
     }
 
     Image MakeImage(Texture2D texture)
