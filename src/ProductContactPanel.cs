@@ -15,14 +15,14 @@ public class ProductContactPanel : MonoBehaviour
             // loads.
             if (instance == null)
             {
-                GameObject o1 = Instantiate(Resources.Load<GameObject>(@"PC/3D/ProductContactPanel"));
-                instance = o1.GetComponent<ProductContactPanel>();
-                CanvasScaler js = o1.GetComponent<CanvasScaler>();
+                GameObject panelObj = Instantiate(Resources.Load<GameObject>(@"PC/3D/ProductContactPanel"));
+                instance = panelObj.GetComponent<ProductContactPanel>();
+                CanvasScaler scaler = panelObj.GetComponent<CanvasScaler>();
                 // Scales with a 1920x1080 reference and Expand matching, so the whole panel stays
                 // visible at any aspect ratio.
-                js.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-                js.referenceResolution = new Vector2(1920, 1080);
-                js.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
+                scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+                scaler.referenceResolution = new Vector2(1920, 1080);
+                scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
                 DontDestroyOnLoad(instance);
             }
             return instance;
@@ -83,7 +83,7 @@ public class ProductContactPanel : MonoBehaviour
     public void ConfirmContact()
     {
         // A phone number that fails the check is not submitted; the check's tip is shown again.
-        if (!Validateion)
+        if (!IsPhoneNumberValid)
         {
             OnCheckPhoneNumber(PhoneNumberField.text);
             return;
@@ -96,10 +96,10 @@ public class ProductContactPanel : MonoBehaviour
         PCController.pcController.personUploadFeedBack(content, 201, FeedbackCallback);
     }
 
-    void FeedbackCallback(bool isSuceess, UploadFeedBackResponsetData data)
+    void FeedbackCallback(bool isSuccess, UploadFeedBackResponsetData data)
     {
         ZFTools.CloseLoadingPanel();
-        if (isSuceess)
+        if (isSuccess)
         {
             // Success requires both transport success and the text result "Success"; anything else
             // shows the retry message.
@@ -135,10 +135,10 @@ public class ProductContactPanel : MonoBehaviour
             BrandNameText.text = brandName;
             ProductNameText.text = productName;
 
-            var Result = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr());
-            if (Result != null && !string.IsNullOrEmpty(Result.PhoneNumber))
+            var user = JsonConvert.DeserializeObject<MutilDeviceLoginReponseResultData>(ZFTools.GetLoginD3UserDataJsonStr());
+            if (user != null && !string.IsNullOrEmpty(user.PhoneNumber))
             {
-                PhoneNumberField.text = Result.PhoneNumber;
+                PhoneNumberField.text = user.PhoneNumber;
             }
 
             // 简体平板 （手机端的布局和方法）
@@ -157,12 +157,12 @@ public class ProductContactPanel : MonoBehaviour
         }
     }
 
-    public void ProductCallBack(bool isSuceess, GetProductDetailsResponseData data)
+    public void ProductCallBack(bool isSuccess, GetProductDetailsResponseData data)
     {
         ZFTools.CloseLoadingPanel();
         // Only the first returned product is used, and an empty list leaves the previous texts in
         // place.
-        if (isSuceess && data.Result.Products.Count > 0)
+        if (isSuccess && data.Result.Products.Count > 0)
         {
             ServiceResponseProductData pData = data.Result.Products[0];
             phoneViewBrandNameText.text = pData.BrandName;
@@ -234,7 +234,7 @@ public class ProductContactPanel : MonoBehaviour
         }
     }
 
-    bool Validateion
+    bool IsPhoneNumberValid
     {
         get
         {
@@ -249,7 +249,7 @@ public class ProductContactPanel : MonoBehaviour
 
     void OnCheckPhoneNumber(string value)
     {
-        if (!Validateion)
+        if (!IsPhoneNumberValid)
         {
             // 请输入正确的手机号
             AlertGlobalTipPanel.Instance.ShowTipsMessgae(MultilingualController.GetLocalizationStringByKey("请输入正确的手机号"), 1.5f);
