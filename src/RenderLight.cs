@@ -23,10 +23,10 @@ public partial class RenderLight : MonoBehaviour
 
 
 
-        double areaTest = DrawRoomScript.drawRoomScript.shareMathD.PolygonAreas(ShareMethods.ReturnRoomPointDto(roomDto.PointGUIDList).ToArray());
+        double polygonArea = DrawRoomScript.drawRoomScript.shareMathD.PolygonAreas(ShareMethods.ReturnRoomPointDto(roomDto.PointGUIDList).ToArray());
         // The polygon area is divided by exceptNum twice, converting from drawing units squared to
         // metres squared.
-        double roomArea = areaTest / ShareMethods.exceptNum / ShareMethods.exceptNum;
+        double roomArea = polygonArea / ShareMethods.exceptNum / ShareMethods.exceptNum;
 
 
         // Categories are only fetched when the list exists but is empty. If the list is null,
@@ -123,14 +123,14 @@ public partial class RenderLight : MonoBehaviour
                             float area_ = 0;
 
                             string[] realSizeArr = windowDto.realSize.Split('_');
-                            float wswidth = 0;
-                            float wsheight = 0;
+                            float windowWidth = 0;
+                            float windowHeight = 0;
                             // A size string must have exactly three '_' parts. Any other string is
                             // left out of areaSum and of the largest-window pick.
-                            if (realSizeArr.Length == 3 && float.TryParse(realSizeArr[0], out wswidth) && float.TryParse(realSizeArr[2], out wsheight))
+                            if (realSizeArr.Length == 3 && float.TryParse(realSizeArr[0], out windowWidth) && float.TryParse(realSizeArr[2], out windowHeight))
                             {
-                                areaSum += wswidth / ShareMethods.exceptNum / ShareMethods.currentProgramData.Scale * (wsheight / ShareMethods.exceptNum / ShareMethods.currentProgramData.Scale);
-                                area_ = wswidth * wsheight;
+                                areaSum += windowWidth / ShareMethods.exceptNum / ShareMethods.currentProgramData.Scale * (windowHeight / ShareMethods.exceptNum / ShareMethods.currentProgramData.Scale);
+                                area_ = windowWidth * windowHeight;
 
                                 float wDepth = getWinDepth(roomDto, wallCode);
 
@@ -289,8 +289,8 @@ public partial class RenderLight : MonoBehaviour
                                     lightDto.size = width.ToString() + "_" + height.ToString();
                                     // The light moves from the outer point toward the inner one
                                     // by sin(60°) times a tenth of the height.
-                                    float offTpM = Mathf.Sin(60 * Mathf.Deg2Rad) * height / 10;
-                                    centerVector2 = Vector3.MoveTowards(centerVector2, centerVector, offTpM);
+                                    float inwardOffset = Mathf.Sin(60 * Mathf.Deg2Rad) * height / 10;
+                                    centerVector2 = Vector3.MoveTowards(centerVector2, centerVector, inwardOffset);
                                     lightDto.coordinate = centerVector2.x.ToString() + "_" + centerVector2.y.ToString();
                                     // Raises the light to the middle of the window height.
                                     lightDto.marginFloor = windowDto.marginFloor * ShareMethods.currentProgramData.Scale + height / 2;
@@ -541,7 +541,7 @@ public partial class RenderLight : MonoBehaviour
                 dot4Line.Add(new Vector2[] { dots[i][j + 1], dots[i + 1][j + 1] });
 
                 var dot4LinePoints = new List<Vector2[]>();
-                bool NoIntersections2 = true;
+                bool noWallCrossesCell = true;
                 for (int index = 0; index <= lines.Length - 1; index++)
                 {
                     // Here a wall has both ends on this cell's corners. Straight walls are
@@ -589,7 +589,7 @@ public partial class RenderLight : MonoBehaviour
 
                         }
 
-                        NoIntersections2 = false;
+                        noWallCrossesCell = false;
                         break;
                     }
                     else
@@ -602,9 +602,9 @@ public partial class RenderLight : MonoBehaviour
                             {
                                 Vector2 vector2Find = new Vector2();
 
-                                int intNum4 = DrawRoomScript.drawRoomScript.shareMathD.GetIntersections(dotLine4[0], dotLine4[1],
+                                int intersectionCount = DrawRoomScript.drawRoomScript.shareMathD.GetIntersections(dotLine4[0], dotLine4[1],
                                     lines[index][0], lines[index][1], out vector2Find);
-                                if (intNum4 == 1)
+                                if (intersectionCount == 1)
                                 {
                                     if (!points.Contains(vector2Find))
                                     {
@@ -636,12 +636,12 @@ public partial class RenderLight : MonoBehaviour
                 }
                 if (dot4LinePoints.Count > 0)
                 {
-                    NoIntersections2 = false;
+                    noWallCrossesCell = false;
                 }
 
                 // Only cells that no wall crosses get a full grid of lights and are recorded for
                 // merging.
-                if (NoIntersections2)
+                if (noWallCrossesCell)
                 {
 
                     float length = Vector2.Distance(dots[i][j], dots[i][j + 1]);
@@ -699,36 +699,35 @@ public partial class RenderLight : MonoBehaviour
                         {
                             roomDto.addLightList.Remove(lightDtoRM);
                         }
-                        Region regionDtoRMM = new Region();
-                        regionDtoRMM.Dots = oneVector2List;
-                        var xCheck1 = regionDtoRMM.Dots[0];
-                        var xCheck2 = regionDtoRMM.Dots[0];
-                        foreach (var oo in oneVector2List)
+                        Region mergedRegion = new Region();
+                        mergedRegion.Dots = oneVector2List;
+                        var minCorner = mergedRegion.Dots[0];
+                        var maxCorner = mergedRegion.Dots[0];
+                        foreach (var dot in oneVector2List)
                         {
-                            // This builds the bounding box of the merged region: xCheck1 is the
-                            // minimum corner and xCheck2 the maximum.
-                            if (oo.x < xCheck1.x)
+                            // This builds the bounding box of the merged region.
+                            if (dot.x < minCorner.x)
                             {
-                                xCheck1 = new Vector2(oo.x, xCheck1.y);
+                                minCorner = new Vector2(dot.x, minCorner.y);
                             }
-                            else if (oo.x > xCheck2.x)
+                            else if (dot.x > maxCorner.x)
                             {
-                                xCheck2 = new Vector2(oo.x, xCheck2.y);
+                                maxCorner = new Vector2(dot.x, maxCorner.y);
                             }
-                            if (oo.y < xCheck1.y)
+                            if (dot.y < minCorner.y)
                             {
-                                xCheck1 = new Vector2(xCheck1.x, oo.y);
+                                minCorner = new Vector2(minCorner.x, dot.y);
                             }
-                            else if (oo.y > xCheck2.y)
+                            else if (dot.y > maxCorner.y)
                             {
-                                xCheck2 = new Vector2(xCheck2.x, oo.y);
+                                maxCorner = new Vector2(maxCorner.x, dot.y);
                             }
                         }
 
-                        float lengthFF = Vector2.Distance(new Vector2(0, xCheck1.y), new Vector2(0, xCheck2.y));
-                        float widthFF = Vector2.Distance(new Vector2(xCheck1.x, 0), new Vector2(xCheck2.x, 0));
-                        Vector2 centerV2FF = new Vector2(xCheck1.x + widthFF / 2, xCheck1.y + lengthFF / 2);
-                        regionDtoRMM.lights = calculationCeilLight_CV(roomDto, centerV2FF,
+                        float lengthFF = Vector2.Distance(new Vector2(0, minCorner.y), new Vector2(0, maxCorner.y));
+                        float widthFF = Vector2.Distance(new Vector2(minCorner.x, 0), new Vector2(maxCorner.x, 0));
+                        Vector2 centerV2FF = new Vector2(minCorner.x + widthFF / 2, minCorner.y + lengthFF / 2);
+                        mergedRegion.lights = calculationCeilLight_CV(roomDto, centerV2FF,
                             lengthFF,
                             widthFF,
                             SetBrightness(roomWindowPer, lengthFF * widthFF / 10000, RoomArea, lightPackage),
@@ -737,7 +736,7 @@ public partial class RenderLight : MonoBehaviour
                         // the other one. After that, i-- runs the scan again from the same slot.
                         regions.RemoveAt(Math.Max(i, j));
                         regions.RemoveAt(Math.Min(i, j));
-                        regions.Add(regionDtoRMM);
+                        regions.Add(mergedRegion);
                         i--;
                         break;
                     }
@@ -765,7 +764,7 @@ public partial class RenderLight : MonoBehaviour
         float splitWidth = 1.5f;
         float maxLightWidth = 0;
         float minLightWidth = 0;
-        float ligLightWidth = 0.5f;
+        float lightWidth = 0.5f;
         bool isHead = true;
         // The row runs along the longer side. When the rotation is 90 degrees the lights are laid
         // out along x, otherwise along y.
@@ -816,12 +815,12 @@ public partial class RenderLight : MonoBehaviour
 
         // The brightness argument is always replaced here, so the SetBrightness value passed in by
         // callers has no effect.
-        brightness = Setbrightness_CV(allarea, width, length, ligLightWidth, minLightWidth, lightNum, E, lightPackage);
+        brightness = Setbrightness_CV(allarea, width, length, lightWidth, minLightWidth, lightNum, E, lightPackage);
 
 
         if (lightNum == 1)
         {
-            LightDto lightDto = createCeilLightDto_CV(roomDto, centerV2, ligLightWidth, minLightWidth, brightness, roomAreaNoSize, marginFloor, YY, orderDotsList,allRoomProDic, diaoDingGObjDic);
+            LightDto lightDto = createCeilLightDto_CV(roomDto, centerV2, lightWidth, minLightWidth, brightness, roomAreaNoSize, marginFloor, YY, orderDotsList,allRoomProDic, diaoDingGObjDic);
             if (lightDto != null)
                 lightDtoList.Add(lightDto);
         }
@@ -850,7 +849,7 @@ public partial class RenderLight : MonoBehaviour
                     cV2 = new Vector2(beginV2.x, beginV2.y - i * nowOffSet * ShareMethods.exceptNum);
                 }
 
-                LightDto lightDto = createCeilLightDto_CV(roomDto, cV2, ligLightWidth, minLightWidth, brightness, roomAreaNoSize, marginFloor, YY, orderDotsList,allRoomProDic, diaoDingGObjDic);
+                LightDto lightDto = createCeilLightDto_CV(roomDto, cV2, lightWidth, minLightWidth, brightness, roomAreaNoSize, marginFloor, YY, orderDotsList,allRoomProDic, diaoDingGObjDic);
                 if (lightDto != null)
                     lightDtoList.Add(lightDto);
             }
