@@ -73,7 +73,7 @@ public class CHouse3D_DragObject : MonoBehaviour
     {
         makeup = makeup ?? proDto.ModelList.Select(model => model.ModelMakeUPList.FirstOrDefault()).FirstOrDefault();
         if (makeup != null && !string.IsNullOrEmpty(makeup.ImageURL))
-            DownloadManage.downloadManage.downloadTestureAsset2(makeup.ImageURL, 0, null, 0, null, 0, (tex, texObj, pro, url) =>
+            DownloadManage.downloadManage.downloadTextureAsset(makeup.ImageURL, 0, null, 0, null, 0, (tex, texObj, pro, url) =>
             {
                 if (tex != null && texObj != null)
                     apply(tex);

@@ -188,7 +188,7 @@ public class DiliDownload : MonoBehaviour
                             {
                                 // Decryption runs off the main thread; AssetBundle and Texture2D
                                 // work must go back to the main thread, hence QueueOnMainThread
-                                // before AESFile.
+                                // before LoadDecryptedAsset.
                                 Loom.RunAsync(() =>
                                 {
                                     byte[] decryptedData = null;
@@ -208,7 +208,7 @@ public class DiliDownload : MonoBehaviour
                                     }
                                     Loom.QueueOnMainThread(() =>
                                     {
-                                        StartCoroutine(AESFile(UrlType, encryptedData, keyUrl, url, downloadResult, functionType, userInfoDic, callBack, downloadDic, decryptedData));
+                                        StartCoroutine(LoadDecryptedAsset(UrlType, encryptedData, keyUrl, url, downloadResult, functionType, userInfoDic, callBack, downloadDic, decryptedData));
                                     });
                                 });
                             }
@@ -251,7 +251,7 @@ public class DiliDownload : MonoBehaviour
     /// Loads decrypted bytes into the shared caches on the main thread; a key already cached counts
     /// as success without loading it again.
     /// </summary>
-    private IEnumerator AESFile(string UrlType, byte[] encryptedData, string keyUrl, string url, DownloadResult downloadResult, string functionType, Dictionary<string, object> userInfoDic, DownloadByDownloadDicEndCallBack callBack, Dictionary<string, object> downloadDic, byte[] decryptedData)
+    private IEnumerator LoadDecryptedAsset(string UrlType, byte[] encryptedData, string keyUrl, string url, DownloadResult downloadResult, string functionType, Dictionary<string, object> userInfoDic, DownloadByDownloadDicEndCallBack callBack, Dictionary<string, object> downloadDic, byte[] decryptedData)
     {
         bool isSuccess = false;
         if (UrlType == "1")
@@ -624,7 +624,7 @@ public class DiliDownload : MonoBehaviour
                 {
                     if (www.downloadHandler is PartialDownloadHandler handler)
                     {
-                        handler.MyDispose();
+                        handler.CloseFile();
                     }
                 }
                 catch (Exception ex)
@@ -685,7 +685,7 @@ public class DiliDownload : MonoBehaviour
                 {
                     if(downloadedBytes > 0)
                     {
-                        partialHandler.MyDispose();
+                        partialHandler.CloseFile();
                         File.Delete(tempPath);
                         // The restart is awaited, so the retry loop sees its status; the new
                         // request takes this url's place for cancelling.
@@ -719,7 +719,7 @@ public class DiliDownload : MonoBehaviour
                         allDownloadByteLength += www.downloadedBytes;
                     }
                 }
-                partialHandler.MyDispose();
+                partialHandler.CloseFile();
                 if (curWebRequestDic.ContainsKey(url))
                 {
                     curWebRequestDic.Remove(url);

@@ -316,7 +316,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             }
             // The created box rides along with the request and comes back as obj in
             // createProductGobjIn2D.
-            DownloadManage.downloadManage.downloadTestureAsset2(_proData.ProductDtoTextureURL, 0, null, 0, null, 0, createProductGobjIn2D, gaBox2D, proDto);
+            DownloadManage.downloadManage.downloadTextureAsset(_proData.ProductDtoTextureURL, 0, null, 0, null, 0, createProductGobjIn2D, gaBox2D, proDto);
         }
         else
         {
@@ -380,7 +380,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                     }
                 }
 
-                DownloadManage.downloadManage.downloadTestureAsset2(proDto.ModelList[0].PlanformUrl, 0, null, 0, null, 0, createProductGobjIn2D, gaBox2D, proDto);
+                DownloadManage.downloadManage.downloadTextureAsset(proDto.ModelList[0].PlanformUrl, 0, null, 0, null, 0, createProductGobjIn2D, gaBox2D, proDto);
             }
         }
 		ShareMethods.shareMethods.AddDiagnosisLogStrMessage("CreateProLoadingBoxIn2D end");

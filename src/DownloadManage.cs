@@ -10,7 +10,7 @@ public class DownloadManage : MonoBehaviour
     public static DownloadManage downloadManage;
 
     public delegate void downLoadProductDtoAssetCallback(Products proDto, RoomProductDto roomProDto, bool isError, string waitingGUID);
-    public delegate void downloadTestureAssetCallback(Texture2D tex, GameObject obj, Products proDto, string downloadURL);
+    public delegate void downloadTextureAssetCallback(Texture2D tex, GameObject obj, Products proDto, string downloadURL);
 
     /// <summary>
     /// 3D 中要加载的产品
@@ -85,7 +85,7 @@ public class DownloadManage : MonoBehaviour
     /// <summary>
     /// 下载贴图（产品顶视图等），完成后以贴图回调（失败为 null）
     /// </summary>
-    public void downloadTestureAsset2(string url, int arg1, object arg2, int arg3, object arg4, int arg5, downloadTestureAssetCallback callback, GameObject obj, Products proDto)
+    public void downloadTextureAsset(string url, int arg1, object arg2, int arg3, object arg4, int arg5, downloadTextureAssetCallback callback, GameObject obj, Products proDto)
     {
         ProductModels model = proDto == null ? null : proDto.ModelList.Find(m => m.PlanformUrl == url);
         download(url, "2", model == null ? 0 : model.PlanformSize, "downloadTestureAsset2", proDto, isSuccess =>

@@ -24,12 +24,12 @@ public class PartialDownloadHandler : DownloadHandlerScript
 
     protected override void CompleteContent()
     {
-        MyDispose();
+        CloseFile();
         File.Copy(localPath + ".tmp", localPath, true);
         File.Delete(localPath + ".tmp");
     }
 
-    public void MyDispose()
+    public void CloseFile()
     {
         file.Dispose();
     }
