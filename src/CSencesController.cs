@@ -123,7 +123,7 @@ public class CSencesController : MonoBehaviour
     /// </summary>
     public int downLoadNum2D = 0;
 
-    public void fnreutrnDownLoadNum2D(int num)
+    public void fnSetDownLoadNum2D(int num)
     {
         downLoadNum2D = num;
     }

@@ -681,7 +681,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                         // made. The load counter rises once per box.
                         Destroy(gaBox2D);
                         ShareMethods.my2DProductTheCurrentLoad = ShareMethods.my2DProductTheCurrentLoad + 1;
-                        CSencesController.Instance.fnreutrnDownLoadNum2D(ShareMethods.my2DProductTheCurrentLoad);
+                        CSencesController.Instance.fnSetDownLoadNum2D(ShareMethods.my2DProductTheCurrentLoad);
                         _2DLoadingBoxDic.Remove(key);
                         if (loadingBoxs.ContainsKey(key))
                         {
@@ -720,7 +720,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
 
 
         string[] posIn2DArray = _roomProDto.coordinate.Split('_');
-        Products procDto = CSencesController.Instance.fnGetProducts(_roomProDto.productID, null, null);
+        Products proDto = CSencesController.Instance.fnGetProducts(_roomProDto.productID, null, null);
 
 
 
@@ -733,13 +733,13 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             // Here the texture choice depends on the product's sort, not on
             // CheckRoomProductIsPinHua. A room product counts as PinHua here only when its product
             // sort is defaultPinHua. A product with no model has no top view cached.
-            if (procDto.proSort == ProduceSortList.defaultPinHua)
+            if (proDto.proSort == ProduceSortList.defaultPinHua)
             {
                 textureName = _roomProDto.ProductDtoTextureURL;
             }
             else
             {
-                textureName = procDto.ModelList != null && procDto.ModelList.Count > 0 ? procDto.ModelList[0].PlanformUrl : "";
+                textureName = proDto.ModelList != null && proDto.ModelList.Count > 0 ? proDto.ModelList[0].PlanformUrl : "";
             }
 
             // textureAssetDic is the download cache. A miss means the image is built later by
@@ -762,11 +762,11 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 proObjBely.name = _roomProDto.gUID;
 
                 proObjBely.transform.localScale = new Vector3(1, 1, 1);
-                if (procDto.proSort == ProduceSortList.defaultDiTanID)
+                if (proDto.proSort == ProduceSortList.defaultDiTanID)
                 {
                     proObjBely.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultDiTan2DZNum);
                 }
-                else if (procDto.proSort == ProduceSortList.defaultShiPinID)
+                else if (proDto.proSort == ProduceSortList.defaultShiPinID)
                 {
                     proObjBely.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultShiPin2DZNum);
 
@@ -797,26 +797,26 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 proObjBely.GetComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
 
 
-                if (procDto.proSort == ProduceSortList.defaultPinHua)
+                if (proDto.proSort == ProduceSortList.defaultPinHua)
                 {
                     proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 8;
 				}
-				else if (procDto.proSort == ProduceSortList.defaultDiTanID)
+				else if (proDto.proSort == ProduceSortList.defaultDiTanID)
 				{
 					proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 9;
 					proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
 
 				}
-                else if (procDto.proSort == ProduceSortList.defaultZhuZi || procDto.proSort == ProduceSortList.defaultDiTai)
+                else if (proDto.proSort == ProduceSortList.defaultZhuZi || proDto.proSort == ProduceSortList.defaultDiTai)
                 {
                     proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 10;
 
                 }
-                else if (procDto.proSort == ProduceSortList.defaultShiPinID)
+                else if (proDto.proSort == ProduceSortList.defaultShiPinID)
                 {
                     // The ShiPin depth split checks the product's CategoryID against 3200, while
                     // the callback path checks the room product's categoryID against 3175.
-                    if (procDto.CategoryID == 3200)
+                    if (proDto.CategoryID == 3200)
                     {
                         proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 12;
 
@@ -846,9 +846,9 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                     _roomProDtoComponent = proObjBely.AddComponent<FurnitureInfo3D>();
                 _roomProDtoComponent.myType = (int)Model3DLayer.GameObjectType._2DModel;
                 _roomProDtoComponent.myProGUID = _roomProDto.gUID;
-                _roomProDtoComponent.myProSort = procDto.proSort;
+                _roomProDtoComponent.myProSort = proDto.proSort;
                 _roomProDtoComponent.furniture = null;
-                _roomProDtoComponent.dtoParms = procDto;
+                _roomProDtoComponent.dtoParms = proDto;
 
                 DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, proObjBely, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
 
@@ -857,7 +857,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             {
                 // The loading box is returned in place of the image so the caller always gets a
                 // placeholder in the scene.
-                proObjBely = CreateProLoadingBoxIn2D(_roomProDto, procDto, true);
+                proObjBely = CreateProLoadingBoxIn2D(_roomProDto, proDto, true);
 
             }
         }

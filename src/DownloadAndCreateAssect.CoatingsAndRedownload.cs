@@ -314,8 +314,8 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             _proDto.RoomDtoGuid = ShareMethods.currentClickRoomGUID;
             // The coordinate is stored in scaled plan units as "x_y", taken from world x and z: a
             // hit at (1.5, 0, 2) with exceptNum 100 gives "150_200".
-            var _cuspoint = new Vector2(curHitPoint.x * ShareMethods.exceptNum, curHitPoint.z * ShareMethods.exceptNum);
-            _proDto.coordinate = _cuspoint.x + "_" + _cuspoint.y;
+            var hitPoint2D = new Vector2(curHitPoint.x * ShareMethods.exceptNum, curHitPoint.z * ShareMethods.exceptNum);
+            _proDto.coordinate = hitPoint2D.x + "_" + hitPoint2D.y;
             _proDto.GuiZaoNiAngel = 0;
             _proDto.setProMarginFloor(0f);
             // Only objects whose parent is tagged WallParent get a wall GUID, a wall angle and a
@@ -372,7 +372,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             {
                 if (room != null && room.DeleteStatus != 1)
                 {
-                    var inPointVec2 = new Vector2(_cuspoint.x, _cuspoint.y);
+                    var inPointVec2 = new Vector2(hitPoint2D.x, hitPoint2D.y);
                     if (!ShareMethods.TriangleInPolygonOuter(room.WallGUIDList, inPointVec2))
                     {
                         _proDto.RoomDtoGuid = room.gUID;
@@ -637,10 +637,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             float _px = 0, _pz = 0;
                             float.TryParse(_roomProDto.coordinate.Split('_')[0], out _px);
                             float.TryParse(_roomProDto.coordinate.Split('_')[1], out _pz);
-                            var cusx = _px / ShareMethods.exceptNum;
-                            var cusz = _pz / ShareMethods.exceptNum;
+                            var posX = _px / ShareMethods.exceptNum;
+                            var posZ = _pz / ShareMethods.exceptNum;
 
-                            _3DGObj.transform.localPosition = new Vector3(cusx, 0, cusz);
+                            _3DGObj.transform.localPosition = new Vector3(posX, 0, posZ);
 
                             _3DGObj.transform.localPosition =
                                 new Vector3(_3DGObj.transform.localPosition.x,

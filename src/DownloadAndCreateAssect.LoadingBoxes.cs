@@ -327,10 +327,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             // cleared so it does not point at a deleted item.
                             if (t.categoryID == 3175 && t.BeddingGUID != null && t.BeddingGUID.Length > 5)
                             {
-                                RoomProductDto tt = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
-                                if (tt != null)
+                                RoomProductDto beddingProduct = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
+                                if (beddingProduct != null)
                                 {
-                                    tt.BeddingGUID = null;
+                                    beddingProduct.BeddingGUID = null;
                                 }
                             }
                         }
@@ -419,10 +419,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                         _3DLoadingBoxDic.Destroy(t.gUID);
                                         if (t.categoryID == 3175 && t.BeddingGUID != null && t.BeddingGUID.Length > 5)
                                         {
-                                            RoomProductDto tt = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
-                                            if (tt != null)
+                                            RoomProductDto beddingProduct = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
+                                            if (beddingProduct != null)
                                             {
-                                                tt.BeddingGUID = null;
+                                                beddingProduct.BeddingGUID = null;
                                             }
                                         }
                                     }

@@ -197,12 +197,12 @@ public partial class DrawRoomScript : MonoBehaviour
             {
                 // Ceiling partition objects are found by GUID under CeilingPartitionParent; a
                 // partition with no object is skipped.
-                GameObject geObj = ShareMethods.GetSubGameObjectBySubName(GlobalObject.CeilingPartitionParent, tempCIe.GUID);
+                GameObject partitionObj = ShareMethods.GetSubGameObjectBySubName(GlobalObject.CeilingPartitionParent, tempCIe.GUID);
 
-                if (geObj!= null)
+                if (partitionObj!= null)
                 {
-                    DestroyImmediate(geObj);
-                    geObj = null;
+                    DestroyImmediate(partitionObj);
+                    partitionObj = null;
 
                 }
             }
@@ -321,15 +321,15 @@ public partial class DrawRoomScript : MonoBehaviour
             return;
         }
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 1 ", false);
-        bool isAJudge = true;
-        bool isBJudge = true;
+        bool clearFaceA = true;
+        bool clearFaceB = true;
 
         // A wall not in curRoom has both faces cleared. With a null curRoom, both faces are also
         // cleared, because neither side can match.
         if (curRoom != null && !curRoom.WallGUIDList.Contains(wall.gUID))
         {
-            isAJudge = true;
-            isBJudge = true;
+            clearFaceA = true;
+            clearFaceB = true;
         }
         else
         {
@@ -345,16 +345,16 @@ public partial class DrawRoomScript : MonoBehaviour
 
             if (_leftRoom != null && curRoom != null && _leftRoom.gUID == curRoom.gUID)
             {
-                isAJudge = false;
+                clearFaceA = false;
             }
 
             if (_rightRoom != null && curRoom != null && _rightRoom.gUID == curRoom.gUID)
             {
-                isBJudge = false;
+                clearFaceB = false;
             }
         }
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 2 ", false);
-        if (isAJudge)
+        if (clearFaceA)
         {
             foreach (YaoXianDto tempYaoXian in wall.YaoXianList)
             {
@@ -480,7 +480,7 @@ public partial class DrawRoomScript : MonoBehaviour
 
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 3 ", false);
         // Face B gets the same cleanup as face A, using the "b" mesh name.
-        if (isBJudge)
+        if (clearFaceB)
         {
             foreach (YaoXianDto tempYaoXian in wall.YaoXianList)
             {
