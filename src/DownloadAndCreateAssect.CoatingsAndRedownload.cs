@@ -457,7 +457,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             }
             var _2Dpos = new Vector2(go2D.transform.localPosition.x, go2D.transform.localPosition.y);
             CHouse2D.cHouse2D.fnStartLoadBoxIn3D(proDto, _2Dpos, null,
-                out go3D, go2D.name, (float) _proDto.marginFloor, proDto.ModelLength, proDto.ModelWidth,
+                out go3D, go2D.name, _proDto.marginFloor, proDto.ModelLength, proDto.ModelWidth,
                 proDto.ModelHeight);
             var _3DloadingBoxDto = go3D.GetComponent<LoadingBoxDto>();
             if (_3DloadingBoxDto != null)
@@ -644,7 +644,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
 
                             _3DGObj.transform.localPosition =
                                 new Vector3(_3DGObj.transform.localPosition.x,
-                                    (float) _roomProDto.marginFloor / ShareMethods.exceptNum,
+                                    _roomProDto.marginFloor / ShareMethods.exceptNum,
                                     _3DGObj.transform.localPosition.z);
 
                             // Moves the object 5 mm along its own forward axis. The stored

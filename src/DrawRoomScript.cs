@@ -423,7 +423,7 @@ public partial class DrawRoomScript : MonoBehaviour
                         // Coordinates are stored as "x_z" strings with marginFloor as height, all
                         // divided by exceptNum to get scene units. For example, x=1500 with
                         // exceptNum 1000 gives 1.5.
-                        oneProduct.transform.localPosition = new Vector3(float.Parse(position[0]) / ShareMethods.exceptNum, (float)oneRP.marginFloor / ShareMethods.exceptNum, float.Parse(position[1]) / ShareMethods.exceptNum);
+                        oneProduct.transform.localPosition = new Vector3(float.Parse(position[0]) / ShareMethods.exceptNum, oneRP.marginFloor / ShareMethods.exceptNum, float.Parse(position[1]) / ShareMethods.exceptNum);
                         oneProduct.transform.localScale = obj_LocalScale;
                         oneProduct.transform.localRotation = obj_LocalRotation;
                         //已经创建  端子只在顶部层级对应渲染层级 ，其他的都为 反射渲染层级（非常重要，不然会出现很多问题）
@@ -437,7 +437,7 @@ public partial class DrawRoomScript : MonoBehaviour
                         float positionX = float.Parse(oneRP.coordinate.Split('_')[0]);
                         float positionZ = float.Parse(oneRP.coordinate.Split('_')[1]);
 
-                        oneProduct.transform.localPosition = new Vector3(positionX / ShareMethods.exceptNum, (float)oneRP.marginFloor / ShareMethods.exceptNum, positionZ / ShareMethods.exceptNum);
+                        oneProduct.transform.localPosition = new Vector3(positionX / ShareMethods.exceptNum, oneRP.marginFloor / ShareMethods.exceptNum, positionZ / ShareMethods.exceptNum);
 
                         //只更新提交线的状态
                         if (oneProduct != null && oneRP.categoryID == 22160 && oneProduct.transform.GetChild(0) != null)
