@@ -33,13 +33,13 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 segment.AddComponent<DragBodaxian>();
             }
         }
-        RefulshBoDaXian(dto, true);
+        RefreshBoDaXian(dto, true);
     }
 
     /// <summary>
     /// 按波打线数据摆放各段：两点之间、宽度 boDaXianWidth
     /// </summary>
-    public void RefulshBoDaXian(BoDaXianDto dto, bool isEnd)
+    public void RefreshBoDaXian(BoDaXianDto dto, bool isEnd)
     {
         foreach (GameObject group in getBoDaXianGroupObjs(dto))
         {
@@ -146,7 +146,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     /// <summary>
     /// 墙上的腰线：每条未删除的腰线一个对象（以腰线 GUID 命名）
     /// </summary>
-    public void RefulshYaoXian(RoomWallDto wall, bool isRefresh)
+    public void RefreshYaoXian(RoomWallDto wall, bool isRefresh)
     {
         foreach (YaoXianDto yaoXian in wall.YaoXianList)
             if (yaoXian.DeleteStatus != 1 && ShareMethods.GetSubGameObjectBySubName(GlobalObject.yaoXianParent, yaoXian.GUID) == null)

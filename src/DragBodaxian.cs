@@ -11,7 +11,7 @@ public class DragBodaxian: MonoBehaviour {
 
     private UnityEngine.Vector3 mLastPos = UnityEngine.Vector3.zero;
     public Vector3 scale = Vector3.one;
-    private Vector3 currentWallVs;
+    private Vector3 dragOrigin;
 
     void OnPress(bool pressed)
 	{
@@ -26,7 +26,7 @@ public class DragBodaxian: MonoBehaviour {
             // Highlights the segment, raises the global drag flags and records where the press
             // hit, in the local space of the lines object, as the drag origin.
             mLastPos = UICamera.lastHit.point;
-            UnityEngine.Transform t = ((UnityEngine.Component)UICamera.currentCamera).transform;
+            UnityEngine.Transform t = UICamera.currentCamera.transform;
             
             //以摄像机的朝向构造一个平面，该平面与Z轴垂直
             referencePlane = new Plane(t.rotation * UnityEngine.Vector3.back, mLastPos);
@@ -39,7 +39,7 @@ public class DragBodaxian: MonoBehaviour {
             RaycastHit hitInfo;
             if (Physics.Raycast(ray, out hitInfo))
             {
-                currentWallVs = GlobalObject.lines.transform.InverseTransformPoint(hitInfo.point);
+                dragOrigin = GlobalObject.lines.transform.InverseTransformPoint(hitInfo.point);
             }
         }
         else
@@ -49,7 +49,7 @@ public class DragBodaxian: MonoBehaviour {
             BoDaXianDto _dto = GetComponent<FurnitureInfo3D>().boDaXianDto;
             if (_dto != null)
             {
-                DownloadAndCreateAssect.downloadAndCreateAssect.RefulshBoDaXian(_dto, true);
+                DownloadAndCreateAssect.downloadAndCreateAssect.RefreshBoDaXian(_dto, true);
             }
 
             DrawRoomScript.drawRoomScript.isMovePointOrWall = false;
@@ -105,21 +105,21 @@ public class DragBodaxian: MonoBehaviour {
                 // others along X, so each segment moves only across its own direction.
                 if (angle < 45 || (angle < (45 + 180) && angle > (180 - 45)) || angle > (360 - 45))
                 {//是横着的，沿Y方向移动
-                    deltaMoveZ = contactPoint.y - currentWallVs.y;
+                    deltaMoveZ = contactPoint.y - dragOrigin.y;
                     // Moves the origin by the same step so the next drag measures from the new
                     // position.
-                    currentWallVs = new Vector3(currentWallVs.x, currentWallVs.y + deltaMoveZ, currentWallVs.z);//此墙已经移动完毕了，需要重新定位起始点
+                    dragOrigin = new Vector3(dragOrigin.x, dragOrigin.y + deltaMoveZ, dragOrigin.z);//此墙已经移动完毕了，需要重新定位起始点
                     _fromBoDaXianPointDto.Y = contactPoint.y;
                     _toBoDaXianPointDto.Y = contactPoint.y;
                 }
                 else
                 {//是竖着的，沿X方向移动
-                    deltaMoveX = contactPoint.x - currentWallVs.x;
-                    currentWallVs = new Vector3(currentWallVs.x + deltaMoveX, currentWallVs.y, currentWallVs.z);
+                    deltaMoveX = contactPoint.x - dragOrigin.x;
+                    dragOrigin = new Vector3(dragOrigin.x + deltaMoveX, dragOrigin.y, dragOrigin.z);
                     _fromBoDaXianPointDto.X = contactPoint.x;
                     _toBoDaXianPointDto.X = contactPoint.x;
                 }
-                DownloadAndCreateAssect.downloadAndCreateAssect.RefulshBoDaXian(_dto, false);
+                DownloadAndCreateAssect.downloadAndCreateAssect.RefreshBoDaXian(_dto, false);
             }
         }
     }

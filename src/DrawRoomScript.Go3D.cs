@@ -786,7 +786,7 @@ public partial class DrawRoomScript : MonoBehaviour
             RoomWallDto _wallDto = ShareMethods.GetWallDataByGUID(cRoomDto.WallGUIDList[i]);
             if (_wallDto != null && _wallDto.DeleteStatus != 1)
             {
-                DownloadAndCreateAssect.downloadAndCreateAssect.RefulshYaoXian(_wallDto, true);
+                DownloadAndCreateAssect.downloadAndCreateAssect.RefreshYaoXian(_wallDto, true);
             }
         }
         ShareMethods.shareMethods.AddLogStrMessage("createCurrentRoomYaoXian end", false);

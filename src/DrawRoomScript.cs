@@ -780,7 +780,7 @@ public partial class DrawRoomScript : MonoBehaviour
                     yield return CHouse3D_DragObject.current.CreateCustomImageTo3D(oneCus, true);
                 }
 
-                DownloadAndCreateAssect.downloadAndCreateAssect.RefulshYaoXian(cAllWalls[i],true); ;
+                DownloadAndCreateAssect.downloadAndCreateAssect.RefreshYaoXian(cAllWalls[i],true); ;
 
                 tempBeginPoint = null;
                 tempEndpoint = null;
