@@ -56,15 +56,15 @@ public class CHouse3D : MonoBehaviour
     /// <summary>
     /// 墙体连接：按数据重新摆放已创建的墙
     /// </summary>
-    public void RefulshWallDragStart()
+    public void RefreshWallDragStart()
     {
-        RefulshWall();
+        RefreshWall();
     }
 
     /// <summary>
     /// 按墙数据刷新各墙的位置与尺寸
     /// </summary>
-    public void RefulshWall()
+    public void RefreshWall()
     {
         foreach (GameObject wallObj in all3DWallParent)
         {

@@ -876,11 +876,11 @@ public partial class DrawRoomScript : MonoBehaviour
         }
 
         //增加墙体的连接处理  7.1
-        CHouse3D.cHouse3D.RefulshWallDragStart();
+        CHouse3D.cHouse3D.RefreshWallDragStart();
 
         if (ShareMethods.curIsYeZhuGuide == 1)
         {
-            CHouse3D.cHouse3D.RefulshWall();
+            CHouse3D.cHouse3D.RefreshWall();
         }
 
         mySendLogController.createU3DSingleRoomGo3DTimeLog(sendLogCheckNum.EndTime);
