@@ -89,9 +89,9 @@ public class CUserInterface : MonoBehaviour
     /// <summary>
     /// 组合下载完成
     /// </summary>
-    public void GruopDownloaded(string groupGUID)
+    public void GroupDownloaded(string groupGUID)
     {
-        Debug.Log("GruopDownloaded " + groupGUID);
+        Debug.Log("GroupDownloaded " + groupGUID);
     }
 
 

@@ -34,7 +34,7 @@ namespace DestMath
         /// <summary>
         /// 过 point 作直线 begin→point 的垂线：[0] 为 point，[1]、[2] 为垂线上两侧距 point 为 distance 的点（[1] 在左侧）
         /// </summary>
-        public Vector2[] getp(Vector2 begin, Vector2 point, float distance)
+        public Vector2[] GetPerpendicularPoints(Vector2 begin, Vector2 point, float distance)
         {
             Vector2 dir = (point - begin).normalized;
             Vector2 normal = new Vector2(-dir.y * distance, dir.x * distance);

@@ -791,7 +791,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                         if (isSuccess && tempData.IsOperationSuccess)
                         {
                             PCDatabase.pcDatabase.InsertFavrioutGroup(tempData.Result);
-                            CUserInterface.userInterface.GruopDownloaded(groupGUID);
+                            CUserInterface.userInterface.GroupDownloaded(groupGUID);
                         }
                         else
                         {

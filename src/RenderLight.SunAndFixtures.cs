@@ -34,7 +34,7 @@ public partial class RenderLight
     /// </summary>
     static Vector2[] outAndInPoints(RoomDto roomDto, RoomWallDto wall, Vector2 point, float distance)
     {
-        Vector2[] line = DrawRoomScript.drawRoomScript.shareMathD.getp(allPointDic[wall.BeginPointGUID].MyV2(), point, distance);
+        Vector2[] line = DrawRoomScript.drawRoomScript.shareMathD.GetPerpendicularPoints(allPointDic[wall.BeginPointGUID].MyV2(), point, distance);
         Vector2 center = DrawRoomScript.drawRoomScript.shareMathD.GetCenterPoint(line[0], line[1]);
         if (ShareMethods.GuidelinesRay_X(roomDto.WallGUIDList, center, allPointDic, allWallDic) || ShareMethods.GuidelinesRay_Y(roomDto.WallGUIDList, center, allPointDic, allWallDic))
             return new[] { line[2], line[1] };

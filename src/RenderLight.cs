@@ -258,22 +258,22 @@ public partial class RenderLight : MonoBehaviour
                                     // units.
                                     if (width2 < 10)
                                         widthPoint = 10;
-                                    Vector2[] posiveLine = DrawRoomScript.drawRoomScript.shareMathD.getp(beginCode.MyV2(), pointV2, widthPoint);
+                                    Vector2[] perpendicularPoints = DrawRoomScript.drawRoomScript.shareMathD.GetPerpendicularPoints(beginCode.MyV2(), pointV2, widthPoint);
                                     Vector2 centerVector = Vector2.zero;
                                     Vector2 centerVector2 = Vector2.zero;
-                                    // If the midpoint lies inside the room, posiveLine[1] is taken
+                                    // If the midpoint lies inside the room, perpendicularPoints[1] is taken
                                     // as the inner side. The light is then pushed from the other
                                     // side toward it.
-                                    if (ShareMethods.GuidelinesRay_X(roomDto.WallGUIDList, DrawRoomScript.drawRoomScript.shareMathD.GetCenterPoint(posiveLine[0], posiveLine[1]), allPointDic, allWallDic) ||
-                                        ShareMethods.GuidelinesRay_Y(roomDto.WallGUIDList, DrawRoomScript.drawRoomScript.shareMathD.GetCenterPoint(posiveLine[0], posiveLine[1]), allPointDic, allWallDic))
+                                    if (ShareMethods.GuidelinesRay_X(roomDto.WallGUIDList, DrawRoomScript.drawRoomScript.shareMathD.GetCenterPoint(perpendicularPoints[0], perpendicularPoints[1]), allPointDic, allWallDic) ||
+                                        ShareMethods.GuidelinesRay_Y(roomDto.WallGUIDList, DrawRoomScript.drawRoomScript.shareMathD.GetCenterPoint(perpendicularPoints[0], perpendicularPoints[1]), allPointDic, allWallDic))
                                     {
-                                        centerVector = posiveLine[1];
-                                        centerVector2 = posiveLine[2];
+                                        centerVector = perpendicularPoints[1];
+                                        centerVector2 = perpendicularPoints[2];
                                     }
                                     else
                                     {
-                                        centerVector = posiveLine[2];
-                                        centerVector2 = posiveLine[1];
+                                        centerVector = perpendicularPoints[2];
+                                        centerVector2 = perpendicularPoints[1];
                                     }
                                     LightDto lightDto = ShareMethods.createDefaultWindowLight(60);
                                     lightDto.productGUID = windowDto.gUID;
