@@ -439,11 +439,11 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
         ShareMethods.shareMethods.AddLogStrMessage("createProductGobjIn2D begin");
 
         // A copy again, since entries are removed from waitingLoadDic inside the loop.
-        Dictionary<string, string> tempWaitDic5 = new Dictionary<string, string>(waitingLoadDic);
+        Dictionary<string, string> waitingLoadCopy = new Dictionary<string, string>(waitingLoadDic);
 		bool hasCreatedFurniture = false;
-        foreach (string key in tempWaitDic5.Keys)
+        foreach (string key in waitingLoadCopy.Keys)
         {
-            if (tempWaitDic5[key] == proDto.ID)
+            if (waitingLoadCopy[key] == proDto.ID)
             {
                 // A waiting gUID with no registered 2D box is left in waitingLoadDic for another
                 // handler.
@@ -456,7 +456,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                     if (gaBox2D != null && _roomProDto != null)
                     {
 
-                        GameObject proObjBely = null;
+                        GameObject product2DObj = null;
 
                         // Wall-attached products get no top image here, but their box is still
                         // destroyed and counted below.
@@ -475,28 +475,28 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             {
                                 // The top-view image is created at the house root and takes the
                                 // box's position, then its z is replaced by the layer value.
-                                proObjBely = NGUITools.AddChild(DrawRoomScript.drawRoomScript.houseParent, CHouse2D.cHouse2D._2DTopImage);
-                                proObjBely.tag = "Furniture";
-                                proObjBely.name = _roomProDto.gUID;
+                                product2DObj = NGUITools.AddChild(DrawRoomScript.drawRoomScript.houseParent, CHouse2D.cHouse2D._2DTopImage);
+                                product2DObj.tag = "Furniture";
+                                product2DObj.name = _roomProDto.gUID;
 
-                                proObjBely.transform.localScale = new Vector3(1, 1, 1);
+                                product2DObj.transform.localScale = new Vector3(1, 1, 1);
 
-                                proObjBely.transform.localPosition = gaBox2D.transform.localPosition;
+                                product2DObj.transform.localPosition = gaBox2D.transform.localPosition;
 
                                 ShareMethods.shareMethods.AddDiagnosisLogStrMessage("createProductGobjIn2D  2 _roomProDto  =" + _roomProDto.gUID);
 
                                 if (proDto.proSort == ProduceSortList.defaultDiTanID)
                                 {
-                                    proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
+                                    product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
                                 }
                                 else if (proDto.proSort == ProduceSortList.defaultShiPinID)
                                 {
-                                    proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
+                                    product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
 
                                 }
                                 else
                                 {
-                                    proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
+                                    product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
                                 }
 
                                 string textureName = "";
@@ -514,10 +514,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                     textureName = proDto.ModelList[0].PlanformUrl;
                                 }
 
-                                if (proObjBely != null && proObjBely.GetComponent<UITexture>() != null)
+                                if (product2DObj != null && product2DObj.GetComponent<UITexture>() != null)
                                 {
                                     Texture2D diffuseTex = ShareMethods.searchDownLoadTexture(textureName);
-                                    proObjBely.GetComponent<UITexture>().mainTexture = diffuseTex;
+                                    product2DObj.GetComponent<UITexture>().mainTexture = diffuseTex;
                                     if (diffuseTex != null)
                                     {
                                         // Called only with a found texture, keyed by productID.
@@ -533,56 +533,56 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                 float width_realSize = float.Parse(realSizeArrary[0]) / ShareMethods.furnitureScale;
                                 float high_realSize = float.Parse(realSizeArrary[1]) / ShareMethods.furnitureScale;
 
-                                proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().width = (int)(width_realSize);
-                                proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().height = (int)(high_realSize);
+                                product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().width = (int)(width_realSize);
+                                product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().height = (int)(high_realSize);
 
 
-                                proObjBely.AddComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
+                                product2DObj.AddComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
 
                                 // Widget depth orders overlapping images: PinHua 8, DiTan 9,
                                 // ZhuZi/DiTai 10, other furniture 11, ShiPin 12 or 13 by category.
                                 // Higher depths draw on top.
                                 if (proDto.proSort == ProduceSortList.defaultPinHua)
                                 {
-                                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 8;
+                                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 8;
 								}
 								else if (proDto.proSort == ProduceSortList.defaultDiTanID)
 								{
-									proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 9;
-									proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
+									product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 9;
+									product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
 
 								}
                                 else if (proDto.proSort == ProduceSortList.defaultZhuZi || proDto.proSort == ProduceSortList.defaultDiTai)
                                 {
-                                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 10;
+                                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 10;
 
                                 }
                                 else if (proDto.proSort == ProduceSortList.defaultShiPinID)
                                 {
                                     if (_roomProDto.categoryID == 3175)
                                     {
-                                        proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 12;
+                                        product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 12;
 
                                     }
                                     else
                                     {
-                                        proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 13;
+                                        product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 13;
 
                                     }
-                                    proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
+                                    product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
 
                                 }
                                 else
                                 {
-                                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 11;
-                                    proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
+                                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 11;
+                                    product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
                                 }
 
 
 
                                 // Only the z rotation is used, since the room product's angle
                                 // turns the image within the plan.
-                                proObjBely.transform.localRotation = Quaternion.Euler(new Vector3( 0, 0, _roomProDto.angle));
+                                product2DObj.transform.localRotation = Quaternion.Euler(new Vector3( 0, 0, _roomProDto.angle));
 
                                 HouseGroupProduct hgProParent = null;
                                 HouseGroupProduct level1Group = null;
@@ -602,14 +602,14 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                     }
                                     GameObject groupParent = GroupController.Instance.getGroupNodeObjIn2D(hgProParent.GUID);
 
-                                    proObjBely.transform.parent = groupParent.transform;
+                                    product2DObj.transform.parent = groupParent.transform;
                                     string[] posx = _roomProDto.coordinate.Split('_');
                                     // Inside a group, all items share default2DZNum, replacing the
                                     // z layer set above.
-                                    proObjBely.transform.localPosition = new Vector3(float.Parse(posx[0]), float.Parse(posx[1]), ShareMethods.default2DZNum);
+                                    product2DObj.transform.localPosition = new Vector3(float.Parse(posx[0]), float.Parse(posx[1]), ShareMethods.default2DZNum);
 
-                                    proObjBely.transform.localScale = new Vector3(1, 1, 1);
-                                    proObjBely.transform.localEulerAngles = new Vector3(0, 0, _roomProDto.angle);
+                                    product2DObj.transform.localScale = new Vector3(1, 1, 1);
+                                    product2DObj.transform.localEulerAngles = new Vector3(0, 0, _roomProDto.angle);
                                     GameObject group2DLevel1Obj = GroupController.Instance.getGroupNodeObjIn2D(level1Group.GUID);
                                     if (group2DLevel1Obj != null)
                                     {
@@ -663,15 +663,15 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
 
 								// The flip is applied after rotation and parenting so it acts on
 								// the final transform.
-								ChangeProduct.Instance.MirrorOverturn(_roomProDto.FlipStatus,  proObjBely, false, false);
-                                FurnitureInfo3D _roomProDtoComponent = proObjBely.AddComponent<FurnitureInfo3D>();
+								ChangeProduct.Instance.MirrorOverturn(_roomProDto.FlipStatus,  product2DObj, false, false);
+                                FurnitureInfo3D _roomProDtoComponent = product2DObj.AddComponent<FurnitureInfo3D>();
                                 _roomProDtoComponent.myType = (int)Model3DLayer.GameObjectType._2DModel;
                                 _roomProDtoComponent.myProGUID = _roomProDto.gUID;
                                 _roomProDtoComponent.myProSort = proDto.proSort;
                                 _roomProDtoComponent.furniture = null;
                                 _roomProDtoComponent.dtoParms = proDto;
 
-                                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, proObjBely, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
+                                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, product2DObj, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
 
                             }
                         }
@@ -694,7 +694,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             }
         }
 
-        tempWaitDic5 = null;
+        waitingLoadCopy = null;
         proDto = null;
 
         ShareMethods.shareMethods.AddLogStrMessage("createProductGobjIn2D end");
@@ -716,7 +716,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
     public GameObject createProductGObj2D(RoomProductDto _roomProDto)
     {
 		ShareMethods.shareMethods.AddDiagnosisLogStrMessage("createProductGObj2D start"); 
-		GameObject proObjBely = null;
+		GameObject product2DObj = null;
 
 
         string[] posIn2DArray = _roomProDto.coordinate.Split('_');
@@ -746,40 +746,40 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
             // createProductGobjIn2D.
             if (ShareMethods.shareMethods.textureAssetDic.ContainsKey(textureName))
             {
-                proObjBely = ShareMethods.GetProductGObj(_roomProDto.gUID, "Furniture");
-                if (proObjBely == null)
+                product2DObj = ShareMethods.GetProductGObj(_roomProDto.gUID, "Furniture");
+                if (product2DObj == null)
                 {
-                    proObjBely = NGUITools.AddChild(DrawRoomScript.drawRoomScript.houseParent, CHouse2D.cHouse2D._2DTopImage);
+                    product2DObj = NGUITools.AddChild(DrawRoomScript.drawRoomScript.houseParent, CHouse2D.cHouse2D._2DTopImage);
                 }
                 else
                 {
                     // A reused object is reactivated and then fully reset below.
-                    proObjBely.SetActive(true);
+                    product2DObj.SetActive(true);
                 }
 
 
-                proObjBely.tag = "Furniture";
-                proObjBely.name = _roomProDto.gUID;
+                product2DObj.tag = "Furniture";
+                product2DObj.name = _roomProDto.gUID;
 
-                proObjBely.transform.localScale = new Vector3(1, 1, 1);
+                product2DObj.transform.localScale = new Vector3(1, 1, 1);
                 if (proDto.proSort == ProduceSortList.defaultDiTanID)
                 {
-                    proObjBely.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultDiTan2DZNum);
+                    product2DObj.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultDiTan2DZNum);
                 }
                 else if (proDto.proSort == ProduceSortList.defaultShiPinID)
                 {
-                    proObjBely.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultShiPin2DZNum);
+                    product2DObj.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultShiPin2DZNum);
 
                 }
                 else
                 {
-                    proObjBely.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultJiaJu2DZNum);
+                    product2DObj.transform.localPosition = new Vector3(float.Parse(posIn2DArray[0]), float.Parse(posIn2DArray[1]), ShareMethods.defaultJiaJu2DZNum);
                 }
 
 
-                if (proObjBely != null && proObjBely.GetComponent<UITexture>() != null)
+                if (product2DObj != null && product2DObj.GetComponent<UITexture>() != null)
                 {
-                    proObjBely.GetComponent<UITexture>().mainTexture = ShareMethods.searchDownLoadTexture(textureName);
+                    product2DObj.GetComponent<UITexture>().mainTexture = ShareMethods.searchDownLoadTexture(textureName);
                 }
 
                 ShareMethods.shareMethods.AddDiagnosisLogStrMessage("createProductGObj2D 1");
@@ -787,29 +787,29 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                 float width_realSize = float.Parse(realSizeArrary[0]) / ShareMethods.furnitureScale;
                 float high_realSize = float.Parse(realSizeArrary[1]) / ShareMethods.furnitureScale;
 
-                proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().width = (int)(width_realSize);
-                proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().height = (int)(high_realSize);
+                product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().width = (int)(width_realSize);
+                product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().height = (int)(high_realSize);
 
                 
                 // A reused object keeps its BoxCollider and FurnitureInfo3D, which are set again.
-                if (proObjBely.GetComponent<BoxCollider>() == null)
-                    proObjBely.AddComponent<BoxCollider>();
-                proObjBely.GetComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
+                if (product2DObj.GetComponent<BoxCollider>() == null)
+                    product2DObj.AddComponent<BoxCollider>();
+                product2DObj.GetComponent<BoxCollider>().size = new Vector3(width_realSize, high_realSize, 1);
 
 
                 if (proDto.proSort == ProduceSortList.defaultPinHua)
                 {
-                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 8;
+                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 8;
 				}
 				else if (proDto.proSort == ProduceSortList.defaultDiTanID)
 				{
-					proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 9;
-					proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
+					product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 9;
+					product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultDiTan2DZNum);
 
 				}
                 else if (proDto.proSort == ProduceSortList.defaultZhuZi || proDto.proSort == ProduceSortList.defaultDiTai)
                 {
-                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 10;
+                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 10;
 
                 }
                 else if (proDto.proSort == ProduceSortList.defaultShiPinID)
@@ -818,52 +818,52 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                     // the callback path checks the room product's categoryID against 3175.
                     if (proDto.CategoryID == 3200)
                     {
-                        proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 12;
+                        product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 12;
 
                     }
                     else
                     {
-                        proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 13;
+                        product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 13;
 					}
-					proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
+					product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultShiPin2DZNum);
 
 				}
                 else
                 {
-                    proObjBely.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 11;
-					proObjBely.transform.localPosition = new Vector3(proObjBely.transform.localPosition.x, proObjBely.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
+                    product2DObj.GetComponent<UITexture>().GetComponent<UIWidget>().depth = 11;
+					product2DObj.transform.localPosition = new Vector3(product2DObj.transform.localPosition.x, product2DObj.transform.localPosition.y, ShareMethods.defaultJiaJu2DZNum);
 
 				}
 
 
 
 
-                proObjBely.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, _roomProDto.angle));
+                product2DObj.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, _roomProDto.angle));
 
-				ChangeProduct.Instance.MirrorOverturn(_roomProDto.FlipStatus, proObjBely, false, false);
-                FurnitureInfo3D _roomProDtoComponent = proObjBely.GetComponent<FurnitureInfo3D>();
+				ChangeProduct.Instance.MirrorOverturn(_roomProDto.FlipStatus, product2DObj, false, false);
+                FurnitureInfo3D _roomProDtoComponent = product2DObj.GetComponent<FurnitureInfo3D>();
                 if (_roomProDtoComponent == null)
-                    _roomProDtoComponent = proObjBely.AddComponent<FurnitureInfo3D>();
+                    _roomProDtoComponent = product2DObj.AddComponent<FurnitureInfo3D>();
                 _roomProDtoComponent.myType = (int)Model3DLayer.GameObjectType._2DModel;
                 _roomProDtoComponent.myProGUID = _roomProDto.gUID;
                 _roomProDtoComponent.myProSort = proDto.proSort;
                 _roomProDtoComponent.furniture = null;
                 _roomProDtoComponent.dtoParms = proDto;
 
-                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, proObjBely, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
+                DrawRoomScript.drawRoomScript.SetSingleFurnitureSize(null, product2DObj, DrawRoomScript.drawRoomScript.IsFurnitureSizeShow);
 
             }
             else
             {
                 // The loading box is returned in place of the image so the caller always gets a
                 // placeholder in the scene.
-                proObjBely = CreateProLoadingBoxIn2D(_roomProDto, proDto, true);
+                product2DObj = CreateProLoadingBoxIn2D(_roomProDto, proDto, true);
 
             }
         }
 
 		ShareMethods.shareMethods.AddDiagnosisLogStrMessage("createProductGObj2D end");
 
-		return proObjBely;
+		return product2DObj;
     }
 }

@@ -714,8 +714,8 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                 Products tempProDto = CSencesController.Instance.fnGetProducts(proDto.productID, null, null);
                                 if (tempProDto != null && tempProDto.ModelList != null && tempProDto.ModelList.Count > 0)
                                 {
-                                    ProductModels tempFistProModels = tempProDto.ModelList[0];
-                                    if (tempFistProModels != null && string.IsNullOrEmpty(tempFistProModels.ID))
+                                    ProductModels firstModel = tempProDto.ModelList[0];
+                                    if (firstModel != null && string.IsNullOrEmpty(firstModel.ID))
                                     {
                                         isNeedDownloadLoadMoudelInfo = true;
                                         if (!needDownloadProIDList.Contains(proDto.productID))
@@ -723,7 +723,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                             needDownloadProIDList.Add(proDto.productID);
                                         }
                                     }
-                                    else if (tempFistProModels == null)
+                                    else if (firstModel == null)
                                     {
                                         isNeedDownloadLoadMoudelInfo = true;
                                         if (!needDownloadProIDList.Contains(proDto.productID))
@@ -751,12 +751,12 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                         Products tempProDto = CSencesController.Instance.fnGetProducts(firstProID, null, null);
                         if (tempProDto != null && tempProDto.ModelList != null && tempProDto.ModelList.Count > 0)
                         {
-                            ProductModels tempFistProModels = tempProDto.ModelList[0];
-                            if (tempFistProModels != null && string.IsNullOrEmpty(tempFistProModels.ID))
+                            ProductModels firstModel = tempProDto.ModelList[0];
+                            if (firstModel != null && string.IsNullOrEmpty(firstModel.ID))
                             {
                                 isNeedDownloadLoadMoudelInfo = true;
                             }
-                            else if (tempFistProModels == null)
+                            else if (firstModel == null)
                             {
                                 isNeedDownloadLoadMoudelInfo = true;
                             }

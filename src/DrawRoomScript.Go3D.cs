@@ -59,16 +59,16 @@ public partial class DrawRoomScript : MonoBehaviour
                 if (i <= CHouse3D.all3DWallParent.Count - 1)
                 {
                     GameObject _tempWallGroup = CHouse3D.all3DWallParent[i];
-                    bool isDes = false;
+                    bool removeWallGroup = false;
 
                     // With a selected room, any wall group whose name is not one of that room's
                     // walls is marked for removal straight away.
                     if (selRoom != null && _tempWallGroup!=null && !selRoom.WallGUIDList.Contains(_tempWallGroup.name))
                     {
-                        isDes = true;
+                        removeWallGroup = true;
                     }
 
-                    if (!isDes)
+                    if (!removeWallGroup)
                     {
                         // Otherwise a group is kept only if every wall of _room that its name
                         // contains also belongs to the selected room; with no selected room, any
@@ -85,20 +85,20 @@ public partial class DrawRoomScript : MonoBehaviour
                                     }
                                     else
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    isDes = true;
+                                    removeWallGroup = true;
                                     break;
                                 }
                             }
                         }
                     }
 
-                    if (!isDes)
+                    if (!removeWallGroup)
                     {
                         // Last check: a wall outside _room that shares one endpoint with _room and
                         // has its other endpoint outside _room's polygon marks the group for
@@ -116,18 +116,18 @@ public partial class DrawRoomScript : MonoBehaviour
                                     //如果另1面墙体的点为源墙体的点，那么如果另外1面墙体的点不在该房间内，则需要删除该墙体
                                     if (_room.PointGUIDList.Contains(fromP1.gUID) && !ShareMethods.TriangleInPolygonOuterOther_lantavia(_room.WallGUIDList, new Vector2((float)fromP2.x, (float)fromP2.y)))
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                     }
                                     else if (_room.PointGUIDList.Contains(fromP2.gUID) && !ShareMethods.TriangleInPolygonOuterOther_lantavia(_room.WallGUIDList, new Vector2((float)fromP1.x, (float)fromP1.y)))
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                     }
                                 }
                             }
                         }
                     }
 
-                    if (isDes && _tempWallGroup!=null)
+                    if (removeWallGroup && _tempWallGroup!=null)
                     {
                         // Before the group is destroyed, each child's render record is cleared
                         // using the part of its name before the first '_'.
