@@ -59,16 +59,16 @@ public partial class DrawRoomScript : MonoBehaviour
                 if (i <= CHouse3D.all3DWallParent.Count - 1)
                 {
                     GameObject _tempWallGroup = CHouse3D.all3DWallParent[i];
-                    bool isDes = false;
+                    bool removeWallGroup = false;
 
                     // With a selected room, any wall group whose name is not one of that room's
                     // walls is marked for removal straight away.
                     if (selRoom != null && _tempWallGroup!=null && !selRoom.WallGUIDList.Contains(_tempWallGroup.name))
                     {
-                        isDes = true;
+                        removeWallGroup = true;
                     }
 
-                    if (!isDes)
+                    if (!removeWallGroup)
                     {
                         // Otherwise a group is kept only if every wall of _room that its name
                         // contains also belongs to the selected room; with no selected room, any
@@ -85,20 +85,20 @@ public partial class DrawRoomScript : MonoBehaviour
                                     }
                                     else
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    isDes = true;
+                                    removeWallGroup = true;
                                     break;
                                 }
                             }
                         }
                     }
 
-                    if (!isDes)
+                    if (!removeWallGroup)
                     {
                         // Last check: a wall outside _room that shares one endpoint with _room and
                         // has its other endpoint outside _room's polygon marks the group for
@@ -116,18 +116,18 @@ public partial class DrawRoomScript : MonoBehaviour
                                     //如果另1面墙体的点为源墙体的点，那么如果另外1面墙体的点不在该房间内，则需要删除该墙体
                                     if (_room.PointGUIDList.Contains(fromP1.gUID) && !ShareMethods.TriangleInPolygonOuterOther_lantavia(_room.WallGUIDList, new Vector2((float)fromP2.x, (float)fromP2.y)))
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                     }
                                     else if (_room.PointGUIDList.Contains(fromP2.gUID) && !ShareMethods.TriangleInPolygonOuterOther_lantavia(_room.WallGUIDList, new Vector2((float)fromP1.x, (float)fromP1.y)))
                                     {
-                                        isDes = true;
+                                        removeWallGroup = true;
                                     }
                                 }
                             }
                         }
                     }
 
-                    if (isDes && _tempWallGroup!=null)
+                    if (removeWallGroup && _tempWallGroup!=null)
                     {
                         // Before the group is destroyed, each child's render record is cleared
                         // using the part of its name before the first '_'.
@@ -197,12 +197,12 @@ public partial class DrawRoomScript : MonoBehaviour
             {
                 // Ceiling partition objects are found by GUID under CeilingPartitionParent; a
                 // partition with no object is skipped.
-                GameObject geObj = ShareMethods.GetSubGameObjectBySubName(GlobalObject.CeilingPartitionParent, tempCIe.GUID);
+                GameObject partitionObj = ShareMethods.GetSubGameObjectBySubName(GlobalObject.CeilingPartitionParent, tempCIe.GUID);
 
-                if (geObj!= null)
+                if (partitionObj!= null)
                 {
-                    DestroyImmediate(geObj);
-                    geObj = null;
+                    DestroyImmediate(partitionObj);
+                    partitionObj = null;
 
                 }
             }
@@ -321,15 +321,15 @@ public partial class DrawRoomScript : MonoBehaviour
             return;
         }
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 1 ", false);
-        bool isAJudge = true;
-        bool isBJudge = true;
+        bool clearFaceA = true;
+        bool clearFaceB = true;
 
         // A wall not in curRoom has both faces cleared. With a null curRoom, both faces are also
         // cleared, because neither side can match.
         if (curRoom != null && !curRoom.WallGUIDList.Contains(wall.gUID))
         {
-            isAJudge = true;
-            isBJudge = true;
+            clearFaceA = true;
+            clearFaceB = true;
         }
         else
         {
@@ -345,16 +345,16 @@ public partial class DrawRoomScript : MonoBehaviour
 
             if (_leftRoom != null && curRoom != null && _leftRoom.gUID == curRoom.gUID)
             {
-                isAJudge = false;
+                clearFaceA = false;
             }
 
             if (_rightRoom != null && curRoom != null && _rightRoom.gUID == curRoom.gUID)
             {
-                isBJudge = false;
+                clearFaceB = false;
             }
         }
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 2 ", false);
-        if (isAJudge)
+        if (clearFaceA)
         {
             foreach (YaoXianDto tempYaoXian in wall.YaoXianList)
             {
@@ -480,7 +480,7 @@ public partial class DrawRoomScript : MonoBehaviour
 
         ShareMethods.shareMethods.AddLogStrMessage("deleteYaoXianTiJiaoXianDingXianByWall 3 ", false);
         // Face B gets the same cleanup as face A, using the "b" mesh name.
-        if (isBJudge)
+        if (clearFaceB)
         {
             foreach (YaoXianDto tempYaoXian in wall.YaoXianList)
             {
@@ -786,7 +786,7 @@ public partial class DrawRoomScript : MonoBehaviour
             RoomWallDto _wallDto = ShareMethods.GetWallDataByGUID(cRoomDto.WallGUIDList[i]);
             if (_wallDto != null && _wallDto.DeleteStatus != 1)
             {
-                DownloadAndCreateAssect.downloadAndCreateAssect.RefulshYaoXian(_wallDto, true);
+                DownloadAndCreateAssect.downloadAndCreateAssect.RefreshYaoXian(_wallDto, true);
             }
         }
         ShareMethods.shareMethods.AddLogStrMessage("createCurrentRoomYaoXian end", false);

@@ -327,10 +327,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                             // cleared so it does not point at a deleted item.
                             if (t.categoryID == 3175 && t.BeddingGUID != null && t.BeddingGUID.Length > 5)
                             {
-                                RoomProductDto tt = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
-                                if (tt != null)
+                                RoomProductDto beddingProduct = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
+                                if (beddingProduct != null)
                                 {
-                                    tt.BeddingGUID = null;
+                                    beddingProduct.BeddingGUID = null;
                                 }
                             }
                         }
@@ -419,10 +419,10 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                         _3DLoadingBoxDic.Destroy(t.gUID);
                                         if (t.categoryID == 3175 && t.BeddingGUID != null && t.BeddingGUID.Length > 5)
                                         {
-                                            RoomProductDto tt = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
-                                            if (tt != null)
+                                            RoomProductDto beddingProduct = ShareMethods.GetProductDataByGUID(t.BeddingGUID);
+                                            if (beddingProduct != null)
                                             {
-                                                tt.BeddingGUID = null;
+                                                beddingProduct.BeddingGUID = null;
                                             }
                                         }
                                     }
@@ -714,8 +714,8 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                 Products tempProDto = CSencesController.Instance.fnGetProducts(proDto.productID, null, null);
                                 if (tempProDto != null && tempProDto.ModelList != null && tempProDto.ModelList.Count > 0)
                                 {
-                                    ProductModels tempFistProModels = tempProDto.ModelList[0];
-                                    if (tempFistProModels != null && string.IsNullOrEmpty(tempFistProModels.ID))
+                                    ProductModels firstModel = tempProDto.ModelList[0];
+                                    if (firstModel != null && string.IsNullOrEmpty(firstModel.ID))
                                     {
                                         isNeedDownloadLoadMoudelInfo = true;
                                         if (!needDownloadProIDList.Contains(proDto.productID))
@@ -723,7 +723,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                                             needDownloadProIDList.Add(proDto.productID);
                                         }
                                     }
-                                    else if (tempFistProModels == null)
+                                    else if (firstModel == null)
                                     {
                                         isNeedDownloadLoadMoudelInfo = true;
                                         if (!needDownloadProIDList.Contains(proDto.productID))
@@ -751,12 +751,12 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                         Products tempProDto = CSencesController.Instance.fnGetProducts(firstProID, null, null);
                         if (tempProDto != null && tempProDto.ModelList != null && tempProDto.ModelList.Count > 0)
                         {
-                            ProductModels tempFistProModels = tempProDto.ModelList[0];
-                            if (tempFistProModels != null && string.IsNullOrEmpty(tempFistProModels.ID))
+                            ProductModels firstModel = tempProDto.ModelList[0];
+                            if (firstModel != null && string.IsNullOrEmpty(firstModel.ID))
                             {
                                 isNeedDownloadLoadMoudelInfo = true;
                             }
-                            else if (tempFistProModels == null)
+                            else if (firstModel == null)
                             {
                                 isNeedDownloadLoadMoudelInfo = true;
                             }
@@ -791,7 +791,7 @@ public partial class DownloadAndCreateAssect : MonoBehaviour
                         if (isSuccess && tempData.IsOperationSuccess)
                         {
                             PCDatabase.pcDatabase.InsertFavrioutGroup(tempData.Result);
-                            CUserInterface.userInterface.GruopDownloaded(groupGUID);
+                            CUserInterface.userInterface.GroupDownloaded(groupGUID);
                         }
                         else
                         {
