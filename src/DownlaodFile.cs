@@ -100,17 +100,17 @@ public class _DownloadHandler
     private Action<int> totalLengthBack;
     private Action<string, string> completeBack;
 
-    public void RegisteProgressBack(Action<float> callback)
+    public void RegisterProgressBack(Action<float> callback)
     {
         progressBack = callback;
     }
 
-    public void RegisteReceiveTotalLengthBack(Action<int> callback)
+    public void RegisterReceiveTotalLengthBack(Action<int> callback)
     {
         totalLengthBack = callback;
     }
 
-    public void RegisteCompleteBack(Action<string, string> callback)
+    public void RegisterCompleteBack(Action<string, string> callback)
     {
         completeBack = callback;
     }

@@ -162,9 +162,9 @@ public class UpdatePanel : UIView
             return;
         }
         Debug.Log("StartDownload 44");
-        handler.RegisteProgressBack(ProgressAction);
-        handler.RegisteReceiveTotalLengthBack(TotalAction);
-        handler.RegisteCompleteBack(CompleteAction);
+        handler.RegisterProgressBack(ProgressAction);
+        handler.RegisterReceiveTotalLengthBack(TotalAction);
+        handler.RegisterCompleteBack(CompleteAction);
     }
 
     void TotalAction(int length)
