@@ -474,7 +474,7 @@ public class QuotationProductNode : MonoBehaviour
                         return;
                     }
                     ChangeImageNode = rowNode;
-                    SelectPicturePanel.Instance.OpenDiaogBack(UploadImageCallback);
+                    SelectPicturePanel.Instance.OpenDialogBack(UploadImageCallback);
                 });
             }
             else

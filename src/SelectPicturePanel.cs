@@ -46,7 +46,7 @@ public class SelectPicturePanel : MonoBehaviour
     public InputField FileNameInput;
     public Button OpenBtn;
 
-    public void OpenDiaogBack(Action<Texture2D, string, bool> callBack)
+    public void OpenDialogBack(Action<Texture2D, string, bool> callBack)
     {
         OpenBtn.onClick.RemoveAllListeners();
         OpenBtn.onClick.AddListener(() =>
