@@ -42,7 +42,7 @@ public class CUserInterface : MonoBehaviour
         PCController.pcController.addLogMessage("fnClearCurrentProgramData " + reason);
         ShareMethods.currentProgramData = null;
         isProgramDataSaved = false;
-        if (!ZFTools.IsCurrentScene(0))
+        if (!ZFTools.IsCurrentScene(MainScenceType.HouseType))
             SceneManager.LoadScene(0);
     }
 

@@ -113,7 +113,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
           && this.gameObject.activeInHierarchy
           && this.transform.parent.GetComponent<PanelMoveXEvent>() != null
           && this.transform.parent.GetComponent<PanelMoveXEvent>().IsOpen
-          && ZFTools.IsCurrentScene(1)) {
+          && ZFTools.IsCurrentScene(MainScenceType.Design)) {
             // waitLoading was just cleared, so this run finds an empty queue. The thumbnails are
             // loaded by the run started after CreateMaterials fills the queue.
             var loading = LoadThumbnails();
@@ -323,7 +323,7 @@ public class ChangeMatPageCtl: MonoBehaviour {
           && this.gameObject.activeInHierarchy
          && this.transform.parent.GetComponent<PanelMoveXEvent>() != null
          && this.transform.parent.GetComponent<PanelMoveXEvent>().IsOpen
-         && ZFTools.IsCurrentScene(1)) {
+         && ZFTools.IsCurrentScene(MainScenceType.Design)) {
             ShareMethods.shareMethods.AddLogStrMessage("CreateMaterials 55 ", false);
             var loading = LoadThumbnails();
             StartCoroutine(loading);

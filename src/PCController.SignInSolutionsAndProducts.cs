@@ -299,7 +299,7 @@ public partial class PCController : MonoBehaviour
             Reply<SaveRoomSolutionResponseData>((isSuccess, data) =>
             {
                 SaveSolutionCallBack(isSuccess, data);
-                if (isSuccess && data.IsOperationSuccess && ZFTools.IsCurrentScene(0))
+                if (isSuccess && data.IsOperationSuccess && ZFTools.IsCurrentScene(MainScenceType.HouseType))
                     personGetHouseLayoutSolutionDetails(ZFTools.GetCustomerID(), dto.gUID, GetCallBack);
             }, true),
             Reply<SaveRoomSolutionResponseData>((isSuccess, data) => SaveSolutionCallBack(isSuccess, data), false));

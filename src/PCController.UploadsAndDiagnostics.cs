@@ -605,11 +605,11 @@ public partial class PCController : MonoBehaviour
     {
         // Logs go to ShareMethods in scene 1 and are appended to the login-scene buffer in scene
         // 0; in any other scene, or when the target is missing, the message is dropped.
-        if (!string.IsNullOrEmpty(logStr) && ShareMethods.shareMethods != null && ZFTools.IsCurrentScene(1))
+        if (!string.IsNullOrEmpty(logStr) && ShareMethods.shareMethods != null && ZFTools.IsCurrentScene(MainScenceType.Design))
         {
             ShareMethods.shareMethods.AddLogStrMessage(logStr);
         }
-        else if (!string.IsNullOrEmpty(logStr) && PCExampleClass.current != null && ZFTools.IsCurrentScene(0))
+        else if (!string.IsNullOrEmpty(logStr) && PCExampleClass.current != null && ZFTools.IsCurrentScene(MainScenceType.HouseType))
         {
             //登录界面日志信息
             PCExampleClass.current.pcLogStr = PCExampleClass.current.pcLogStr + " \r\n" + logStr;

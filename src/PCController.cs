@@ -71,7 +71,7 @@ public partial class PCController : MonoBehaviour
 		{
             // The edit panel is closed only for a manual save (saveStatus 1) in scene 1. An
             // auto-save leaves it open.
-            if (saveStatus == 1 && ZFTools.IsCurrentScene(1) && !AutoSave.autoSaving)
+            if (saveStatus == 1 && ZFTools.IsCurrentScene(MainScenceType.Design) && !AutoSave.autoSaving)
             {
                 if (UIBaseManger.GetWindow<SaveWithEditPanel>() != null)
                 {
