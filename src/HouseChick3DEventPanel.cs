@@ -593,7 +593,7 @@ public class HouseChick3DEventPanel : UIBase
             }
             else
             {
-                #region 转换社会
+                #region 转换开始
 
                 string pID = DCPType.RoomProduct.productID;
                                                             //产品型号
